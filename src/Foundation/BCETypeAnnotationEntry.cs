@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using RENSAREN.IO.DataBag;
+
+namespace RENSAREN.VALMELOR.LookingGlass.Foundation
+{
+	/// <summary>
+	/// Represents the type annotation information found in the RuntimeVisibleTypeAnnotations and
+	/// RuntimeInvisibleTypeAnnotations attributes located throughout the class file
+	/// </summary>
+	/// <remarks>
+	/// Note that this annotation was added to Java 8 to make it possible to annotate local variables
+	/// declared in methods in a way that the Annotation Processing Library can get access to the local variables
+	/// and their annotations so that the local variable (including its formal parameters) can be transferred
+	/// through layer after layer of tools and transformations.
+	///
+	/// Note that these annotations appear at different levels of a class file compared to the other annotations
+	/// that feature the target elements as members (like AnnotationValue and so on). It should also be noted
+	/// that the target info is not part of the data stored in (or modeled by) the ElementValue pairs as its
+	/// custom format is appended to the data members of the annotation structure in classfile version 52.0 
+	/// instead of being a member of an ElementValue structure in an Annotation entry where it doesn't belong.
+	/// 
+	/// Appears in the following XPath:
+	///		field/typeannotation/entry
+	///		method/typeannotation/entry[@visible='true']
+	///		method/typeannotation/entry[@visible='false']
+	///		class/typeannotation/entry[@visible='true']
+	///		class/typeannotation/entry[@visible='false']
+	///		method/local/typeannotation/entry[@visible='true']
+	///		method/local/typeannotation/entry[@visible='false']
+	///		method/instructions/ ... instruction ... /typeannotation/entry[@visible='true']
+	///		method/instructions/ ... instruction ... /typeannotation/entry[@visible='false']
+	/// </remarks>
+	public class BCETypeAnnotationEntry : BCEAnnotationEntry
+	{
+		/// <summary>
+		/// Writes the properties associated with the target info sections of the structure.
+		/// </summary>
+		/// <param name="pb"></param>
+		public void OutputTargetInfo(PrimitiveBag pb)
+		{
+			((ByteBag)pb).Put(TargetType);
+
+			// Only these target types write extra target info here. Every other type goes straight
+			// from the type byte to the type path.
+			switch (TargetType)
+			{
+				case 0x00:
+				case 0x01:
+					((ByteBag)pb).Put(TypeParameterIndex);
+					break;
+
+                case 0x10:
+					// The supertype index is two bytes. All the other indices written here are
+					// single bytes.
+					pb.PutUnsignedShort(SupertypeIndex);
+					break;
+
+				case 0x11:
+				case 0x12:
+					((ByteBag)pb).Put(TypeParameterIndex);
+					((ByteBag)pb).Put(BoundIndex);
+					break;
+
+				case 0x16:
+					((ByteBag)pb).Put(FormalParameterIndex);
+					break;
+
+				case 0x17:
+					((ByteBag)pb).Put(ThrowsTypeIndex);
+					break;
+			}
+
+			((ByteBag)pb).Put((byte)typePath.Count);
+
+			foreach (BCETypePathStep bcetp in typePath)
+				bcetp.Output(pb);
+		}
+
+		/// <summary>
+		/// Reads the properties associated with the target info sections of the structures.
+		/// </summary>
+		/// <param name="pb"></param>
+		public void InputTargetInfo(PrimitiveBag pb)
+		{
+			int typepathcount = 0;
+
+			// The read order must match OutputTargetInfo exactly: type byte, target info, then
+			// path count and steps.
+			TargetType = ((ByteBag)pb).Get();
+
+			switch (TargetType)
+			{
+				case 0x00:
+				case 0x01:
+					TypeParameterIndex = ((ByteBag)pb).Get();
+					break;
+
+				case 0x10:
+					SupertypeIndex = pb.GetUnsignedShort();
+					break;
+
+				case 0x11:
+				case 0x12:
+					TypeParameterIndex = ((ByteBag)pb).Get();
+					BoundIndex = ((ByteBag)pb).Get();
+					break;
+
+				case 0x16:
+					FormalParameterIndex = ((ByteBag)pb).Get();
+					break;
+
+				case 0x17:
+					ThrowsTypeIndex = ((ByteBag)pb).Get();
+					break;
+			}
+
+			typepathcount = ((ByteBag)pb).Get();
+			// The list is cleared first, so reading into a reused instance replaces the old path
+			// instead of appending to it.
+			typePath.Clear();
+
+			for (int i = 0; i < typepathcount; i++)
+			{
+				BCETypePathStep bcetp = new();
+				bcetp.Input(pb);
+				typePath.Add(bcetp);
+			}
+		}
+
+		public byte TargetType { get; set; } = 0;
+		public byte TypeParameterIndex { get; set; } = 0;
+		public byte BoundIndex { get; set; } = 0;
+		public ushort SupertypeIndex { get; set; } = 0;
+		public byte FormalParameterIndex { get; set; } = 0;
+		public byte ThrowsTypeIndex { get; set; } = 0;
+
+		// Container for the type path steps
+		private List<BCETypePathStep> typePath = new();
+		/// <summary>
+		/// A null assignment is replaced with an empty list, so the output loop never sees null.
+		/// </summary>
+		public List<BCETypePathStep> TypePath { get { return this.typePath; } set { this.typePath = value ?? new List<BCETypePathStep>(); } }
+	}
+}

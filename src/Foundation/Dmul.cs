@@ -1,0 +1,15 @@
+namespace RENSAREN.VALMELOR.LookingGlass.Foundation
+{
+	/// <summary>
+	/// Opcode used to multiply two doubles
+	/// </summary>
+	public class Dmul : Opcode
+	{
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public Dmul() : base(OpcodeByteValue.dmul)
+		{
+		}
+	}
+}

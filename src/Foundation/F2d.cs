@@ -1,0 +1,15 @@
+namespace RENSAREN.VALMELOR.LookingGlass.Foundation
+{
+	/// <summary>
+	/// Opcode used to convert a float to a double
+	/// </summary>
+	public class F2d : Opcode
+	{
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public F2d() : base(OpcodeByteValue.f2d)
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace RENSAREN.VALMELOR.LookingGlass.Foundation
+{
+	/// <summary>
+	/// Opcode used to negate a float from the stack
+	/// </summary>
+	/// <remarks>
+	/// The return value of this opcode will invert the sign bit of a float, which is true in normal cases
+	/// but there are also special cases. NaN returns NaN and {+inf} returns {-inf}</remarks>
+	public class Fneg : Opcode
+	{
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public Fneg() : base(OpcodeByteValue.fneg)
+		{
+		}
+	}
+}

@@ -1,0 +1,1066 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace RENSAREN.VALMELOR.LookingGlass
+{
+    /// <summary>Provides the functionality required to analyze and evaluate code in order to determine what stack map frames 
+    /// will be required to be emitted as part of the code that will make up a method.</summary>
+    public class StackMapFrameAnalyzer
+    {
+        /// <summary>The labels that are requested (as referenced) in the code.</summary>
+        public List<string> CalledLabels { get; set; } = new List<string>();
+
+        /// <summary>The last slot usage information. That is, the last slot index that was accessed and the associated <see cref="Instruction"/>, organized by slot index.</summary>
+        public Dictionary<int, SlotUsageInfo> LastUsedSlotsByNumber { get; set; } = new Dictionary<int, SlotUsageInfo>();
+
+        /// <summary>The last slot usage information. That is, the last slot index that was accessed and the associated <see cref="Instruction"/>, organized by the respective <see cref="Instruction"/>.</summary>
+        public Dictionary<Instruction, SlotUsageInfo> LastUsedSlots { get; set; } = new Dictionary<Instruction, SlotUsageInfo>();
+
+        /// <summary>The current variables. This list is a simulated first-class element and also outputted from the <see cref="ControlFlowAnalysisAndUpdate"/> of the analyzer.</summary>
+        public List<HasVerificationType> CurrentVariables { get; set; } = new List<HasVerificationType>();
+
+        /// <summary>The current stack. This collection is a simulated first-class element and also outputted from the <see cref="ControlFlowAnalysisAndUpdate"/> of the analyzer.</summary>
+        public Stack<HasVerificationType> CurrentStack { get; set; } = new Stack<HasVerificationType>();
+
+        /// <summary>The identified basic blocks within the code of a method. Initialized during the <see cref="ControlFlowAnalysisAndUpdate"/> method.</summary>
+        public List<ControlFlowBasicBlock> BasicBlocks { get; set; } = new List<ControlFlowBasicBlock>();
+
+        /// <summary>Creates a new instance of the <see cref="StackMapFrameAnalyzer"/> class.</summary>
+        /// <param name="methodModel">The method model that contains the code that is to be evaluated in order to assume stack map frame data.</param>
+        public StackMapFrameAnalyzer(Models.MethodModel methodModel)
+        {
+            this.MethodModel = methodModel;
+            this.CodeBlock = methodModel.Block;
+            this.InstructionsSpecification = InstructionSpecDefinition.GenSpec();
+        }
+
+        /// <summary>Performs the control flow analysis and stack map frame update to the model that is described in the <see cref="MethodModel"/> property of the analyzer.</summary>
+        public void ControlFlowAnalysisAndUpdate()
+        {
+            // The instructions are walked twice: the first pass must see every instruction so that
+            // all referenced labels and every slot's final use are known before blocks are split
+            // and chop points are assigned.
+            List<Instruction> instructions = this.CodeBlock.GetInstructions();
+
+            int prevChoppedSlot = -1;
+
+            // Clearing first lets the same analyzer be run again on the same model without earlier
+            // labels, blocks or slot usage leaking into this run.
+            this.ClearState();
+            foreach (Instruction instruction in instructions)
+            {
+                this.RecordLastLocalSlotUsage(instruction);
+                this.RecordCalledLabels(instruction);
+            }
+
+            // Block splitting depends on CalledLabels being complete, so it must follow the first
+            // pass and not be merged into it.
+            this.RecordBasicBlockInformation();
+            // The by-number map keeps only the final use of each slot; inverting it here gives the
+            // per-instruction lookup that DefineChopInstructions needs.
+            this.SortSlotUsage();
+            // Each call receives the slot returned by the previous call, so a chop lands on the
+            // instruction after a slot's last use. For example, if slot 2 is last used at
+            // instruction 5, instruction 6 gets ChopLocalHere = 2 and every other instruction gets
+            // -1 unless it follows another last use.
+            foreach (Instruction instruction in instructions)
+            {
+                prevChoppedSlot = this.DefineChopInstructions(instruction, prevChoppedSlot);
+            }
+
+            int totalFrames = 0;
+            foreach (ControlFlowBasicBlock cfb in this.BasicBlocks)
+            {
+                if (cfb.HasStackMapFrame) totalFrames++;
+            }
+
+            // The parameters and "this" must be in CurrentVariables before pseudo execution
+            // starts, because frames recorded at the first targets copy the current locals.
+            this.SetupInitialStackMap();
+            this.StepOne();
+        }
+
+        /// <summary>Clears the state of the instruction in order to process for a new set of instructions.</summary>
+        public void ClearState()
+        {
+            this.CalledLabels.Clear();
+            this.CurrentVariables.Clear();
+            this.CurrentStack.Clear();
+            this.BasicBlocks.Clear();
+            this.LastUsedSlotsByNumber.Clear();
+            this.LastUsedSlots.Clear();
+            this.CurrentBasicBlockId = 0;
+        }
+
+        /// <summary>Performs the first stage of evaluation (a pseudo execution) of the method instructions in order to define stack map frame entries.</summary>
+        public void StepOne()
+        {
+            foreach (ControlFlowBasicBlock cfb in this.BasicBlocks)
+            {
+                foreach (Instruction instruction in cfb)
+                {
+                    this.PseudoExecute(instruction);
+                }
+            }
+        }
+
+        /// <summary>Sets up the initial stack map frame based upon the parameters and other variables that are to be considered initial variables in a method.</summary>
+        public void SetupInitialStackMap()
+        {
+            if (this.MethodModel.Variables != null)
+            {
+                foreach(VariableModel vm in this.MethodModel.Variables)
+                {
+                    if( vm.VariableType == Models.VariableType.Parameter || vm.VariableType == Models.VariableType.This)
+                    {
+                        this.CurrentVariables.Add(vm);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Sorts the respective staggered slots and instruction dictionaries.</summary>
+        public void SortSlotUsage()
+        {
+            foreach(SlotUsageInfo sui in this.LastUsedSlotsByNumber.Values)
+            {
+                this.LastUsedSlots[sui.Instruction] = sui;
+            }
+        }
+
+        /// <summary>Records the basic block information. This process identifies each block, tags instructions and bins the instructions.</summary>
+        public void RecordBasicBlockInformation()
+        {
+            List<Instruction> instructions = this.CodeBlock.GetInstructions();
+            Instruction instructionCurrent = null;
+            int instCount = instructions.Count;
+
+            bool anchorOnFlag = false;
+            bool truthModifier = false;
+            int currentAssignedBlock = 0;
+
+            ControlFlowBasicBlock controlFlowBlock = null;
+
+            // The first block takes the current id, which ClearState has set to zero. If the first
+            // instruction is itself a referenced target, its id becomes 1 and an empty block 0 is
+            // added ahead of it.
+            controlFlowBlock = new ControlFlowBasicBlock(CurrentBasicBlockId);
+            for (int i=0; i<instCount; i++)
+            {
+                instructionCurrent = instructions[i];
+                if (i != instCount - 1)
+                {
+                    _ = instructions[i + 1];
+                }
+
+                bool isFlowInstruction = instructionCurrent.FlowInstruction;
+
+                // Only labels that some branch or exception entry references count; an
+                // unreferenced label does not split a block.
+                anchorOnFlag = instructionCurrent.HasLabels && instructionCurrent.Labels.Any(l => this.CalledLabels.Contains(l));
+                if(truthModifier || anchorOnFlag)
+                {
+                    if (anchorOnFlag)
+                    {
+                        this.CurrentBasicBlockId++;
+                    }
+                    if(truthModifier && !anchorOnFlag)
+                    {
+                        this.CurrentBasicBlockId++;
+                    }
+                }
+
+                instructionCurrent.BasicBlockId = this.CurrentBasicBlockId;
+                // The flag is carried to the next iteration so that the instruction following a
+                // branch begins a new block.
+                truthModifier = isFlowInstruction;
+
+                // A change of id closes the block being filled; its label is resolved from the
+                // referenced labels before it is stored.
+                if(currentAssignedBlock != instructionCurrent.BasicBlockId)
+                {
+                    controlFlowBlock.DetailLabel(this.CalledLabels);
+                    this.BasicBlocks.Add(controlFlowBlock);
+                    controlFlowBlock = new ControlFlowBasicBlock(this.CurrentBasicBlockId);
+                }
+                controlFlowBlock.Add(instructionCurrent);
+                currentAssignedBlock = instructionCurrent.BasicBlockId;
+            }
+            // The last block is never closed inside the loop, so it is added here.
+            controlFlowBlock.DetailLabel(this.CalledLabels);
+            this.BasicBlocks.Add(controlFlowBlock);
+        }
+
+        /// <summary>Records the last local variable slot usage.</summary>
+        /// <param name="instruction">The instruction that is to be evaluated for possible update.</param>
+        public void RecordLastLocalSlotUsage(Instruction instruction)
+        {
+            // Slot -1 means the instruction does not read or write a local, and nothing is
+            // recorded.
+            int localSlot = 0;
+
+            BasicArgument[] basicArguments = instruction.BasicArguments;
+            switch (instruction.OpcodeDetail.Value)
+            {
+                //ISTORE/FSTORE/ASTORE:
+                case OpcodeValues.ISTORE:
+                case OpcodeValues.FSTORE:
+                case OpcodeValues.ASTORE:
+                    localSlot = basicArguments[0].VariableNumber;
+                    break;
+                //LSTORE/DSTORE:
+                case OpcodeValues.LSTORE:
+                case OpcodeValues.DSTORE:
+                    localSlot = basicArguments[0].VariableNumber;
+                    break;
+                //ISTORE_0, ISTORE_1, ISTORE_2, ISTORE_3
+                case OpcodeValues.ISTORE_0:
+                case OpcodeValues.FSTORE_0:
+                case OpcodeValues.ASTORE_0:
+                    localSlot = 0;
+                    break;
+                case OpcodeValues.ISTORE_1:
+                case OpcodeValues.FSTORE_1:
+                case OpcodeValues.ASTORE_1:
+                    localSlot = 1;
+                    break;
+                case OpcodeValues.ISTORE_2:
+                case OpcodeValues.FSTORE_2:
+                case OpcodeValues.ASTORE_2:
+                    localSlot = 2;
+                    break;
+                case OpcodeValues.ISTORE_3:
+                case OpcodeValues.FSTORE_3:
+                case OpcodeValues.ASTORE_3:
+                    localSlot = 3;
+                    break;
+                //LSTORE_n and DSTORE_n
+                case OpcodeValues.LSTORE_0:
+                case OpcodeValues.DSTORE_0:
+                    localSlot = 0;
+                    break;
+                case OpcodeValues.LSTORE_1:
+                case OpcodeValues.DSTORE_1:
+                    localSlot = 1;
+                    break;
+                case OpcodeValues.LSTORE_2:
+                case OpcodeValues.DSTORE_2:
+                    localSlot = 2;
+                    break;
+                case OpcodeValues.LSTORE_3:
+                case OpcodeValues.DSTORE_3:
+                    localSlot = 3;
+                    break;
+                //LOAD
+                //ILOAD/FLOAD/ALOAD
+                case OpcodeValues.ILOAD:
+                case OpcodeValues.FLOAD:
+                case OpcodeValues.ALOAD:
+                    localSlot = basicArguments[0].VariableNumber;
+                    break;
+                //LLOAD/DLOAD
+                case OpcodeValues.LLOAD:
+                case OpcodeValues.DLOAD:
+                    localSlot = basicArguments[0].VariableNumber;
+                    break;
+                //ILOAD_n/FLOAD_n/ALOAD_n
+                case OpcodeValues.ILOAD_0:
+                case OpcodeValues.FLOAD_0:
+                case OpcodeValues.ALOAD_0:
+                    localSlot = 0;
+                    break;
+                case OpcodeValues.ILOAD_1:
+                case OpcodeValues.FLOAD_1:
+                case OpcodeValues.ALOAD_1:
+                    localSlot = 1;
+                    break;
+                case OpcodeValues.ILOAD_2:
+                case OpcodeValues.FLOAD_2:
+                case OpcodeValues.ALOAD_2:
+                    localSlot = 2;
+                    break;
+                case OpcodeValues.ILOAD_3:
+                case OpcodeValues.FLOAD_3:
+                case OpcodeValues.ALOAD_3:
+                    localSlot = 3;
+                    break;
+                //LLOAD_n/DLOAD_n
+                case OpcodeValues.LLOAD_0:
+                case OpcodeValues.DLOAD_0:
+                    localSlot = 0;
+                    break;
+                case OpcodeValues.LLOAD_1:
+                case OpcodeValues.DLOAD_1:
+                    localSlot = 1;
+                    break;
+                case OpcodeValues.LLOAD_2:
+                case OpcodeValues.DLOAD_2:
+                    localSlot = 2;
+                    break;
+                case OpcodeValues.LLOAD_3:
+                case OpcodeValues.DLOAD_3:
+                    localSlot = 3;
+                    break;
+                //IALOAD/LALOAD/FALOAD/DALOAD/AALOAD/BALOAD/CALOAD/SALOAD
+                case OpcodeValues.IALOAD:
+                case OpcodeValues.LALOAD:
+                case OpcodeValues.FALOAD:
+                case OpcodeValues.DALOAD:
+                case OpcodeValues.AALOAD:
+                case OpcodeValues.BALOAD:
+                case OpcodeValues.CALOAD:
+                case OpcodeValues.SALOAD:
+                    localSlot = -1;
+                    break;
+                //IINC:
+                case OpcodeValues.IINC:
+                    localSlot = basicArguments[0].VariableNumber;
+                    break;
+                default:
+                    localSlot = -1;
+                    break;
+            }
+            //End SWITCH
+
+            if (localSlot >= 0)
+            {
+                SlotUsageInfo sui = new SlotUsageInfo();
+                sui.Instruction = instruction;
+                sui.LocalSlot = localSlot;
+                this.LastUsedSlotsByNumber[localSlot] = sui;
+            }
+        }
+
+        /// <summary>Records the labels that are called by flow-dependent instructions.</summary>
+        /// <param name="instruction">The instruction to be evaluated for a flow reference label.</param>
+        public void RecordCalledLabels(Instruction instruction)
+        {
+            if (instruction.FlowInstruction)
+            {
+                if (instruction.Arguments != null && instruction.Arguments.Length > 0)
+                {
+                    foreach (IEmissionArgument arg in instruction.Arguments)
+                    {
+                        if (arg is BasicArgument)
+                        {
+                            if (!string.IsNullOrWhiteSpace(arg.LabelValue))
+                            {
+                                if (!this.CalledLabels.Contains(arg.LabelValue))
+                                {
+                                    this.CalledLabels.Add(arg.LabelValue);
+                                }
+                            }
+                        }
+                    } //End ITERATION
+                }
+            }
+            // A handler entry is reached by the exception mechanism rather than a branch, so its
+            // own labels are added to make it a block start and give it a frame.
+            if (instruction.ExceptionTarget)
+            {
+                if (instruction.HasLabels)
+                {
+                    foreach (string label in instruction.Labels)
+                    {
+                        if (!string.IsNullOrEmpty(label))
+                        {
+                            if (!this.CalledLabels.Contains(label))
+                            {
+                                this.CalledLabels.Add(label);
+                            }
+                        }
+                    } //End ITERATION
+                }
+            }
+        }
+
+        /// <summary>Assigns a chop locals at instruction, determining the slot that is to be chopped (dereferenced in the stack variables). This process is only performed one time per local variable slot.</summary>
+        /// <param name="instruction">The instruction that is to be modified.</param>
+        /// <param name="assignChopLocalHere">The current chop local index that identifies the local variable that is to be chopped (dereferenced in the stack variables) at this instruction.</param>
+        /// <returns>The chop locals at index that was used. This allows the process to track the prior value to prevent duplicate chop/local dereferencing.</returns>
+        public int DefineChopInstructions(Instruction instruction, int assignChopLocalHere)
+        {
+            int usedChopLocalHere = -1;
+            instruction.ChopLocalHere = assignChopLocalHere;
+
+            if (this.LastUsedSlots.ContainsKey(instruction))
+            {
+                usedChopLocalHere = this.LastUsedSlots[instruction].LocalSlot;
+            }
+            return usedChopLocalHere;
+        }
+
+        /// <summary>Pseudo-executes an instruction. This method determines how each instruction is to impact/modify the the <see cref="CurrentVariables"/> and <see cref="CurrentStack"/> elements of the analyzer.</summary>
+        /// <param name="instruction">The instruction that is to be pseudo executed.</param>
+        public void PseudoExecute(Instruction instruction)
+        {
+            // Popped values are appended in pop order, so First holds the value that was on top; a
+            // store uses it as the value written to the local.
+            LinkedList<HasVerificationType> reverseEntries = new LinkedList<HasVerificationType>();
+            //Handle the exception target
+            if (instruction.ExceptionTarget)
+            {
+                if (instruction.TargetExceptionDescriptor != null)
+                {
+                    this.CurrentStack.Push(new GenericStackEntry(instruction.TargetExceptionDescriptor));
+                }
+                else
+                {
+                    this.CurrentStack.Push(GenericStackEntry.ThrowableInstance);
+                }
+            }
+            //Handle slot chop for current instruction
+            if (instruction.ChopLocalHere >= 0)
+            {
+                this.ChopLocalSlot(instruction.ChopLocalHere);
+            }
+            //Assign current stack state to instruction
+            if (instruction.HasLabels && instruction.Labels.Any(l => this.CalledLabels.Contains(l)))
+            {
+                //Assign the frame for this instruction
+                this.AssignStackMapFrameEntry(instruction);
+            }
+            // Units run in spec order; AddLocal reads reverseEntries and therefore relies on the
+            // StackPop units that come before it in the same spec.
+            foreach(InstructionFrameSpecUnit unit in this.ObtainSpec(instruction).SpecUnits)
+            {
+                InstructionFrameSpecUnitAction action = unit.Action;
+                switch (action)
+                {
+                    // When the slot is not yet among the current variables, the popped entry's
+                    // verification type is bound to the slot and added. When the slot is already
+                    // present, the entry is reset to the method's declared variable for that id.
+                    case InstructionFrameSpecUnitAction.AddLocal:
+                        //Only for STORE summary instructions
+                        
+                        //Case 1: The ID of the local needs to be changed in the verification type (from default to an appropriate slot value).
+                        bool overshaded = true;
+                        // When the store has no argument and is not an _n form, the slot is -2,
+                        // which matches no variable id.
+                        int affectedSlot = this.AffectedSlot(instruction);
+                        
+                        foreach(HasVerificationType instVar in this.CurrentVariables)
+                        {
+                            VariableModel tInstVar = instVar as VariableModel;
+                            if(tInstVar != null)
+                            {
+                                if(affectedSlot == tInstVar.Id)
+                                {
+                                    overshaded = false;
+                                    break;
+                                }
+                            }
+                        }
+                        if (overshaded)
+                        {
+                            HasVerificationType retVal = null;
+                            if (reverseEntries.Count > 0)
+                            {
+                                retVal = reverseEntries.First.Value;
+                                if (retVal is GenericStackEntry)
+                                {
+                                    GenericStackEntry gen_s_entry = (GenericStackEntry)retVal;
+                                    gen_s_entry.VerificationTypeModel.LocalSlotPosition = affectedSlot;
+                                    this.CurrentVariables.Add(gen_s_entry.VerificationTypeModel.VariableModel);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            VariableModel originalVariable = this.OriginalVariableModel(affectedSlot);
+                            if(originalVariable != null)
+                            {
+                                for (int i = 0; i < this.CurrentVariables.Count; i++)
+                                {
+                                    if(((VariableModel)this.CurrentVariables[i]).Id == originalVariable.Id)
+                                    {
+                                        this.CurrentVariables[i] = (HasVerificationType)originalVariable;
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                        break;
+                    case InstructionFrameSpecUnitAction.StackPush:
+                        this.CurrentStack.Push(unit.DataUnit);
+                        break;
+                    case InstructionFrameSpecUnitAction.StackPop:
+                        HasVerificationType value = null;
+                        // A pop on an empty simulated stack is skipped and nothing is recorded;
+                        // the stack and duplicate actions below instead assume enough entries and
+                        // fail on an empty Stack.
+                        if (this.CurrentStack.Count > 0)
+                        {
+                            value = this.CurrentStack.Pop();
+                            reverseEntries.AddLast(value);
+                        }
+                        break;
+                    case InstructionFrameSpecUnitAction.Swap:
+                        HasVerificationType bLock = this.CurrentStack.Pop();
+                        HasVerificationType aLock = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(aLock);
+                        this.CurrentStack.Push(bLock);
+                        break;
+                    case InstructionFrameSpecUnitAction.Dup:
+                        HasVerificationType dupValue = this.CurrentStack.Peek();
+                        this.CurrentStack.Push(dupValue);
+                        break;
+                    case InstructionFrameSpecUnitAction.Dup2:
+                        // Duplicates the top two entries: [.. v2, v1] becomes [.. v2, v1, v2, v1].
+                        HasVerificationType dup2_1 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_2 = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(dup2_2);
+                        this.CurrentStack.Push(dup2_1);
+                        this.CurrentStack.Push(dup2_2);
+                        this.CurrentStack.Push(dup2_1);
+                        break;
+                    case InstructionFrameSpecUnitAction.DupX1:
+                        // Copies the top entry beneath the second: [.. v2, v1] becomes [.. v1, v2,
+                        // v1].
+                        HasVerificationType dupX1First = this.CurrentStack.Pop();
+                        HasVerificationType dupX1Second = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(dupX1First);
+                        this.CurrentStack.Push(dupX1Second);
+                        this.CurrentStack.Push(dupX1First);
+                        break;
+                    case InstructionFrameSpecUnitAction.DupX2:
+                        // Copies the top entry beneath the third: [.. v3, v2, v1] becomes [.. v1,
+                        // v3, v2, v1].
+                        HasVerificationType dupX2First = this.CurrentStack.Pop();
+                        HasVerificationType dupX2Second = this.CurrentStack.Pop();
+                        HasVerificationType dupX2Third = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(dupX2First);
+                        this.CurrentStack.Push(dupX2Third);
+                        this.CurrentStack.Push(dupX2Second);
+                        this.CurrentStack.Push(dupX2First);
+                        break;
+                    case InstructionFrameSpecUnitAction.Dup2X1:
+                        // Copies the top pair beneath the third entry: [.. v3, v2, v1] becomes [..
+                        // v2, v1, v3, v2, v1].
+                        HasVerificationType dup2_X1_1 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_X1_2 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_X1_3 = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(dup2_X1_2);
+                        this.CurrentStack.Push(dup2_X1_1);
+                        this.CurrentStack.Push(dup2_X1_3);
+                        this.CurrentStack.Push(dup2_X1_2);
+                        this.CurrentStack.Push(dup2_X1_1);
+                        break;
+                    case InstructionFrameSpecUnitAction.Dup2X2:
+                        // Copies the top pair beneath the fourth entry: [.. v4, v3, v2, v1]
+                        // becomes [.. v2, v1, v4, v3, v2, v1].
+                        HasVerificationType dup2_X2_1 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_X2_2 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_X2_3 = this.CurrentStack.Pop();
+                        HasVerificationType dup2_X2_4 = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(dup2_X2_2);
+                        this.CurrentStack.Push(dup2_X2_1);
+                        this.CurrentStack.Push(dup2_X2_4);
+                        this.CurrentStack.Push(dup2_X2_3);
+                        this.CurrentStack.Push(dup2_X2_2);
+                        this.CurrentStack.Push(dup2_X2_1);
+                        break;
+                    case InstructionFrameSpecUnitAction.Same:
+                        //Nothing to do.
+                        break;
+                }
+
+            } //End iteration (unit in spec)
+        }
+
+        /// <summary>Obtains the stack map spec for a particular instruction.</summary>
+        /// <param name="instruction">The instruction whose <see cref="InstructionFrameSpec"/> (stack map frame modification specification) is to be returned - based upon it's <see cref="OpcodeValues"/> and determining any arguments and adding the relevant information specific to an instruction.</param>
+        /// <returns>The corresponding <see cref="InstructionFrameSpec"/> definition that is fully populated and prepared for evaluation for this instruction.</returns>
+        public InstructionFrameSpec ObtainSpec(Instruction instruction)
+        {
+            InstructionFrameSpec spec = null;
+            if (this.InstructionsSpecification.ContainsKey(instruction.OpcodeDetail.Value))
+            {
+                spec = this.InstructionsSpecification[instruction.OpcodeDetail.Value];
+                if (spec.ArgumentSpecific)
+                {
+                    spec = this.DetermineArgumentSpecificSpec(instruction);
+                }
+            }
+            else
+            {
+                throw new GlassException(new System.Text.StringBuilder("Programing error: The following instruction does not have an instruction frame modification specification: ").Append(instruction.OpcodeDetail.Value.ToString()).ToString());
+            }
+            // A duplicate is returned so that later changes to the units cannot alter the shared
+            // lookup entry used by other instructions with the same opcode.
+            return spec.Duplicate();
+        }
+
+        //Internal / Namespace:
+        public int CurrentBasicBlockId { get; set; }
+
+        public InstructionFrameSpecLookup InstructionsSpecification { get; private set; }
+        public CodeBlock CodeBlock { get; private set; }
+
+        public Models.MethodModel MethodModel { get; private set; }
+
+        /// <summary>
+        /// Removes the first Local-type variable whose id equals the slot; parameters and "this"
+        /// are never chopped, and an unknown slot leaves the list unchanged.
+        /// </summary>
+        private void ChopLocalSlot(int slotId)
+        {
+            int i = -1, i2 = 0;
+
+            foreach(VariableModel vm in this.CurrentVariables.Cast<VariableModel>())
+            {
+                if(vm.VariableType == Models.VariableType.Local)
+                {
+                    if(vm.Id == slotId)
+                    {
+                        i = i2;
+                        break;
+                    }
+                }
+                i2++;
+            }
+            if(i >= 0)
+            {
+                this.CurrentVariables.RemoveAt(i);
+            }
+        }
+
+        /// <summary>
+        /// The slot comes from the first argument, or -2 when there is none; the _n store forms
+        /// carry the slot in the opcode and override it.
+        /// </summary>
+        private int AffectedSlot(Instruction instruction)
+        {
+            int slot = -2;
+            if(instruction.BasicArguments.Length > 0)
+            {
+                slot = instruction.BasicArguments[0].VariableNumber;
+            }
+            switch (instruction.OpcodeDetail.Value)
+            {
+                //ISTORE_n, FSTORE_n, ASTORE_n
+                case OpcodeValues.ISTORE_0:
+                case OpcodeValues.LSTORE_0:
+                case OpcodeValues.FSTORE_0:
+                case OpcodeValues.DSTORE_0:
+                case OpcodeValues.ASTORE_0:
+                    slot = 0;
+                    break;
+                case OpcodeValues.ISTORE_1:
+                case OpcodeValues.LSTORE_1:
+                case OpcodeValues.FSTORE_1:
+                case OpcodeValues.DSTORE_1:
+                case OpcodeValues.ASTORE_1:
+                    slot = 1;
+                    break;
+                case OpcodeValues.ISTORE_2:
+                case OpcodeValues.LSTORE_2:
+                case OpcodeValues.FSTORE_2:
+                case OpcodeValues.DSTORE_2:
+                case OpcodeValues.ASTORE_2:
+                    slot = 2;
+                    break;
+                case OpcodeValues.ISTORE_3:
+                case OpcodeValues.LSTORE_3:
+                case OpcodeValues.FSTORE_3:
+                case OpcodeValues.DSTORE_3:
+                case OpcodeValues.ASTORE_3:
+                    slot = 3;
+                    break;
+            }
+            return slot;
+        }
+
+        /// <summary>
+        /// Builds the spec from the instruction's first argument. Values that take two slots push a
+        /// Top entry after the typed entry, matching the two-slot layout of long and double.
+        /// </summary>
+        private InstructionFrameSpec DetermineArgumentSpecificSpec(Instruction instruction)
+        {
+            InstructionFrameSpec returnValue = new InstructionFrameSpec();
+            InstructionFrameSpecUnit unit = null;
+            BasicArgument basicArgument = null;
+            object basicConstant = null;
+            BaseDescriptor fieldDesc = null;
+            MethodDescriptor methodDesc = null;
+            MethodDescriptor invokeDynamicDesc = null;
+            returnValue.OpcodeValue = instruction.OpcodeDetail.Value;
+
+            if(instruction.BasicArguments.Length > 0)
+            {
+                basicArgument = instruction.BasicArguments[0];
+                basicConstant = basicArgument.ConstantValue;
+                if(string.IsNullOrEmpty(basicArgument.FieldDescriptorPart) == false)
+                {
+                    fieldDesc = new BaseDescriptor(basicArgument.FieldDescriptorPart);
+                }
+                if (string.IsNullOrEmpty(basicArgument.MethodDescriptorPart) == false)
+                {
+                    methodDesc = new MethodDescriptor(basicArgument.MethodDescriptorPart);
+                }
+                if (string.IsNullOrEmpty(basicArgument.DynamicDescriptor) == false)
+                {
+                    invokeDynamicDesc = new MethodDescriptor(basicArgument.DynamicDescriptor);
+                }
+            }
+            switch (instruction.OpcodeDetail.Value)
+            {
+                //Process: LDC, LDC_W
+                case OpcodeValues.LDC:
+                case OpcodeValues.LDC_W:
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = this.StackEntryFromConstant(basicConstant);
+                    returnValue.SpecUnits.Add(unit);
+                    break;
+
+                //Process: LDC2_W
+                case OpcodeValues.LDC2_W:
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = this.StackEntryFromConstant(basicConstant);
+                    returnValue.SpecUnits.Add(unit);
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = GenericStackEntry.TopInstance;
+                    returnValue.SpecUnits.Add(unit);
+                    break;
+
+                //Process: GETSTATIC
+                case OpcodeValues.GETSTATIC:
+                    if(fieldDesc != null)
+                    {
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                        unit.DataUnit = this.StackEntryFromDescriptor(fieldDesc);
+                        returnValue.SpecUnits.Add(unit);
+                        // AllocationCount above 1 marks a two-slot field type, so a second push or
+                        // pop keeps slot counts aligned.
+                        if(fieldDesc.AllocationCount > 1)
+                        {
+                            unit = new InstructionFrameSpecUnit();
+                            unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                            unit.DataUnit = GenericStackEntry.TopInstance;
+                            returnValue.SpecUnits.Add(unit);
+                        }
+                    }
+                    else
+                    {
+                        throw new GlassException("Expected descriptor was not found for field access during stack map frame calculation.");
+                    }
+                    break;
+
+                //Process: PUTSTATIC
+                case OpcodeValues.PUTSTATIC:
+                    if (fieldDesc != null)
+                    {
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                        returnValue.SpecUnits.Add(unit);
+                        if (fieldDesc.AllocationCount > 1)
+                        {
+                            unit = new InstructionFrameSpecUnit();
+                            unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                            returnValue.SpecUnits.Add(unit);
+                        }
+                    }
+                    else
+                    {
+                        throw new GlassException("Expected descriptor was not found for field access during stack map frame calculation.");
+                    }
+                    break;
+
+                //Process: GETFIELD
+                case OpcodeValues.GETFIELD:
+                    if(fieldDesc != null)
+                    {
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                        // One pop for the object reference, then the field value is pushed.
+                        returnValue.SpecUnits.Add(unit); //Pop the "this" ref
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                        unit.DataUnit = this.StackEntryFromDescriptor(fieldDesc);
+                        returnValue.SpecUnits.Add(unit);
+                        if(fieldDesc.AllocationCount > 1)
+                        {
+                            unit = new InstructionFrameSpecUnit();
+                            unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                            unit.DataUnit = GenericStackEntry.TopInstance;
+                            returnValue.SpecUnits.Add(unit);
+                        }
+                    }
+                    else
+                    {
+                        throw new GlassException("Expected descriptor was not found for field access during stack map frame calculation.");
+                    }
+                    break;
+
+                //Process: PUTFIELD
+                case OpcodeValues.PUTFIELD:
+                    if (fieldDesc != null)
+                    {
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                        // Pops the value and the object reference, plus one more pop when the
+                        // value takes two slots.
+                        returnValue.SpecUnits.Add(unit); //Pop from the object in fieldref
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                        returnValue.SpecUnits.Add(unit); //Pop the arguments in fieldref
+                        if (fieldDesc.AllocationCount > 1)
+                        {
+                            unit = new InstructionFrameSpecUnit();
+                            unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                            returnValue.SpecUnits.Add(unit);
+                        }
+                    }
+                    else
+                    {
+                        throw new GlassException("Expected descriptor was not found for field access during stack map frame calculation.");
+                    }
+                    break;
+
+                //Process: INVOKEVIRTUAL
+                case OpcodeValues.INVOKEVIRTUAL:
+                    returnValue = this.InvokeProcessing(methodDesc, true);
+                    break;
+
+                //Process: INVOKESPECIAL
+                case OpcodeValues.INVOKESPECIAL:
+                    // The spec is built when ObtainSpec is called, before its pops are applied, so
+                    // the entry marked as Object is the current top of the stack before the call's
+                    // effects.
+                    returnValue = this.InvokeProcessing(methodDesc, true);
+                    HasVerificationType invokeSpecialPeek = null;
+                    if(this.CurrentStack.Count > 0)
+                    {
+                        invokeSpecialPeek = this.CurrentStack.Peek();
+                        invokeSpecialPeek.VerificationTypeModel.Category = VerificationCategory.Object;
+                    }
+                    break;
+
+                //Process: INVOKESTATIC
+                case OpcodeValues.INVOKESTATIC:
+                    returnValue = this.InvokeProcessing(methodDesc, false);
+                    break;
+
+                //Process: INVOKEINTERFACE
+                case OpcodeValues.INVOKEINTERFACE:
+                    returnValue = this.InvokeProcessing(methodDesc, true);
+                    break;
+
+                //Process: INVOKEDYNAMIC
+                case OpcodeValues.INVOKEDYNAMIC:
+                    returnValue = this.InvokeProcessing(invokeDynamicDesc, false);
+                    break;
+
+                //Process: MULTIANEWARRAY
+                case OpcodeValues.MULTIANEWARRAY:
+                    returnValue = this.MultiArrayProcessing(instruction);
+                    break;
+
+                //Process: NEW
+                case OpcodeValues.NEW:
+                    if(instruction.BasicArguments.Length > 0)
+                    {
+                        BaseDescriptor newDesc = new BaseDescriptor(GlassUtils.GenDescriptor(instruction.BasicArguments[0].ClassName));
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                        GenericStackEntry entry = this.StackEntryFromDescriptor(newDesc);
+                        // The new object stays Uninitialized on the stack until an INVOKESPECIAL
+                        // reaches it.
+                        entry.VerificationTypeModel.Category = VerificationCategory.Uninitialized;
+                        unit.DataUnit = entry;
+                        returnValue.SpecUnits.Add(unit);
+                    }
+                    break;
+
+                // Reaching here means the opcode was marked argument specific without a case in
+                // this switch.
+                default:
+                    throw new GlassException("DetermineArgumentSpecificSpec failed because an instruction was defined as ArgumentDependent");
+            }
+            return returnValue;
+        }
+
+        //Process: INVOKE instructions
+        private InstructionFrameSpec InvokeProcessing(MethodDescriptor md, bool instance)
+        {
+            InstructionFrameSpec retVal = new InstructionFrameSpec();
+            InstructionFrameSpecUnit unit = null;
+            int resultCount = md.GetReturns().AllocationCount;
+            if (instance)
+            {
+                unit = new InstructionFrameSpecUnit();
+                unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                retVal.SpecUnits.Add(unit); //Pop the "this" ref
+            }
+            foreach (MethodArgument ma in md.GetParameters())
+            {
+                for (int i = 0; i < ma.AllocationCount; i++)
+                {
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                    retVal.SpecUnits.Add(unit); //Pop the associated arguments
+                }
+            }
+            if (resultCount > 0)
+            {
+                unit = new InstructionFrameSpecUnit();
+                unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                unit.DataUnit = this.StackEntryFromDescriptor(md.GetReturns());
+                retVal.SpecUnits.Add(unit);
+                if (resultCount == 2)
+                {
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = GenericStackEntry.TopInstance;
+                    retVal.SpecUnits.Add(unit);
+                }
+            }
+            return retVal;
+        }
+
+        //Process: MULTIANEWARRAY
+        private InstructionFrameSpec MultiArrayProcessing(Instruction instruction)
+        {
+            InstructionFrameSpec retVal = new InstructionFrameSpec();
+            InstructionFrameSpecUnit unit = null;
+            BasicArgument[] basicArguments = instruction.BasicArguments;
+            int dimensionsPop = 0;
+            BaseDescriptor basicDescriptor = null;
+
+            if(basicArguments != null)
+            {
+                if (basicArguments.Length != 2)
+                {
+                    throw new GlassException("Invalid arguments for the MULTIANEWARRAY instruction. Expected two arguments and found: " + basicArguments.Length.ToString());
+                }
+                dimensionsPop = basicArguments[1].IntegerValue;
+                if(dimensionsPop < 1)
+                {
+                    throw new GlassException("Invalid arguments for the MULTIANEWARRAY instruction. The number of dimensions specified is invalid (dimensions count must be >0): " + dimensionsPop.ToString());
+                }
+                basicDescriptor = new BaseDescriptor(basicArguments[0].ClassName);
+                for(int i=0; i<dimensionsPop; i++)
+                {
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                    retVal.SpecUnits.Add(unit);
+                }
+                unit = new InstructionFrameSpecUnit();
+                unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                unit.DataUnit = new GenericStackEntry(basicDescriptor);
+                retVal.SpecUnits.Add(unit);
+            }
+            else
+            {
+                throw new GlassException("Invalid arguments for the MULTIANEWARRAY instruction. Arguments are missing.");
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Java has no narrower stack types than int, so char, sbyte, short and bool constants all
+        /// map to the integer entry. A null constant maps to the null entry, and unmatched types
+        /// map to a generic object entry.
+        /// </summary>
+        private GenericStackEntry StackEntryFromConstant(object instance)
+        {
+            GenericStackEntry ge = null;
+            if(instance == null)
+            {
+                ge = GenericStackEntry.NullInstance;
+            }
+            else if(instance is System.Int32)
+            {
+                ge = GenericStackEntry.IntegerInstance;
+            }
+            else if(instance is char)
+            {
+                ge = GenericStackEntry.IntegerInstance;
+            }
+            else if(instance is sbyte)
+            {
+                ge = GenericStackEntry.IntegerInstance;
+            }
+            else if(instance is short)
+            {
+                ge = GenericStackEntry.IntegerInstance;
+            }
+            else if(instance is bool)
+            {
+                ge = GenericStackEntry.IntegerInstance;
+            }
+            else if(instance is System.Int64)
+            {
+                ge = GenericStackEntry.LongInstance;
+            }
+            else if(instance is System.Single)
+            {
+                ge = GenericStackEntry.FloatInstance;
+            }
+            else if(instance is System.Double)
+            {
+                ge = GenericStackEntry.DoubleInstance;
+            }
+            else if(instance is string)
+            {
+                ge = GenericStackEntry.StringInstance;
+            }
+            else
+            {
+                ge = GenericStackEntry.ObjectInstance;
+            }
+            return ge;
+        }
+
+        private GenericStackEntry StackEntryFromDescriptor(BaseDescriptor desc)
+        {
+            return new GenericStackEntry(desc);
+        }
+
+        /// <summary>
+        /// Always writes a full frame. Locals follow CurrentVariables order; Stack&lt;T&gt;
+        /// enumerates from the top down, so the first element of Stack is the top of the operand
+        /// stack.
+        /// </summary>
+        private void AssignStackMapFrameEntry(Instruction instruction)
+        {
+            StackMapFrameModel retVal = null;
+            retVal = new StackMapFrameModel();
+            retVal.FrameType = FrameTagType.FullFrame;
+            foreach(HasVerificationType variable in this.CurrentVariables)
+            {
+                retVal.Locals.Add(variable.VerificationTypeModel);
+            }
+            foreach(HasVerificationType item in this.CurrentStack)
+            {
+                retVal.Stack.Add(item.VerificationTypeModel);
+            }
+            instruction.StackFrameModel = retVal;
+        }
+
+        /// <summary>
+        /// Returns the first declared variable with this id, or null when the method declares none
+        /// with it.
+        /// </summary>
+        private VariableModel OriginalVariableModel(int id)
+        {
+            VariableModel retVal = null;
+            foreach(VariableModel item in this.MethodModel.Variables)
+            {
+                if(item.Id == id)
+                {
+                    retVal = item;
+                    break;
+                }
+            }
+            return retVal;
+        }
+    }
+}
