@@ -1,6 +1,3 @@
-using RENSAREN.VALMELOR.LookingGlass.Model;
-using RENSAREN.VALMELOR.LookingGlass.Model.Body;
-using RENSAREN.VALMELOR.LookingGlass.Model.Descriptors;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

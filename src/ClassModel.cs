@@ -1,4 +1,3 @@
-using RENSAREN.VALMELOR.LookingGlass.Utility;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -925,7 +924,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_ABSTRACT);
+      SetModifier(value, RuntimeModifier.ABSTRACT);
     }
   }
 
@@ -941,7 +940,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_INTERFACE);
+      SetModifier(value, RuntimeModifier.INTERFACE);
       if (value)
       {
         // Interfaces are forced to be abstract; clearing Interface later leaves Abstract set.
@@ -961,7 +960,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_ANNOTATION);
+      SetModifier(value, RuntimeModifier.ANNOTATION);
     }
   }
   /// <summary>
@@ -976,7 +975,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_ENUM);
+      SetModifier(value, RuntimeModifier.ENUM);
     }
   }
   /// <summary>
@@ -991,7 +990,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_MODULE);
+      SetModifier(value, RuntimeModifier.MODULE);
     }
   }
   /// <summary>
@@ -1006,7 +1005,7 @@ public class ClassModel : Entity
     }
     set
     {
-      SetModifier(value, RuntimeModifier.ACC_SUPER);
+      SetModifier(value, RuntimeModifier.SUPER);
     }
   }
   /// <summary>

@@ -1,4 +1,3 @@
-using DataBag;
 using System;
 using System.Buffers;
 using System.Buffers.Binary;

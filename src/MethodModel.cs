@@ -9,7 +9,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
 	using System.Xml.Serialization;
 
 	using RENSAREN.VALMELOR.LookingGlass;
-	using RENSAREN.VALMELOR.RunTime;
 	using RENSAREN.VALMELOR.LookingGlass;
 
 
@@ -1226,7 +1225,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_ABSTRACT);
+				SetModifier(value, RuntimeModifier.ABSTRACT);
 			}
 		}
 		
@@ -1239,7 +1238,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_SYNCHRONIZED);
+				SetModifier(value, RuntimeModifier.SYNCHRONIZED);
 			}
 		}
 		
@@ -1252,7 +1251,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_NATIVE);
+				SetModifier(value, RuntimeModifier.NATIVE);
 			}
 		}
 		
@@ -1265,7 +1264,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_STRICT);
+				SetModifier(value, RuntimeModifier.STRICT);
 			}
 		}
 
@@ -1278,7 +1277,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_VARARGS);
+				SetModifier(value, RuntimeModifier.VARARG);
 			}
 		}
 
@@ -1291,7 +1290,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_BRIDGE);
+				SetModifier(value, RuntimeModifier.BRIDGE);
 			}
 		}
 
@@ -1304,7 +1303,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				SetModifier(value, RuntimeModifier.ACC_MANDATED);
+				SetModifier(value, RuntimeModifier.MANDATED);
 			}
 		}
 

@@ -1,4 +1,3 @@
-using RENSAREN.IO.DataBag;
 
 namespace RENSAREN.VALMELOR.LookingGlass
 {

@@ -29,7 +29,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
         /// <summary>Creates a new instance of the <see cref="StackMapFrameAnalyzer"/> class.</summary>
         /// <param name="methodModel">The method model that contains the code that is to be evaluated in order to assume stack map frame data.</param>
-        public StackMapFrameAnalyzer(Models.MethodModel methodModel)
+        public StackMapFrameAnalyzer(MethodModel methodModel)
         {
             this.MethodModel = methodModel;
             this.CodeBlock = methodModel.Block;
@@ -113,7 +113,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 foreach(VariableModel vm in this.MethodModel.Variables)
                 {
-                    if( vm.VariableType == Models.VariableType.Parameter || vm.VariableType == Models.VariableType.This)
+                    if( vm.VariableType == VariableType.Parameter || vm.VariableType == VariableType.This)
                     {
                         this.CurrentVariables.Add(vm);
                     }
@@ -599,7 +599,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public InstructionFrameSpecLookup InstructionsSpecification { get; private set; }
         public CodeBlock CodeBlock { get; private set; }
 
-        public Models.MethodModel MethodModel { get; private set; }
+        public MethodModel MethodModel { get; private set; }
 
         /// <summary>
         /// Removes the first Local-type variable whose id equals the slot; parameters and "this"
@@ -611,7 +611,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
             foreach(VariableModel vm in this.CurrentVariables.Cast<VariableModel>())
             {
-                if(vm.VariableType == Models.VariableType.Local)
+                if(vm.VariableType == VariableType.Local)
                 {
                     if(vm.Id == slotId)
                     {

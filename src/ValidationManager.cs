@@ -66,7 +66,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // A method with no code block or no instructions passes this check.
             if (method != null && cm.MajorVersion >= 51)
             {
-                Block codeBlock = method.Block;
+                CodeBlock codeBlock = method.Block;
                 if (codeBlock != null)
                 {
                     List<Instruction> instructions = codeBlock.GetInstructions();

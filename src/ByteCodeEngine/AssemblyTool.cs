@@ -426,7 +426,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             {
                 // The cache field must exist in the class before the getstatic/putstatic below
                 // refer to it.
-                ce.AddFieldAsType(ModifierConstants.ACC_STATIC, value.InternalAccessField, BCEClass.ForName("java.lang.Class"));
+                ce.AddFieldAsType(ModifierConstants.STATIC, value.InternalAccessField, BCEClass.ForName("java.lang.Class"));
 
                 // Emitted sequence: getstatic cache; ifnonnull has_already; ldc name; invokestatic
                 // class$; dup; putstatic cache; goto generate; has_already: getstatic cache;

@@ -721,7 +721,7 @@ public class ClassBuilder
         // leaves the class name to be resolved later.
         t.Category = (ByteCodeVerificationCategory)vtm.Category;
         t.Resolved = false;
-        if (vtm.Category == VerificationCategory.ObjectVariable)
+        if (vtm.Category == VerificationCategory.Object)
         {
             // If this is the current class object, write its InternalClassName so the 
             // "this" object can be tracked in the LookingGlass read paths.

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aaload() : base(OpcodeByteValue.aaload)
+		public Aaload() : base(OpcodeByteValue.AALOAD)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aastore() : base(OpcodeByteValue.aastore)
+		public Aastore() : base(OpcodeByteValue.AASTORE)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aconst_null() : base(OpcodeByteValue.aconst_null)
+		public Aconst_null() : base(OpcodeByteValue.ACONST_NULL)
 		{
 		}
 	}

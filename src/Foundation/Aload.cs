@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aload() : base(OpcodeByteValue.aload)
+		public Aload() : base(OpcodeByteValue.ALOAD)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aload_0() : base(OpcodeByteValue.aload_0)
+		public Aload_0() : base(OpcodeByteValue.ALOAD_0)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aload_1() : base(OpcodeByteValue.aload_1)
+		public Aload_1() : base(OpcodeByteValue.ALOAD_1)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aload_2() : base(OpcodeByteValue.aload_2)
+		public Aload_2() : base(OpcodeByteValue.ALOAD_2)
 		{
 		}
 	}

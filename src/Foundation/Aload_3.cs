@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Aload_3() : base(OpcodeByteValue.aload_3)
+		public Aload_3() : base(OpcodeByteValue.ALOAD_3)
 		{
 		}
 	}

@@ -10,7 +10,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Anewarray() : base(OpcodeByteValue.anewarray)
+		public Anewarray() : base(OpcodeByteValue.ANEWARRAY)
 		{
 		}
 	}

@@ -122,7 +122,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             byte tag = 0;
 
-            // Like the rest of this file, reading assumes the bag is a ByteBag.
+            // A PrimitiveBag is a ByteBag, so the cast reads the single tag byte.
             tag = ((ByteBag)pb).Get();
             av.TagChar = (char)tag;
 

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Areturn() : base(OpcodeByteValue.areturn)
+		public Areturn() : base(OpcodeByteValue.ARETURN)
 		{
 		}
 	}

@@ -10,7 +10,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Arraylength() : base(OpcodeByteValue.arraylength)
+		public Arraylength() : base(OpcodeByteValue.ARRAYLENGTH)
 		{
 		}
 	}

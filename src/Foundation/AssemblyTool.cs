@@ -536,7 +536,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 // A static field of type java.lang.Class is declared on the class being edited. It
                 // is named by value.InternalAccessField and caches the looked-up class, so class$
                 // runs only on the first pass through this code.
-                this.ce.AddFieldAsType(Foundation.ModifierConstants.ACC_STATIC, value.InternalAccessField, BCEClass.ForName("java.lang.Class"));
+                this.ce.AddFieldAsType(Foundation.ModifierConstants.STATIC, value.InternalAccessField, BCEClass.ForName("java.lang.Class"));
 
                 // The returned opcode is this first getstatic, not the last instruction emitted. A
                 // label placed with PostPointLabel right after this call therefore lands on the

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Astore() : base(OpcodeByteValue.astore)
+		public Astore() : base(OpcodeByteValue.ASTORE)
 		{
 		}
 	}

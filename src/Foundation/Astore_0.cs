@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Astore_0() : base(OpcodeByteValue.astore_0)
+		public Astore_0() : base(OpcodeByteValue.ASTORE_0)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Astore_1() : base(OpcodeByteValue.astore_1)
+		public Astore_1() : base(OpcodeByteValue.ASTORE_1)
 		{
 		}
 	}

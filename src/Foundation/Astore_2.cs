@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Astore_2() : base(OpcodeByteValue.astore_2)
+		public Astore_2() : base(OpcodeByteValue.ASTORE_2)
 		{
 		}
 	}

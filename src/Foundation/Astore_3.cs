@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Astore_3() : base(OpcodeByteValue.astore_3)
+		public Astore_3() : base(OpcodeByteValue.ASTORE_3)
 		{
 		}
 	}

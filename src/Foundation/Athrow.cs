@@ -14,7 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Athrow() : base(OpcodeByteValue.athrow)
+		public Athrow() : base(OpcodeByteValue.ATHROW)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Baload() : base(OpcodeByteValue.baload)
+		public Baload() : base(OpcodeByteValue.BALOAD)
 		{
 		}
 	}

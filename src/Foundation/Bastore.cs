@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Bastore() : base(OpcodeByteValue.bastore)
+		public Bastore() : base(OpcodeByteValue.BASTORE)
 		{
 		}
 	}

@@ -12,7 +12,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Bipush() : base(OpcodeByteValue.bipush)
+		public Bipush() : base(OpcodeByteValue.BIPUSH)
 		{
 		}
 	}

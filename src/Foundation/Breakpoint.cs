@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Breakpoint() : base(OpcodeByteValue.breakpoint)
+		public Breakpoint() : base(OpcodeByteValue.BREAKPOINT)
 		{
 		}
 	}

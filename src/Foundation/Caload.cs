@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Caload() : base(OpcodeByteValue.caload)
+		public Caload() : base(OpcodeByteValue.CALOAD)
 		{
 		}
 	}

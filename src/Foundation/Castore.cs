@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Castore() : base(OpcodeByteValue.castore)
+		public Castore() : base(OpcodeByteValue.CASTORE)
 		{
 		}
 	}

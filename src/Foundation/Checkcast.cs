@@ -15,7 +15,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Checkcast() : base(OpcodeByteValue.checkcast)
+		public Checkcast() : base(OpcodeByteValue.CHECKCAST)
 		{
 		}
 	}

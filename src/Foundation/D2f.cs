@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public D2f() : base(OpcodeByteValue.d2f)
+		public D2f() : base(OpcodeByteValue.D2F)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public D2i() : base(OpcodeByteValue.d2i)
+		public D2i() : base(OpcodeByteValue.D2I)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public D2l() : base(OpcodeByteValue.d2l)
+		public D2l() : base(OpcodeByteValue.D2L)
 		{
 		}
 	}

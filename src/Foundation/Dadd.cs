@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dadd() : base(OpcodeByteValue.dadd)
+		public Dadd() : base(OpcodeByteValue.DADD)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Daload() : base(OpcodeByteValue.daload)
+		public Daload() : base(OpcodeByteValue.DALOAD)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dastore() : base(OpcodeByteValue.dastore)
+		public Dastore() : base(OpcodeByteValue.DASTORE)
 		{
 		}
 	}

@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dcmpg() : base(OpcodeByteValue.dcmpg)
+		public Dcmpg() : base(OpcodeByteValue.DCMPG)
 		{
 		}
 	}

@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dcmpl() : base(OpcodeByteValue.dcmpl)
+		public Dcmpl() : base(OpcodeByteValue.DCMPL)
 		{
 		}
 	}

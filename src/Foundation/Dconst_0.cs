@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dconst_0() : base(OpcodeByteValue.dconst_0)
+		public Dconst_0() : base(OpcodeByteValue.DCONST_0)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dconst_1() : base(OpcodeByteValue.dconst_1)
+		public Dconst_1() : base(OpcodeByteValue.DCONST_1)
 		{
 		}
 	}

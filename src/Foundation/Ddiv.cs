@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Ddiv() : base(OpcodeByteValue.ddiv)
+		public Ddiv() : base(OpcodeByteValue.DDIV)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dload() : base(OpcodeByteValue.dload)
+		public Dload() : base(OpcodeByteValue.DLOAD)
 		{
 		}
 	}

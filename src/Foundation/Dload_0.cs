@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dload_0() : base(OpcodeByteValue.dload_0)
+		public Dload_0() : base(OpcodeByteValue.DLOAD_0)
 		{
 		}
 	}

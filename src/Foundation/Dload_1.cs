@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dload_1() : base(OpcodeByteValue.dload_1)
+		public Dload_1() : base(OpcodeByteValue.DLOAD_1)
 		{
 		}
 	}

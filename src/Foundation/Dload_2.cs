@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dload_2() : base(OpcodeByteValue.dload_2)
+		public Dload_2() : base(OpcodeByteValue.DLOAD_2)
 		{
 		}
 	}

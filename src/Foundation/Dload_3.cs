@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dload_3() : base(OpcodeByteValue.dload_3)
+		public Dload_3() : base(OpcodeByteValue.DLOAD_3)
 		{
 		}
 	}

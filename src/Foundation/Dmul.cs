@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dmul() : base(OpcodeByteValue.dmul)
+		public Dmul() : base(OpcodeByteValue.DMUL)
 		{
 		}
 	}

@@ -11,7 +11,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dneg() : base(OpcodeByteValue.dneg)
+		public Dneg() : base(OpcodeByteValue.DNEG)
 		{
 		}
 	}

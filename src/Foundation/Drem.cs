@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Drem() : base(OpcodeByteValue.drem)
+		public Drem() : base(OpcodeByteValue.DREM)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dreturn() : base(OpcodeByteValue.dreturn)
+		public Dreturn() : base(OpcodeByteValue.DRETURN)
 		{
 		}
 	}

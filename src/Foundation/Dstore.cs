@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dstore() : base(OpcodeByteValue.dstore)
+		public Dstore() : base(OpcodeByteValue.DSTORE)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dstore_0() : base(OpcodeByteValue.dstore_0)
+		public Dstore_0() : base(OpcodeByteValue.DSTORE_0)
 		{
 		}
 	}

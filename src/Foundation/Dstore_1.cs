@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dstore_1() : base(OpcodeByteValue.dstore_1)
+		public Dstore_1() : base(OpcodeByteValue.DSTORE_1)
 		{
 		}
 	}

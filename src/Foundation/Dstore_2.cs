@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dstore_2() : base(OpcodeByteValue.dstore_2)
+		public Dstore_2() : base(OpcodeByteValue.DSTORE_2)
 		{
 		}
 	}

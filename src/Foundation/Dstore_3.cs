@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dstore_3() : base(OpcodeByteValue.dstore_3)
+		public Dstore_3() : base(OpcodeByteValue.DSTORE_3)
 		{
 		}
 	}

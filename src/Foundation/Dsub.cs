@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dsub() : base(OpcodeByteValue.dsub)
+		public Dsub() : base(OpcodeByteValue.DSUB)
 		{
 		}
 	}

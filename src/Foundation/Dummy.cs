@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dummy() : base(OpcodeByteValue.dummy)
+		public Dummy() : base(OpcodeByteValue.NOP)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup() : base(OpcodeByteValue.dup)
+		public Dup() : base(OpcodeByteValue.DUP)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup2() : base(OpcodeByteValue.dup2)
+		public Dup2() : base(OpcodeByteValue.DUP2)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup2_x1() : base(OpcodeByteValue.dup2_x1)
+		public Dup2_x1() : base(OpcodeByteValue.DUP2_X1)
 		{
 		}
 	}

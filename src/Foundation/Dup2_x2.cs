@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup2_x2() : base(OpcodeByteValue.dup2_x2)
+		public Dup2_x2() : base(OpcodeByteValue.DUP2_X2)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup_x1() : base(OpcodeByteValue.dup_x1)
+		public Dup_x1() : base(OpcodeByteValue.DUP_X1)
 		{
 		}
 	}

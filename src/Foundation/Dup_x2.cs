@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Dup_x2() : base(OpcodeByteValue.dup_x2)
+		public Dup_x2() : base(OpcodeByteValue.DUP_X2)
 		{
 		}
 	}

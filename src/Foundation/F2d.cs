@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public F2d() : base(OpcodeByteValue.f2d)
+		public F2d() : base(OpcodeByteValue.F2D)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public F2i() : base(OpcodeByteValue.f2i)
+		public F2i() : base(OpcodeByteValue.F2I)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public F2l() : base(OpcodeByteValue.f2l)
+		public F2l() : base(OpcodeByteValue.F2L)
 		{
 		}
 	}

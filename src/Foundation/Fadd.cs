@@ -14,7 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fadd() : base(OpcodeByteValue.fadd)
+		public Fadd() : base(OpcodeByteValue.FADD)
 		{
 		}
 	}

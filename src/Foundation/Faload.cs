@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Faload() : base(OpcodeByteValue.faload)
+		public Faload() : base(OpcodeByteValue.FALOAD)
 		{
 		}
 	}

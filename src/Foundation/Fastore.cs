@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fastore() : base(OpcodeByteValue.fastore)
+		public Fastore() : base(OpcodeByteValue.FASTORE)
 		{
 		}
 	}

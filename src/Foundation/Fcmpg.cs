@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fcmpg() : base(OpcodeByteValue.fcmpg)
+		public Fcmpg() : base(OpcodeByteValue.FCMPG)
 		{
 		}
 	}

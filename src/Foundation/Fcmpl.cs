@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fcmpl() : base(OpcodeByteValue.fcmpl)
+		public Fcmpl() : base(OpcodeByteValue.FCMPL)
 		{
 		}
 	}

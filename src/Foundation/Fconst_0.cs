@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fconst_0() : base(OpcodeByteValue.fconst_0)
+		public Fconst_0() : base(OpcodeByteValue.FCONST_0)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fconst_1() : base(OpcodeByteValue.fconst_1)
+		public Fconst_1() : base(OpcodeByteValue.FCONST_1)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fconst_2() : base(OpcodeByteValue.fconst_2)
+		public Fconst_2() : base(OpcodeByteValue.FCONST_2)
 		{
 		}
 	}

@@ -13,7 +13,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fdiv() : base(OpcodeByteValue.fdiv)
+		public Fdiv() : base(OpcodeByteValue.FDIV)
 		{
 		}
 	}

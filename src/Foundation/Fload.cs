@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fload() : base(OpcodeByteValue.fload)
+		public Fload() : base(OpcodeByteValue.FLOAD)
 		{
 		}
 	}

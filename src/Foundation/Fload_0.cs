@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fload_0() : base(OpcodeByteValue.fload_0)
+		public Fload_0() : base(OpcodeByteValue.FLOAD_0)
 		{
 		}
 	}

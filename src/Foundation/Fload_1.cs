@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fload_1() : base(OpcodeByteValue.fload_1)
+		public Fload_1() : base(OpcodeByteValue.FLOAD_1)
 		{
 		}
 	}

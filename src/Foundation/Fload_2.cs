@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fload_2() : base(OpcodeByteValue.fload_2)
+		public Fload_2() : base(OpcodeByteValue.FLOAD_2)
 		{
 		}
 	}

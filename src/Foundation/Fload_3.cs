@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fload_3() : base(OpcodeByteValue.fload_3)
+		public Fload_3() : base(OpcodeByteValue.FLOAD_3)
 		{
 		}
 	}

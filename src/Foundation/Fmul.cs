@@ -13,7 +13,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fmul() : base(OpcodeByteValue.fmul)
+		public Fmul() : base(OpcodeByteValue.FMUL)
 		{
 		}
 	}

@@ -11,7 +11,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fneg() : base(OpcodeByteValue.fneg)
+		public Fneg() : base(OpcodeByteValue.FNEG)
 		{
 		}
 	}

@@ -142,7 +142,7 @@ public class Frame
     /// </summary>
     public void Pop(ClassFileMethodDescriptor mdesc)
     {
-        List<ClassFileBaseDescriptor> plist = mdesc.GetParameters();
+        List<ClassFileMethodArgument> plist = mdesc.GetParameters();
         // Parameters are popped in declaration order, one descriptor at a time; since every entry
         // is removed the same way, the final stack depth does not depend on that order.
         foreach(ClassFileBaseDescriptor bdesc in plist)

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Frem() : base(OpcodeByteValue.frem)
+		public Frem() : base(OpcodeByteValue.FREM)
 		{
 		}
 	}

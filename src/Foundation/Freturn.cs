@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Freturn() : base(OpcodeByteValue.freturn)
+		public Freturn() : base(OpcodeByteValue.FRETURN)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fstore() : base(OpcodeByteValue.fstore)
+		public Fstore() : base(OpcodeByteValue.FSTORE)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fstore_0() : base(OpcodeByteValue.fstore_0)
+		public Fstore_0() : base(OpcodeByteValue.FSTORE_0)
 		{
 		}
 	}

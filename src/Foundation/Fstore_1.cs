@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fstore_1() : base(OpcodeByteValue.fstore_1)
+		public Fstore_1() : base(OpcodeByteValue.FSTORE_1)
 		{
 		}
 	}

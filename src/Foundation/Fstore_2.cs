@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fstore_2() : base(OpcodeByteValue.fstore_2)
+		public Fstore_2() : base(OpcodeByteValue.FSTORE_2)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fstore_3() : base(OpcodeByteValue.fstore_3)
+		public Fstore_3() : base(OpcodeByteValue.FSTORE_3)
 		{
 		}
 	}

@@ -13,7 +13,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Fsub() : base(OpcodeByteValue.fsub)
+		public Fsub() : base(OpcodeByteValue.FSUB)
 		{
 		}
 	}

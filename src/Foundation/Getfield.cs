@@ -14,7 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Getfield() : base(OpcodeByteValue.getfield)
+		public Getfield() : base(OpcodeByteValue.GETFIELD)
 		{
 		}
 	}

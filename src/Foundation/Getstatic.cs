@@ -13,7 +13,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public Getstatic() : base(OpcodeByteValue.getstatic)
+		public Getstatic() : base(OpcodeByteValue.GETSTATIC)
 		{
 		}
 	}

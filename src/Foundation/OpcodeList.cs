@@ -6,358 +6,358 @@ using System.Xml.Serialization;
  namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 {
 	public class Goto : Opcode {
-		public Goto() : base(OpcodeByteValue.Goto) { }
+		public Goto() : base(OpcodeByteValue.GOTO) { }
 	}
 
 	public class Goto_w : Opcode {
-		public Goto_w() : base(OpcodeByteValue.Goto_w) { }
+		public Goto_w() : base(OpcodeByteValue.GOTO_W) { }
 	}
 
 	/// <summary>
-	/// GroupEnd and GroupStart stand for no instruction byte; both pass OpcodeByteValue.UNASSIGNED.
+	/// GroupEnd and GroupStart stand for no instruction byte: their size is 0, so Output writes nothing.
 	/// </summary>
 	public class GroupEnd : Opcode {
-		public GroupEnd() : base(OpcodeByteValue.UNASSIGNED) { }
+		public GroupEnd() : base(OpcodeByteValue.NOP) { Size = 0; }
 	}
 
 	public class GroupStart : Opcode {
-		public GroupStart() : base(OpcodeByteValue.UNASSIGNED) { }
+		public GroupStart() : base(OpcodeByteValue.NOP) { Size = 0; }
 	}
 
 	public class I2b : Opcode {
-		public I2b() : base(OpcodeByteValue.I2b) { }
+		public I2b() : base(OpcodeByteValue.I2B) { }
 	}
 
 	public class I2c : Opcode {
-		public I2c() : base(OpcodeByteValue.I2c) { }
+		public I2c() : base(OpcodeByteValue.I2C) { }
 	}
 
 	public class I2d : Opcode {
-		public I2d() : base(OpcodeByteValue.I2d) { }
+		public I2d() : base(OpcodeByteValue.I2D) { }
 	}
 
 	public class I2f : Opcode {
-		public I2f() : base(OpcodeByteValue.I2f) { }
+		public I2f() : base(OpcodeByteValue.I2F) { }
 	}
 
 	public class I2l : Opcode {
-		public I2l() : base(OpcodeByteValue.I2l) { }
+		public I2l() : base(OpcodeByteValue.I2L) { }
 	}
 
 	public class I2s : Opcode {
-		public I2s() : base(OpcodeByteValue.I2s) { }
+		public I2s() : base(OpcodeByteValue.I2S) { }
 	}
 
 	public class Iadd : Opcode {
-		public Iadd() : base(OpcodeByteValue.Iadd) { }
+		public Iadd() : base(OpcodeByteValue.IADD) { }
 	}
 
 	public class Iaload : Opcode {
-		public Iaload() : base(OpcodeByteValue.Iaload) { }
+		public Iaload() : base(OpcodeByteValue.IALOAD) { }
 	}
 
 	public class Iand : Opcode {
-		public Iand() : base(OpcodeByteValue.Iand) { }
+		public Iand() : base(OpcodeByteValue.IAND) { }
 	}
 
 	public class Iastore : Opcode {
-		public Iastore() : base(OpcodeByteValue.Iastore) { }
+		public Iastore() : base(OpcodeByteValue.IASTORE) { }
 	}
 
 	public class Iconst_0 : Opcode {
-		public Iconst_0() : base(OpcodeByteValue.Iconst_0) { }
+		public Iconst_0() : base(OpcodeByteValue.ICONST_0) { }
 	}
 
 	public class Iconst_1 : Opcode {
-		public Iconst_1() : base(OpcodeByteValue.Iconst_1) { }
+		public Iconst_1() : base(OpcodeByteValue.ICONST_1) { }
 	}
 
 	public class Iconst_2 : Opcode {
-		public Iconst_2() : base(OpcodeByteValue.Iconst_2) { }
+		public Iconst_2() : base(OpcodeByteValue.ICONST_2) { }
 	}
 
 	public class Iconst_3 : Opcode {
-		public Iconst_3() : base(OpcodeByteValue.Iconst_3) { }
+		public Iconst_3() : base(OpcodeByteValue.ICONST_3) { }
 	}
 
 	public class Iconst_4 : Opcode {
-		public Iconst_4() : base(OpcodeByteValue.Iconst_4) { }
+		public Iconst_4() : base(OpcodeByteValue.ICONST_4) { }
 	}
 
 	public class Iconst_5 : Opcode {
-		public Iconst_5() : base(OpcodeByteValue.Iconst_5) { }
+		public Iconst_5() : base(OpcodeByteValue.ICONST_5) { }
 	}
 
 	public class Iconst_m1 : Opcode {
-		public Iconst_m1() : base(OpcodeByteValue.Iconst_m1) { }
+		public Iconst_m1() : base(OpcodeByteValue.ICONST_M1) { }
 	}
 
 	public class Idiv : Opcode {
-		public Idiv() : base(OpcodeByteValue.Idiv) { }
+		public Idiv() : base(OpcodeByteValue.IDIV) { }
 	}
 
 	public class If_acmpeq : Opcode {
-		public If_acmpeq() : base(OpcodeByteValue.If_acmpeq) { }
+		public If_acmpeq() : base(OpcodeByteValue.IF_ACMPEQ) { }
 	}
 
 	public class If_acmpne : Opcode {
-		public If_acmpne() : base(OpcodeByteValue.If_acmpne) { }
+		public If_acmpne() : base(OpcodeByteValue.IF_ACMPNE) { }
 	}
 
 	public class If_icmpeq : Opcode {
-		public If_icmpeq() : base(OpcodeByteValue.If_icmpeq) { }
+		public If_icmpeq() : base(OpcodeByteValue.IF_ICMPEQ) { }
 	}
 
 	public class If_icmpge : Opcode {
-		public If_icmpge() : base(OpcodeByteValue.If_icmpge) { }
+		public If_icmpge() : base(OpcodeByteValue.IF_ICMPGE) { }
 	}
 
 	public class If_icmpgt : Opcode {
-		public If_icmpgt() : base(OpcodeByteValue.If_icmpgt) { }
+		public If_icmpgt() : base(OpcodeByteValue.IF_ICMPGT) { }
 	}
 
 	public class If_icmple : Opcode {
-		public If_icmple() : base(OpcodeByteValue.If_icmple) { }
+		public If_icmple() : base(OpcodeByteValue.IF_ICMPLE) { }
 	}
 
 	public class If_icmplt : Opcode {
-		public If_icmplt() : base(OpcodeByteValue.If_icmplt) { }
+		public If_icmplt() : base(OpcodeByteValue.IF_ICMPLT) { }
 	}
 
 	public class If_icmpne : Opcode {
-		public If_icmpne() : base(OpcodeByteValue.If_icmpne) { }
+		public If_icmpne() : base(OpcodeByteValue.IF_ICMPNE) { }
 	}
 
 	public class Ifeq : Opcode {
-		public Ifeq() : base(OpcodeByteValue.Ifeq) { }
+		public Ifeq() : base(OpcodeByteValue.IFEQ) { }
 	}
 
 	public class Ifge : Opcode {
-		public Ifge() : base(OpcodeByteValue.Ifge) { }
+		public Ifge() : base(OpcodeByteValue.IFGE) { }
 	}
 
 	public class Ifgt : Opcode {
-		public Ifgt() : base(OpcodeByteValue.Ifgt) { }
+		public Ifgt() : base(OpcodeByteValue.IFGT) { }
 	}
 
 	public class Ifle : Opcode {
-		public Ifle() : base(OpcodeByteValue.Ifle) { }
+		public Ifle() : base(OpcodeByteValue.IFLE) { }
 	}
 
 	public class Iflt : Opcode {
-		public Iflt() : base(OpcodeByteValue.Iflt) { }
+		public Iflt() : base(OpcodeByteValue.IFLT) { }
 	}
 
 	public class Ifne : Opcode {
-		public Ifne() : base(OpcodeByteValue.Ifne) { }
+		public Ifne() : base(OpcodeByteValue.IFNE) { }
 	}
 
 	public class Ifnonnull : Opcode {
-		public Ifnonnull() : base(OpcodeByteValue.Ifnonnull) { }
+		public Ifnonnull() : base(OpcodeByteValue.IFNONNULL) { }
 	}
 
 	public class Ifnull : Opcode {
-		public Ifnull() : base(OpcodeByteValue.Ifnull) { }
+		public Ifnull() : base(OpcodeByteValue.IFNULL) { }
 	}
 
 	public class Iinc : Opcode {
-		public Iinc() : base(OpcodeByteValue.Iinc) { }
+		public Iinc() : base(OpcodeByteValue.IINC) { }
 	}
 
 	public class Iload : Opcode {
-		public Iload() : base(OpcodeByteValue.Iload) { }
+		public Iload() : base(OpcodeByteValue.ILOAD) { }
 	}
 
 	public class Iload_0 : Opcode {
-		public Iload_0() : base(OpcodeByteValue.Iload_0) { }
+		public Iload_0() : base(OpcodeByteValue.ILOAD_0) { }
 	}
 
 	public class Iload_1 : Opcode {
-		public Iload_1() : base(OpcodeByteValue.Iload_1) { }
+		public Iload_1() : base(OpcodeByteValue.ILOAD_1) { }
 	}
 
 	public class Iload_2 : Opcode {
-		public Iload_2() : base(OpcodeByteValue.Iload_2) { }
+		public Iload_2() : base(OpcodeByteValue.ILOAD_2) { }
 	}
 
 	public class Iload_3 : Opcode {
-		public Iload_3() : base(OpcodeByteValue.Iload_3) { }
+		public Iload_3() : base(OpcodeByteValue.ILOAD_3) { }
 	}
 
 	public class Imul : Opcode {
-		public Imul() : base(OpcodeByteValue.Imul) { }
+		public Imul() : base(OpcodeByteValue.IMUL) { }
 	}
 
 	public class Ineg : Opcode {
-		public Ineg() : base(OpcodeByteValue.Ineg) { }
+		public Ineg() : base(OpcodeByteValue.INEG) { }
 	}
 
 	public class Instanceof : Opcode {
-		public Instanceof() : base(OpcodeByteValue.Instanceof) { }
+		public Instanceof() : base(OpcodeByteValue.INSTANCEOF) { }
 	}
 
 	public class Invokedynamic : Opcode {
-		public Invokedynamic() : base(OpcodeByteValue.Invokedynamic) { }
+		public Invokedynamic() : base(OpcodeByteValue.INVOKEDYNAMIC) { }
 	}
 
 	public class Invokeinterface : Opcode {
-		public Invokeinterface() : base(OpcodeByteValue.Invokeinterface) { }
+		public Invokeinterface() : base(OpcodeByteValue.INVOKEINTERFACE) { }
 	}
 
 	public class Invokespecial : Opcode {
-		public Invokespecial() : base(OpcodeByteValue.Invokespecial) { }
+		public Invokespecial() : base(OpcodeByteValue.INVOKESPECIAL) { }
 	}
 
 	public class Invokestatic : Opcode {
-		public Invokestatic() : base(OpcodeByteValue.Invokestatic) { }
+		public Invokestatic() : base(OpcodeByteValue.INVOKESTATIC) { }
 	}
 
 	public class Invokevirtual : Opcode {
-		public Invokevirtual() : base(OpcodeByteValue.Invokevirtual) { }
+		public Invokevirtual() : base(OpcodeByteValue.INVOKEVIRTUAL) { }
 	}
 
 	public class Ior : Opcode {
-		public Ior() : base(OpcodeByteValue.Ior) { }
+		public Ior() : base(OpcodeByteValue.IOR) { }
 	}
 
 	public class Irem : Opcode {
-		public Irem() : base(OpcodeByteValue.Irem) { }
+		public Irem() : base(OpcodeByteValue.IREM) { }
 	}
 
 	public class Ireturn : Opcode {
-		public Ireturn() : base(OpcodeByteValue.Ireturn) { }
+		public Ireturn() : base(OpcodeByteValue.IRETURN) { }
 	}
 
 	public class Ishl : Opcode {
-		public Ishl() : base(OpcodeByteValue.Ishl) { }
+		public Ishl() : base(OpcodeByteValue.ISHL) { }
 	}
 
 	public class Ishr : Opcode {
-		public Ishr() : base(OpcodeByteValue.Ishr) { }
+		public Ishr() : base(OpcodeByteValue.ISHR) { }
 	}
 
 	public class Istore : Opcode {
-		public Istore() : base(OpcodeByteValue.Istore) { }
+		public Istore() : base(OpcodeByteValue.ISTORE) { }
 	}
 
 	public class Istore_0 : Opcode {
-		public Istore_0() : base(OpcodeByteValue.Istore_0) { }
+		public Istore_0() : base(OpcodeByteValue.ISTORE_0) { }
 	}
 
 	public class Istore_1 : Opcode {
-		public Istore_1() : base(OpcodeByteValue.Istore_1) { }
+		public Istore_1() : base(OpcodeByteValue.ISTORE_1) { }
 	}
 
 	public class Istore_2 : Opcode {
-		public Istore_2() : base(OpcodeByteValue.Istore_2) { }
+		public Istore_2() : base(OpcodeByteValue.ISTORE_2) { }
 	}
 
 	public class Istore_3 : Opcode {
-		public Istore_3() : base(OpcodeByteValue.Istore_3) { }
+		public Istore_3() : base(OpcodeByteValue.ISTORE_3) { }
 	}
 
 	public class Isub : Opcode {
-		public Isub() : base(OpcodeByteValue.Isub) { }
+		public Isub() : base(OpcodeByteValue.ISUB) { }
 	}
 
 	public class Iushr : Opcode {
-		public Iushr() : base(OpcodeByteValue.Iushr) { }
+		public Iushr() : base(OpcodeByteValue.IUSHR) { }
 	}
 
 	public class Ixor : Opcode {
-		public Ixor() : base(OpcodeByteValue.Ixor) { }
+		public Ixor() : base(OpcodeByteValue.IXOR) { }
 	}
 
 	public class Jsr : Opcode {
-		public Jsr() : base(OpcodeByteValue.Jsr) { }
+		public Jsr() : base(OpcodeByteValue.JSR) { }
 	}
 
 	public class Jsr_w : Opcode {
-		public Jsr_w() : base(OpcodeByteValue.Jsr_w) { }
+		public Jsr_w() : base(OpcodeByteValue.JSR_W) { }
 	}
 
 	public class L2d : Opcode {
-		public L2d() : base(OpcodeByteValue.L2d) { }
+		public L2d() : base(OpcodeByteValue.L2D) { }
 	}
 
 	public class L2f : Opcode {
-		public L2f() : base(OpcodeByteValue.L2f) { }
+		public L2f() : base(OpcodeByteValue.L2F) { }
 	}
 
 	public class L2i : Opcode {
-		public L2i() : base(OpcodeByteValue.L2i) { }
+		public L2i() : base(OpcodeByteValue.L2I) { }
 	}
 
 	public class Ladd : Opcode {
-		public Ladd() : base(OpcodeByteValue.Ladd) { }
+		public Ladd() : base(OpcodeByteValue.LADD) { }
 	}
 
 	public class Laload : Opcode {
-		public Laload() : base(OpcodeByteValue.Laload) { }
+		public Laload() : base(OpcodeByteValue.LALOAD) { }
 	}
 
 	public class Land : Opcode {
-		public Land() : base(OpcodeByteValue.Land) { }
+		public Land() : base(OpcodeByteValue.LAND) { }
 	}
 
 	public class Lastore : Opcode {
-		public Lastore() : base(OpcodeByteValue.Lastore) { }
+		public Lastore() : base(OpcodeByteValue.LASTORE) { }
 	}
 
 	public class Lcmp : Opcode {
-		public Lcmp() : base(OpcodeByteValue.Lcmp) { }
+		public Lcmp() : base(OpcodeByteValue.LCMP) { }
 	}
 
 	public class Lconst_0 : Opcode {
-		public Lconst_0() : base(OpcodeByteValue.Lconst_0) { }
+		public Lconst_0() : base(OpcodeByteValue.LCONST_0) { }
 	}
 
 	public class Lconst_1 : Opcode {
-		public Lconst_1() : base(OpcodeByteValue.Lconst_1) { }
+		public Lconst_1() : base(OpcodeByteValue.LCONST_1) { }
 	}
 
 	public class Ldc : Opcode {
-		public Ldc() : base(OpcodeByteValue.Ldc) { }
+		public Ldc() : base(OpcodeByteValue.LDC) { }
 	}
 
 	public class Ldc2_w : Opcode {
-		public Ldc2_w() : base(OpcodeByteValue.Ldc2_w) { }
+		public Ldc2_w() : base(OpcodeByteValue.LDC2_W) { }
 	}
 
 	public class Ldc_w : Opcode {
-		public Ldc_w() : base(OpcodeByteValue.Ldc_w) { }
+		public Ldc_w() : base(OpcodeByteValue.LDC_W) { }
 	}
 
 	public class Ldiv : Opcode {
-		public Ldiv() : base(OpcodeByteValue.Ldiv) { }
+		public Ldiv() : base(OpcodeByteValue.LDIV) { }
 	}
 
 	public class Lload : Opcode {
-		public Lload() : base(OpcodeByteValue.Lload) { }
+		public Lload() : base(OpcodeByteValue.LLOAD) { }
 	}
 
 	public class Lload_0 : Opcode {
-		public Lload_0() : base(OpcodeByteValue.Lload_0) { }
+		public Lload_0() : base(OpcodeByteValue.LLOAD_0) { }
 	}
 
 	public class Lload_1 : Opcode {
-		public Lload_1() : base(OpcodeByteValue.Lload_1) { }
+		public Lload_1() : base(OpcodeByteValue.LLOAD_1) { }
 	}
 
 	public class Lload_2 : Opcode {
-		public Lload_2() : base(OpcodeByteValue.Lload_2) { }
+		public Lload_2() : base(OpcodeByteValue.LLOAD_2) { }
 	}
 
 	public class Lload_3 : Opcode {
-		public Lload_3() : base(OpcodeByteValue.Lload_3) { }
+		public Lload_3() : base(OpcodeByteValue.LLOAD_3) { }
 	}
 
 	public class Lmul : Opcode {
-		public Lmul() : base(OpcodeByteValue.Lmul) { }
+		public Lmul() : base(OpcodeByteValue.LMUL) { }
 	}
 
 	public class Lneg : Opcode {
-		public Lneg() : base(OpcodeByteValue.Lneg) { }
+		public Lneg() : base(OpcodeByteValue.LNEG) { }
 	}
 
 	/// <summary>
@@ -365,7 +365,7 @@ using System.Xml.Serialization;
 	/// lines, and a closing default line that ends in a newline.
 	/// </summary>
 	public class Lookupswitch : Opcode {
-		public Lookupswitch() : base(OpcodeByteValue.Lookupswitch) { }
+		public Lookupswitch() : base(OpcodeByteValue.LOOKUPSWITCH) { }
 
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder();
@@ -427,9 +427,8 @@ using System.Xml.Serialization;
 					carg = args[i];
 					sb.Append(" ");
 					sb.Append(carg.ToString());
-					// A Signed or Unsigned argument ends its line; other argument types stay on
-					// the current line.
-					if((carg.Type == ArgType.Signed) || (carg.Type == ArgType.Unsigned)) {
+					// A case's jump target ends its line, so each key and its target share one.
+					if(carg.Type == ArgumentTypes.WIDE_LABEL) {
 						sb.Append("\n");
 					}
 				}
@@ -443,119 +442,119 @@ using System.Xml.Serialization;
 	}
 
 	public class Lor : Opcode {
-		public Lor() : base(OpcodeByteValue.Lor) { }
+		public Lor() : base(OpcodeByteValue.LOR) { }
 	}
 
 	public class Lrem : Opcode {
-		public Lrem() : base(OpcodeByteValue.Lrem) { }
+		public Lrem() : base(OpcodeByteValue.LREM) { }
 	}
 
 	public class Lreturn : Opcode {
-		public Lreturn() : base(OpcodeByteValue.Lreturn) { }
+		public Lreturn() : base(OpcodeByteValue.LRETURN) { }
 	}
 
 	public class Lshl : Opcode {
-		public Lshl() : base(OpcodeByteValue.Lshl) { }
+		public Lshl() : base(OpcodeByteValue.LSHL) { }
 	}
 
 	public class Lshr : Opcode {
-		public Lshr() : base(OpcodeByteValue.Lshr) { }
+		public Lshr() : base(OpcodeByteValue.LSHR) { }
 	}
 
 	public class Lstore : Opcode {
-		public Lstore() : base(OpcodeByteValue.Lstore) { }
+		public Lstore() : base(OpcodeByteValue.LSTORE) { }
 	}
 
 	public class Lstore_0 : Opcode {
-		public Lstore_0() : base(OpcodeByteValue.Lstore_0) { }
+		public Lstore_0() : base(OpcodeByteValue.LSTORE_0) { }
 	}
 
 	public class Lstore_1 : Opcode {
-		public Lstore_1() : base(OpcodeByteValue.Lstore_1) { }
+		public Lstore_1() : base(OpcodeByteValue.LSTORE_1) { }
 	}
 
 	public class Lstore_2 : Opcode {
-		public Lstore_2() : base(OpcodeByteValue.Lstore_2) { }
+		public Lstore_2() : base(OpcodeByteValue.LSTORE_2) { }
 	}
 
 	public class Lstore_3 : Opcode {
-		public Lstore_3() : base(OpcodeByteValue.Lstore_3) { }
+		public Lstore_3() : base(OpcodeByteValue.LSTORE_3) { }
 	}
 
 	public class Lsub : Opcode {
-		public Lsub() : base(OpcodeByteValue.Lsub) { }
+		public Lsub() : base(OpcodeByteValue.LSUB) { }
 	}
 
 	public class Lushr : Opcode {
-		public Lushr() : base(OpcodeByteValue.Lushr) { }
+		public Lushr() : base(OpcodeByteValue.LUSHR) { }
 	}
 
 	public class Lxor : Opcode {
-		public Lxor() : base(OpcodeByteValue.Lxor) { }
+		public Lxor() : base(OpcodeByteValue.LXOR) { }
 	}
 
 	public class Monitorenter : Opcode {
-		public Monitorenter() : base(OpcodeByteValue.Monitorenter) { }
+		public Monitorenter() : base(OpcodeByteValue.MONITORENTER) { }
 	}
 
 	public class Monitorexit : Opcode {
-		public Monitorexit() : base(OpcodeByteValue.Monitorexit) { }
+		public Monitorexit() : base(OpcodeByteValue.MONITOREXIT) { }
 	}
 
 	public class Multianewarray : Opcode {
-		public Multianewarray() : base(OpcodeByteValue.Multianewarray) { }
+		public Multianewarray() : base(OpcodeByteValue.MULTIANEWARRAY) { }
 	}
 
 	public class New : Opcode {
-		public New() : base(OpcodeByteValue.New) { }
+		public New() : base(OpcodeByteValue.NEW) { }
 	}
 
 	public class Newarray : Opcode {
-		public Newarray() : base(OpcodeByteValue.Newarray) { }
+		public Newarray() : base(OpcodeByteValue.NEWARRAY) { }
 	}
 
 	public class Nop : Opcode {
-		public Nop() : base(OpcodeByteValue.Nop) { }
+		public Nop() : base(OpcodeByteValue.NOP) { }
 	}
 
 	public class Pop : Opcode {
-		public Pop() : base(OpcodeByteValue.Pop) { }
+		public Pop() : base(OpcodeByteValue.POP) { }
 	}
 
 	public class Pop2 : Opcode {
-		public Pop2() : base(OpcodeByteValue.Pop2) { }
+		public Pop2() : base(OpcodeByteValue.POP2) { }
 	}
 
 	public class Putfield : Opcode {
-		public Putfield() : base(OpcodeByteValue.Putfield) { }
+		public Putfield() : base(OpcodeByteValue.PUTFIELD) { }
 	}
 
 	public class Putstatic : Opcode {
-		public Putstatic() : base(OpcodeByteValue.Putstatic) { }
+		public Putstatic() : base(OpcodeByteValue.PUTSTATIC) { }
 	}
 
 	public class Ret : Opcode {
-		public Ret() : base(OpcodeByteValue.Ret) { }
+		public Ret() : base(OpcodeByteValue.RET) { }
 	}
 
 	public class Return : Opcode {
-		public Return() : base(OpcodeByteValue.Return) { }
+		public Return() : base(OpcodeByteValue.RETURN) { }
 	}
 
 	public class Saload : Opcode {
-		public Saload() : base(OpcodeByteValue.Saload) { }
+		public Saload() : base(OpcodeByteValue.SALOAD) { }
 	}
 
 	public class Sastore : Opcode {
-		public Sastore() : base(OpcodeByteValue.Sastore) { }
+		public Sastore() : base(OpcodeByteValue.SASTORE) { }
 	}
 
 	public class Sipush : Opcode {
-		public Sipush() : base(OpcodeByteValue.Sipush) { }
+		public Sipush() : base(OpcodeByteValue.SIPUSH) { }
 	}
 
 	public class Swap : Opcode {
-		public Swap() : base(OpcodeByteValue.Swap) { }
+		public Swap() : base(OpcodeByteValue.SWAP) { }
 	}
 
 	/// <summary>
@@ -563,7 +562,7 @@ using System.Xml.Serialization;
 	/// and the text has no trailing newline.
 	/// </summary>
 	public class Tableswitch : Opcode {
-		public Tableswitch() : base(OpcodeByteValue.Tableswitch) { }
+		public Tableswitch() : base(OpcodeByteValue.TABLESWITCH) { }
 
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder();
@@ -613,9 +612,9 @@ using System.Xml.Serialization;
 				for(i = 1 ; i < args.Count ; i++) {
 					carg = args[i];
 					sb.Append(" ");
-					// Here the break goes before a Signed or Unsigned argument, after its leading
-					// space, so each such argument starts a new line.
-					if((carg.Type == ArgType.Signed) || (carg.Type == ArgType.Unsigned)) {
+					// Here the break goes before each jump target, after its leading space, so
+					// each case starts a new line.
+					if(carg.Type == ArgumentTypes.WIDE_LABEL) {
 						sb.Append("\n");
 					}
 					sb.Append(carg.ToString());
@@ -628,7 +627,7 @@ using System.Xml.Serialization;
 	}
 
 	public class Wide : Opcode {
-		public Wide() : base(OpcodeByteValue.Wide) { }
+		public Wide() : base(OpcodeByteValue.WIDE) { }
 	}
 
 	/// <summary>

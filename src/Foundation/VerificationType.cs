@@ -35,7 +35,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // tag byte alone.
             var vt = default(VerificationType);
 
-            // Assumes the bag is a ByteBag; any other PrimitiveBag makes the cast throw.
+            // Every PrimitiveBag is a ByteBag; the cast reads the one-byte tag.
             vt.Category = (ByteCodeVerificationCategory)((ByteBag)pb).Get();
             switch (vt.Category)
             {

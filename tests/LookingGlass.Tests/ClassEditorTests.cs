@@ -1,0 +1,32 @@
+using RENSAREN.VALMELOR.LookingGlass.Foundation;
+using Xunit;
+
+namespace LookingGlass.Tests
+{
+    public class ClassEditorTests
+    {
+        [Fact]
+        public void InputOutputInputKeepsTheClass()
+        {
+            byte[] original = File.ReadAllBytes(TestData.Path("Sample.class"));
+            ClassEditor first = new ClassEditor();
+            first.Input(original);
+            MemoryStream written = new MemoryStream();
+            first.Output(written);
+
+            ClassEditor second = new ClassEditor();
+            second.Input(written.ToArray());
+
+            Assert.Equal(first.ToString(), second.ToString());
+            Assert.Contains("Sample", second.ToString());
+            Assert.Contains("class Sample", TestData.Javap(written.ToArray()));
+        }
+
+        [Fact]
+        public void TruncatedClassThrowsArgumentException()
+        {
+            byte[] original = File.ReadAllBytes(TestData.Path("Sample.class"));
+            Assert.Throws<ArgumentException>(() => new ClassEditor().Input(original[..(original.Length / 2)]));
+        }
+    }
+}
