@@ -149,6 +149,28 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 cm.SuperClassName = super;
             }
 
+            if (spec.Source != null)
+            {
+                cm.SourceFilename = spec.Source;
+            }
+
+            // ".bytecode 61.0" gives major 61 and minor 0, the class file version written.
+            if (spec.BytecodeToken != null)
+            {
+                string[] version = spec.BytecodeToken.Text.Split('.');
+                ushort major, minor = 0;
+                if (ushort.TryParse(version[0], NumberStyles.None, CultureInfo.InvariantCulture, out major)
+                    && (version.Length == 1 || (version.Length == 2 && ushort.TryParse(version[1], NumberStyles.None, CultureInfo.InvariantCulture, out minor))))
+                {
+                    cm.MajorVersion = major;
+                    cm.MinorVersion = minor;
+                }
+                else
+                {
+                    EmitError(messages, "Bad class file version: '" + spec.BytecodeToken.Text + "'.", spec.BytecodeToken.Line);
+                }
+            }
+
             // Flags are applied before members are added, so the class-level state is settled
             // before fields and methods are attached.
             ApplyClassFlags(spec.Flags, cm, spec.Line, messages);
@@ -174,6 +196,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 MethodModel mm = BuildMethodModel(methodSpec, existing: null, messages);
                 if (mm != null)
                 {
+                    // As ClassDeconstructor does, constructors and the static initializer carry
+                    // the simple class name, which the ClassBuilder reads.
+                    if (mm.Constructor || mm.StaticInitializer)
+                    {
+                        mm.Name = cm.Name;
+                    }
                     cm.AddMethod(mm);
                 }
             }
@@ -198,15 +226,15 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     if (spec.Name == "<clinit>")
                     {
-                        // Name is not assigned for <clinit>, so it keeps whatever MethodModel
-                        // defaults to.
+                        // Name is not assigned for <clinit> here; BuildClassModel gives it the
+                        // class name.
                         mm.StaticInitializer = true;
                     }
                     else if (spec.Name == "<init>")
                     {
                         mm.Constructor = true;
-                        // Constructors are identified by the Constructor flag, with Name cleared
-                        // to null.
+                        // Constructors are identified by the Constructor flag; BuildClassModel
+                        // gives them the class name.
                         mm.Name = null;
                     }
                     else
@@ -335,9 +363,24 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 }
             }
 
+            // Every label a branch or a handler names must mark an instruction of this body.
+            HashSet<string> defined = new HashSet<string>(spec.Instructions.Where(l => l.PendingLabel != null).Select(l => l.PendingLabel));
+            foreach (JasminInstructionLine line in spec.Instructions)
+            {
+                if (line.Opcode != null && s_opcodeBranch.Contains(line.Opcode) && line.Operands.Count >= 1 && !defined.Contains(line.Operands[0].Text))
+                {
+                    EmitError(messages, "Undefined label: '" + line.Operands[0].Text + "'.", line.Line);
+                }
+            }
+
             // Exception handlers.
             foreach (JasminCatchSpec catchSpec in spec.Catches)
             {
+                foreach (string label in new[] { catchSpec.FromLabel, catchSpec.ToLabel, catchSpec.UsingLabel }.Where(l => !defined.Contains(l)))
+                {
+                    EmitError(messages, "Undefined label: '" + label + "'.", catchSpec.Line);
+                }
+
                 // The keyword "all" (any case) becomes a null exception class, meaning the handler
                 // catches every exception type.
                 string exClass = catchSpec.ExceptionClass.ToLower() == "all" ? null : catchSpec.ExceptionClass;

@@ -42,7 +42,13 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                 string dir = first.Text.ToLower();
                 switch (dir) {
                     case ".source":
+                        if (line.Count >= 2)
+                            spec.Source = line[1].Text;
+                        break;
+
                     case ".bytecode":
+                        if (line.Count >= 2)
+                            spec.BytecodeToken = line[1];
                         break;
 
                     case ".class":
@@ -118,11 +124,22 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                         }
 
                         // Parse body of this method until .end method
-                        ParseMethodBodyLines(lines, ref li, method, messages);
+                        if (!ParseMethodBodyLines(lines, ref li, method, messages))
+                            AddMissingEnd(method, messages);
 
                         // The method is added even when its signature was malformed, keeping the
                         // error report and the method list aligned.
                         spec.Methods.Add(method);
+                        break;
+
+                    // A trailing ".end class" closes the class.
+                    case ".end":
+                        break;
+
+                    default:
+                        messages.Add(new AssemblyMessage(
+                            $"Unknown directive: '{first.Text}'.",
+                            AssemblyMessageSeverity.Error, first.Line));
                         break;
                 }
             }
@@ -172,8 +189,10 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                 method.Line = lines[li][0].Line;
             }
 
-            // The body loop starts wherever the header handling left the index.
-            ParseMethodBodyLines(lines, ref li, method, messages);
+            // The body loop starts wherever the header handling left the index; only a body
+            // opened by a .method header must be closed by .end method.
+            if (!ParseMethodBodyLines(lines, ref li, method, messages) && method.Name != null)
+                AddMissingEnd(method, messages);
             return method;
         }
 
@@ -210,11 +229,12 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         /// <summary>
         /// Parses instruction lines from <paramref name="lines"/> at index <paramref name="li"/>
         /// until the matching <c>.end method</c> directive is encountered.  Updates <paramref name="li"/>
-        /// to point past the <c>.end method</c> line on return.
+        /// to point past the <c>.end method</c> line on return.  Returns <c>false</c> when the body
+        /// ends without <c>.end method</c>: at the end of the input or before the next <c>.method</c>.
         /// </summary>
-        private static void ParseMethodBodyLines(List<List<JasminToken>> lines, ref int li, JasminMethodSpec spec, List<AssemblyMessage> messages) {
-            // If no .end is found, the loop runs to the end of the token lines and the method
-            // takes every remaining line.
+        private static bool ParseMethodBodyLines(List<List<JasminToken>> lines, ref int li, JasminMethodSpec spec, List<AssemblyMessage> messages) {
+            // If no .end is found, the loop runs to the end of the token lines or to the next
+            // .method, which is left for the caller.
             while (li < lines.Count) {
                 List<JasminToken> line = lines[li]; li++;
                 if (line.Count == 0) continue;
@@ -225,7 +245,12 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                     string dir = first.Text.ToLower();
                     // Any .end directive stops the body, whatever word follows it.
                     if (dir == ".end")
-                        break;   // end of method
+                        return true;   // end of method
+
+                    if (dir == ".method") {
+                        li--;
+                        return false;
+                    }
 
                     if (dir == ".limit") {
                         // A .limit line needs directive, key and value; shorter lines or a
@@ -251,7 +276,11 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                         if (catchSpec != null)
                             spec.Catches.Add(catchSpec);
                     }
-                    // Other directives (.source, etc.) are silently ignored.
+                    else {
+                        messages.Add(new AssemblyMessage(
+                            $"Unknown directive: '{first.Text}'.",
+                            AssemblyMessageSeverity.Error, first.Line));
+                    }
                 }
                 else if (first.Kind == JasminTokenKind.Label) {
                     // Label at the start of the line -- may also have an instruction on the same line.
@@ -284,6 +313,13 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                     spec.Instructions.Add(ins);
                 }
             }
+            return false;
+        }
+
+        private static void AddMissingEnd(JasminMethodSpec method, List<AssemblyMessage> messages) {
+            messages.Add(new AssemblyMessage(
+                $"Missing '.end method' for method '{method.Name}'.",
+                AssemblyMessageSeverity.Error, method.Line));
         }
 
         /// <summary>

@@ -19,6 +19,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
         internal List<string> Interfaces = new List<string>();
         internal List<JasminFieldSpec> Fields = new List<JasminFieldSpec>();
         internal List<JasminMethodSpec> Methods = new List<JasminMethodSpec>();
+        /// <summary><c>.source</c> file name, or null when absent.</summary>
+        internal string Source;
+        /// <summary><c>.bytecode</c> version token (major.minor), or null when absent.</summary>
+        internal JasminToken BytecodeToken;
         /// <summary>
         /// Source line of the .class directive, used when reporting class flag warnings.
         /// </summary>

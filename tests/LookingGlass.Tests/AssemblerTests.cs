@@ -1,0 +1,162 @@
+using RENSAREN.VALMELOR.LookingGlass;
+using Xunit;
+
+namespace LookingGlass.Tests
+{
+    public class AssemblerTests
+    {
+        private const string Calc = @".source Calc.j
+.bytecode 61.0
+.class public Calc
+.super java/lang/Object
+.field private count I
+.field public static final LIMIT I = 5
+
+.method public <init>()V
+  aload_0
+  invokespecial java/lang/Object/<init>()V
+  aload_0
+  iconst_0
+  putfield Calc/count I
+  return
+.end method
+
+.method public static sum(I)I
+  .limit stack 2
+  .limit locals 3
+  iconst_0
+  istore 1
+  iconst_0
+  istore 2
+Loop:
+  iload 2
+  iload 0
+  if_icmpge Done
+  iload 1
+  iload 2
+  iadd
+  istore 1
+  iinc 2 1
+  goto Loop
+Done:
+  iload 1
+  iload 0
+  idiv
+  istore 1
+TryEnd:
+  iload 1
+  ireturn
+Handler:
+  astore 2
+  iconst_m1
+  ireturn
+  .catch java/lang/ArithmeticException from Done to TryEnd using Handler
+.end method
+
+.method public static main([Ljava/lang/String;)V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  bipush 10
+  invokestatic Calc/sum(I)I
+  invokevirtual java/io/PrintStream/println(I)V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  getstatic Calc/LIMIT I
+  iconst_5
+  isub
+  invokestatic Calc/sum(I)I
+  invokevirtual java/io/PrintStream/println(I)V
+  return
+.end method
+";
+
+        [Fact]
+        public void ClassIsAssembledWrittenAndRuns()
+        {
+            AssemblyResult<ClassModel> result = Assembler.AssembleClass(Calc);
+
+            Assert.False(result.HasErrors, string.Join("\n", result.Messages.Select(m => m.Line + ": " + m.Message)));
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Calc.class"), result.Model);
+            string javap = TestData.Run("javap", "-v", "-p", Path.Combine(dir, "Calc.class"));
+            Assert.Contains("major version: 61", javap);
+            Assert.Contains("ConstantValue: int 5", javap);
+            Assert.Contains("SourceFile: \"Calc.j\"", javap);
+            // sum(10) = 45 / 10; sum(0) divides by zero and the handler returns -1.
+            Assert.Equal("4\n-1\n", TestData.Run("java", "-cp", dir, "Calc"));
+        }
+
+        [Fact]
+        public void AssembledClassReadsBackThroughLoadFrom()
+        {
+            ClassModel assembled = Assembler.AssembleClass(Calc).Model;
+
+            ClassModel loaded = ModelFileIO.Instance.LoadFrom(ModelFileIO.Instance.SaveTo(assembled));
+
+            Assert.Equal("Calc", loaded.ClassName);
+            Assert.Equal("java.lang.Object", loaded.SuperClassName);
+            Assert.Equal(assembled.Methods.Select(m => m.Name + m.Descriptor), loaded.Methods.Select(m => m.Name + m.Descriptor));
+        }
+
+        [Fact]
+        public void MethodBodyFillsTheGivenMethodAndRuns()
+        {
+            MethodModel main = new MethodModel { Public = true, Static = true, Name = "main", Descriptor = "([Ljava/lang/String;)V" };
+
+            AssemblyResult<MethodModel> result = Assembler.AssembleMethod(@"
+Start:
+  ldc ""x1""
+  invokestatic java/lang/Integer/parseInt(Ljava/lang/String;)I
+  pop
+End:
+  return
+Bad:
+  pop
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  ldc ""bad number""
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return
+  .catch java/lang/NumberFormatException from Start to End using Bad
+", main);
+
+            Assert.False(result.HasErrors);
+            Assert.Same(main, result.Model);
+            Assert.Equal(9, main.Block.InstructionsList.Count);
+            Assert.Single(main.Block.ExceptionHandlers);
+            ClassModel cm = new ClassModel { ClassName = "Body", Emulation = "SE17" };
+            cm.AddMethod(main);
+            string dir = TestData.TempDir();
+            File.WriteAllBytes(Path.Combine(dir, "Body.class"), ModelFileIO.Instance.SaveTo(cm));
+            Assert.Equal("bad number\n", TestData.Run("java", "-cp", dir, "Body"));
+        }
+
+        [Theory]
+        [InlineData(".method public static f()V\n  frob 1\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Unknown opcode")]
+        [InlineData(".frobnicate x\n.method public static f()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Unknown directive")]
+        [InlineData(".method public static f()V\n  .frobnicate\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Unknown directive")]
+        [InlineData(".method public static f()V\nL1:\n  goto Nowhere\n  return\n.end method", 3, AssemblyMessageSeverity.Error, "Undefined label: 'Nowhere'")]
+        [InlineData(".method public static f()V\nL1:\n  return\n  .catch all from L1 to L2 using L1\n.end method", 4, AssemblyMessageSeverity.Error, "Undefined label: 'L2'")]
+        [InlineData(".method public static f()V\n  return\n", 1, AssemblyMessageSeverity.Error, "Missing '.end method'")]
+        [InlineData(".method public static f()V\n  return\n.method public static g()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Missing '.end method' for method 'f'")]
+        [InlineData(".method public static f()V\n  bipush 12x\n  pop\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Expected integer operand")]
+        [InlineData(".method public static f()V\n  ldc 99999999999\n  pop\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "out of range")]
+        [InlineData(".bytecode 61.x\n.method public static f()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Bad class file version")]
+        [InlineData(".method public static f()V\n  iconst_0\n  tableswitch 0 0\n  return\n.end method", 3, AssemblyMessageSeverity.Warning, "not supported")]
+        public void BadInputGivesMessagesWithLineAndSeverity(string body, int line, AssemblyMessageSeverity severity, string text)
+        {
+            AssemblyResult<ClassModel> result = Assembler.AssembleClass(".class public Bad\n.super java/lang/Object\n" + body);
+
+            AssemblyMessage message = Assert.Single(result.Messages);
+            Assert.Contains(text, message.Message);
+            Assert.Equal(severity, message.Severity);
+            Assert.Equal(line + 2, message.Line);
+        }
+
+        [Fact]
+        public void MethodBodyWithoutEndAfterHeaderIsReported()
+        {
+            AssemblyResult<MethodModel> result = Assembler.AssembleMethod(".method public static f()V\n  return\n");
+
+            Assert.True(result.HasErrors);
+            Assert.Equal(1, Assert.Single(result.Messages).Line);
+        }
+    }
+}
