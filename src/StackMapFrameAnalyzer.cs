@@ -27,6 +27,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// <summary>The identified basic blocks within the code of a method. Initialized during the <see cref="ControlFlowAnalysisAndUpdate"/> method.</summary>
         public List<ControlFlowBasicBlock> BasicBlocks { get; set; } = new List<ControlFlowBasicBlock>();
 
+        /// <summary>The stack at the first branch to each label, which is the stack a target after a goto or return starts with.</summary>
+        private Dictionary<string, HasVerificationType[]> branchStacks = new Dictionary<string, HasVerificationType[]>();
+
         /// <summary>Creates a new instance of the <see cref="StackMapFrameAnalyzer"/> class.</summary>
         /// <param name="methodModel">The method model that contains the code that is to be evaluated in order to assume stack map frame data.</param>
         public StackMapFrameAnalyzer(MethodModel methodModel)
@@ -89,6 +92,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             this.CurrentVariables.Clear();
             this.CurrentStack.Clear();
             this.BasicBlocks.Clear();
+            this.branchStacks.Clear();
             this.LastUsedSlotsByNumber.Clear();
             this.LastUsedSlots.Clear();
             this.CurrentBasicBlockId = 0;
@@ -419,6 +423,15 @@ namespace RENSAREN.VALMELOR.LookingGlass
             //Assign current stack state to instruction
             if (instruction.HasLabels && instruction.Labels.Any(l => this.CalledLabels.Contains(l)))
             {
+                // A target takes the stack its branch left, not the one that ran past a goto or return.
+                foreach (string label in instruction.Labels)
+                {
+                    if (this.branchStacks.TryGetValue(label, out HasVerificationType[] branchStack))
+                    {
+                        this.CurrentStack = new Stack<HasVerificationType>(Enumerable.Reverse(branchStack));
+                        break;
+                    }
+                }
                 //Assign the frame for this instruction
                 this.AssignStackMapFrameEntry(instruction);
             }
@@ -568,6 +581,16 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 }
 
             } //End iteration (unit in spec)
+            if (instruction.FlowInstruction)
+            {
+                foreach (IEmissionArgument arg in instruction.Arguments)
+                {
+                    if (!string.IsNullOrWhiteSpace(arg.LabelValue) && !this.branchStacks.ContainsKey(arg.LabelValue))
+                    {
+                        this.branchStacks[arg.LabelValue] = this.CurrentStack.ToArray();
+                    }
+                }
+            }
         }
 
         /// <summary>Obtains the stack map spec for a particular instruction.</summary>
@@ -1038,7 +1061,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 retVal.Locals.Add(variable.VerificationTypeModel);
             }
-            foreach(HasVerificationType item in this.CurrentStack)
+            // A Stack enumerates from the top; a frame lists its stack from the bottom.
+            foreach(HasVerificationType item in this.CurrentStack.Reverse())
             {
                 retVal.Stack.Add(item.VerificationTypeModel);
             }

@@ -57,6 +57,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// <param name="method">The method to validate.</param>
         public static void ValidateMethodCodeRules(ClassModel cm, MethodModel method)
         {
+            // With validation turned off in Configuration, the code rules are not checked.
+            if (!Configuration.Validate)
+                return;
             // Version numbers are compared as decimal; the version text in the message is printed
             // in hex, e.g. 61 prints as 003D.
             if (method != null && method.Strict && cm.MajorVersion > 60)

@@ -1,0 +1,279 @@
+using RENSAREN.VALMELOR.LookingGlass;
+using Xunit;
+
+namespace LookingGlass.Tests
+{
+    /// <summary>Jobs 6 and 7: a class built in code, its validation rules, and the model's stack map frames.</summary>
+    [Collection("Configuration")]
+    public class BuildInCodeTests
+    {
+        private static Instruction Op(OpcodeValues oc, string label = null)
+        {
+            Instruction i = new Instruction(oc);
+            if (label != null) i.AddLabel(label);
+            return i;
+        }
+
+        private static Instruction Slot(OpcodeValues oc, int slot, string label = null)
+        {
+            Instruction i = Op(oc, label);
+            i.AddSlotArgument(slot);
+            return i;
+        }
+
+        private static Instruction Jump(OpcodeValues oc, string target)
+        {
+            Instruction i = new Instruction(oc);
+            i.AddLabelArgument(target);
+            return i;
+        }
+
+        private static Instruction Invoke(OpcodeValues oc, string owner, string name, string desc)
+        {
+            Instruction i = new Instruction(oc);
+            i.AddMethodSpecArgument(owner, name, desc);
+            return i;
+        }
+
+        /// <summary>
+        /// static String greeting = "Hello"; Built() {}; static int twice(int n) { return n + n; }
+        /// main: print(greeting); println(" world"); for (int i = 0; i &lt; 3; i++) { String s = Integer.toString(twice(i)); println(s); }
+        /// </summary>
+        private static ClassModel BuildClass()
+        {
+            ClassModel cm = new ClassModel();
+            cm.Name = "Built";
+            cm.Emulation = "SE17";
+            cm.Public = true;
+            cm.Super = true;
+
+            FieldModel greeting = new FieldModel { Name = "greeting", Static = true, Descriptor = "Ljava/lang/String;" };
+            greeting.SetAssignment("Hello");
+            cm.AddField(greeting);
+
+            MethodModel ctor = new MethodModel { Name = "Built", Constructor = true, Public = true, Descriptor = "()V" };
+            ctor.Block = new CodeBlock();
+            ctor.Block.AddInstruction(Op(OpcodeValues.ALOAD_0));
+            ctor.Block.AddInstruction(Invoke(OpcodeValues.INVOKESPECIAL, "java/lang/Object", "<init>", "()V"));
+            ctor.Block.AddInstruction(Op(OpcodeValues.RETURN));
+            cm.AddMethod(ctor);
+
+            MethodModel twice = new MethodModel { Name = "twice", Static = true, Descriptor = "(I)I" };
+            twice.Block = new CodeBlock();
+            twice.Block.AddInstruction(Op(OpcodeValues.ILOAD_0));
+            twice.Block.AddInstruction(Op(OpcodeValues.ILOAD_0));
+            twice.Block.AddInstruction(Op(OpcodeValues.IADD));
+            twice.Block.AddInstruction(Op(OpcodeValues.IRETURN));
+            cm.AddMethod(twice);
+
+            MethodModel main = new MethodModel { Name = "main", Public = true, Static = true, Descriptor = "([Ljava/lang/String;)V" };
+            VariableModel s = new VariableModel { Name = "s", Id = 2, Descripter = new BaseDescriptor("Ljava/lang/String;"), VariableType = VariableType.Local };
+            CodeBlock b = main.Block = new CodeBlock();
+            ClassId self = new ClassId("Built");
+
+            PrintCodeTemplate print = new PrintCodeTemplate();
+            print.AddData(greeting, self);
+            b.AddTemplate(print);
+            PrintlnCodeTemplate world = new PrintlnCodeTemplate();
+            world.AddData(" world");
+            b.AddTemplate(world);
+
+            b.AddInstruction(Op(OpcodeValues.ICONST_0));
+            b.AddInstruction(Slot(OpcodeValues.ISTORE, 1));
+            b.AddInstruction(Jump(OpcodeValues.GOTO, "test"));
+            b.AddInstruction(Slot(OpcodeValues.ILOAD, 1, "body"));
+            CallCodeTemplate call = new CallCodeTemplate();
+            call.AddData(twice, self);
+            b.AddTemplate(call);
+            b.AddInstruction(Invoke(OpcodeValues.INVOKESTATIC, "java/lang/Integer", "toString", "(I)Ljava/lang/String;"));
+            b.AddInstruction(Slot(OpcodeValues.ASTORE, 2));
+            PrintlnCodeTemplate number = new PrintlnCodeTemplate();
+            number.AddData(s);
+            b.AddTemplate(number);
+            Instruction inc = Op(OpcodeValues.IINC);
+            inc.AddSlotArgument(1);
+            inc.AddIntegerArgument(1);
+            b.AddInstruction(inc);
+            b.AddInstruction(Slot(OpcodeValues.ILOAD, 1, "test"));
+            b.AddInstruction(Op(OpcodeValues.ICONST_3));
+            b.AddInstruction(Jump(OpcodeValues.IF_ICMPLT, "body"));
+            b.AddInstruction(Op(OpcodeValues.RETURN));
+            cm.AddMethod(main);
+            return cm;
+        }
+
+        [Fact]
+        public void BuiltClassIsWrittenReadBackAndRuns()
+        {
+            ClassModel cm = BuildClass();
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(System.IO.Path.Combine(dir, "Built.class"), cm);
+
+            string javap = TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, "Built.class"));
+            Assert.Contains("major version: 61", javap);
+            Assert.Contains("static java.lang.String greeting;", javap);
+            Assert.Equal("Hello world\n0\n2\n4\n", TestData.Run("java", "-cp", dir, "Built"));
+
+            ClassModel back = ModelFileIO.Instance.LoadBinary(System.IO.Path.Combine(dir, "Built.class"));
+            Assert.Equal("Built", back.Name);
+            Assert.Equal("greeting", Assert.Single(back.Fields).Name);
+            Assert.Equal(new[] { "<init>", "twice", "main" }, back.Methods.Select(m => m.JVMName));
+            Assert.Contains(back.Methods[2].Block.GetInstructions(), i => i.OpcodeDetail.Value == OpcodeValues.IF_ICMPLT);
+        }
+
+        [Theory]
+        [InlineData("instance field")]
+        [InlineData("field without class")]
+        [InlineData("method without class")]
+        public void TemplatesRefuseArgumentsTheyCannotLoad(string arguments)
+        {
+            FieldModel instanceField = new FieldModel { Name = "text", Descriptor = "Ljava/lang/String;" };
+            MethodModel method = new MethodModel { Name = "run", Static = true, Descriptor = "()V" };
+            Action addData = arguments switch
+            {
+                "instance field" => () => new PrintlnCodeTemplate().AddData(instanceField, new ClassId("Built")),
+                "field without class" => () => new PrintCodeTemplate().AddData(instanceField),
+                _ => () => new CallCodeTemplate().AddData(method, "Built"),
+            };
+            Assert.Throws<InvalidOperationException>(addData);
+        }
+
+        /// <summary>
+        /// int m(int n) { int sum = 0; for (int i = 0; i &lt; n; i++) { System.out.println((i &amp; 1) == 0 ? sum + 2 : sum); sum += i; } return sum; }
+        /// </summary>
+        [Fact]
+        public void AnalyzerRecordsFramesAtBranchTargets()
+        {
+            ClassModel cm = new ClassModel { Name = "Built" };
+            MethodModel m = new MethodModel { Name = "m", Descriptor = "(I)I" };
+            CodeBlock b = m.Block = new CodeBlock();
+            b.AddInstruction(Op(OpcodeValues.ICONST_0));
+            b.AddInstruction(Op(OpcodeValues.ISTORE_2));
+            b.AddInstruction(Op(OpcodeValues.ICONST_0));
+            b.AddInstruction(Op(OpcodeValues.ISTORE_3));
+            b.AddInstruction(Jump(OpcodeValues.GOTO, "test"));
+            Instruction getOut = Op(OpcodeValues.GETSTATIC, "body");
+            getOut.AddFieldSpecArgument("java/lang/System", "out", "Ljava/io/PrintStream;");
+            b.AddInstruction(getOut);
+            b.AddInstruction(Op(OpcodeValues.ILOAD_3));
+            b.AddInstruction(Op(OpcodeValues.ICONST_1));
+            b.AddInstruction(Op(OpcodeValues.IAND));
+            b.AddInstruction(Jump(OpcodeValues.IFEQ, "even"));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_2));
+            b.AddInstruction(Jump(OpcodeValues.GOTO, "join"));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_2, "even"));
+            b.AddInstruction(Op(OpcodeValues.ICONST_2));
+            b.AddInstruction(Op(OpcodeValues.IADD));
+            Instruction println = Invoke(OpcodeValues.INVOKEVIRTUAL, "java/io/PrintStream", "println", "(I)V");
+            b.AddInstruction(println.AddLabel("join"));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_2));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_3));
+            b.AddInstruction(Op(OpcodeValues.IADD));
+            b.AddInstruction(Op(OpcodeValues.ISTORE_2));
+            Instruction inc = Op(OpcodeValues.IINC);
+            inc.AddSlotArgument(3);
+            inc.AddIntegerArgument(1);
+            b.AddInstruction(inc);
+            b.AddInstruction(Op(OpcodeValues.ILOAD_3, "test"));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_1));
+            b.AddInstruction(Jump(OpcodeValues.IF_ICMPLT, "body"));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_2));
+            b.AddInstruction(Op(OpcodeValues.IRETURN));
+            cm.AddMethod(m);
+
+            new StackMapFrameAnalyzer(m).ControlFlowAnalysisAndUpdate();
+
+            const string locals = "LOCALS[class Built,Integer,Integer,Integer]";
+            Assert.Equal(
+                new[]
+                {
+                    "body:TYPE[FullFrame];STACK[];" + locals,
+                    "even:TYPE[FullFrame];STACK[class java.io.PrintStream];" + locals,
+                    "join:TYPE[FullFrame];STACK[class java.io.PrintStream,Integer];" + locals,
+                    "test:TYPE[FullFrame];STACK[];" + locals,
+                },
+                b.GetInstructions().Where(i => i.StackFrameModel != null).Select(i => i.Labels[0] + ":" + i.StackFrameModel));
+        }
+
+        private static ClassModel ClassAt(string emulation)
+        {
+            ClassModel cm = new ClassModel { Name = "Rules" };
+            cm.Emulation = emulation;
+            return cm;
+        }
+
+        private static MethodModel Method(string name, params Instruction[] code)
+        {
+            MethodModel mm = new MethodModel { Name = name, Static = true, Descriptor = "()V" };
+            mm.Block = new CodeBlock();
+            foreach (Instruction i in code) mm.Block.AddInstruction(i);
+            return mm;
+        }
+
+        /// <summary>Each rule's model, its adding call and the exception it gives; null when the rule lets it through.</summary>
+        private static (Action add, Type refused) Rule(string rule)
+        {
+            ClassModel cm;
+            switch (rule)
+            {
+                case "duplicate field":
+                    cm = ClassAt("SE17");
+                    cm.AddField(new FieldModel { Name = "f", Descriptor = "I" });
+                    return (() => cm.AddField(new FieldModel { Name = "f", Descriptor = "J" }), typeof(DuplicateFieldNameException));
+                case "duplicate method":
+                    cm = ClassAt("SE17");
+                    cm.AddMethod(Method("run", Op(OpcodeValues.RETURN)));
+                    return (() => cm.AddMethod(Method("run", Op(OpcodeValues.NOP), Op(OpcodeValues.RETURN))), typeof(DuplicateMethodSignatureException));
+                case "jsr at 51":
+                case "jsr at 50":
+                    cm = ClassAt(rule.EndsWith("51") ? "SE7" : "SE6");
+                    return (() => cm.AddMethod(Method("old", Jump(OpcodeValues.JSR, "sub"), Op(OpcodeValues.RETURN), Slot(OpcodeValues.ASTORE, 0, "sub"), Slot(OpcodeValues.RET, 0))),
+                        rule.EndsWith("51") ? typeof(ClassFileVerificationException) : null);
+                case "ret at 51":
+                    cm = ClassAt("SE7");
+                    return (() => cm.AddMethod(Method("old", Slot(OpcodeValues.RET, 0))), typeof(ClassFileVerificationException));
+                case "strict at 61":
+                case "strict at 60":
+                    cm = ClassAt(rule.EndsWith("61") ? "SE17" : "SE16");
+                    MethodModel strict = Method("exact", Op(OpcodeValues.RETURN));
+                    strict.Strict = true;
+                    return (() => cm.AddMethod(strict), rule.EndsWith("61") ? typeof(ClassFileVerificationException) : null);
+                default:
+                    throw new ArgumentException(rule);
+            }
+        }
+
+        [Theory]
+        [InlineData("duplicate field")]
+        [InlineData("duplicate method")]
+        [InlineData("jsr at 51")]
+        [InlineData("ret at 51")]
+        [InlineData("strict at 61")]
+        public void ValidationRefusesWhatItChecksUnlessTurnedOff(string rule)
+        {
+            var (add, refused) = Rule(rule);
+            Assert.Throws(refused, add);
+
+            var (addUnchecked, _) = Rule(rule);
+            Configuration.Validate = false;
+            try
+            {
+                addUnchecked();
+            }
+            finally
+            {
+                Configuration.Validate = true;
+            }
+        }
+
+        [Theory]
+        [InlineData("jsr at 50")]
+        [InlineData("strict at 60")]
+        public void ValidationLetsOlderVersionsThrough(string rule)
+        {
+            var (add, refused) = Rule(rule);
+            Assert.Null(refused);
+            add();
+        }
+    }
+}
