@@ -315,6 +315,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
             set { this.SetModifier(value, 128); }
         }
 
+        [XmlAttribute(AttributeName = "enum")]
+        public bool Enum
+        {
+            get { return RuntimeModifier.IsEnum(this.modifiers); }
+            // Enum is bit 0x4000, set on enum constants.
+            set { this.SetModifier(value, RuntimeModifier.ENUM); }
+        }
+
         /// <summary>
         /// Example: "private static final int count". It uses the generic signature when active,
         /// otherwise the descriptor.

@@ -590,8 +590,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
         /// <summary>
         /// Reading gives the first label. Setting replaces all labels with this single one.
+        /// Hidden from XML because Labels carries the same data.
         /// </summary>
-        [System.Xml.Serialization.XmlAttribute(AttributeName = "label")]
+        [System.Xml.Serialization.XmlIgnore]
         [System.Obsolete("This property is obsolete. Use the Labels property instead.")]
         public string Label
         {

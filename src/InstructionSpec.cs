@@ -58,23 +58,24 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
 
         [System.Xml.Serialization.XmlElement(ElementName = "details")]
-        public System.Collections.Generic.List<InstructionFrameSpec> Details
+        public InstructionFrameSpec[] Details
         {
-            // Builds a fresh list on every read, so adding to the returned list does not change
-            // the lookup. Empty slots are copied too, so the list always has 256 entries, nulls
-            // included.
+            // Builds a fresh array on every read, so changing the returned array does not change
+            // the lookup. Empty slots are copied too, so the array always has 256 entries, nulls
+            // included. An array, not a list: XmlSerializer adds loaded items to the list a getter
+            // returns, but hands a loaded array to the setter.
             get
             {
                 System.Collections.Generic.List<InstructionFrameSpec> specLookup = new System.Collections.Generic.List<InstructionFrameSpec>();
                 specLookup.InsertRange(0, this.values);
-                return specLookup;
+                return specLookup.ToArray();
             }
-            // The array takes the length of the list it is given. A list shorter than 256 shrinks
+            // The array takes the length of the one it is given. One shorter than 256 shrinks
             // the array, and the indexer then throws for higher opcodes while ContainsKey still
             // bounds-checks against 256.
             set
             {
-                System.Collections.Generic.List<InstructionFrameSpec> specLookup = value;
+                System.Collections.Generic.List<InstructionFrameSpec> specLookup = new System.Collections.Generic.List<InstructionFrameSpec>(value);
                 this.values = specLookup.ToArray();
             }
         }

@@ -88,6 +88,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 
 			// Opcode details are rebuilt after loading and each instruction is passed back to its
 			// block, so a loaded model has the same opcode data as one built in memory.
+			if(model != null)
 			foreach(MethodModel method in model.Methods) {
 				if(method.Block != null && method.Block.Count>0) {
 					foreach(Instruction ins in method.Block.InstructionsList) {
@@ -127,6 +128,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 			}
 
 			// Every model in the group gets the same opcode rebuild as LoadXML.
+			if(smodels != null)
 			foreach(ClassModel model in smodels) {
 				foreach(MethodModel method in model.Methods) {
 					if(method.Block!=null && method.Block.Count>0) {

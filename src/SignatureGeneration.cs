@@ -69,13 +69,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
 
             // Example: "com.a.Foo" set to "org.b" keeps ".Foo" and yields "org.b.Foo". A name with
-            // no dot is left unchanged.
+            // no dot, or no name, is left unchanged.
             set
             {
                 string      cname = ClassName;
                 StringBuilder  buf = new StringBuilder(cname);
 
-                int pointpos = cname.LastIndexOf(".");
+                int pointpos = cname == null ? -1 : cname.LastIndexOf(".");
 
 
                 if (pointpos == -1)

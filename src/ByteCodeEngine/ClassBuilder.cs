@@ -2725,7 +2725,10 @@ public class ClassBuilder
 
         // Copy the tag char and value
         result.TagChar = mvalue.TagChar;
-        result.Value = mvalue.Value;
+        // The model's ClassId and EnumId go back to the ids the class editor writes.
+        result.Value = mvalue.Value is ClassId cid ? new JVMClassId(cid.FullClassName)
+            : mvalue.Value is EnumId eid ? new BCEEnumId() { ClassId = new JVMClassId(eid.ClassId.FullClassName), Name = eid.Name }
+            : mvalue.Value;
 
         // Convert array list
         var arrayList = new System.Collections.Generic.List<BCEAnnotationValue>();

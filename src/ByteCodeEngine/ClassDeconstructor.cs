@@ -1569,7 +1569,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             mRet.TypeNameIndex = mvalue.TypeNameIndex;
             mRet.Annotation = L2MAnnotationEntry(mvalue.Annotation);
             mRet.TagChar = mvalue.TagChar;
-            mRet.Value = mvalue.Value;
+            // Class and enum values are handed on as the model's ClassId and EnumId, the types
+            // AnnotationValue keeps a view of.
+            mRet.Value = mvalue.Value is JVMClassId jid ? new ClassId(jid.FullClassName)
+                : mvalue.Value is BCEEnumId eid ? new EnumId() { ClassId = new ClassId(eid.ClassId.FullClassName), Name = eid.Name }
+                : mvalue.Value;
 
             var largs = new List<AnnotationValue>();
 
