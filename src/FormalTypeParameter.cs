@@ -76,11 +76,15 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         //handle Class | Interface Bounds
         InterfaceBound.Clear();
         // The first bound becomes the class bound and the rest are interface bounds, in order.
+        // An empty first bound, as in "T::Ljava/lang/Comparable&lt;TT;&gt;;", leaves ClassBound null.
         if( accstr.Count > 0 ) {
           // get class bound string
           string cbstr = accstr[0];
-          sttmpA = new SignatureType();
-          sttmpA.Representation = cbstr;
+          sttmpA = null;
+          if( cbstr.Length > 0 ) {
+            sttmpA = new SignatureType();
+            sttmpA.Representation = cbstr;
+          }
           ClassBound = sttmpA;
 
           // get rest of accumulated type arguments
@@ -179,13 +183,18 @@ namespace RENSAREN.VALMELOR.LookingGlass {
           // The extends clause is left out only when the class bound is java.lang.Object and there
           // are no interface bounds, so "T" stays plain while "T extends Number & Comparable"
           // lists every bound.
-          if( !ClassBound.Name.Equals("java.lang.Object") || (InterfaceBound != null && InterfaceBound.Count > 0) ) {
+          if( ClassBound == null || !ClassBound.Name.Equals("java.lang.Object") || (InterfaceBound != null && InterfaceBound.Count > 0) ) {
             sb.Append(" extends ");
-            sb.Append(ClassBound.SourceView);
+            string sep = "";
+            if( ClassBound != null ) {
+              sb.Append(ClassBound.SourceView);
+              sep = " & ";
+            }
             if(InterfaceBound != null) {
               foreach (var ss in InterfaceBound) {
-                sb.Append(" & ");
+                sb.Append(sep);
                 sb.Append(ss.SourceView);
+                sep = " & ";
               }
             }
           }

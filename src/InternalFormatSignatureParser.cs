@@ -101,6 +101,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
           case DescriptorCode.VOID:
             st.Name = "void";
             break;
+          case (DescriptorCode)'*':
+            // The unbounded wildcard '*' has no name of its own; its source form is "?".
+            st.Name = "?";
+            break;
           case DescriptorCode.OBJECT:
           case DescriptorCode.TYPEVAR:
             // Both the class name and the template part are cut from the whole definition, so they
@@ -144,6 +148,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
         cs.active = false;
         return;
       }
+      // Cleared first, as the source-view parser does, so a reused signature keeps nothing old.
+      cs.Clear();
       cs.active = true;
 
       // start processing
@@ -213,7 +219,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
       string heritagestr = sb.ToString();
       // Formal parameters are parsed before heritage; formalparm stays null when there is no
       // leading '<', which ParseFormalParameters treats as none.
-      ParseFormalParameters(formalparm, cs);
+      ParseFormalParameters(formalparm, cs.FormalTypeParameters);
       ParseHeritage(heritagestr, cs);
 
     }
@@ -233,9 +239,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
     }
     /// <summary>
-    /// Walks a method signature one character at a time: types between '(' and ')' go into
-    /// typesList, and the first type after ')' becomes the return type, after which the method
-    /// returns. Anything after the return type, such as a "^" throws part, is never read.
+    /// Walks a method signature one character at a time: a leading "&lt;...&gt;" block gives the
+    /// formal type parameters, types between '(' and ')' go into typesList, the first type after
+    /// ')' becomes the return type, and each type after a '^' becomes an exception type.
     /// </summary>
     public static void ParseMethodSignature(string definition, MethodSignature ms)
     {
@@ -245,6 +251,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
       bool isLastChar = false;
       bool paramsBegin = false;
       bool paramsEnd = false;
+      bool throwsBegin = false;
       StringBuilder sb = null;
       bool processType = false;
       bool objType = false;
@@ -261,7 +268,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
       sb = new StringBuilder();
       // i holds the total length, so j == i is true only on the last character.
       i = definition.Length;
+      ms.Clear();
       ms.active = true;
+      if (definition[0] == '<')
+      {
+        // The formal block holds no '(', so it ends just before the parameter list.
+        ParseFormalParameters(definition.Substring(1, definition.IndexOf('(') - 2), ms.FormalTypeParameters);
+      }
       // big for loop
       foreach (char cc in definition)
       {
@@ -304,8 +317,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
         if (paramsBegin && cc == ')')
         {
-          // isArray is reset here, but parameter arrays never add '[' to the buffer, so a
-          // parameter like "[I" is read as a plain int.
+          // Each '[' of a parameter is kept in the buffer, so a parameter like "[I" stays an array.
           paramsBegin = false;
           paramsEnd = true;
           processType = true;
@@ -330,7 +342,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 break;
               case '[':
                 isArray = true;
-                break;
+                sb.Append(cc);
+                continue;
               case 'B':
               case 'C':
               case 'D':
@@ -347,9 +360,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }//end switch
             if (isCodeType)
             {
-              // A primitive code is a whole type in one character, so it goes straight into the
-              // list and the next character starts a new type.
-              ms.typesList.Add(SignatureType.ParseExternal(cc.ToString()));
+              // A primitive code ends the type (after any '[' already in the buffer), so it goes
+              // straight into the list and the next character starts a new type.
+              ms.typesList.Add(SignatureType.ParseExternal(sb.Append(cc).ToString()));
+              sb.Clear();
               continue;
             }
             if (objType || templType)
@@ -394,7 +408,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 break;
               case '[':
                 isArray = true;
-                break;
+                sb.Append(cc);
+                continue;
               case 'B':
               case 'C':
               case 'D':
@@ -412,13 +427,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }//end switch
             if (isCodeType)
             {
-              // A primitive or 'V' return ends parsing at once, so any following characters are
-              // ignored.
-              ms.returnType = SignatureType.ParseExternal(cc.ToString());
-              return;
+              // A primitive or 'V' return is a whole type; only a throws part can follow it.
+              ms.returnType = SignatureType.ParseExternal(sb.Append(cc).ToString());
+              sb.Clear();
+              paramsEnd = false;
+              continue;
             }
-            // Unlike parameters, an array return type appends its '[' to the buffer, so "[I" after
-            // ')' keeps the bracket.
+            // As for parameters, an array return type keeps its '[' in the buffer, so "[I" after
+            // ')' stays an array.
             if (objType || templType || isArray)
             {
               sb.Append(cc);
@@ -440,10 +456,27 @@ namespace RENSAREN.VALMELOR.LookingGlass
               objType = false;
               processType = true;
               isArray = false;
-              return;
+              paramsEnd = false;
+              continue;
             }
           }// end templType || objType
         }//end paramsEnd
+
+        // Each '^' after the return type starts one exception type, ended by its closing ';'.
+        if (!paramsBegin && cc == '^')
+        {
+          throwsBegin = true;
+          continue;
+        }
+        if (throwsBegin)
+        {
+          sb.Append(cc);
+          if (cc == ';' && !inTemplateParams)
+          {
+            ms.AddExceptionType(SignatureType.ParseExternal(sb.ToString()));
+            sb.Clear();
+          }
+        }
       }//end foreach
     }
     /// <summary>
@@ -461,9 +494,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
       vs.active = true;
     }
     /// <summary>
-    /// Splits a run of type arguments at top-level ';' characters, so
-    /// "TK;Ljava/util/List&lt;TV;&gt;;" gives two entries. Characters after the last top-level ';'
-    /// are dropped.
+    /// Splits a run of type arguments after each top-level ';' or '*' (the unbounded wildcard), so
+    /// "TK;Ljava/util/List&lt;TV;&gt;;" gives two entries. Characters after the last cut are
+    /// dropped.
     /// </summary>
     private static string[] SeparateSignatureTypes(string tparamdef)
     {
@@ -498,7 +531,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
 
         sb.Append(cc);
-        if (cancut && cc == ';')
+        if (cancut && (cc == ';' || cc == '*'))
         {
           typelist.Add(sb.ToString());
           sb.Length = 0;
@@ -601,8 +634,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
     /// Parses the formal parm string
     /// </summary>
     /// <param name="formalparmstr">Formal parm string.</param>
-    /// <param name="cs">Cs.</param>
-    static void ParseFormalParameters( string formalparmstr, ClassSignature cs )
+    /// <param name="formalList">The list the parameters replace.</param>
+    static void ParseFormalParameters( string formalparmstr, List<FormalTypeParameter> formalList )
     {
       int brackets = 0;
       StringBuilder sb = new StringBuilder();
@@ -646,14 +679,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
       }//end foreach
 
-      // The old list is cleared only here, so a null formal string leaves earlier formal
-      // parameters in place.
-      cs.FormalTypeParameters.Clear();
+      // The list is cleared only here; a null formal string leaves it as it was.
+      formalList.Clear();
       foreach (string item in limstr)
       {
         var ftp = new FormalTypeParameter();
         ftp.Parse( item );
-        cs.AddFormalTypeParameter( ftp );
+        formalList.Add( ftp );
       }
 
     }

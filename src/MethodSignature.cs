@@ -14,6 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       internal bool active;
       internal SignatureType returnType;
       internal List<SignatureType> typesList = new List<SignatureType>();
+      private List<FormalTypeParameter> formalList = new List<FormalTypeParameter>();
       #endregion
       #region Constructors
       /// <summary>
@@ -68,6 +69,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         // return type.
         typesList.Clear();
         exList.Clear();
+        formalList.Clear();
         active = false;
       }
       /// <summary>
@@ -77,6 +79,13 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       public override string ToString() {
         StringBuilder sb = new StringBuilder();
         if( Active ) {
+          if( formalList.Count > 0 ) {
+            sb.Append( "<" );
+            foreach (var item in formalList) {
+              sb.Append( item.Representation );
+            }
+            sb.Append( ">" );
+          }
           sb.Append("(");
           foreach (var item in typesList) {
             sb.Append(item.Representation);
@@ -88,10 +97,10 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             sb.Append(ReturnType.Representation);
           }
           
-          // Exception types are written after '^', one after another.
+          // Each exception type is written after its own '^'.
           if(exList.Count > 0){
-            sb.Append("^");
             foreach (var item in exList) {
+              sb.Append("^");
               sb.Append(item.Representation);
             }
           } 
@@ -113,6 +122,14 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       public IReadOnlyList<SignatureType> Types {
         get {
           return typesList;
+        }
+      }
+      /// <summary>
+      /// The method's own formal type parameters, e.g. T in "&lt;T:Ljava/lang/Object;&gt;(TT;)V".
+      /// </summary>
+      public List<FormalTypeParameter> FormalTypeParameters {
+        get {
+          return formalList;
         }
       }
       public bool Active {

@@ -112,12 +112,15 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 
       /// <summary>
       /// Returns a shared constant for primitives and plain java.lang.Object instead of the new
-      /// instance, so callers must not expect to change the result. An object type with template
-      /// arguments or an array dimension is also swapped, since only the name is compared.
+      /// instance, so callers must not expect to change the result. An array keeps its own
+      /// instance, since the constants have no dimension.
       /// </summary>
       public static SignatureType ParseExternal( string definition ) {
         SignatureType rtType = new SignatureType();
         rtType.InternalFormatParse( definition );
+        if( rtType.Dimension > 0 ) {
+          return rtType;
+        }
         switch( rtType.DescriptorCode ) {
           case DescriptorCode.OBJECT:
             if( rtType.Name.Equals( "java.lang.Object" ) ) {

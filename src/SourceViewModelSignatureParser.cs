@@ -152,6 +152,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                                 isConstructor = true;
                                 reverseType = "void";
                                 id = type;
+                                // The parameter list counts its own type and name pairs from 1.
+                                qualifiers = 0;
                             }
 
                             break;
@@ -248,9 +250,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
             mm.Descriptor = GlassUtils.GenMethodDescriptor(parmDescBuilder.ToString(), reverseType);
             mm.Name = id;
 
-            foreach (string pn in parmNamesList)
+            // The descriptor setter named the parameters arg0, arg1...; the parsed names replace them.
+            List<VariableModel> parmVars = mm.ParameterVariables;
+            mm.parmNames.Clear();
+            for (int p = 0; p < parmNamesList.Count; p++)
             {
-                mm.parmNames.Add(pn);
+                mm.parmNames.Add(parmNamesList[p]);
+                parmVars[p].Name = parmNamesList[p];
             }
         }
 

@@ -39,7 +39,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 text = text.Substring(1).Trim();
                 // "extends " and "super " need the trailing space, so "?extendsFoo" falls to the
-                // bare-wildcard branch and becomes Object.
+                // bare-wildcard branch and becomes the unbounded wildcard.
                 if (text.StartsWith("extends "))
                 {
                     st.Ancestry = SignatureType.AncestryModifier.Extends;
@@ -52,9 +52,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 }
                 else
                 {
-                    // bare wildcard means Object
-                    st.Ancestry = SignatureType.AncestryModifier.Extends;
-                    text = "Object";
+                    // a bare wildcard is the unbounded wildcard, '*' in internal form
+                    st.DescriptorCode = (DescriptorCode)'*';
+                    st.Name = "?";
+                    return;
                 }
             }
 
