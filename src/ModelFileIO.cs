@@ -212,6 +212,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		/// <param name="path">the source file path</param>
 		/// <returns>the object instance loaded</returns>
 		/// <exception cref="InvalidOperationException">if the byte code engine DLL has not been loaded.</exception> 
+		/// <exception cref="ArgumentException">if the file is not a class file (wrong magic) or is cut short.</exception>
 		public ClassModel? LoadBinary(String path) {
 			ClassModel? model = null;
 			if(implementation != null) {

@@ -1744,7 +1744,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                   BCEMethodHandleKind methodKind,
                                   String classPart,
                                   String namePart,
-                                  String descriptorPart)
+                                  String descriptorPart,
+                                  IEmissionArgument[] bootArguments = null)
         {
             // Major version 51 is the first class file format that has invokedynamic. Earlier
             // emulation levels throw here, before any pool entry is created.
@@ -1754,7 +1755,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             }
 
             Opcode op = new Invokedynamic();
-            ushort indexOfInvokeDynamicRuleRef = AddInvokedynamicCallRef(dynamicNamePart, dynamicDescriptorPart, methodKind, classPart, namePart, descriptorPart);
+            ushort indexOfInvokeDynamicRuleRef = AddInvokedynamicCallRef(dynamicNamePart, dynamicDescriptorPart, methodKind, classPart, namePart, descriptorPart, bootArguments);
 
             op.AddArg(indexOfInvokeDynamicRuleRef);
             // The invokedynamic format requires two zero bytes after the two-byte index.
@@ -2164,7 +2165,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                                BCEMethodHandleKind methodKind,
                                                String bootClassName,
                                                String bootName,
-                                               String bootDescriptor)
+                                               String bootDescriptor,
+                                               IEmissionArgument[] bootArguments)
         {
             InvokeDynamicPoolEntry ind = new InvokeDynamicPoolEntry();
             NameAndTypePoolEntry natpe = new NameAndTypePoolEntry();
@@ -2176,7 +2178,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             ind.NameAndTypeIndex = indexOfNameAndTypeInfo;
             ind.NameAndType = natpe;
-            ind.BootstrapMethodIndex = AddBootstrapEntry(methodKind, bootClassName, bootName, bootDescriptor);
+            ind.BootstrapMethodIndex = AddBootstrapEntry(methodKind, bootClassName, bootName, bootDescriptor, bootArguments);
 
             return (ushort)ce.AddConstant(ind);
         }
@@ -2187,7 +2189,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         /// returned by the step before it. Only REF_invokeStatic is accepted; every other kind
         /// throws before anything is added to the pool for the handle.
         /// </summary>
-        private ushort AddBootstrapEntry(BCEMethodHandleKind methodKind, String bootClassName, String bootName, String bootDescriptor)
+        private ushort AddBootstrapEntry(BCEMethodHandleKind methodKind, String bootClassName, String bootName, String bootDescriptor, IEmissionArgument[] bootArguments)
         {
             BootstrapMethodTableEntry bsme = new BootstrapMethodTableEntry();
             MethodHandlePoolEntry handle = new MethodHandlePoolEntry();
@@ -2227,6 +2229,18 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             // The value returned is the position in the bootstrap table, not a constant-pool
             // index. The InvokeDynamic entry expects a bootstrap-table position.
             bsme.MethodRefIndex = returnSolidifiedHandleIndex;
+            // The static arguments are loadable constants, added to the pool as ldc adds them.
+            bsme.ArgumentsIndices = new ushort[bootArguments?.Length ?? 0];
+            for (int i = 0; i < bsme.ArgumentsIndices.Length; i++)
+            {
+                object constValue = bootArguments[i].ConstantValue;
+                if (bootArguments[i].Class) bsme.ArgumentsIndices[i] = AddClass(bootArguments[i].ClassName);
+                else if (constValue is String) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((String)constValue).ValueIndex;
+                else if (constValue is Int32) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Int32)constValue).ValueIndex;
+                else if (constValue is Int64) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Int64)constValue).ValueIndex;
+                else if (constValue is Single) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Single)constValue).ValueIndex;
+                else if (constValue is Double) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Double)constValue).ValueIndex;
+            }
             return (ushort)ce.AddBootstrapTableEntry(bsme);
         }
 

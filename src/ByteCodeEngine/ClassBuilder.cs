@@ -1670,7 +1670,7 @@ public class ClassBuilder
 
             foreach (var vm in mm.Variables)
             {
-                entry = VariableModelToTableEntry(vm);
+                entry = VariableModelToTableEntry(vm, me);
                 cda.Locals.Add(entry);
             }
 
@@ -1679,7 +1679,7 @@ public class ClassBuilder
     }
 
     private LocalVariableTableEntry
-        VariableModelToTableEntry(VariableModel vm)
+        VariableModelToTableEntry(VariableModel vm, MethodEditor me)
     {
 
         LocalVariableTableEntry entry = new LocalVariableTableEntry();
@@ -1690,6 +1690,18 @@ public class ClassBuilder
         entry.Length = (ushort)vm.Length;
         entry.StartPC = (ushort)vm.StartPC;
         entry.VariableNumber = (ushort)vm.Id;
+
+        // A variable read from a class file starts and ends at instructions labelled with their
+        // original pc; its range follows them to where they are written now. An end past the
+        // last instruction has no label, and a length of 0 runs to the end of the code.
+        int PcOf(int pc) => me.CodeAttribute.Opcodes.FirstOrDefault(o => o.Labels.Contains(ClassDeconstructor.LABEL_PREFIX + pc))?.PC ?? -1;
+        int start = PcOf(vm.StartPC);
+        if (start >= 0)
+        {
+            int end = PcOf(vm.LastPC);
+            entry.StartPC = (ushort)start;
+            entry.Length = (ushort)(end >= 0 ? end - start : 0);
+        }
 
         // Only install this if it is a generic type
         if (vm.GenericType)
@@ -2250,7 +2262,7 @@ public class ClassBuilder
                 methodName = argument0.MethodNamePart;
                 methodDescriptorTmp = argument0.MethodDescriptorPart;
                 methodHandleKind = (BCEMethodHandleKind)argument0.MethodHandleKind;
-                at.Invokedynamic(methodInvokeName, methodInvokeDesc, methodHandleKind, className, methodName, methodDescriptorTmp); 
+                at.Invokedynamic(methodInvokeName, methodInvokeDesc, methodHandleKind, className, methodName, methodDescriptorTmp, arguments[1..]);
                 break;
             case OpcodeByteValue.LOOKUPSWITCH:
                 // The arguments are laid out as key, label pairs followed by a single default

@@ -31,7 +31,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         /// <value>The editor.</value>
         public ClassEditor Editor { get; set; }
 
-        private const string LABEL_PREFIX = "orig_pc_";
+        internal const string LABEL_PREFIX = "orig_pc_";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="LookingGlass.ByteCodeEngine.ClassDeconstructor"/> class.
@@ -582,7 +582,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         // that original order of operations - because that's currently how they
                                         // need to be emitted
 
-                                        smentry.AddStack(smvs);
+                                        smentry.AddStack((VerificationCategory)verstack.Category, smvs);
                                     }
 
                                     // load locals records
@@ -654,7 +654,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         // that original order of operations - because that's currently how they
                                         // need to be emitted
 
-                                        smentry.AddLocal(smvs);
+                                        smentry.AddLocal((VerificationCategory)verlocal.Category, smvs);
                                     }
 
                                     // stackframes accumulate differently if they're contiguous so the spec is
@@ -704,6 +704,18 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                             }
                         }
 
+                        if ((insl.OpcodeDetail.Value == OpcodeValues.INVOKEDYNAMIC) && (Editor.GetConstant(o.Arguments[0].Value) is InvokeDynamicPoolEntry idp))
+                        {
+                            // the bootstrap method's static arguments follow as loadable constants
+                            foreach (ushort bidx in FindBootstrapMethodEntry(idp.BootstrapMethodIndex).ArgumentsIndices)
+                            {
+                                if (!(Editor.GetConstant(bidx) is MethodHandlePoolEntry) && !(Editor.GetConstant(bidx) is MethodTypePoolEntry))
+                                {
+                                    insl.AddArgument(GenerateArgument(new Argument() { Type = 12, Value = bidx }, o.PC));
+                                }
+                            }
+                        }
+
                         if (insl.OpcodeDetail.Value == OpcodeValues.LOOKUPSWITCH)
                         {
                             // we want to move the default to the end of the list without any number,
@@ -711,11 +723,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                             int max = insl.Arguments.Length;
 
-                            if (max > 2)
+                            if (max >= 2)
                             {
                                 // this is an actual lookupswitch
 
-                                IEmissionArgument[] nll = new IEmissionArgument[max];
+                                IEmissionArgument[] nll = new IEmissionArgument[max - 1];
                                 string deflabel = insl.Arguments[0].LabelValue;
 
                                 for (int idx = 0; idx < max - 2; idx++)
@@ -724,9 +736,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                 }
 
                                 nll[max - 2] = new BasicArgument();
-                                nll[max - 2].KeyValue = -1; // this keeps the emission aspect from losing an argument in the middle of building this whole thing
-                                nll[max - 1] = new BasicArgument();
-                                nll[max - 1].LabelValue = deflabel;
+                                nll[max - 2].LabelValue = deflabel;
 
                                 insl.Arguments = nll;
                             }
@@ -765,6 +775,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         }
 
                         bc.AddInstruction(insl);
+                    }
+
+                    // the instructions that start and end a local variable's range keep their labels,
+                    // so that the range follows them when the code is written again
+
+                    foreach (LocalVariableTableEntry lvte in cai.Locals)
+                    {
+                        usedLabels.Add(LABEL_PREFIX + lvte.StartPC.ToString());
+                        usedLabels.Add(LABEL_PREFIX + (lvte.StartPC + lvte.Length).ToString());
                     }
 
                     foreach (Instruction v in bc.InstructionsList)
@@ -847,6 +866,27 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 // should be only one of these per method - so quick to break
 
                 break;
+            }
+
+            // the local variable table merged into the code attribute names the variables by slot
+
+            if (cai != null)
+            {
+                foreach (LocalVariableTableEntry lvte in cai.Locals.Where(l => l.Name != "this"))
+                {
+                    VariableModel vm = new VariableModel();
+                    vm.Name = lvte.Name;
+                    vm.VariableType = mm.Variables.Any(v => v.Id == lvte.VariableNumber && v.VariableType == VariableType.Parameter) ? VariableType.Parameter : VariableType.Local;
+                    vm.DescriptorString = lvte.Descriptor;
+                    vm.Id = lvte.VariableNumber;
+                    vm.StartPC = lvte.StartPC;
+                    vm.LastPC = lvte.StartPC + lvte.Length;
+                    if (lvte.Signature != null)
+                    {
+                        vm.Signature = new VariableSignature(lvte.Signature);
+                    }
+                    mm.AddVariable(vm);
+                }
             }
 
             return mm;
@@ -950,7 +990,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                     if (cid != 0)
                     {
-                        ClassPoolEntry cpe = Editor.GetConstant(cid) as ClassPoolEntry;
+                        // a newarray (type 11) value is an array type code, not a pool index
+                        ClassPoolEntry cpe = (llarg.Type == 10) ? Editor.GetConstant(cid) as ClassPoolEntry : null;
 
                         if (cpe != null)
                         {

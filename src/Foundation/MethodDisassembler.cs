@@ -99,6 +99,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     opx.PC = cursor;
                     opx.Addressed = false;
                     cursor += 1; //increment past the opcode
+                    if (wideFlag) cursor += 1; //and past the wide prefix the PC points at
 
                     body.Add(opx);
                     // TryGetValue sets argtypes to null when the opcode has no entry, and the

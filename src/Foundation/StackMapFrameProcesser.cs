@@ -1538,7 +1538,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case OpcodeByteValue.LDC2_W:
                     if ( op.Arguments != null && op.Arguments.Count > 0 )
                     {
-                        stack.Add( AbstractType.Define( ClassEditor, op.Arguments[ 0 ], false ) );
+                        // A class constant loads the java/lang/Class object, not an instance of the class it names.
+                        stack.Add( ClassEditor.GetConstant( op.Arguments[ 0 ].Value ) is ClassPoolEntry ? AbstractType.Define( "java/lang/Class" ) : AbstractType.Define( ClassEditor, op.Arguments[ 0 ], false ) );
                     }
 
                     break;

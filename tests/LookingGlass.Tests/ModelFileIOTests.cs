@@ -1,0 +1,104 @@
+using System.Text;
+using RENSAREN.VALMELOR.LookingGlass;
+using Xunit;
+
+namespace LookingGlass.Tests
+{
+    public class ModelFileIOTests
+    {
+        [Fact]
+        public void SaveToThenLoadFromKeepsMembersAndCode()
+        {
+            ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path("Sample.class"));
+            ClassModel again = ModelFileIO.Instance.LoadFrom(ModelFileIO.Instance.SaveTo(model));
+
+            string text = Describe(model);
+            Assert.Equal(text, Describe(again));
+            Assert.Contains("class Sample : java.lang.Object [java.util.function.IntSupplier] 33", text);
+            Assert.Contains("field INT_CONST I 25 = 42", text);
+            Assert.Contains("field DOUBLE_CONST D 25 = 2.25", text);
+            Assert.Contains("field STRING_CONST Ljava/lang/String; 25 = hello", text);
+            Assert.Contains("var 2 e Ljava/lang/ArithmeticException; 15-27", text);
+            Assert.Contains("handler orig_pc_0 orig_pc_4 orig_pc_14 java.lang.ArithmeticException", text);
+            Assert.Contains("orig_pc_0 line 41: iload_0", text);
+            Assert.Contains("tableswitch 0 2 orig_pc_28 orig_pc_31 orig_pc_34 orig_pc_37", text);
+            Assert.Contains("lookupswitch 10 orig_pc_36 1000 orig_pc_38 100000 orig_pc_40 orig_pc_42", text);
+            Assert.Contains("StringConcatFactory \u0001 \u0001" + Environment.NewLine, text);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WrittenClassRunsWithKeptOrGeneratedFrames(bool automaticFrames)
+        {
+            ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path("Sample.class"));
+            model.AutomaticStackMapGeneration = automaticFrames;
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Sample.class"), model);
+
+            Assert.Contains("StackMapTable", TestData.Run("javap", "-v", "-p", Path.Combine(dir, "Sample.class")));
+            Assert.Equal(TestData.Run("java", "-cp", Path.GetDirectoryName(TestData.Path("Sample.class")), "Sample"),
+                         TestData.Run("java", "-cp", dir, "Sample"));
+        }
+
+        public static TheoryData<byte[]> NotClassFiles()
+        {
+            byte[] sample = File.ReadAllBytes(TestData.Path("Sample.class"));
+            return new TheoryData<byte[]> { Encoding.ASCII.GetBytes("not a class file"), sample[..(sample.Length / 2)] };
+        }
+
+        [Theory]
+        [MemberData(nameof(NotClassFiles))]
+        public void NotAClassFileThrowsOrDecodesToNull(byte[] bytes)
+        {
+            string file = Path.Combine(TestData.TempDir(), "Bad.class");
+            File.WriteAllBytes(file, bytes);
+
+            Assert.Throws<ArgumentException>(() => ModelFileIO.Instance.LoadBinary(file));
+            Assert.Null(ModelFileIO.Instance.DecodeBinaryObject(new MemoryStream(bytes)));
+        }
+
+        private static string Describe(ClassModel model)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("class " + model.ClassName + " : " + model.SuperClassName + " [" + string.Join(",", model.InterfaceList) + "] " + model.Modifiers);
+            foreach (FieldModel field in model.Fields)
+            {
+                sb.AppendLine("field " + field.Name + " " + field.Descriptor + " " + field.Modifiers + (field.ConstantValue != null ? " = " + field.ConstantValue.Data : ""));
+            }
+            foreach (MethodModel method in model.Methods)
+            {
+                sb.AppendLine("method " + method.Name + " " + method.Descriptor + " " + method.Modifiers);
+                foreach (VariableModel variable in method.Variables)
+                {
+                    sb.AppendLine("var " + variable.Id + " " + variable.Name + " " + variable.DescriptorString + " " + variable.StartPC + "-" + variable.LastPC);
+                }
+                if (method.Block == null)
+                {
+                    continue;
+                }
+                foreach (ExceptionHandlerModel handler in method.Block.ExceptionHandlers)
+                {
+                    sb.AppendLine("handler " + handler.StartLabel + " " + handler.EndLabel + " " + handler.HandlerLabel + " " + handler.ClassName);
+                }
+                foreach (Instruction instruction in method.Block.InstructionsList)
+                {
+                    sb.Append(string.Join(" ", instruction.Labels) + " line " + instruction.Line + ": " + instruction.OpcodeName);
+                    foreach (IEmissionArgument arg in instruction.Arguments)
+                    {
+                        foreach (object part in new object[] { arg.ClassName, arg.FieldNamePart, arg.FieldDescriptorPart, arg.DynamicName, arg.DynamicDescriptor,
+                                                                arg.MethodNamePart, arg.MethodDescriptorPart, arg.KeyValue != 0 ? arg.KeyValue : null, arg.ConstantValue })
+                        {
+                            if (part != null)
+                            {
+                                sb.Append(" " + part);
+                            }
+                        }
+                    }
+                    sb.AppendLine();
+                }
+            }
+            return sb.ToString();
+        }
+    }
+}
