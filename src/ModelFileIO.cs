@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 
 using RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine;
@@ -42,6 +43,13 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		private static ModelFileIO? instance;
 
 		/// <summary>
+		/// Constants may hold control characters (a string concatenation recipe holds U+0001),
+		/// which are written and read back as character references.
+		/// </summary>
+		private static readonly XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true, CheckCharacters = false };
+		private static readonly XmlReaderSettings readerSettings = new XmlReaderSettings { CheckCharacters = false };
+
+		/// <summary>
 		/// The path to the loaded compilation library DLL being used for
 		/// byte code engine operations.
 		/// </summary>
@@ -66,7 +74,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		public void SaveXML(String path, ClassModel model) {
 			// Serializers are created on first use and then reused for every later call.
 			EnsureSerializerExists();
-			using StreamWriter file = new StreamWriter(path);
+			using XmlWriter file = XmlWriter.Create(path, writerSettings);
 			// The null-conditional call only skips serialization if the serializer was never
 			// created, which EnsureSerializerExists prevents.
 			serializer?.Serialize(file, model);
@@ -81,7 +89,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		public ClassModel? LoadXML(String path) {
 			ClassModel? model = null;
 			EnsureSerializerExists();
-			using(StreamReader file = new StreamReader(path)) {
+			using(XmlReader file = XmlReader.Create(path, readerSettings)) {
 				// A file whose root is not a ClassModel yields null from the "as" cast.
 				model = serializer?.Deserialize(file) as ClassModel;
 			}
@@ -110,7 +118,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 			// The group and single-model serializers are created together, so one call readies
 			// both.
 			EnsureSerializerExists();
-			using StreamWriter file = new StreamWriter(path);
+			using XmlWriter file = XmlWriter.Create(path, writerSettings);
 			groupSerializer?.Serialize(file, models);
 		}
 		
@@ -123,7 +131,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		public ClassModelGroup? LoadGroupXML(String path) {
 			ClassModelGroup? smodels = null;
 			EnsureSerializerExists();
-			using(StreamReader file = new StreamReader(path)) {
+			using(XmlReader file = XmlReader.Create(path, readerSettings)) {
 				smodels = groupSerializer?.Deserialize(file) as ClassModelGroup;
 			}
 

@@ -6,7 +6,7 @@ namespace LookingGlass.Tests
     /// <summary>Jobs 3 and 10: models and the instruction frame table kept as XML.</summary>
     public class XmlStorageTests
     {
-        private static readonly string[] SampleClasses = { "XmlSample.class", "XmlSample$Counter.class", "XmlSample$Level.class", "XmlSample$Note.class" };
+        private static readonly string[] SampleClasses = { "Sample.class", "XmlSample.class", "XmlSample$Counter.class", "XmlSample$Level.class", "XmlSample$Note.class" };
 
         private static ClassModel ThroughXml(ClassModel model, string dir)
         {
