@@ -475,8 +475,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			{
 				op = Push();
 
-				me.AddOpcode(op);
-				Decorate(op);
                 return op;
 			}
 			ndxi = ce.CreateConstantAttribute(value).ValueIndex;
@@ -502,10 +500,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             Opcode op = null;
 			ushort ndxi = 0;
 
-			// These label names are built from intLabelCnt, so each label is unique only while
-			// that counter differs between calls.
+			// These label names are built from intLabelCnt, which counts up on every call, so each
+			// call gets its own labels.
 			string label_has_already = "has_already_" + intLabelCnt.ToString();
-			string label_generate = "generate_" + intLabelCnt.ToString();
+			string label_generate = "generate_" + intLabelCnt++.ToString();
 
             // Class file major versions above 48 push the class object directly as a constant.
             // Versions 48 and below get an inline lookup instead: a static cache field, a class$
@@ -517,8 +515,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     
                     op = Push();
                     
-                    me.AddOpcode(op);
-                    Decorate(op);
                     return op;
                 }
                 // Class constants are always emitted as ldc_w here, even when the pool index would
@@ -1814,10 +1810,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			// operand.
 			ClassFileMethodDescriptor cfmd = new ClassFileMethodDescriptor(descriptor);
 			Opcode op = new Invokeinterface();
-			// The count is the number of parameters plus one for the receiver reference. Long and
-			// double parameters are counted once each. For example, "(ILjava/lang/String;)V" gives
-			// 2 + 1 = 3.
-			int nargs = cfmd.GetParameters().Count + 1;
+			// The count is the number of argument slots plus one for the receiver reference. Long and
+			// double parameters take two slots each. For example, "(ILjava/lang/String;)V" gives
+			// 2 + 1 = 3 and "(J)V" gives 2 + 1 = 3.
+			int nargs = cfmd.AllocationCount + 1;
 			ushort ndxi = AddInterfaceMethodref(className, methodName, descriptor);
 			
 			op.AddArg(ndxi);

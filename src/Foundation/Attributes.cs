@@ -1342,7 +1342,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 {
                     Dictionary<string, StackMapFrameEntry> labeledLookup = new ();
                     StackMapFrameEntry? smfe = null;
-                    int prev = 0, off = 0;
+                    int prev = -1, off = 0;
 
                     foreach (StackMapFrameEntry entry in stackMapTable.Entries)
                     {
@@ -1364,7 +1364,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 // The first frame's offset_delta is its PC itself; later ones are
                                 // the PC distance minus one, e.g. frames at 5 then 12 give 5 and
                                 // 6.
-                                if (prev == 0) off = oc.PC;
+                                if (prev < 0) off = oc.PC;
                                 else off = oc.PC - 1 - prev;
                                 smfe.OffsetDelta = (ushort)off;
                                 prev = oc.PC;

@@ -3977,6 +3977,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // this code needs.
             cai = CreateCodeAttribute(codeArray);
             mi.AddAttribute(cai);
+            mi.LocalVarCount = cai.MaxLocals;
+            mi.StackSize = cai.MaxStack;
             AddMethod(mi);
             return mi;
 
@@ -4088,7 +4090,20 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 tmppe = constantPool[i];
                 if (tmppe is NameAndTypePoolEntry)
                 {
-                    ((NameAndTypePoolEntry)tmppe).Commit(constantPool);
+                    NameAndTypePoolEntry ntpe = (NameAndTypePoolEntry)tmppe;
+                    if (ntpe.Type.StartsWith("("))
+                    {
+                        ClassFileMethodDescriptor cfmd = new ClassFileMethodDescriptor(ntpe.Type);
+                        cfmd.Repackage(map);
+                        ntpe.Type = cfmd.ToString();
+                    }
+                    else
+                    {
+                        ClassFileFieldDescriptor cffd = new ClassFileFieldDescriptor(ntpe.Type);
+                        cffd.Repackage(map);
+                        ntpe.Type = cffd.ToString();
+                    }
+                    ntpe.Commit(constantPool);
                 }
             }
             thisClassName = GetClassConstantsValue(thisClass);
@@ -4133,7 +4148,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             tool.Athrow();
             // The exception range runs from the start label to the end label. The return falls
             // outside the range, and control goes to the handler.
-            tool.AddExceptionEntry(startLabel, endLabel, handlerLabel, refClass);
+            tool.AddExceptionEntry(startLabel, endLabel, handlerLabel, "any");
         }
 
         #region Properties

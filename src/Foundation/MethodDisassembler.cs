@@ -98,8 +98,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     //set the addressed value of the instruction
                     opx.PC = cursor;
                     opx.Addressed = false;
-                    cursor += 1; //increment past the opcode
-                    if (wideFlag) cursor += 1; //and past the wide prefix the PC points at
+                    opx.Wide = wideFlag;
+                    cursor += wideFlag ? 2 : 1; //increment past the opcode and its wide prefix
 
                     body.Add(opx);
                     // TryGetValue sets argtypes to null when the opcode has no entry, and the
@@ -224,13 +224,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 {
                                     ushortArg = x.GetUnsignedShort();
                                     argx.Width = 2;
-                                    argx.Value = ushortArg;
+                                    argx.Value = (short)ushortArg;
                                 }
                                 else
                                 {
                                     byteArg = x.Get();
                                     argx.Width = 1;
-                                    argx.Value = byteArg;
+                                    argx.Value = (sbyte)byteArg;
                                 }
 
                                 argx.IntegerFlag = true;
@@ -241,7 +241,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
                                 argx.Width = 2;
-                                argx.Value = ushortArg;
+                                argx.Value = (short)ushortArg;
                                 argx.IntegerFlag = true;
                                 opx.AddArg(argx);
                                 break;
@@ -265,9 +265,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.Value = ushortArg;
                                 argx.Width = 2;
 
-                                // The offset is read unsigned, so a backward 2-byte branch gives a
-                                // destination past the code end rather than before PC.
-                                dest = opx.PC + ushortArg;
+                                // The offset is signed, so a backward 2-byte branch gives a
+                                // destination before PC.
+                                dest = opx.PC + (short)ushortArg;
                                 argExtra = FindLabelName(labels, dest);
                                 argx.View = argExtra;
 
