@@ -2027,6 +2027,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 tw.WriteLine(
                     i.ToString() + ": " + methods[i].ToString());
+                // The code is listed from its opcodes, disassembled when the class was read without them.
+                CodeAttributeInfo cai = methods[i].CodeAttribute;
+                if (cai != null)
+                {
+                    foreach (Opcode oc in cai.Opcodes.Count > 0 ? cai.Opcodes.ToArray() : MethodDisassembler.Disassemble(methods[i], this).GetOpcodeArray())
+                    {
+                        tw.WriteLine(oc.ToString());
+                    }
+                }
             }
 
             tw.WriteLine("Attributes Count: " + attributesCount.ToString());

@@ -96,7 +96,7 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
-        public void ShowListsConstantsFieldsAndMethods()
+        public void ShowListsConstantsFieldsMethodsAndCode()
         {
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
             StringWriter sw = new StringWriter();
@@ -107,6 +107,8 @@ namespace LookingGlass.Tests
             Assert.Contains("This Class Name: Sample", shown);
             Assert.Contains("Fields Count: 7", shown);
             Assert.Contains("Name =main,Descriptor =([Ljava/lang/String;)V", shown);
+            Assert.Contains("tableswitch 0 2", shown);
+            Assert.Contains("putstatic Sample.counter int", shown);
         }
 
         [Fact]
