@@ -17,7 +17,9 @@ namespace LookingGlass.Tests
             ClassEditor second = new ClassEditor();
             second.Input(written.ToArray());
 
-            Assert.Equal(first.ToString(), second.ToString());
+            // Disassembled labels are numbered on from one listing to the next.
+            Func<ClassEditor, string> shown = ce => System.Text.RegularExpressions.Regex.Replace(ce.ToString(), "label_[0-9]+", "label");
+            Assert.Equal(shown(first), shown(second));
             Assert.Contains("Sample", second.ToString());
             Assert.Contains("class Sample", TestData.Javap(written.ToArray()));
         }
