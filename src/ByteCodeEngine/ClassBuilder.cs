@@ -199,8 +199,9 @@ public class ClassBuilder
             if ((cm.SourceDebugExtension != null) && (cm.SourceDebugExtension.Length != 0))
                 ce.SourceDebugExtension = cm.SourceDebugExtension;
 
-            // Assign the super class name.
-            ce.SuperClassName = cm.SuperClassName;
+            // Assign the super class name; a module has none.
+            if (!cm.Module)
+                ce.SuperClassName = cm.SuperClassName;
 
             // Copy the deprecated attribute for the
             // class.
@@ -317,10 +318,10 @@ public class ClassBuilder
             // was not already established.
             //
 
-            if (!cm.HasConstructor && !cm.Interface)
+            if (!cm.HasConstructor && !cm.Interface && !cm.Module)
             {
                 // If the class had no constructor when we are not
-                // compiling an interface add a default constructor
+                // compiling an interface or a module add a default constructor
                 methodModel = new MethodModel();
                 methodModel.Public = true;
                 methodModel.ReturnsTypeDescriptor = "V";
@@ -2735,12 +2736,12 @@ public class ClassBuilder
         // Convert annotation if present
         result.Annotation = M2LAnnotationEntry(mvalue.Annotation);
 
-        // Copy the tag char and value
-        result.TagChar = mvalue.TagChar;
-        // The model's ClassId and EnumId go back to the ids the class editor writes.
+        // The model's ClassId and EnumId go back to the ids the class editor writes. The value
+        // is copied before the tag char, which setting the value overwrites.
         result.Value = mvalue.Value is ClassId cid ? new JVMClassId(cid.FullClassName)
             : mvalue.Value is EnumId eid ? new BCEEnumId() { ClassId = new JVMClassId(eid.ClassId.FullClassName), Name = eid.Name }
             : mvalue.Value;
+        result.TagChar = mvalue.TagChar;
 
         // Convert array list
         var arrayList = new System.Collections.Generic.List<BCEAnnotationValue>();

@@ -84,6 +84,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 // Annotations are implemented as lists - and should be always non-null
 
                 mc.Annotations = L2MAnnotationEntryList(GenerateAnnotations(Editor, false));
+                mc.TypeAnnotations = GenerateTypeAnnotations(Editor, null);
 
                 mc.InnerClasses = DetermineInnerClasses();
 
@@ -196,6 +197,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             fm.Descriptor = fe.Descriptor;
 
             fm.Annotations = L2MAnnotationEntryList(GenerateAnnotations(fe, false));
+            fm.TypeAnnotations = GenerateTypeAnnotations(fe, null);
 
             return fm;
         }
@@ -260,6 +262,42 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             foreach (BCEAnnotationEntry ae in entrylist)
             {
                 ResolveAnnotationEntry(ae);
+            }
+
+            return entrylist;
+        }
+
+        // type annotations of a class, field or method in the model's form, the reverse of the
+        // builder's M2LTypeAnnotationEntry; a throws target names its exception as the hint
+
+        private List<TypeAnnotationEntry> GenerateTypeAnnotations(AttributeHolder ah, List<string> throwns)
+        {
+            List<TypeAnnotationEntry> entrylist = new List<TypeAnnotationEntry>();
+
+            foreach (BaseTypeAnnotationsAttributeInfo tai in ah.Attributes.Where(i => i is BaseTypeAnnotationsAttributeInfo).Cast<BaseTypeAnnotationsAttributeInfo>())
+            {
+                foreach (BCETypeAnnotationEntry te in tai.Entries)
+                {
+                    ResolveAnnotationEntry(te);
+                    AnnotationEntry ae = L2MAnnotationEntry(te);
+                    TypeAnnotationEntry tae = new TypeAnnotationEntry
+                    {
+                        TypeDescriptor = ae.TypeDescriptor,
+                        TypeIndex = ae.TypeIndex,
+                        Pairs = ae.Pairs,
+                        Visible = tai is RuntimeVisibleTypeAnnotationsAttributeInfo,
+                        Target = (TypeUseTarget)te.TargetType,
+                        TypeParameterIndex = (te.TargetType == 0x16) ? te.FormalParameterIndex : te.TypeParameterIndex,
+                        BoundIndex = te.BoundIndex,
+                        SupertypeIndex = te.SupertypeIndex,
+                        TargetReferenceHint = (te.TargetType == 0x17) ? throwns[te.ThrowsTypeIndex] : null
+                    };
+                    foreach (BCETypePathStep step in te.TypePath)
+                    {
+                        tae.TypePath.Add(new TypePathStep { Kind = (TypePathKind)step.Kind, ArgumentIndex = step.ArgumentIndex });
+                    }
+                    entrylist.Add(tae);
+                }
             }
 
             return entrylist;
@@ -424,7 +462,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             mm.Modifiers = me.Modifiers;
             mm.Signature = me.Signature;
             mm.Descriptor = me.Descriptor;
-            mm.Deprecated = me.Deprecated;
+            mm.Deprecated = me.Deprecated || (me.FindAttribute("Deprecated") != null);
+            mm.Throwns = me.GetThrownExceptions().ToList();
 
             if (me.Name.Equals("<init>"))
             {
@@ -801,6 +840,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             // get the annotations set in the model
 
             mm.Annotations = L2MAnnotationEntryList(GenerateAnnotations(me, false));
+            mm.TypeAnnotations = GenerateTypeAnnotations(me, mm.Throwns);
 
             // get the annotation default if there is one
 
@@ -815,7 +855,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             // get the real annotation location params set in the model
 
             List<BCEAnnotationEntry> listyparams = GenerateAnnotations(me, true);
-            int max2 = mm.Variables.Length;
+            List<VariableModel> parameters = mm.ParameterVariables;
+            int max2 = parameters.Count;
 
             for (int index = 0; index < max2; index++)
             {
@@ -825,7 +866,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 {
                     if (ae.Position == index)
                     {
-                        mm.Variables[index].AddAnnotation(L2MAnnotationEntry(ae));
+                        parameters[index].AddAnnotation(L2MAnnotationEntry(ae));
                     }
                 }
             }
@@ -868,23 +909,28 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 break;
             }
 
-            // the local variable table merged into the code attribute names the variables by slot
+            // the local variable table names the parameters and adds the other locals; 'this'
+            // stays managed by the model
 
             if (cai != null)
             {
-                foreach (LocalVariableTableEntry lvte in cai.Locals.Where(l => l.Name != "this"))
+                foreach (LocalVariableTableEntry lve in cai.Locals)
                 {
-                    VariableModel vm = new VariableModel();
-                    vm.Name = lvte.Name;
-                    vm.VariableType = mm.Variables.Any(v => v.Id == lvte.VariableNumber && v.VariableType == VariableType.Parameter) ? VariableType.Parameter : VariableType.Local;
-                    vm.DescriptorString = lvte.Descriptor;
-                    vm.Id = lvte.VariableNumber;
-                    vm.StartPC = lvte.StartPC;
-                    vm.LastPC = lvte.StartPC + lvte.Length;
-                    if (lvte.Signature != null)
+                    if ("this".Equals(lve.Name))
                     {
-                        vm.Signature = new VariableSignature(lvte.Signature);
+                        if (mm.ThisVariable != null)
+                            mm.ThisVariable.SignatureString = lve.Signature;
+                        continue;
                     }
+                    VariableModel param = mm.ParameterVariables.FirstOrDefault(v => v.Id == lve.VariableNumber);
+                    VariableModel vm = (param != null) ? param.Duplicate() : new VariableModel { VariableType = VariableType.Local };
+
+                    vm.Name = lve.Name;
+                    vm.Id = lve.VariableNumber;
+                    vm.DescriptorString = lve.Descriptor;
+                    vm.SignatureString = lve.Signature;
+                    vm.StartPC = lve.StartPC;
+                    vm.LastPC = lve.StartPC + lve.Length;
                     mm.AddVariable(vm);
                 }
             }
@@ -1609,12 +1655,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             mRet.ConstValueIndex = mvalue.ConstValueIndex;
             mRet.TypeNameIndex = mvalue.TypeNameIndex;
             mRet.Annotation = L2MAnnotationEntry(mvalue.Annotation);
-            mRet.TagChar = mvalue.TagChar;
             // Class and enum values are handed on as the model's ClassId and EnumId, the types
-            // AnnotationValue keeps a view of.
+            // AnnotationValue keeps a view of. The value is copied before the tag char, which
+            // setting the value overwrites.
             mRet.Value = mvalue.Value is JVMClassId jid ? new ClassId(jid.FullClassName)
                 : mvalue.Value is BCEEnumId eid ? new EnumId() { ClassId = new ClassId(eid.ClassId.FullClassName), Name = eid.Name }
                 : mvalue.Value;
+            mRet.TagChar = mvalue.TagChar;
 
             var largs = new List<AnnotationValue>();
 

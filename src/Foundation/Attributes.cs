@@ -866,12 +866,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             LineNumberTableEntry[] lines = null;
             LineNumberTableAttributeInfo lntai = null;
 
-            // Any earlier table is always dropped, and none is added back when no opcode carries a
-            // line number.
-            RemoveAttributeByName("LineNumberTable");
-
+            // An earlier table is dropped only when there are opcodes to rebuild it from; none is
+            // added back when no opcode carries a line number.
             if (opcodeList.Count > 0)
             {
+                RemoveAttributeByName("LineNumberTable");
                 for (i = 0; (i < opcodeList.Count); i++)
                 {
                     oc = opcodeList[i];
@@ -907,7 +906,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     temp = entry.Dup();
                     temp.RegisterColumns(ce, this);
                     tableEntries.Add(temp);
-                    if (entry.GenericType)
+                    if (temp.GenericType)
                         typeTableEntries.Add(temp);
                 }
                 // Old tables are replaced only when locals exist; with no locals any existing

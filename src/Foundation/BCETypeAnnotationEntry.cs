@@ -41,8 +41,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
 			((ByteBag)pb).Put(TargetType);
 
-			// Only these target types write extra target info here. Every other type goes straight
-			// from the type byte to the type path.
+			// Only these target types write extra target info here. The empty targets (field,
+			// return, receiver) go straight from the type byte to the type path.
 			switch (TargetType)
 			{
 				case 0x00:
@@ -51,8 +51,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					break;
 
                 case 0x10:
-					// The supertype index is two bytes. All the other indices written here are
-					// single bytes.
+					// The supertype and throws type indices are two bytes. All the other indices
+					// written here are single bytes.
 					pb.PutUnsignedShort(SupertypeIndex);
 					break;
 
@@ -67,7 +67,35 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					break;
 
 				case 0x17:
-					((ByteBag)pb).Put(ThrowsTypeIndex);
+					pb.PutUnsignedShort(ThrowsTypeIndex);
+					break;
+
+				case 0x40:
+				case 0x41:
+					pb.PutUnsignedShort((ushort)LocalVariableTargets.Count);
+					foreach (ushort[] lv in LocalVariableTargets)
+					{
+						pb.PutUnsignedShort(lv[0]);
+						pb.PutUnsignedShort(lv[1]);
+						pb.PutUnsignedShort(lv[2]);
+					}
+					break;
+
+				case 0x42:
+				case 0x43:
+				case 0x44:
+				case 0x45:
+				case 0x46:
+					pb.PutUnsignedShort(Offset);
+					break;
+
+				case 0x47:
+				case 0x48:
+				case 0x49:
+				case 0x4A:
+				case 0x4B:
+					pb.PutUnsignedShort(Offset);
+					((ByteBag)pb).Put(TypeArgumentIndex);
 					break;
 			}
 
@@ -111,7 +139,33 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					break;
 
 				case 0x17:
-					ThrowsTypeIndex = ((ByteBag)pb).Get();
+					ThrowsTypeIndex = pb.GetUnsignedShort();
+					break;
+
+				case 0x40:
+				case 0x41:
+					LocalVariableTargets.Clear();
+					for (int count = pb.GetUnsignedShort(); count > 0; count--)
+					{
+						LocalVariableTargets.Add(new ushort[] { pb.GetUnsignedShort(), pb.GetUnsignedShort(), pb.GetUnsignedShort() });
+					}
+					break;
+
+				case 0x42:
+				case 0x43:
+				case 0x44:
+				case 0x45:
+				case 0x46:
+					Offset = pb.GetUnsignedShort();
+					break;
+
+				case 0x47:
+				case 0x48:
+				case 0x49:
+				case 0x4A:
+				case 0x4B:
+					Offset = pb.GetUnsignedShort();
+					TypeArgumentIndex = ((ByteBag)pb).Get();
 					break;
 			}
 
@@ -133,7 +187,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		public byte BoundIndex { get; set; } = 0;
 		public ushort SupertypeIndex { get; set; } = 0;
 		public byte FormalParameterIndex { get; set; } = 0;
-		public byte ThrowsTypeIndex { get; set; } = 0;
+		public ushort ThrowsTypeIndex { get; set; } = 0;
+		// Code targets: the catch target's exception table index or the instruction offset, the
+		// type argument index, and the local variable target's (start pc, length, index) entries.
+		public ushort Offset { get; set; } = 0;
+		public byte TypeArgumentIndex { get; set; } = 0;
+		public List<ushort[]> LocalVariableTargets { get; set; } = new();
 
 		// Container for the type path steps
 		private List<BCETypePathStep> typePath = new();

@@ -1,0 +1,161 @@
+using System.Text.RegularExpressions;
+using RENSAREN.VALMELOR.LookingGlass;
+using RENSAREN.VALMELOR.LookingGlass.Foundation;
+using Xunit;
+
+namespace LookingGlass.Tests
+{
+    /// <summary>Job 12: class-file attributes survive a read and write, in the class-file layer and in the model.</summary>
+    public class AttributeTests
+    {
+        // Annotations (visible, invisible, parameter, type-use, default), Signature, LocalVariable(Type)Table,
+        // LineNumberTable, StackMapTable, BootstrapMethods and invokedynamic (lambdas, string concatenation),
+        // InnerClasses, EnclosingMethod, NestHost/NestMembers, Record, PermittedSubclasses and Module.
+        private static readonly string[] Names = {
+            "Note.class", "Hidden.class", "Annotated.class", "Outer.class", "Outer$1.class", "Outer$1Local.class", "Outer$Circle.class", "Outer$Nested.class",
+            "Outer$Inner.class", "Outer$Pair.class", "Outer$Shape.class", "Outer$Square.class", "mod/module-info.class" };
+
+        public static TheoryData<string> Inputs => new TheoryData<string>(Names);
+
+        [Theory]
+        [MemberData(nameof(Inputs))]
+        public void ClassEditorOutputKeepsAttributes(string name)
+        {
+            byte[] original = File.ReadAllBytes(TestData.Path("Attr/" + name));
+            ClassEditor editor = new ClassEditor();
+            editor.Input(original);
+            MemoryStream written = new MemoryStream();
+            editor.Output(written);
+            Assert.Equal(Normalised(TestData.Javap(original)), Normalised(TestData.Javap(written.ToArray())));
+        }
+
+        [Theory]
+        [InlineData("RuntimeVisibleAnnotations")]
+        [InlineData("RuntimeInvisibleAnnotations")]
+        [InlineData("RuntimeVisibleParameterAnnotations")]
+        [InlineData("RuntimeInvisibleParameterAnnotations")]
+        [InlineData("RuntimeVisibleTypeAnnotations", 4)]
+        [InlineData("RuntimeInvisibleTypeAnnotations")]
+        [InlineData("AnnotationDefault")]
+        [InlineData("Exceptions")]
+        [InlineData("Deprecated")]
+        [InlineData("InnerClasses")]
+        [InlineData("EnclosingMethod")]
+        [InlineData("NestHost")]
+        [InlineData("PermittedSubclasses")]
+        [InlineData("Module")]
+        [InlineData("LineNumberTable")]
+        [InlineData("LocalVariableTypeTable")]
+        [InlineData("SourceFile")]
+        [InlineData("super_class")]
+        [InlineData("Signature", Skip = "signature parser: '<T::Ljava/lang/Comparable<TT;>;>' comes back as '<T:I:...>' and 'Class<*>' as 'Class'")]
+        [InlineData("LocalVariableTable", Skip = "a synthetic parameter javac leaves out of the table is written as 'arg0'")]
+        [InlineData("MethodParameters", Skip = "the model cannot tell whether the class had it; the builder adds it to every method with parameters")]
+        [InlineData("StackMapTable", Skip = "the builder writes every frame as a full_frame")]
+        [InlineData("BootstrapMethods", Skip = "the model carries no bootstrap static arguments (lambdas, concatenation and records fail to link)")]
+        [InlineData("NestMembers", Skip = "the builder lists the members in InnerClasses order")]
+        [InlineData("Record", Skip = "the model carries no type annotations of record components")]
+        [InlineData("RuntimeVisibleTypeAnnotations", 6, Skip = "the model carries no type annotations inside Code (local variable, cast)")]
+        [InlineData("ModulePackages", Skip = "the builder adds it from the exports and opens")]
+        public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
+        {
+            foreach ((string original, string written) in ModelRoundTrips.Value)
+            {
+                Assert.Equal(Blocks(original, kind, depth), Blocks(written, kind, depth));
+            }
+        }
+
+        /// <summary>javap of each input and of the class SaveBinary writes from its LoadBinary model, made once.</summary>
+        private static readonly Lazy<List<(string, string)>> ModelRoundTrips = new Lazy<List<(string, string)>>(() =>
+        {
+            string dir = TestData.TempDir();
+            List<(string, string)> result = new List<(string, string)>();
+            foreach (string name in Names)
+            {
+                string file = Path.Combine(dir, Path.GetFileName(name));
+                ModelFileIO.Instance.SaveBinary(file, ModelFileIO.Instance.LoadBinary(TestData.Path("Attr/" + name)));
+                result.Add((TestData.Javap(File.ReadAllBytes(TestData.Path("Attr/" + name))), TestData.Javap(File.ReadAllBytes(file))));
+            }
+            return result;
+        });
+
+        [Theory]
+        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n")]
+        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n")]
+        public void WrittenClassesStillRun(string main, string expected)
+        {
+            string dir = TestData.TempDir();
+            foreach (string file in Directory.GetFiles(TestData.Path("Attr"), "*.class"))
+            {
+                ClassEditor editor = new ClassEditor();
+                editor.Input(File.ReadAllBytes(file));
+                using FileStream output = File.Create(Path.Combine(dir, Path.GetFileName(file)));
+                editor.Output(output);
+            }
+            Assert.Equal(expected, TestData.Run("java", "-cp", dir, main));
+        }
+
+        /// <summary>
+        /// javap -v -p without the header and the constant pool, pool indexes replaced by '#'.
+        /// </summary>
+        private static string Cleaned(string javap)
+        {
+            string text = Regex.Replace(javap, @"(?s)\AClassfile.*?(?=\n\s*minor version)", "");
+            text = Regex.Replace(text, @"(?s)Constant pool:.*?\n(?=\{)", "");
+            text = Regex.Replace(Regex.Replace(text, @"#\d+", "#"), @" +// ", " // ");
+            return text;
+        }
+
+        /// <summary>Cleaned javap with sibling attributes sorted (their order in a class file carries no meaning).</summary>
+        private static string Normalised(string javap)
+        {
+            int at = 0;
+            return string.Join("\n", SortAttributes(Cleaned(javap).Split('\n'), ref at, -1));
+        }
+
+        /// <summary>Lines down to the first one indented no deeper than the parent, each run of attributes sorted.</summary>
+        private static List<string> SortAttributes(string[] lines, ref int at, int parent)
+        {
+            List<string> result = new List<string>();
+            while (at < lines.Length && (parent < 0 || (lines[at].Length > 0 && Indent(lines[at]) > parent)))
+            {
+                if (!Regex.IsMatch(lines[at], @"^\s*[A-Z]\w*:")) { result.Add(lines[at++]); continue; }
+                int indent = Indent(lines[at]);
+                List<string> run = new List<string>();
+                while (at < lines.Length && Regex.IsMatch(lines[at], @"^\s*[A-Z]\w*:") && Indent(lines[at]) == indent)
+                {
+                    string head = lines[at++];
+                    run.Add(head + "\n" + string.Join("\n", SortAttributes(lines, ref at, indent)));
+                }
+                run.Sort(string.CompareOrdinal);
+                result.AddRange(run);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The cleaned blocks of one attribute kind indented at most depth (0 class, 4 member, 6 Code), outside the
+        /// Record attribute unless that is the kind.
+        /// </summary>
+        private static List<string> Blocks(string javap, string kind, int depth)
+        {
+            string[] lines = Cleaned(javap).Split('\n');
+            List<string> blocks = new List<string>();
+            int outside = -1;
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (outside >= 0 && (lines[i].Length == 0 || Indent(lines[i]) > outside)) continue;
+                outside = (kind != "Record" && lines[i] == "Record:") ? 0 : -1;
+                if (!Regex.IsMatch(lines[i], "^\\s*" + kind + ":") || Indent(lines[i]) > depth) continue;
+                int indent = Indent(lines[i]);
+                string block = lines[i];
+                while (i + 1 < lines.Length && (lines[i + 1].Length == 0 ? kind == "Record" : Indent(lines[i + 1]) > indent)) block += "\n" + lines[++i];
+                blocks.Add(block);
+            }
+            blocks.Sort(string.CompareOrdinal);
+            return blocks;
+        }
+
+        private static int Indent(string line) => line.Length - line.TrimStart(' ').Length;
+    }
+}

@@ -1,0 +1,1 @@
+package demo.impl; public class ServiceImpl implements demo.api.Service {}
