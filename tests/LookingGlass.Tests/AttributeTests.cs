@@ -48,7 +48,7 @@ namespace LookingGlass.Tests
         [InlineData("LocalVariableTypeTable")]
         [InlineData("SourceFile")]
         [InlineData("super_class")]
-        [InlineData("Signature", Skip = "signature parser: '<T::Ljava/lang/Comparable<TT;>;>' comes back as '<T:I:...>' and 'Class<*>' as 'Class'")]
+        [InlineData("Signature")]
         [InlineData("LocalVariableTable", Skip = "a synthetic parameter javac leaves out of the table is written as 'arg0'")]
         [InlineData("MethodParameters", Skip = "the model cannot tell whether the class had it; the builder adds it to every method with parameters")]
         [InlineData("StackMapTable", Skip = "the builder writes every frame as a full_frame")]
