@@ -18,7 +18,7 @@ namespace LookingGlass.Tests
             second.Input(written.ToArray());
 
             // Disassembled labels are numbered on from one listing to the next.
-            Func<ClassEditor, string> shown = ce => System.Text.RegularExpressions.Regex.Replace(ce.ToString(), "label_[0-9]+", "label");
+            Func<ClassEditor, string> shown = ce => System.Text.RegularExpressions.Regex.Replace(ce.ToString(), "label_[0-9]+(:?) *", "label$1 ");
             Assert.Equal(shown(first), shown(second));
             Assert.Contains("Sample", second.ToString());
             Assert.Contains("class Sample", TestData.Javap(written.ToArray()));
