@@ -49,14 +49,14 @@ namespace LookingGlass.Tests
         [InlineData("SourceFile")]
         [InlineData("super_class")]
         [InlineData("Signature")]
-        [InlineData("LocalVariableTable", Skip = "a synthetic parameter javac leaves out of the table is written as 'arg0'")]
+        [InlineData("LocalVariableTable", Skip = "the model keeps 'this' and the parameters first (javac orders entries by scope end), names a synthetic parameter javac leaves out of the table 'arg0' and writes it, and keeps one variable per slot")]
         [InlineData("MethodParameters", Skip = "the model cannot tell whether the class had it; the builder adds it to every method with parameters")]
-        [InlineData("StackMapTable", Skip = "the builder writes every frame as a full_frame")]
+        [InlineData("StackMapTable", Skip = "by default (AutomaticStackMapGeneration) the builder regenerates the frames, as full_frame by design; with it false the read frames are kept (AttributeFrameTests)")]
         [InlineData("BootstrapMethods", Skip = "the model carries no bootstrap static arguments (lambdas, concatenation and records fail to link)")]
-        [InlineData("NestMembers", Skip = "the builder lists the members in InnerClasses order")]
+        [InlineData("NestMembers", Skip = "the model carries no NestMembers list; the builder derives it from InnerClasses, whose order is not javac's NestMembers order")]
         [InlineData("Record", Skip = "the model carries no type annotations of record components")]
         [InlineData("RuntimeVisibleTypeAnnotations", 6, Skip = "the model carries no type annotations inside Code (local variable, cast)")]
-        [InlineData("ModulePackages", Skip = "the builder adds it from the exports and opens")]
+        [InlineData("ModulePackages", Skip = "the model carries no package list; the builder adds ModulePackages from the exports and opens")]
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
