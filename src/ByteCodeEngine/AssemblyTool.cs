@@ -1697,20 +1697,20 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             return op;
         }
 
-        public Opcode Invokespecial(String className, String methodName, String descriptor)
+        public Opcode Invokespecial(String className, String methodName, String descriptor, bool isInterface = false)
         {
             Opcode op = new Invokespecial();
-            ushort index = AddMethodRef(className, methodName, descriptor);
+            ushort index = isInterface ? AddInterfaceMethodref(className, methodName, descriptor) : AddMethodRef(className, methodName, descriptor);
             op.AddArg(index);
             me.AddOpcode(op);
             Decorate(op);
             return op;
         }
 
-        public Opcode Invokestatic(String className, String methodName, String descriptor)
+        public Opcode Invokestatic(String className, String methodName, String descriptor, bool isInterface = false)
         {
             Opcode op = new Invokestatic();
-            ushort index = AddMethodRef(className, methodName, descriptor);
+            ushort index = isInterface ? AddInterfaceMethodref(className, methodName, descriptor) : AddMethodRef(className, methodName, descriptor);
             op.AddArg(index);
             me.AddOpcode(op);
             Decorate(op);
@@ -1745,7 +1745,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                   String classPart,
                                   String namePart,
                                   String descriptorPart,
-                                  IEmissionArgument[] bootArguments = null)
+                                  IEmissionArgument[] bootArguments = null,
+                                  bool bootInterface = false)
         {
             // Major version 51 is the first class file format that has invokedynamic. Earlier
             // emulation levels throw here, before any pool entry is created.
@@ -1755,7 +1756,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             }
 
             Opcode op = new Invokedynamic();
-            ushort indexOfInvokeDynamicRuleRef = AddInvokedynamicCallRef(dynamicNamePart, dynamicDescriptorPart, methodKind, classPart, namePart, descriptorPart, bootArguments);
+            ushort indexOfInvokeDynamicRuleRef = AddInvokedynamicCallRef(dynamicNamePart, dynamicDescriptorPart, methodKind, classPart, namePart, descriptorPart, bootArguments, bootInterface);
 
             op.AddArg(indexOfInvokeDynamicRuleRef);
             // The invokedynamic format requires two zero bytes after the two-byte index.
@@ -2166,7 +2167,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                                String bootClassName,
                                                String bootName,
                                                String bootDescriptor,
-                                               IEmissionArgument[] bootArguments)
+                                               IEmissionArgument[] bootArguments,
+                                               bool bootInterface)
         {
             InvokeDynamicPoolEntry ind = new InvokeDynamicPoolEntry();
             NameAndTypePoolEntry natpe = new NameAndTypePoolEntry();
@@ -2178,24 +2180,18 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             ind.NameAndTypeIndex = indexOfNameAndTypeInfo;
             ind.NameAndType = natpe;
-            ind.BootstrapMethodIndex = AddBootstrapEntry(methodKind, bootClassName, bootName, bootDescriptor, bootArguments);
+            ind.BootstrapMethodIndex = AddBootstrapEntry(methodKind, bootClassName, bootName, bootDescriptor, bootArguments, bootInterface);
 
             return (ushort)ce.AddConstant(ind);
         }
 
         /// <summary>
-        /// Adds the bootstrap method in this order: a Methodref, then a MethodHandle that points at
-        /// it, then a bootstrap-table row that points at the handle. Each step uses the pool index
-        /// returned by the step before it. Only REF_invokeStatic is accepted; every other kind
-        /// throws before anything is added to the pool for the handle.
+        /// Adds the bootstrap method in this order: a MethodHandle (see AddMethodHandle), then a
+        /// bootstrap-table row that points at the handle and at the static arguments.
         /// </summary>
-        private ushort AddBootstrapEntry(BCEMethodHandleKind methodKind, String bootClassName, String bootName, String bootDescriptor, IEmissionArgument[] bootArguments)
+        private ushort AddBootstrapEntry(BCEMethodHandleKind methodKind, String bootClassName, String bootName, String bootDescriptor, IEmissionArgument[] bootArguments, bool bootInterface)
         {
             BootstrapMethodTableEntry bsme = new BootstrapMethodTableEntry();
-            MethodHandlePoolEntry handle = new MethodHandlePoolEntry();
-            PoolEntry refSolidification = null;
-            ushort indexToSolidification = 0;
-            ushort returnSolidifiedHandleIndex = 0;
 
             if (ce.Verbose)
             {
@@ -2204,37 +2200,20 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 Console.WriteLine("Item Descriptor (Method/Field) : " + bootDescriptor);
             }
 
-            handle.ReferenceKind = methodKind;
-            switch (methodKind)
-            {
-                case BCEMethodHandleKind.REF_invokeStatic:
-                    MethodReferencePoolEntry bootMethodRef = new MethodReferencePoolEntry();
-                    bootMethodRef.ClassName = bootClassName;
-                    bootMethodRef.Name = bootName;
-                    bootMethodRef.Type = bootDescriptor;
-
-                    indexToSolidification = (ushort)ce.AddConstant(bootMethodRef);
-                    refSolidification = bootMethodRef;
-                    break;
-                case BCEMethodHandleKind.REF_newInvokeSpecial:
-                    throw new NotSupportedException("This reference kind is not supported by the Glass framework at this time. More research will need to be done to see what is required to support it. Only REF_invokeStatic is supported currently.");
-                default:
-                    throw new NotSupportedException("This reference kind is not supported by the Glass framework.");
-            }
-
-            handle.Reference = refSolidification;
-            handle.ReferenceIndex = indexToSolidification;
-            returnSolidifiedHandleIndex = (ushort)ce.AddConstant(handle);
-
             // The value returned is the position in the bootstrap table, not a constant-pool
             // index. The InvokeDynamic entry expects a bootstrap-table position.
-            bsme.MethodRefIndex = returnSolidifiedHandleIndex;
-            // The static arguments are loadable constants, added to the pool as ldc adds them.
+            bsme.MethodRefIndex = AddMethodHandle(methodKind, bootClassName, bootName, bootDescriptor, bootInterface);
+            // The static arguments are loadable constants, added to the pool as ldc adds them: a
+            // field or method with a handle kind is a method handle, a lone method descriptor a
+            // method type.
             bsme.ArgumentsIndices = new ushort[bootArguments?.Length ?? 0];
             for (int i = 0; i < bsme.ArgumentsIndices.Length; i++)
             {
                 object constValue = bootArguments[i].ConstantValue;
-                if (bootArguments[i].Class) bsme.ArgumentsIndices[i] = AddClass(bootArguments[i].ClassName);
+                if (bootArguments[i].FieldNamePart != null) bsme.ArgumentsIndices[i] = AddMethodHandle((BCEMethodHandleKind)bootArguments[i].MethodHandleKind, bootArguments[i].ClassName, bootArguments[i].FieldNamePart, bootArguments[i].FieldDescriptorPart, false);
+                else if (bootArguments[i].MethodNamePart != null) bsme.ArgumentsIndices[i] = AddMethodHandle((BCEMethodHandleKind)bootArguments[i].MethodHandleKind, bootArguments[i].ClassName, bootArguments[i].MethodNamePart, bootArguments[i].MethodDescriptorPart, bootArguments[i].KeyValue == ClassDeconstructor.INTERFACE_METHOD_KEY);
+                else if (bootArguments[i].Class) bsme.ArgumentsIndices[i] = AddClass(bootArguments[i].ClassName);
+                else if (bootArguments[i].MethodDescriptorPart != null) bsme.ArgumentsIndices[i] = (ushort)ce.AddConstant(new MethodTypePoolEntry() { Descriptor = bootArguments[i].MethodDescriptorPart });
                 else if (constValue is String) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((String)constValue).ValueIndex;
                 else if (constValue is Int32) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Int32)constValue).ValueIndex;
                 else if (constValue is Int64) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Int64)constValue).ValueIndex;
@@ -2242,6 +2221,22 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 else if (constValue is Double) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Double)constValue).ValueIndex;
             }
             return (ushort)ce.AddBootstrapTableEntry(bsme);
+        }
+
+        /// <summary>
+        /// Adds a MethodHandle over a Fieldref for the field kinds, over an InterfaceMethodref for
+        /// REF_invokeInterface or a method of an interface, and over a Methodref otherwise.
+        /// </summary>
+        private ushort AddMethodHandle(BCEMethodHandleKind methodKind, String className, String name, String descriptor, bool isInterface)
+        {
+            MethodHandlePoolEntry handle = new MethodHandlePoolEntry();
+
+            handle.ReferenceKind = methodKind;
+            if (methodKind <= BCEMethodHandleKind.REF_putStatic) handle.ReferenceIndex = AddFieldref(className, name, descriptor);
+            else if (isInterface || methodKind == BCEMethodHandleKind.REF_invokeInterface) handle.ReferenceIndex = AddInterfaceMethodref(className, name, descriptor);
+            else handle.ReferenceIndex = AddMethodRef(className, name, descriptor);
+            handle.Reference = ce.GetConstant(handle.ReferenceIndex);
+            return (ushort)ce.AddConstant(handle);
         }
 
 

@@ -666,14 +666,14 @@ public class ClassBuilder
                         // Add local variables to the table entry.
                         foreach (VerificationTypeModel vtm in currentFrameModel.Locals)
                         {
-                            localObjectOrUninitVT = ConvertVTModel(vtm, thisClassName);
+                            localObjectOrUninitVT = ConvertVTModel(vtm, thisClassName, codeAttribute);
                             tableEntry.Locals.Add(localObjectOrUninitVT);
                         }
 
                         // Add method stack frame to the table entry.
                         foreach (VerificationTypeModel vtm in currentFrameModel.Stack)
                         {
-                            localObjectOrUninitVT = ConvertVTModel(vtm, thisClassName);
+                            localObjectOrUninitVT = ConvertVTModel(vtm, thisClassName, codeAttribute);
                             tableEntry.Stack.Add(localObjectOrUninitVT);
                         }
 
@@ -714,7 +714,7 @@ public class ClassBuilder
             StorageType = (ClassFileFieldConstantStorageType)fcmod.StorageType
         };
     }
-    private VerificationType ConvertVTModel(VerificationTypeModel vtm, string thisClassName)
+    private VerificationType ConvertVTModel(VerificationTypeModel vtm, string thisClassName, CodeAttributeInfo codeAttribute)
     {
         VerificationType t;
         t = new VerificationType();
@@ -734,6 +734,11 @@ public class ClassBuilder
             {
                 t.ClassName = vtm.StorageClassId;
             }
+        }
+        else if (vtm.Category == VerificationCategory.Uninitialized && vtm.NewTag != null)
+        {
+            // The offset is where the new instruction that made the object is written now.
+            t.Offset = (ushort)codeAttribute.Opcodes.First(o => o.Labels.Intersect(vtm.NewTag.Labels).Any()).PC;
         }
         return t;
     }
@@ -2238,12 +2243,12 @@ public class ClassBuilder
                 className = argument0.ClassName;
                 methodName = argument0.MethodNamePart;
                 methodDescriptorTmp = argument0.MethodDescriptorPart;
-                at.Invokespecial(className, methodName, methodDescriptorTmp); break;
+                at.Invokespecial(className, methodName, methodDescriptorTmp, argument0.KeyValue == ClassDeconstructor.INTERFACE_METHOD_KEY); break;
             case OpcodeByteValue.INVOKESTATIC:
                 className = argument0.ClassName;
                 methodName = argument0.MethodNamePart;
                 methodDescriptorTmp = argument0.MethodDescriptorPart;
-                at.Invokestatic(className, methodName, methodDescriptorTmp); break;
+                at.Invokestatic(className, methodName, methodDescriptorTmp, argument0.KeyValue == ClassDeconstructor.INTERFACE_METHOD_KEY); break;
             case OpcodeByteValue.INVOKEVIRTUAL:
                 className = argument0.ClassName;
                 methodName = argument0.MethodNamePart;
@@ -2263,7 +2268,7 @@ public class ClassBuilder
                 methodName = argument0.MethodNamePart;
                 methodDescriptorTmp = argument0.MethodDescriptorPart;
                 methodHandleKind = (BCEMethodHandleKind)argument0.MethodHandleKind;
-                at.Invokedynamic(methodInvokeName, methodInvokeDesc, methodHandleKind, className, methodName, methodDescriptorTmp, arguments[1..]);
+                at.Invokedynamic(methodInvokeName, methodInvokeDesc, methodHandleKind, className, methodName, methodDescriptorTmp, arguments[1..], argument0.KeyValue == ClassDeconstructor.INTERFACE_METHOD_KEY);
                 break;
             case OpcodeByteValue.LOOKUPSWITCH:
                 // The arguments are laid out as key, label pairs followed by a single default

@@ -33,6 +33,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
         internal const string LABEL_PREFIX = "orig_pc_";
 
+        // the KeyValue of an argument naming an interface method (the InterfaceMethodref tag)
+        internal const int INTERFACE_METHOD_KEY = 11;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="LookingGlass.ByteCodeEngine.ClassDeconstructor"/> class.
         /// </summary>
@@ -458,6 +461,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             CodeBlock bc = null;
             List<string> usedLabels = new List<string>();
             Dictionary<int, StackMapFrameModel> stackframes = new Dictionary<int, StackMapFrameModel>();
+            List<(VerificationTypeModel, int)> newTags = new List<(VerificationTypeModel, int)>();
 
             mm.Modifiers = me.Modifiers;
             mm.Signature = me.Signature;
@@ -622,6 +626,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         // need to be emitted
 
                                         smentry.AddStack((VerificationCategory)verstack.Category, smvs);
+                                        if (verstack.Category == ByteCodeVerificationCategory.Uninitialized) newTags.Add((smentry.Stack[^1], verstack.Offset));
                                     }
 
                                     // load locals records
@@ -694,6 +699,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         // need to be emitted
 
                                         smentry.AddLocal((VerificationCategory)verlocal.Category, smvs);
+                                        if (verlocal.Category == ByteCodeVerificationCategory.Uninitialized) newTags.Add((smentry.Locals[^1], verlocal.Offset));
                                     }
 
                                     // stackframes accumulate differently if they're contiguous so the spec is
@@ -745,10 +751,19 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                         if ((insl.OpcodeDetail.Value == OpcodeValues.INVOKEDYNAMIC) && (Editor.GetConstant(o.Arguments[0].Value) is InvokeDynamicPoolEntry idp))
                         {
-                            // the bootstrap method's static arguments follow as loadable constants
+                            // the bootstrap method's static arguments follow as loadable constants, method
+                            // handles (a member with its kind) and method types (a descriptor only)
                             foreach (ushort bidx in FindBootstrapMethodEntry(idp.BootstrapMethodIndex).ArgumentsIndices)
                             {
-                                if (!(Editor.GetConstant(bidx) is MethodHandlePoolEntry) && !(Editor.GetConstant(bidx) is MethodTypePoolEntry))
+                                if (Editor.GetConstant(bidx) is MethodHandlePoolEntry mhpe)
+                                {
+                                    insl.AddArgument(GenerateHandleArgument(mhpe, o.PC));
+                                }
+                                else if (Editor.GetConstant(bidx) is MethodTypePoolEntry mtpe)
+                                {
+                                    insl.AddArgument(new BasicArgument() { MethodDescriptorPart = mtpe.Descriptor });
+                                }
+                                else
                                 {
                                     insl.AddArgument(GenerateArgument(new Argument() { Type = 12, Value = bidx }, o.PC));
                                 }
@@ -814,6 +829,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         }
 
                         bc.AddInstruction(insl);
+                    }
+
+                    // an uninitialized entry points at the new instruction that made it, which keeps its label
+
+                    foreach ((VerificationTypeModel vtm, int offset) in newTags)
+                    {
+                        vtm.NewTag = bc[LABEL_PREFIX + offset];
+                        usedLabels.Add(LABEL_PREFIX + offset);
                     }
 
                     // the instructions that start and end a local variable's range keep their labels,
@@ -977,6 +1000,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     {
                         MethodReferencePoolEntry mre = Editor.GetConstant(mid) as MethodReferencePoolEntry;
 
+                        if (Editor.GetConstant(mid) is InterfaceMethodReferencePoolEntry)
+                        {
+                            // invokestatic and invokespecial may name an interface method too
+                            goto case 8;
+                        }
+
                         if (mre != null)
                         {
                             // component names resolution - not interpretation - resolution.
@@ -1008,6 +1037,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                             barg.ClassName = imre.ClassName;
                             barg.MethodNamePart = methodname;
                             barg.MethodDescriptorPart = imre.Type;
+                            barg.KeyValue = INTERFACE_METHOD_KEY; // written back as an InterfaceMethodref
                         }
                     }
 
@@ -1120,22 +1150,17 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                             if (bmi != null)
                             {
-                                // resolve the method handle
+                                // resolve the method handle; the bootstrap method is a method of a class or an interface
                                 MethodHandlePoolEntry mpe = Editor.GetConstant(bmi.MethodRefIndex) as MethodHandlePoolEntry;
 
-                                // in our implementation, we only allow method references from the method handle index
-                                MethodReferencePoolEntry jre = mpe.Reference as MethodReferencePoolEntry;
+                                barg = GenerateHandleArgument(mpe, pc);
 
-                                if (jre != null)
+                                if (barg.MethodNamePart != null)
                                 {
                                     // fill the arglist from the information available
 
-                                    barg.MethodNamePart = jre.Name;
-                                    barg.MethodDescriptorPart = jre.Type;
-                                    barg.MethodHandleKind = (MethodHandleKind)mpe.ReferenceKind;
                                     barg.DynamicName = idr.NameAndType.Name;
                                     barg.DynamicDescriptor = idr.NameAndType.Type;
-                                    barg.ClassName = jre.ClassName;
                                 }
                                 else
                                 {
@@ -1152,6 +1177,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     }
             } // end of argument type handling stuff
 
+            return barg;
+        }
+
+        // a method handle argument: the member it names (as a field or method reference argument) and its kind
+        private BasicArgument GenerateHandleArgument(MethodHandlePoolEntry mpe, int pc)
+        {
+            BasicArgument barg = (BasicArgument)GenerateArgument(new Argument() { Type = (mpe.Reference is FieldReferencePoolEntry) ? 9 : 7, Value = mpe.ReferenceIndex }, pc);
+            barg.MethodHandleKind = (MethodHandleKind)mpe.ReferenceKind;
             return barg;
         }
 

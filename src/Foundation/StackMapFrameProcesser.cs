@@ -1093,10 +1093,17 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             var locals = new List< AbstractType >();
 
-            // Instance methods have the receiver in slot 0, typed as the class being edited.
+            // Instance methods have the receiver in slot 0, typed as the class being edited; in a
+            // constructor it is uninitialized until another constructor is called on it.
             if ( ! me.Static )
             {
-                locals.Add( AbstractType.Define( ClassEditor.ClassName ) );
+                AbstractType self = AbstractType.Define( ClassEditor.ClassName );
+                if ( me.Name == "<init>" )
+                {
+                    self.Category = ByteCodeVerificationCategory.UninitializedThis;
+                    self.Resolved = true;
+                }
+                locals.Add( self );
             }
 
             foreach ( ClassFileBaseDescriptor param in me.MethodDescriptor.GetParameters() )
@@ -1401,10 +1408,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case OpcodeByteValue.INVOKEVIRTUAL:
                 case OpcodeByteValue.INVOKESPECIAL:
                 case OpcodeByteValue.INVOKEINTERFACE:
-                    SimulateInvoke( op, stack, isStatic: false );
+                    SimulateInvoke( op, locals, stack, isStatic: false );
                     break;
                 case OpcodeByteValue.INVOKESTATIC:
-                    SimulateInvoke( op, stack, isStatic: true );
+                    SimulateInvoke( op, locals, stack, isStatic: true );
                     break;
                 case OpcodeByteValue.INVOKEDYNAMIC:
                     SimulateInvokeDynamic( op, stack );
@@ -1624,7 +1631,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case OpcodeByteValue.NEW:
                     if ( op.Arguments != null && op.Arguments.Count > 0 )
                     {
-                        stack.Add( AbstractType.Define( ClassEditor, op.Arguments[ 0 ], false ) );
+                        // Uninitialized until its constructor runs, named by the offset of this new
+                        AbstractType created = AbstractType.Define( ClassEditor, op.Arguments[ 0 ], false );
+                        created.Category = ByteCodeVerificationCategory.Uninitialized;
+                        created.Offset = (ushort) op.PC;
+                        created.Resolved = true;
+                        stack.Add( created );
                     }
 
                     break;
@@ -2064,7 +2076,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// Simulates an invoke* instruction: pops the arguments + optional receiver, then pushes
         /// the return type (if not void).
         /// </summary>
-        private void SimulateInvoke( Opcode op, List< AbstractType > stack, bool isStatic )
+        private void SimulateInvoke( Opcode op, List< AbstractType > locals, List< AbstractType > stack, bool isStatic )
         {
             if ( op.Arguments == null || op.Arguments.Count == 0 )
             {
@@ -2093,10 +2105,21 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 SimStackPop( stack );
             }
 
-            // Pop receiver ('this') for instance methods
+            // Pop receiver ('this') for instance methods; a constructor call initializes every copy
+            // of the object a new made, or of a constructor's uninitialized 'this'
             if ( ! isStatic )
             {
-                SimStackPop( stack );
+                AbstractType receiver = SimStackPopReturn( stack );
+                if ( receiver.Category == ByteCodeVerificationCategory.Uninitialized || receiver.Category == ByteCodeVerificationCategory.UninitializedThis )
+                {
+                    foreach ( List< AbstractType > types in new[] { locals, stack } )
+                    {
+                        for ( int i = 0; i < types.Count; i++ )
+                        {
+                            if ( types[ i ] == receiver ) types[ i ] = AbstractType.Define( receiver.ClassName );
+                        }
+                    }
+                }
             }
 
             // Push return value if non-void

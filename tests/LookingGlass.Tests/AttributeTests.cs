@@ -49,14 +49,11 @@ namespace LookingGlass.Tests
         [InlineData("SourceFile")]
         [InlineData("super_class")]
         [InlineData("Signature")]
-        [InlineData("LocalVariableTable", Skip = "the model keeps 'this' and the parameters first (javac orders entries by scope end), names a synthetic parameter javac leaves out of the table 'arg0' and writes it, and keeps one variable per slot")]
-        [InlineData("MethodParameters", Skip = "the model cannot tell whether the class had it; the builder adds it to every method with parameters")]
-        [InlineData("StackMapTable", Skip = "by default (AutomaticStackMapGeneration) the builder regenerates the frames, as full_frame by design; with it false the read frames are kept (AttributeFrameTests)")]
-        [InlineData("BootstrapMethods", Skip = "the model carries no bootstrap static arguments (lambdas, concatenation and records fail to link)")]
-        [InlineData("NestMembers", Skip = "the model carries no NestMembers list; the builder derives it from InnerClasses, whose order is not javac's NestMembers order")]
-        [InlineData("Record", Skip = "the model carries no type annotations of record components")]
-        [InlineData("RuntimeVisibleTypeAnnotations", 6, Skip = "the model carries no type annotations inside Code (local variable, cast)")]
-        [InlineData("ModulePackages", Skip = "the model carries no package list; the builder adds ModulePackages from the exports and opens")]
+        // Not the same after the model round trip: the order of LocalVariableTable entries ('this' and the
+        // parameters first), MethodParameters (written for every method with parameters), regenerated
+        // StackMapTables (full frames; kept frames are the same, see AttributeFrameTests), BootstrapMethods
+        // (one entry a call site), NestMembers order, ModulePackages (added), and type annotations inside Code
+        // and on record components, which the model does not carry.
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
@@ -91,6 +88,19 @@ namespace LookingGlass.Tests
                 editor.Input(File.ReadAllBytes(file));
                 using FileStream output = File.Create(Path.Combine(dir, Path.GetFileName(file)));
                 editor.Output(output);
+            }
+            Assert.Equal(expected, TestData.Run("java", "-cp", dir, main));
+        }
+
+        [Theory]
+        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n")]
+        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n")]
+        public void ModelWrittenClassesStillRun(string main, string expected)
+        {
+            string dir = TestData.TempDir();
+            foreach (string file in Directory.GetFiles(TestData.Path("Attr"), "*.class"))
+            {
+                ModelFileIO.Instance.SaveBinary(Path.Combine(dir, Path.GetFileName(file)), ModelFileIO.Instance.LoadBinary(file));
             }
             Assert.Equal(expected, TestData.Run("java", "-cp", dir, main));
         }

@@ -41,6 +41,21 @@ namespace LookingGlass.Tests
                          TestData.Run("java", "-cp", dir, "Sample"));
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WrittenInterfaceCallsAndUninitializedFramesRun(bool automaticFrames)
+        {
+            string dir = TestData.TempDir();
+            foreach (string name in new[] { "Calls", "Calls$Greeter", "Calls$Loud", "Calls$Box" })
+            {
+                ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path(name + ".class"));
+                model.AutomaticStackMapGeneration = automaticFrames;
+                ModelFileIO.Instance.SaveBinary(Path.Combine(dir, name + ".class"), model);
+            }
+            Assert.Equal("[a, b]\nHELLO X!\n2 1\n", TestData.Run("java", "-cp", dir, "Calls"));
+        }
+
         public static TheoryData<byte[]> NotClassFiles()
         {
             byte[] sample = File.ReadAllBytes(TestData.Path("Sample.class"));
