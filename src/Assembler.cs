@@ -277,6 +277,23 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 mm.Block = block;
             }
 
+            // As ClassDeconstructor does for a class file's variables, a .var names a parameter
+            // or adds a local, its labels marked with LABEL_PREFIX and the index of their
+            // instruction, which the ClassBuilder turns into the written range.
+            foreach (JasminVarSpec varSpec in spec.Vars.Where(v => v.Name != "this"))
+            {
+                VariableModel param = mm.ParameterVariables.FirstOrDefault(v => v.Id == varSpec.Slot);
+                VariableModel vm = (param != null) ? param.Duplicate() : new VariableModel { VariableType = VariableType.Local };
+                vm.Name = varSpec.Name;
+                vm.Id = varSpec.Slot;
+                vm.DescriptorString = varSpec.Descriptor;
+                vm.StartPC = mm.Block.IndexOfLabel(varSpec.FromLabel);
+                vm.LastPC = mm.Block.IndexOfLabel(varSpec.ToLabel);
+                mm.Block[varSpec.FromLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.StartPC);
+                mm.Block[varSpec.ToLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.LastPC);
+                mm.AddVariable(vm);
+            }
+
             // Runs for both fresh and merged models, after the block is in place, so allocation
             // sees the final instruction list.
             mm.AutoAllocate(messages);
@@ -385,6 +402,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 // catches every exception type.
                 string exClass = catchSpec.ExceptionClass.ToLower() == "all" ? null : catchSpec.ExceptionClass;
                 block.AddExceptionHandler(new ExceptionHandlerModel(catchSpec.FromLabel, catchSpec.ToLabel, catchSpec.UsingLabel, exClass));
+            }
+
+            foreach (JasminVarSpec varSpec in spec.Vars)
+            {
+                foreach (string label in new[] { varSpec.FromLabel, varSpec.ToLabel }.Where(l => !defined.Contains(l)))
+                {
+                    EmitError(messages, "Undefined label: '" + label + "'.", varSpec.Line);
+                }
             }
 
             return block;

@@ -570,10 +570,17 @@ namespace RENSAREN.VALMELOR.LookingGlass
       templateOpenTagCounter  = definition.IndexOf('<');//find first instance of '<'
       retVal                  = definition.Length - 1;// default to last index
 
-      //MARK: if we have a template opening, default to that index minus 1, its in L<Object;
+      //MARK: if we have a template opening, the joint is before the '<' whose '>' ends the type, or
+      // before the last ';' when none does; an inner class of a generic class, such as
+      // "LOuter<TT;>.Inner<TU;>;", so keeps "Outer<TT;>.Inner" as its name.
       if( templateOpenTagCounter != -1 )
       {
-        retVal = templateOpenTagCounter - 1;
+        retVal = definition.LastIndexOf(';') - 1;
+        for( int k = retVal, depth = 0; k >= 0 && definition[retVal] == '>'; k-- )
+        {
+          if( definition[k] == '>' ) depth++;
+          if( definition[k] == '<' && --depth == 0 ) { retVal = k - 1; break; }
+        }
       }
       else if( semicoloncounter != -1 )
       {

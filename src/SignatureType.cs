@@ -182,8 +182,8 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         switch( DescriptorCode ) {
           case DescriptorCode.OBJECT:
           case DescriptorCode.TYPEVAR:
-            //Binary name gen
-            sb.Append( GlassUtils.InternalClassName( Name ) );
+            //Binary name gen; the internal name keeps the '.' before an inner class of a generic class
+            sb.Append( InternalName );
             if( TemplateTypes != null && TemplateTypes.Count > 0 ) {
               sb.Append( '<' );
               foreach (var item in TemplateTypes) {

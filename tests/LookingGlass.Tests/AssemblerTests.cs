@@ -128,12 +128,67 @@ Bad:
             Assert.Equal("bad number\n", TestData.Run("java", "-cp", dir, "Body"));
         }
 
+        [Fact]
+        public void VarDirectivesNameTheWrittenLocals()
+        {
+            AssemblyResult<ClassModel> result = Assembler.AssembleClass(@".bytecode 61.0
+.class public Vars
+.super java/lang/Object
+
+.method public <init>()V
+  aload_0
+  invokespecial java/lang/Object/<init>()V
+  return
+.end method
+
+.method public twice(I)I
+  .var 0 is this LVars; from Start to End
+  .var 1 is n I from Start to End
+  .var 2 is doubled I from Mid to End
+Start:
+  iload 1
+  iload 1
+  iadd
+  istore 2
+Mid:
+  iload 2
+End:
+  ireturn
+.end method
+
+.method public static main([Ljava/lang/String;)V
+  .var 0 is args [Ljava/lang/String; from Begin to Finish
+Begin:
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  new Vars
+  dup
+  invokespecial Vars/<init>()V
+  bipush 21
+  invokevirtual Vars/twice(I)I
+  invokevirtual java/io/PrintStream/println(I)V
+Finish:
+  return
+.end method
+");
+
+            Assert.False(result.HasErrors, string.Join("\n", result.Messages.Select(m => m.Line + ": " + m.Message)));
+            string dir = TestData.TempDir();
+            File.WriteAllBytes(Path.Combine(dir, "Vars.class"), ModelFileIO.Instance.SaveTo(result.Model));
+            string javap = TestData.Run("javap", "-v", "-p", Path.Combine(dir, "Vars.class"));
+            Assert.Matches(@"0\s+5\s+1\s+n\s+I\n", javap);
+            Assert.Matches(@"4\s+1\s+2\s+doubled\s+I\n", javap);
+            Assert.Matches(@"0\s+18\s+0\s+args\s+\[Ljava/lang/String;\n", javap);
+            Assert.DoesNotMatch(@"\barg\d", javap);
+            Assert.Equal("42\n", TestData.Run("java", "-cp", dir, "Vars"));
+        }
+
         [Theory]
         [InlineData(".method public static f()V\n  frob 1\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Unknown opcode")]
         [InlineData(".frobnicate x\n.method public static f()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Unknown directive")]
         [InlineData(".method public static f()V\n  .frobnicate\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Unknown directive")]
         [InlineData(".method public static f()V\nL1:\n  goto Nowhere\n  return\n.end method", 3, AssemblyMessageSeverity.Error, "Undefined label: 'Nowhere'")]
         [InlineData(".method public static f()V\nL1:\n  return\n  .catch all from L1 to L2 using L1\n.end method", 4, AssemblyMessageSeverity.Error, "Undefined label: 'L2'")]
+        [InlineData(".method public static f()V\nL1:\n  return\n  .var 0 is x I from L1 to L2\n.end method", 4, AssemblyMessageSeverity.Error, "Undefined label: 'L2'")]
         [InlineData(".method public static f()V\n  return\n", 1, AssemblyMessageSeverity.Error, "Missing '.end method'")]
         [InlineData(".method public static f()V\n  return\n.method public static g()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Missing '.end method' for method 'f'")]
         [InlineData(".method public static f()V\n  bipush 12x\n  pop\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Expected integer operand")]

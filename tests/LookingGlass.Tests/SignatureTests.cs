@@ -150,6 +150,27 @@ namespace LookingGlass.Tests
             }
         }
 
+        [Fact]
+        public void InnerClassesOfGenericClassesParseAndSurviveAClassReadAndWrite()
+        {
+            Assert.Equal("Lp/H<TT;>.Plain;", new FieldSignature("Lp/H<TT;>.Plain;").ToString());
+            string dir = TestData.TempDir();
+            string source = System.IO.Path.Combine(dir, "H.java");
+            File.WriteAllText(source, "public class H<T> {\n"
+                + "  class Inner<U> {}\n"
+                + "  class Plain {}\n"
+                + "  H<T>.Inner<java.util.List<H<T>.Plain>> x;\n"
+                + "  <U> H<U>.Inner<U> f(H<String>.Plain p) { return null; }\n"
+                + "}\n");
+            TestData.Run("javac", "-g", "--release", "17", "-d", dir, source);
+            string classFile = System.IO.Path.Combine(dir, "H.class");
+
+            string after = TestData.Javap(ModelFileIO.Instance.SaveTo(ModelFileIO.Instance.LoadBinary(classFile)));
+
+            Assert.Contains("// LH<TT;>.Inner<Ljava/util/List<LH<TT;>.Plain;>;>;", after);
+            Assert.Contains("// <U:Ljava/lang/Object;>(LH<Ljava/lang/String;>.Plain;)LH<TU;>.Inner<TU;>;", after);
+        }
+
         // ---- job 8: source-view declarations into models ----
 
         [Fact]
