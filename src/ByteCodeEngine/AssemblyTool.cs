@@ -1727,7 +1727,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             ClassFileMethodDescriptor cmd = new ClassFileMethodDescriptor(descriptor);
             Opcode op = new Invokeinterface();
             ushort index = 0;
-            int args = cmd.GetParameters().Count + 1;
+            int args = cmd.AllocationCount + 1; // argument slots (long and double take two) and the receiver
 
             index = AddInterfaceMethodref(className, methodName, descriptor);
             op.AddArg(index);

@@ -250,9 +250,12 @@ public class ClassBuilder
                 {
                     InstallNestHostAttribute(cm, ce);
                 }
-
-                // Install NestMembers attribute for JDK 11+ nest-based access control.
-                InstallNestMembersAttribute(cm, ce);
+                else
+                {
+                    // Install NestMembers attribute for JDK 11+ nest-based access control; a
+                    // class with a nest host is a member and lists no members of its own.
+                    InstallNestMembersAttribute(cm, ce);
+                }
             }
 
             // Supplying module info also marks the model itself as a module. The module, package

@@ -1117,7 +1117,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         case "java.lang.Class":
                             {
                                 BCEClass bc = cw.Value as BCEClass;
-                                barg.ClassName = bc.RootType;
+                                barg.ClassName = bc.Name; // an array class keeps its descriptor form
                                 barg.Class = true; // breaks the smart path and signals it's a class
                                 barg.SpecifyClassFlag(true);
                                 break;

@@ -480,12 +480,13 @@ public struct AbstractType
     {
         AbstractType ret = new();
 
-        // Any array descriptor becomes an unresolved array type whose ClassName holds the whole
-        // descriptor text, whatever its element type is.
+        // Any array descriptor becomes an unresolved array type, a reference whose ClassName holds
+        // the whole descriptor text, whatever its element type is.
         if (bdesc.Dimensions > 0)
         {
             ret.ArrayKind = true;
             ret.Resolved = false;
+            ret.Category = ByteCodeVerificationCategory.Object;
             ret.ClassName = bdesc.ToString();
         }
         else

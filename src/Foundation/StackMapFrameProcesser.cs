@@ -782,8 +782,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         private AbstractType MergeSingleType( AbstractType a, AbstractType b )
         {
             // Identical types join to themselves. This includes Top, Null, primitives and equal
-            // class types.
-            if ( a == b )
+            // class types, also when one was made from a descriptor and the other from a class constant.
+            if ( a == b || ( IsConcreteReferenceType( a ) && IsConcreteReferenceType( b ) && BCEUtils.InternalClassName( a.ClassName ) == BCEUtils.InternalClassName( b.ClassName ) ) )
+            {
+                return a;
+            }
+
+            // Boolean, byte, char, short and int values are all the one int verification type.
+            if ( a.Category == ByteCodeVerificationCategory.Integer && b.Category == ByteCodeVerificationCategory.Integer )
             {
                 return a;
             }
@@ -954,8 +960,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     // java/lang/Throwable.
                     string catchClass = ExceptionTableEntry.IsCatchAllSentinel( ete.CatchTypeClass ) ? "java/lang/Throwable" : ete.CatchTypeClass;
 
-                    // If two rows share a handler with different catch classes, the later row
-                    // decides the stack type.
+                    // Rows that share a handler with different catch classes (a multi-catch) give
+                    // it their common supertype, java/lang/Throwable when no resolver knows it.
+                    if ( map.TryGetValue( ete.HandlerLabel, out string earlier ) && earlier != catchClass )
+                    {
+                        catchClass = ClassEditor?.CommonAncestorResolver?.Invoke( BCEUtils.InternalClassName( earlier ), BCEUtils.InternalClassName( catchClass ) ) ?? "java/lang/Throwable";
+                    }
                     map[ ete.HandlerLabel ] = catchClass;
                 }
             }
@@ -1442,16 +1452,28 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     break;
 
                 case OpcodeByteValue.I2L:
+                case OpcodeByteValue.F2L:
+                case OpcodeByteValue.D2L:
                     SimStackPop( stack );
                     stack.Add( AbstractType.Long );
                     break;
                 case OpcodeByteValue.L2I:
+                case OpcodeByteValue.F2I:
+                case OpcodeByteValue.D2I:
                     SimStackPop( stack );
                     stack.Add( AbstractType.Integer );
                     break;
                 case OpcodeByteValue.D2F:
+                case OpcodeByteValue.I2F:
+                case OpcodeByteValue.L2F:
                     SimStackPop( stack );
                     stack.Add( AbstractType.Float );
+                    break;
+                case OpcodeByteValue.I2D:
+                case OpcodeByteValue.L2D:
+                case OpcodeByteValue.F2D:
+                    SimStackPop( stack );
+                    stack.Add( AbstractType.Double );
                     break;
 
                 // -------------------------------------------------------
