@@ -41,19 +41,25 @@ namespace LookingGlass.Tests
                          TestData.Run("java", "-cp", dir, "Sample"));
         }
 
+        // Calls: interface method references and uninitialized objects in frames. Joins: frames that join
+        // arrays, int-like values, conversions and multi-catch handlers; array class constants; a long
+        // argument of invokeinterface; a nest member.
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void WrittenInterfaceCallsAndUninitializedFramesRun(bool automaticFrames)
+        [InlineData("Calls", false)]
+        [InlineData("Calls", true)]
+        [InlineData("Joins", false)]
+        [InlineData("Joins", true)]
+        public void WrittenClassesRunAsTheOriginals(string main, bool automaticFrames)
         {
             string dir = TestData.TempDir();
-            foreach (string name in new[] { "Calls", "Calls$Greeter", "Calls$Loud", "Calls$Box" })
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(TestData.Path(main + ".class")), main + "*.class"))
             {
-                ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path(name + ".class"));
+                ClassModel model = ModelFileIO.Instance.LoadBinary(file);
                 model.AutomaticStackMapGeneration = automaticFrames;
-                ModelFileIO.Instance.SaveBinary(Path.Combine(dir, name + ".class"), model);
+                ModelFileIO.Instance.SaveBinary(Path.Combine(dir, Path.GetFileName(file)), model);
             }
-            Assert.Equal("[a, b]\nHELLO X!\n2 1\n", TestData.Run("java", "-cp", dir, "Calls"));
+            Assert.Equal(TestData.Run("java", "-cp", Path.GetDirectoryName(TestData.Path(main + ".class")), main),
+                         TestData.Run("java", "-cp", dir, main));
         }
 
         public static TheoryData<byte[]> NotClassFiles()

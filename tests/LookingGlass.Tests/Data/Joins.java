@@ -1,0 +1,41 @@
+import java.util.function.LongConsumer;
+
+public class Joins {
+    interface Sink { void begin(long size, int extra); }
+
+    static class Counter implements Sink {
+        long total;
+        public void begin(long size, int extra) { total += size + extra; }
+    }
+
+    static <T> T[] grow(T[] a, int n) {
+        T[] r = a.length >= n ? a : (T[]) java.lang.reflect.Array.newInstance(a.getClass().getComponentType(), n);
+        return r;
+    }
+
+    static boolean same(Object a, Object b) {
+        return a == null ? b == null : a.equals(b);
+    }
+
+    static int clamp(float f) {
+        int v = f < 100f ? (int) f : 100;
+        double d = v > 50 ? v : 0.5;
+        return v + (int) d;
+    }
+
+    static String parse(String s) {
+        try {
+            return "n" + Integer.parseInt(s.trim());
+        } catch (NumberFormatException | NullPointerException e) {
+            return e.getClass().getSimpleName();
+        }
+    }
+
+    public static void main(String[] args) {
+        Sink sink = new Counter();
+        sink.begin(40L, 2);
+        System.out.println(grow(new String[] { "a" }, 3).length + " " + same(null, null) + " " + same("x", "y"));
+        System.out.println(clamp(7.9f) + " " + clamp(300f) + " " + parse(" 12") + " " + parse(null) + " " + parse("z"));
+        System.out.println(String[].class.getSimpleName() + " " + ((Counter) sink).total);
+    }
+}
