@@ -257,7 +257,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             Opcode op = null;
             ushort index = 0;
 
-            switch ((int)value)
+            switch (value)
             {
                 case 0:
                     op = new Lconst_0();

@@ -36,6 +36,6 @@ public class Joins {
         sink.begin(40L, 2);
         System.out.println(grow(new String[] { "a" }, 3).length + " " + same(null, null) + " " + same("x", "y"));
         System.out.println(clamp(7.9f) + " " + clamp(300f) + " " + parse(" 12") + " " + parse(null) + " " + parse("z"));
-        System.out.println(String[].class.getSimpleName() + " " + ((Counter) sink).total);
+        System.out.println(String[].class.getSimpleName() + " " + ((Counter) sink).total + " " + (args.length + 4294967296L));
     }
 }
