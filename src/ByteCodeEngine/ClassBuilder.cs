@@ -895,7 +895,7 @@ public class ClassBuilder
         if (cm.EnclosingMethod != null)
         {
             var methodEntry = new NameAndTypePoolEntry();
-            methodEntry.Name = cm.EnclosingMethod.Name;
+            methodEntry.Name = FindJVMMethodName(cm.EnclosingClassName, cm.EnclosingMethod.Name);
             methodEntry.Type = cm.EnclosingMethod.Descriptor;
             attr.MethodIndex = (ushort)ce.AddConstant(methodEntry);
         }

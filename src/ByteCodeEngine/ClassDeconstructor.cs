@@ -1400,7 +1400,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             // all we can really return in this object is the name and type of the enclosing method - code block not actually handling nested methods
 
             em = new MethodModel();
-            em.Name = methodname;
+            // a constructor is named after its class in the model, as ClassBuilder expects
+            em.Name = methodname.Equals("<init>") ? BCEUtils.FindSimpleClassName(BCEUtils.GetNormalClassName(Editor.GetClassConstantsValue(emai.ClassIndex))) : methodname;
             em.Descriptor = methodtype;
 
             return em;

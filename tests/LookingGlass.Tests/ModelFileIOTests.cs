@@ -43,7 +43,7 @@ namespace LookingGlass.Tests
 
         // Calls: interface method references and uninitialized objects in frames. Joins: frames that join
         // arrays, int-like values, conversions and multi-catch handlers; array class constants; a long
-        // argument of invokeinterface; a long constant; a nest member.
+        // argument of invokeinterface; a long constant; a nest member; an anonymous class made in a constructor.
         [Theory]
         [InlineData("Calls", false)]
         [InlineData("Calls", true)]

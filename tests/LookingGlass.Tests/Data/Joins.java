@@ -8,6 +8,14 @@ public class Joins {
         public void begin(long size, int extra) { total += size + extra; }
     }
 
+    final Runnable hello;
+
+    Joins() {
+        hello = new Runnable() {
+            public void run() { System.out.println("made in a constructor"); }
+        };
+    }
+
     static <T> T[] grow(T[] a, int n) {
         T[] r = a.length >= n ? a : (T[]) java.lang.reflect.Array.newInstance(a.getClass().getComponentType(), n);
         return r;
@@ -32,6 +40,7 @@ public class Joins {
     }
 
     public static void main(String[] args) {
+        new Joins().hello.run();
         Sink sink = new Counter();
         sink.begin(40L, 2);
         System.out.println(grow(new String[] { "a" }, 3).length + " " + same(null, null) + " " + same("x", "y"));
