@@ -199,8 +199,9 @@ public class ClassBuilder
             if ((cm.SourceDebugExtension != null) && (cm.SourceDebugExtension.Length != 0))
                 ce.SourceDebugExtension = cm.SourceDebugExtension;
 
-            // Assign the super class name; a module has none.
-            if (!cm.Module)
+            // Assign the super class name; a module has none, nor has java.lang.Object, which
+            // the class editor reads as "NONE".
+            if (!cm.Module && cm.SuperClassName != "NONE")
                 ce.SuperClassName = cm.SuperClassName;
 
             // Copy the deprecated attribute for the
