@@ -255,11 +255,17 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             get { return constantValue; }
             // Assigning also pushes the decoded Data into the field's assignment and type. A null
-            // value fails on value.Data.
+            // value fails on value.Data. A byte, char, short or boolean constant is stored as an
+            // int, so a descriptor already given for one of those (as XML gives it) is kept.
             set
             {
+                string declared = this.descriptor;
                 constantValue = value;
                 this.SetAssignment(value.Data);
+                if (value.StorageType == FieldConstantStorageType.Integer && declared.Length == 1 && "BCSZ".Contains(declared))
+                {
+                    this.descriptor = declared;
+                }
             }
         }
 

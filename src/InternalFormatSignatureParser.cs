@@ -494,9 +494,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
       vs.active = true;
     }
     /// <summary>
-    /// Splits a run of type arguments after each top-level ';' or '*' (the unbounded wildcard), so
-    /// "TK;Ljava/util/List&lt;TV;&gt;;" gives two entries. Characters after the last cut are
-    /// dropped.
+    /// Splits a run of type arguments after each top-level ';', '*' (the unbounded wildcard) or
+    /// primitive array type, so "TK;Ljava/util/List&lt;TV;&gt;;" gives two entries. Characters
+    /// after the last cut are dropped.
     /// </summary>
     private static string[] SeparateSignatureTypes(string tparamdef)
     {
@@ -530,8 +530,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
           tpddef--;
         }
 
+        // An array of a primitive type, such as "[I", ends at its type code, with no ';'.
+        bool primitiveArray = sb.ToString().Contains('[') && sb.ToString().Trim('[', '+', '-').Length == 0 && "BCDFIJSZ".IndexOf(cc) >= 0;
         sb.Append(cc);
-        if (cancut && (cc == ';' || cc == '*'))
+        if (cancut && (cc == ';' || cc == '*' || primitiveArray))
         {
           typelist.Add(sb.ToString());
           sb.Length = 0;

@@ -43,10 +43,10 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		private static ModelFileIO? instance;
 
 		/// <summary>
-		/// Constants may hold control characters (a string concatenation recipe holds U+0001),
-		/// which are written and read back as character references.
+		/// Constants may hold control characters (a string concatenation recipe holds U+0001) and
+		/// line ends, which are written and read back as character references.
 		/// </summary>
-		private static readonly XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true, CheckCharacters = false };
+		private static readonly XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true, CheckCharacters = false, NewLineHandling = NewLineHandling.Entitize };
 		private static readonly XmlReaderSettings readerSettings = new XmlReaderSettings { CheckCharacters = false };
 
 		/// <summary>

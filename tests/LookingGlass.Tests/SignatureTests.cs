@@ -41,6 +41,7 @@ namespace LookingGlass.Tests
         [InlineData("[Ljava/util/List<Ljava/lang/String;>;", "java.util.List<java.lang.String>[]")]
         [InlineData("[[TT;", "T[][]")]
         [InlineData("[I", "int[]")]
+        [InlineData("Ljava/util/Map<[I+[[J>;", "java.util.Map<int[], ? extends long[][]>")]
         [InlineData("Ljava/util/Map$Entry<TK;TV;>;", "java.util.Map$Entry<K, V>")]
         public void FieldAndVariableSignaturesKeepWildcardsArraysInnerClassesAndTypeVariables(string text, string source)
         {

@@ -6,6 +6,9 @@ import java.util.List;
 public class XmlSample {
     public static final int LIMIT = 4;
     public static final String GREETING = "hi";
+    // A byte constant is stored as an int; a string constant holds a line end.
+    public static final byte SMALL = 7;
+    public static final String LINES = "a\r\nb";
     static long total;
     private final List<String> names = new ArrayList<>();
 
