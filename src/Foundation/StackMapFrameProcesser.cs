@@ -397,10 +397,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 // simulation. A StackMapTable frame lists each such value once, so
                                 // the filler is skipped. For example, [int, long, Top, Object] is
                                 // emitted as three entries.
-                                if ( lt == AbstractType.Top && i > 0 )
+                                if ( lt.Category == ByteCodeVerificationCategory.Top && i > 0 )
                                 {
                                     var prev = handlerLocals[ i - 1 ];
-                                    if ( prev == AbstractType.Long || prev == AbstractType.Double )
+                                    if ( prev.Category == ByteCodeVerificationCategory.Long || prev.Category == ByteCodeVerificationCategory.Double )
                                     {
                                         continue;
                                     }
@@ -503,10 +503,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                     // The same rule applies here as for handler frames: the Top
                                     // slot after a Long or Double is implied by the wide value and
                                     // is not written.
-                                    if ( lt == AbstractType.Top && i > 0 )
+                                    if ( lt.Category == ByteCodeVerificationCategory.Top && i > 0 )
                                     {
                                         var prev = locals[ i - 1 ];
-                                        if ( prev == AbstractType.Long || prev == AbstractType.Double )
+                                        if ( prev.Category == ByteCodeVerificationCategory.Long || prev.Category == ByteCodeVerificationCategory.Double )
                                         {
                                             continue;
                                         }
