@@ -310,25 +310,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     }
                 }
 
-                // --- Exception handler start-range: add to active set and record the locals on entry ---
-                foreach ( string lbl in op.Labels )
-                {
-                    if ( handlerStartMap.TryGetValue( lbl, out var startingHandlers ) )
-                    {
-                        foreach ( string hl in startingHandlers )
-                        {
-                            activeHandlerLabels.Add( hl );
-
-                            // Only the locals at the first entry into a range are recorded. Later
-                            // instructions in the range are joined in below.
-                            if ( ! activeHandlerLocals.ContainsKey( hl ) )
-                            {
-                                activeHandlerLocals[ hl ] = new List< AbstractType >( locals );
-                            }
-                        }
-                    }
-                }
-
                 // Determine if this opcode has a StackMapTable entry
                 string opBranchTarget = null;
 
@@ -374,12 +355,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                             ? new List< AbstractType >( hLocals )
                             : new List< AbstractType >( locals );
 
-                        // Apply handler return type constraints
+                        // Apply handler return type constraints. Only a slot that the join widened to
+                        // java/lang/Object is narrowed; a Top slot is set in the handler itself and a
+                        // narrower class is kept.
                         if ( handlerReturnConstraints.TryGetValue( opBranchTarget, out var constraintMap ) )
                         {
                             for ( int li = 0; li < handlerLocals.Count; li++ )
                             {
-                                if ( constraintMap.TryGetValue( li, out var constrainedType ) )
+                                if ( constraintMap.TryGetValue( li, out var constrainedType ) && IsConcreteReferenceType( handlerLocals[ li ] ) && BCEUtils.InternalClassName( handlerLocals[ li ].ClassName ) == "java/lang/Object" )
                                 {
                                     handlerLocals[ li ] = constrainedType;
                                 }
@@ -532,6 +515,27 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     if ( commit && ! suppressStackMapEmission )
                     {
                         AddEntry( entry );
+                    }
+                }
+
+                // --- Exception handler start-range: add to active set and record the locals on entry ---
+                // This follows the frame of a branch target, so the locals recorded are those
+                // the opcode is entered with.
+                foreach ( string lbl in op.Labels )
+                {
+                    if ( handlerStartMap.TryGetValue( lbl, out var startingHandlers ) )
+                    {
+                        foreach ( string hl in startingHandlers )
+                        {
+                            activeHandlerLabels.Add( hl );
+
+                            // Only the locals at the first entry into a range are recorded. Later
+                            // instructions in the range are joined in below.
+                            if ( ! activeHandlerLocals.ContainsKey( hl ) )
+                            {
+                                activeHandlerLocals[ hl ] = new List< AbstractType >( locals );
+                            }
+                        }
                     }
                 }
 
@@ -809,6 +813,16 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // Reference Merge (Common Supertype)
             if ( IsConcreteReferenceType( a ) && IsConcreteReferenceType( b ) )
             {
+                // Two arrays of references join element by element. For example, [Ljava/lang/String;
+                // and [Ljava/lang/Integer; give [Ljava/lang/Object;.
+                string an = BCEUtils.InternalClassName( a.ClassName ), bn = BCEUtils.InternalClassName( b.ClassName );
+                if ( an.Length > 2 && bn.Length > 2 && an[ 0 ] == '[' && bn[ 0 ] == '[' && "L[".Contains( an[ 1 ] ) && "L[".Contains( bn[ 1 ] ) )
+                {
+                    AbstractType e = MergeSingleType( AbstractType.Define( an[ 1 ] == 'L' ? an[ 2..^1 ] : an[ 1.. ] ), AbstractType.Define( bn[ 1 ] == 'L' ? bn[ 2..^1 ] : bn[ 1.. ] ) );
+                    string en = BCEUtils.InternalClassName( e.ClassName );
+                    return AbstractType.Define( "[" + ( en[ 0 ] == '[' ? en : "L" + en + ";" ) );
+                }
+
                 // The resolver takes and returns internal names. Without a resolver, or when it
                 // returns nothing, the join falls back to java/lang/Object.
                 var resolver = ClassEditor?.CommonAncestorResolver;
@@ -1051,8 +1065,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 if ( ! engagedHandler )
                 {
-                    // The scan starts at the opcode carrying the handler label. It counts every
-                    // opcode after it in order, even past the handler's own block.
+                    // The scan starts at the opcode carrying the handler label. It ends with the
+                    // handler's own block, at its first unconditional terminator.
                     if ( ! op.HasLabel( handlerLabel ) ) continue;
                     engagedHandler = true;
                 }
@@ -1069,6 +1083,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     }
                     break; // One areturn per handler structure
                 }
+
+                if ( IsUnconditionalTerminator( op.OpcodeValue ) ) break;
 
                 prevOp = op;
             }
@@ -1122,7 +1138,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                 // Long and Double parameters take two slots. For example, (JI) on an instance
                 // method gives [this, long, Top, int].
-                if ( param.TypeCode == 'J' || param.TypeCode == 'D' )
+                if ( ( param.TypeCode == 'J' || param.TypeCode == 'D' ) && param.Dimensions == 0 )
                 {
                     locals.Add( AbstractType.Top );
                 }
@@ -1975,8 +1991,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     SimStackPop( stack ); // index
                     AbstractType arrayRef = SimStackPopReturn( stack );
                     // The element type comes from stripping one leading '['. For example, "[[I"
-                    // gives "[I". Untyped arrays give java/lang/Object.
-                    if ( arrayRef.ArrayKind && arrayRef.ClassName != null &&
+                    // gives "[I". Untyped arrays give java/lang/Object. Array types made from a
+                    // class constant (checkcast, anewarray) carry the name without ArrayKind.
+                    if ( arrayRef.ClassName != null &&
                          arrayRef.ClassName.StartsWith( "[" ) )
                     {
                         // Strip one dimension to get declared element type
@@ -2226,6 +2243,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
 
             locals[ slot ] = at;
+
+            // A Long or Double also takes the next slot, which then holds the Top filler.
+            if ( at.Category == ByteCodeVerificationCategory.Long || at.Category == ByteCodeVerificationCategory.Double )
+            {
+                SimLocalSet( locals, slot + 1, AbstractType.Top );
+            }
         }
 
         /// <summary>
