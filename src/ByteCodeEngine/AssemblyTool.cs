@@ -288,7 +288,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             Opcode op = null;
             ushort index = 0;
 
-            if (value == 0.0)
+            // Negative zero is not fconst_0's value; it goes to the pool.
+            if (value == 0.0 && !float.IsNegative(value))
             {
                 op = new Fconst_0();
             }
@@ -329,7 +330,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             Opcode op = null;
             ushort index = 0;
 
-            if (value == 0.0)
+            // Negative zero is not dconst_0's value; it goes to the pool.
+            if (value == 0.0 && !double.IsNegative(value))
             {
                 op = new Dconst_0();
             } 

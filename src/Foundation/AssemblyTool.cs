@@ -403,9 +403,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			Opcode op = null;
 			ushort ndxi = 0;
 			
-			// Only exactly 0, 1 and 2 use fconst_*. Negative zero compares equal to 0f and so also
-			// emits fconst_0. NaN matches none of these tests and goes to the pool.
-			if (value == 0f)
+			// Only exactly 0, 1 and 2 use fconst_*. Negative zero compares equal to 0f but is not
+			// fconst_0's value, so it goes to the pool, as NaN does.
+			if (value == 0f && !float.IsNegative(value))
 			{
 				op = new Fconst_0();
             }
@@ -442,9 +442,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			Opcode op = null;
 			ushort ndxi = 0;
 
-			// Only 0 and 1 use dconst_*. All other doubles, including NaN, become pool constants
-			// loaded with ldc2_w.
-			if (value == 0)
+			// Only 0 and 1 use dconst_*. All other doubles, including NaN and negative zero, become
+			// pool constants loaded with ldc2_w.
+			if (value == 0 && !double.IsNegative(value))
 			{
 				op = new Dconst_0();
             }

@@ -31,6 +31,14 @@ public class Joins {
         return v + (int) d;
     }
 
+    static double negativeZero() {
+        return -0.0;
+    }
+
+    static float negativeZeroF() {
+        return -0.0f;
+    }
+
     static String parse(String s) {
         try {
             return "n" + Integer.parseInt(s.trim());
@@ -41,6 +49,7 @@ public class Joins {
 
     public static void main(String[] args) {
         new Joins().hello.run();
+        System.out.println(1 / negativeZero() + " " + 1 / negativeZeroF());
         Sink sink = new Counter();
         sink.begin(40L, 2);
         System.out.println(grow(new String[] { "a" }, 3).length + " " + same(null, null) + " " + same("x", "y"));
