@@ -451,10 +451,11 @@ public class Opcode
             case OpcodeByteValue.WIDE : returned_size = 0; break;
             case OpcodeByteValue.MULTIANEWARRAY :
             {
-               if(this.Arguments != null && this.Arguments.Count > 0)
+               // One count is popped for each dimension the instruction gives (its second
+               // argument), which may be fewer than the array type has, and the array is pushed.
+               if(this.Arguments != null && this.Arguments.Count > 1)
                {
-                  field_arg = this.Arguments[0];
-                  returned_size = DetermineArgumentSize(field_arg, me, true);
+                  returned_size = 1 - this.Arguments[1].Value;
                }
                break;
             }

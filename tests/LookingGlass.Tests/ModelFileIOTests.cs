@@ -44,7 +44,7 @@ namespace LookingGlass.Tests
         // Calls: interface method references and uninitialized objects in frames. Joins: frames that join
         // arrays, int-like values, conversions and multi-catch handlers; array class constants; a long
         // argument of invokeinterface; long and negative zero constants; a nest member; an anonymous class made
-        // in a constructor.
+        // in a constructor; the stack depth after a multianewarray.
         // Frames: generated frames for wide locals, long[] parameters, checkcast arrays, handler ranges and joined arrays.
         [Theory]
         [InlineData("Calls", false)]

@@ -39,6 +39,13 @@ public class Joins {
         return -0.0f;
     }
 
+    static int cube(int n, byte[] src) {
+        short[][][] a = new short[n][n][];
+        byte[] dst = new byte[src.length];
+        System.arraycopy(src, 0, dst, 0, src.length);
+        return a.length + dst.length;
+    }
+
     static String parse(String s) {
         try {
             return "n" + Integer.parseInt(s.trim());
@@ -49,7 +56,7 @@ public class Joins {
 
     public static void main(String[] args) {
         new Joins().hello.run();
-        System.out.println(1 / negativeZero() + " " + 1 / negativeZeroF());
+        System.out.println(1 / negativeZero() + " " + 1 / negativeZeroF() + " " + cube(2, new byte[3]));
         Sink sink = new Counter();
         sink.begin(40L, 2);
         System.out.println(grow(new String[] { "a" }, 3).length + " " + same(null, null) + " " + same("x", "y"));
