@@ -214,10 +214,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				int x = 0;
 				var uzataddv = true;
 
-				// Ids are expected to be unique in the list, so the first match is the only one.
+				// A parameter or 'this' holds its slot alone, so the first match is the only one.
 				// Replacing in place keeps the variable's position, and so its order among the
-				// parameters.
-				for (x = 0; x < variables.Count; x++)
+				// parameters. Locals with disjoint ranges may share a slot, so a local is added.
+				for (x = 0; x < variables.Count && variable.VariableType != VariableType.Local; x++)
 				{
 					if (variables[x].Id == variable.Id)
 					{

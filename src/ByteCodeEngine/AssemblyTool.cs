@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using RENSAREN.VALMELOR.LookingGlass.Foundation;
 
@@ -15,6 +16,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         private int intLabelCnt;
 
         private Dictionary<String, byte> nlookup = new Dictionary<String, byte>();
+        // The bootstrap table entries already added to each class, by their method and arguments.
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ClassEditor, Dictionary<String, ushort>> bootstrapEntries = new();
 
         private ushort lineNumber = 65535;
 
@@ -2195,6 +2198,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         {
             BootstrapMethodTableEntry bsme = new BootstrapMethodTableEntry();
 
+            // Call sites of a class with the same bootstrap method and arguments share one table entry.
+            String key = String.Join("|", methodKind, bootClassName, bootName, bootDescriptor, bootInterface, String.Join("|", (bootArguments ?? new IEmissionArgument[0]).Select(a =>
+                String.Join(",", a.Class, a.ClassName, a.FieldNamePart, a.FieldDescriptorPart, a.MethodNamePart, a.MethodDescriptorPart, a.MethodHandleKind, a.KeyValue, a.ConstantValue?.GetType(), a.ConstantValue))));
+            Dictionary<String, ushort> entries = bootstrapEntries.GetOrCreateValue(ce);
+            if (entries.TryGetValue(key, out ushort shared))
+            {
+                return shared;
+            }
+
             if (ce.Verbose)
             {
                 Console.WriteLine("Bootstrap Class Name           : " + bootClassName);
@@ -2222,7 +2234,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 else if (constValue is Single) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Single)constValue).ValueIndex;
                 else if (constValue is Double) bsme.ArgumentsIndices[i] = ce.CreateConstantAttribute((Double)constValue).ValueIndex;
             }
-            return (ushort)ce.AddBootstrapTableEntry(bsme);
+            return entries[key] = (ushort)ce.AddBootstrapTableEntry(bsme);
         }
 
         /// <summary>

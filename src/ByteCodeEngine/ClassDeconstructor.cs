@@ -198,6 +198,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             // descriptor
 
             fm.Descriptor = fe.Descriptor;
+            fm.Deprecated = fe.Deprecated || (fe.FindAttribute("Deprecated") != null);
 
             fm.Annotations = L2MAnnotationEntryList(GenerateAnnotations(fe, false));
             fm.TypeAnnotations = GenerateTypeAnnotations(fe, null);

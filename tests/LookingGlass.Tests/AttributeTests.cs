@@ -49,11 +49,11 @@ namespace LookingGlass.Tests
         [InlineData("SourceFile")]
         [InlineData("super_class")]
         [InlineData("Signature")]
-        // Not the same after the model round trip: the order of LocalVariableTable entries ('this' and the
-        // parameters first), MethodParameters (written for every method with parameters), regenerated
-        // StackMapTables (full frames; kept frames are the same, see AttributeFrameTests), BootstrapMethods
-        // (one entry a call site), NestMembers order, ModulePackages (added), and type annotations inside Code
-        // and on record components, which the model does not carry.
+        [InlineData("BootstrapMethods", 0)]
+        // Written the builder's own way: LocalVariableTable (every variable of the model, 'this' and the
+        // parameters first), MethodParameters (for every method with parameters), regenerated StackMapTables
+        // (full frames; kept frames are the same, see AttributeFrameTests), NestMembers (in InnerClasses order),
+        // ModulePackages (added); type annotations inside Code and on record components are not in the model.
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
@@ -61,6 +61,18 @@ namespace LookingGlass.Tests
                 Assert.Equal(Blocks(original, kind, depth), Blocks(written, kind, depth));
             }
         }
+
+        [Fact]
+        public void ModelSaveBinaryKeepsLocalsThatShareASlot()
+        {
+            string output = Path.Combine(TestData.TempDir(), "Frames.class");
+            ModelFileIO.Instance.SaveBinary(output, ModelFileIO.Instance.LoadBinary(TestData.Path("Frames.class")));
+            Assert.Equal(Locals(TestData.Path("Frames.class")), Locals(output));
+        }
+
+        /// <summary>Slot, name and type of each LocalVariableTable entry of a class, sorted.</summary>
+        private static List<string> Locals(string file) =>
+            Regex.Matches(TestData.Run("javap", "-l", "-p", file), @"(?m)^ +\d+ +\d+ +(\d+ +\S+ +\S+)$").Select(m => m.Groups[1].Value).Order().ToList();
 
         /// <summary>javap of each input and of the class SaveBinary writes from its LoadBinary model, made once.</summary>
         private static readonly Lazy<List<(string, string)>> ModelRoundTrips = new Lazy<List<(string, string)>>(() =>

@@ -7,6 +7,7 @@ public class Annotated<T extends Comparable<T>> {
     @Note @Hidden
     private List<@Note("elem") String> names = new ArrayList<>();
 
+    @Deprecated
     private T best;
 
     @Deprecated
