@@ -17,6 +17,7 @@ public class RecordComponentModel
   {
     // Created here so an empty component serializes an empty Annotations element rather than none.
     Annotations = new List<AnnotationEntry>();
+    TypeAnnotations = new List<TypeAnnotationEntry>();
   }
   #endregion
 
@@ -41,5 +42,10 @@ public class RecordComponentModel
   /// </summary>
   [XmlArray(ElementName = "Annotations")]
   public List<AnnotationEntry> Annotations { get; set; }
+  /// <summary>
+  /// Property TypeAnnotations - Optional list of TypeAnnotationEntry on the component's type.
+  /// </summary>
+  [XmlArray(ElementName = "TypeAnnotations")]
+  public List<TypeAnnotationEntry> TypeAnnotations { get; set; }
   #endregion
 }

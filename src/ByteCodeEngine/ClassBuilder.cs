@@ -862,6 +862,18 @@ public class ClassBuilder
                 entry.AddAttribute(invisibleAttr);
             }
 
+            // Type annotations on the component's type, split by visibility the same way
+            var visibleTypeAnnotations = component.TypeAnnotations.Where(t => t.Visible).Select(t => M2LTypeAnnotationEntry(t, null, null)).ToList();
+            var invisibleTypeAnnotations = component.TypeAnnotations.Where(t => !t.Visible).Select(t => M2LTypeAnnotationEntry(t, null, null)).ToList();
+            if (visibleTypeAnnotations.Count > 0)
+            {
+                entry.AddAttribute(ce.CreateRuntimeVisibleTypeAnnotationsAttribute(visibleTypeAnnotations));
+            }
+            if (invisibleTypeAnnotations.Count > 0)
+            {
+                entry.AddAttribute(ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(invisibleTypeAnnotations));
+            }
+
             // Add this component to the Record attribute
             recordAttr.Entries.Add(entry);
         }

@@ -1225,7 +1225,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 rcm.Name = Editor.GetUtfConstantsValue(recent.NameIndex);
                 rcm.Descriptor = Editor.GetUtfConstantsValue(recent.DescriptorIndex);
 
-                // only attributes concern with the record type is signatures
+                // the record type's own attributes are its signature and annotations
 
                 foreach (AttributeInfo ai in recent.Attributes)
                 {
@@ -1237,6 +1237,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 }
 
                 rcm.Annotations = L2MAnnotationEntryList(GenerateAnnotations(recent, false));
+                rcm.TypeAnnotations = GenerateTypeAnnotations(recent, null);
 
                 complist.Add(rcm);
             }

@@ -50,10 +50,11 @@ namespace LookingGlass.Tests
         [InlineData("super_class")]
         [InlineData("Signature")]
         [InlineData("BootstrapMethods", 0)]
+        [InlineData("Record", 0)]
         // Written the builder's own way: LocalVariableTable (every variable of the model, 'this' and the
         // parameters first), MethodParameters (for every method with parameters), regenerated StackMapTables
         // (full frames; kept frames are the same, see AttributeFrameTests), NestMembers (in InnerClasses order),
-        // ModulePackages (added); type annotations inside Code and on record components are not in the model.
+        // ModulePackages (added); type annotations inside Code are not in the model.
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
