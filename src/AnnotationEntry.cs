@@ -310,6 +310,17 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         }
     }
 
+    /// <summary>A range of code, between two instruction labels, in which a local variable's slot holds an annotated type.</summary>
+    public class TypeAnnotationLocalRange {
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "startLabel")]
+        public string StartLabel { get; set; }
+        /// <summary>The label of the instruction after the range; none when the range runs to the end of the code.</summary>
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "endLabel")]
+        public string EndLabel { get; set; }
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "index")]
+        public int Index { get; set; }
+    }
+
     public class TypePathStep {
         [System.Xml.Serialization.XmlAttribute(AttributeName = "kind")]
         public TypePathKind Kind { get; set; }
@@ -468,5 +479,16 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         public int SupertypeIndex { get; set; }
         [System.Xml.Serialization.XmlAttribute(AttributeName = "targetReferenceHint")]
         public string TargetReferenceHint { get; set; }
+        /// <summary>
+        /// Code targets: the label of the instruction (instanceof, new, a reference or call, a
+        /// cast), the type argument index of a cast or call, and the ranges of a local variable.
+        /// A catch target keeps its exception table index in TypeParameterIndex.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "instructionLabel")]
+        public string InstructionLabel { get; set; }
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "typeArgumentIndex")]
+        public int TypeArgumentIndex { get; set; }
+        [System.Xml.Serialization.XmlArray(ElementName = "LocalRanges")]
+        public List<TypeAnnotationLocalRange> LocalRanges { get; set; } = new List<TypeAnnotationLocalRange>();
     }
 }

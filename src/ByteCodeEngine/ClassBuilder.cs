@@ -572,6 +572,8 @@ public class ClassBuilder
                 InstallLocalVariableDebug(mm, ce, me);
             }
 
+            InstallCodeTypeAnnotations(mm, ce, me);
+
             // Assign stack map frame information.
             if (AutomaticStackMapGeneration)
             {
@@ -1598,8 +1600,8 @@ public class ClassBuilder
         System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeVisibleTypeAnnotations = new();
         System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeInvisibleTypeAnnotations = new();
 
-        // Separate visible and invisible type annotations
-        foreach (var tae in mm.TypeAnnotations)
+        // Separate visible and invisible type annotations; those inside the code go on the Code attribute
+        foreach (var tae in mm.TypeAnnotations.Where(t => t.Target < TypeUseTarget.LocalVariable))
         {
             if (tae.Visible)
             {
@@ -1700,6 +1702,44 @@ public class ClassBuilder
 
     }
 
+    /// <summary>The pc the instruction with this label is written at, or -1 when no instruction has it.</summary>
+    private static int LabelPC(MethodEditor me, string label) => me.CodeAttribute.Opcodes.FirstOrDefault(o => o.Labels.Contains(label))?.PC ?? -1;
+
+    /// <summary>
+    /// Installs the type annotations on uses of types inside the code on the Code attribute, their
+    /// instruction labels turned into the pcs the instructions are written at.
+    /// </summary>
+    private void InstallCodeTypeAnnotations(MethodModel mm, ClassEditor ce, MethodEditor me)
+    {
+        var visible = new System.Collections.Generic.List<BCETypeAnnotationEntry>();
+        var invisible = new System.Collections.Generic.List<BCETypeAnnotationEntry>();
+        Opcode last = me.CodeAttribute.Opcodes.LastOrDefault();
+        int codeLength = (last == null) ? 0 : last.PC + last.Size;
+
+        foreach (var tae in mm.TypeAnnotations.Where(t => t.Target >= TypeUseTarget.LocalVariable))
+        {
+            BCETypeAnnotationEntry entry = M2LTypeAnnotationEntry(tae, mm, null);
+            entry.Offset = (ushort)((tae.Target == TypeUseTarget.ExceptionParameter) ? tae.TypeParameterIndex : System.Math.Max(0, LabelPC(me, tae.InstructionLabel)));
+            entry.TypeArgumentIndex = (byte)tae.TypeArgumentIndex;
+            foreach (TypeAnnotationLocalRange range in tae.LocalRanges)
+            {
+                int start = LabelPC(me, range.StartLabel);
+                int end = LabelPC(me, range.EndLabel);
+                entry.LocalVariableTargets.Add(new ushort[] { (ushort)start, (ushort)((end >= 0 ? end : codeLength) - start), (ushort)range.Index });
+            }
+            (tae.Visible ? visible : invisible).Add(entry);
+        }
+
+        if (visible.Count > 0)
+        {
+            me.CodeAttribute.AddAttribute(ce.CreateRuntimeVisibleTypeAnnotationsAttribute(visible));
+        }
+        if (invisible.Count > 0)
+        {
+            me.CodeAttribute.AddAttribute(ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(invisible));
+        }
+    }
+
     private LocalVariableTableEntry
         VariableModelToTableEntry(VariableModel vm, MethodEditor me)
     {
@@ -1716,11 +1756,10 @@ public class ClassBuilder
         // A variable read from a class file starts and ends at instructions labelled with their
         // original pc; its range follows them to where they are written now. An end past the
         // last instruction has no label, and a length of 0 runs to the end of the code.
-        int PcOf(int pc) => me.CodeAttribute.Opcodes.FirstOrDefault(o => o.Labels.Contains(ClassDeconstructor.LABEL_PREFIX + pc))?.PC ?? -1;
-        int start = PcOf(vm.StartPC);
+        int start = LabelPC(me, ClassDeconstructor.LABEL_PREFIX + vm.StartPC);
         if (start >= 0)
         {
-            int end = PcOf(vm.LastPC);
+            int end = LabelPC(me, ClassDeconstructor.LABEL_PREFIX + vm.LastPC);
             entry.StartPC = (ushort)start;
             entry.Length = (ushort)(end >= 0 ? end - start : 0);
         }

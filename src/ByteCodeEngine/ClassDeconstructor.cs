@@ -291,10 +291,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         Pairs = ae.Pairs,
                         Visible = tai is RuntimeVisibleTypeAnnotationsAttributeInfo,
                         Target = (TypeUseTarget)te.TargetType,
-                        TypeParameterIndex = (te.TargetType == 0x16) ? te.FormalParameterIndex : te.TypeParameterIndex,
+                        TypeParameterIndex = (te.TargetType == 0x16) ? te.FormalParameterIndex : (te.TargetType == 0x42) ? te.Offset : te.TypeParameterIndex,
                         BoundIndex = te.BoundIndex,
                         SupertypeIndex = te.SupertypeIndex,
-                        TargetReferenceHint = (te.TargetType == 0x17) ? throwns[te.ThrowsTypeIndex] : null
+                        TargetReferenceHint = (te.TargetType == 0x17) ? throwns[te.ThrowsTypeIndex] : null,
+                        InstructionLabel = (te.TargetType >= 0x43) ? LABEL_PREFIX + te.Offset : null,
+                        TypeArgumentIndex = te.TypeArgumentIndex,
+                        LocalRanges = te.LocalVariableTargets.Select(lv => new TypeAnnotationLocalRange { StartLabel = LABEL_PREFIX + lv[0], EndLabel = LABEL_PREFIX + (lv[0] + lv[1]), Index = lv[2] }).ToList()
                     };
                     foreach (BCETypePathStep step in te.TypePath)
                     {
@@ -849,6 +852,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         usedLabels.Add(LABEL_PREFIX + (lvte.StartPC + lvte.Length).ToString());
                     }
 
+                    // as do the instructions and ranges that type annotations in the code name
+
+                    foreach (BCETypeAnnotationEntry te in cai.Attributes.OfType<BaseTypeAnnotationsAttributeInfo>().SelectMany(t => t.Entries))
+                    {
+                        if (te.TargetType >= 0x43) usedLabels.Add(LABEL_PREFIX + te.Offset);
+                        usedLabels.AddRange(te.LocalVariableTargets.SelectMany(lv => new[] { LABEL_PREFIX + lv[0], LABEL_PREFIX + (lv[0] + lv[1]) }));
+                    }
+
                     foreach (Instruction v in bc.InstructionsList)
                     {
                         if (v.HasLabels == true)
@@ -865,6 +876,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             mm.Annotations = L2MAnnotationEntryList(GenerateAnnotations(me, false));
             mm.TypeAnnotations = GenerateTypeAnnotations(me, mm.Throwns);
+            if (cai != null) mm.TypeAnnotations.AddRange(GenerateTypeAnnotations(cai, mm.Throwns));
 
             // get the annotation default if there is one
 

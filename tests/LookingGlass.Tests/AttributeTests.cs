@@ -34,7 +34,7 @@ namespace LookingGlass.Tests
         [InlineData("RuntimeInvisibleAnnotations")]
         [InlineData("RuntimeVisibleParameterAnnotations")]
         [InlineData("RuntimeInvisibleParameterAnnotations")]
-        [InlineData("RuntimeVisibleTypeAnnotations", 4)]
+        [InlineData("RuntimeVisibleTypeAnnotations")]
         [InlineData("RuntimeInvisibleTypeAnnotations")]
         [InlineData("AnnotationDefault")]
         [InlineData("Exceptions")]
@@ -53,8 +53,8 @@ namespace LookingGlass.Tests
         [InlineData("Record", 0)]
         // Written the builder's own way: LocalVariableTable (every variable of the model, 'this' and the
         // parameters first), MethodParameters (for every method with parameters), regenerated StackMapTables
-        // (full frames; kept frames are the same, see AttributeFrameTests), NestMembers (in InnerClasses order),
-        // ModulePackages (added); type annotations inside Code are not in the model.
+        // (full frames; kept frames are the same, see AttributeFrameTests), NestMembers (in InnerClasses order)
+        // and ModulePackages (added).
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
