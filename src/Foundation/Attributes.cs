@@ -1366,6 +1366,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 if (prev < 0) off = oc.PC;
                                 else off = oc.PC - 1 - prev;
                                 smfe.OffsetDelta = (ushort)off;
+                                // a same frame that now lies more than 63 past the last one takes its extended form
+                                if (off > 63 && smfe.TagFrameType == StackMapFrameEntry.FrameTagType.Same) smfe.TagFrameType = StackMapFrameEntry.FrameTagType.SameFrameExtended;
+                                if (off > 63 && smfe.TagFrameType == StackMapFrameEntry.FrameTagType.SameLocalsOneStackItem) smfe.TagFrameType = StackMapFrameEntry.FrameTagType.SameLocalsOneStackItemExtended;
                                 prev = oc.PC;
                                 // Only the first label of an opcode that matches a frame is used,
                                 // so one opcode updates at most one frame.

@@ -151,7 +151,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Computes whether this <see cref="LocalVariableTableEntry"/> instance has the same
-        /// variable number and name index checked against the specified <paramref name="other"/>.
+        /// variable number, name index and start pc checked against the specified <paramref name="other"/>;
+        /// one slot and name can stand for several variables with different ranges.
         /// </summary>
         /// <param name="other">A different <see cref="LocalVariableTableEntry"/> instance itsname index and variable number compared against this one.</param>
         /// <returns>True if exact same, otherwise false.</returns>
@@ -160,7 +161,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             bool result = false;
 
             if ((this.NameIndex == other.NameIndex)
-                && (this.VariableNumber == other.VariableNumber))
+                && (this.VariableNumber == other.VariableNumber)
+                && (this.StartPC == other.StartPC))
             {
                 result = true;
             }

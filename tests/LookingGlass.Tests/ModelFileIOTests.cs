@@ -46,12 +46,14 @@ namespace LookingGlass.Tests
         // argument of invokeinterface; long and negative zero constants; a nest member; an anonymous class made
         // in a constructor; the stack depth after a multianewarray.
         // Frames: generated frames for wide locals, long[] parameters, checkcast arrays, handler ranges and joined arrays.
+        // Far: kept frames that move more than 63 bytes apart when ldc becomes ldc_w.
         [Theory]
         [InlineData("Calls", false)]
         [InlineData("Calls", true)]
         [InlineData("Joins", false)]
         [InlineData("Joins", true)]
         [InlineData("Frames", true)]
+        [InlineData("Far", false)]
         public void WrittenClassesRunAsTheOriginals(string main, bool automaticFrames)
         {
             string dir = TestData.TempDir();

@@ -23,6 +23,16 @@ public class Annotated<T extends Comparable<T>> {
         return s;
     }
 
+    /** Two generic locals with one name and slot, told apart by their ranges. */
+    static int sizes(boolean list) {
+        if (list) {
+            List<String> l = new ArrayList<>();
+            return l.size();
+        }
+        Set<Integer> l = new HashSet<>();
+        return l.size();
+    }
+
     public static void main(String[] args) {
         Annotated<String> a = new Annotated<>();
         a.names.add("z");
