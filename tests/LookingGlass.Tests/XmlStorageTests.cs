@@ -6,7 +6,8 @@ namespace LookingGlass.Tests
     /// <summary>Jobs 3 and 10: models and the instruction frame table kept as XML.</summary>
     public class XmlStorageTests
     {
-        private static readonly string[] SampleClasses = { "Sample.class", "XmlSample.class", "XmlSample$Counter.class", "XmlSample$Level.class", "XmlSample$Note.class" };
+        private static readonly string[] SampleClasses = { "Sample.class", "XmlSample.class", "XmlSample$Counter.class", "XmlSample$Level.class", "XmlSample$Note.class",
+            "Attr/Annotated.class", "Attr/Outer$Pair.class" };
 
         private static ClassModel ThroughXml(ClassModel model, string dir)
         {
@@ -36,8 +37,8 @@ namespace LookingGlass.Tests
 
                 byte[] after = ModelFileIO.Instance.SaveTo(back);
                 Assert.Equal(before, after);
-                File.WriteAllBytes(System.IO.Path.Combine(dir, name), after);
-                TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, name));
+                File.WriteAllBytes(System.IO.Path.Combine(dir, System.IO.Path.GetFileName(name)), after);
+                TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, System.IO.Path.GetFileName(name)));
             }
             Assert.Equal("4.5\n3\n-1\n1\n3\n3\nCounter\nHIGH\n", TestData.Run("java", "-cp", dir, "XmlSample").Replace("\r", ""));
         }
