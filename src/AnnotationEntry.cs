@@ -431,7 +431,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             };
         }
         /// <summary>
-        /// SupertypeIndex is not serialized, so this 65535 is lost after an XML round trip.
+        /// SupertypeIndex 65535 stands for the superclass.
         /// </summary>
         public static TypeAnnotationEntry ForClassExtends(string typeDescriptor, bool visible) {
             return new TypeAnnotationEntry {
@@ -472,10 +472,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
         public int TypeParameterIndex { get; set; }
         [System.Xml.Serialization.XmlAttribute(AttributeName = "boundIndex")]
         public int BoundIndex { get; set; }
-        /// <summary>
-        /// Excluded from XML, unlike the other target fields.
-        /// </summary>
-        [System.Xml.Serialization.XmlIgnore]
+        [System.Xml.Serialization.XmlAttribute(AttributeName = "supertypeIndex")]
         public int SupertypeIndex { get; set; }
         [System.Xml.Serialization.XmlAttribute(AttributeName = "targetReferenceHint")]
         public string TargetReferenceHint { get; set; }

@@ -3,7 +3,7 @@ import java.util.*;
 /** Visible, invisible, parameter and type-use annotations; generics; lambdas; string concatenation; branches. */
 @Note(value = "cls", level = 2, tags = {"x"})
 @Hidden(3)
-public class Annotated<T extends Comparable<T>> {
+public class Annotated<T extends Comparable<T>> extends @Note("sup") Object {
     @Note @Hidden
     private List<@Note("elem") String> names = new ArrayList<>();
 
