@@ -180,7 +180,7 @@ public class BasicArgument : IEmissionArgument
     public int KeyValue { get; set; }
 
     [XmlElement(ElementName = "Constant")]
-    public Object ConstantValue { get { return value; } set { this.value = value; } }
+    public Object ConstantValue { get { return value; } set { this.value = Foundation.BCEUtils.JavaNaN(value); } }
 
     [XmlIgnore()]
     public Int32 IntegerValue

@@ -119,10 +119,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         return_obj = this.Representation;
                         break;
                     case FieldConstantStorageType.Float:
-                        return_obj = global::System.Single.Parse(this.Representation, System.Globalization.NumberStyles.Float);
+                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Single.Parse(this.Representation, System.Globalization.NumberStyles.Float));
                         break;
                     case FieldConstantStorageType.Double:
-                        return_obj = global::System.Double.Parse(this.Representation);
+                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Double.Parse(this.Representation));
                         break;
                     default: throw new InvalidOperationException("The type of the constant is not a supported type: " + this.StorageType.ToString() + " : " + this.Representation);
                 }

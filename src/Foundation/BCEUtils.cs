@@ -25,6 +25,17 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         public const byte INT_TYPE = 0x0a;
         public const byte LONG_TYPE = 0x0b;
 
+        /// <summary>
+        /// A float or double NaN as Java writes its constants (the text "NaN" keeps no sign, and
+        /// .NET parses it with the sign bit set); any other value is returned as it is.
+        /// </summary>
+        public static object JavaNaN(object value)
+        {
+            if (value is double d && double.IsNaN(d)) return BitConverter.Int64BitsToDouble(0x7ff8000000000000L);
+            if (value is float f && float.IsNaN(f)) return BitConverter.Int32BitsToSingle(0x7fc00000);
+            return value;
+        }
+
         static BCEUtils()
         {
             #region JVM primitive type setup

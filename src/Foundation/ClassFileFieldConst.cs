@@ -201,8 +201,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					// "0000000A" becomes 10.
 					case ClassFileFieldConstantStorageType.Long: obj = Int64.Parse(this.representation, NumberStyles.HexNumber); break;
 					case ClassFileFieldConstantStorageType.String: obj = this.representation; break;
-					case ClassFileFieldConstantStorageType.Float: obj = Single.Parse(this.representation, NumberStyles.Float); break;
-					case ClassFileFieldConstantStorageType.Double: obj = Double.Parse(this.representation); break;
+					case ClassFileFieldConstantStorageType.Float: obj = BCEUtils.JavaNaN(Single.Parse(this.representation, NumberStyles.Float)); break;
+					case ClassFileFieldConstantStorageType.Double: obj = BCEUtils.JavaNaN(Double.Parse(this.representation)); break;
 					default: throw new InvalidOperationException("The type of the constant is not a supported type: " + storageType.ToString() + " : " + this.representation);
 				}
 

@@ -40,7 +40,7 @@ namespace LookingGlass.Tests
                 File.WriteAllBytes(System.IO.Path.Combine(dir, System.IO.Path.GetFileName(name)), after);
                 TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, System.IO.Path.GetFileName(name)));
             }
-            Assert.Equal("4.5\n3\n-1\n1\n3\n3\nCounter\nHIGH\n", TestData.Run("java", "-cp", dir, "XmlSample").Replace("\r", ""));
+            Assert.Equal("4.5\n3\n-1\n1\n3\n3\nCounter\nHIGH\n9221120237041090560 9221120237041090560\n", TestData.Run("java", "-cp", dir, "XmlSample").Replace("\r", ""));
         }
 
         [Fact]

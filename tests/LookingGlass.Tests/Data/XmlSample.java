@@ -9,6 +9,8 @@ public class XmlSample {
     // A byte constant is stored as an int; a string constant holds a line end.
     public static final byte SMALL = 7;
     public static final String LINES = "a\r\nb";
+    // NaN as Java writes it: read as a constant here and through the field.
+    public static final double NOTHING = Double.NaN;
     static long total;
     private final List<String> names = new ArrayList<>();
 
@@ -66,5 +68,6 @@ public class XmlSample {
         Note note = XmlSample.class.getDeclaredMethod("divide", int.class, int.class).getAnnotation(Note.class);
         System.out.println(note.value().getSimpleName());
         System.out.println(note.level());
+        System.out.println(Double.doubleToRawLongBits(NOTHING) + " " + Double.doubleToRawLongBits(XmlSample.class.getField("NOTHING").getDouble(null)));
     }
 }
