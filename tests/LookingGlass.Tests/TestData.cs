@@ -8,9 +8,17 @@ namespace LookingGlass.Tests
     {
         public static string Path(string name) => System.IO.Path.Combine(AppContext.BaseDirectory, "Data", name);
 
+        /// <summary>The run's temporary directories sit under one root, removed when the run ends.</summary>
+        private static readonly Lazy<string> Root = new Lazy<string>(() =>
+        {
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lg-" + Guid.NewGuid().ToString("N"));
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { Directory.Delete(root, true); } catch (IOException) { } };
+            return root;
+        });
+
         public static string TempDir()
         {
-            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lg-" + Guid.NewGuid().ToString("N"));
+            string dir = System.IO.Path.Combine(Root.Value, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
         }
