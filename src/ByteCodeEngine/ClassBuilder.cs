@@ -864,17 +864,8 @@ public class ClassBuilder
                 entry.AddAttribute(invisibleAttr);
             }
 
-            // Type annotations on the component's type, split by visibility the same way
-            var visibleTypeAnnotations = component.TypeAnnotations.Where(t => t.Visible).Select(t => M2LTypeAnnotationEntry(t, null, null)).ToList();
-            var invisibleTypeAnnotations = component.TypeAnnotations.Where(t => !t.Visible).Select(t => M2LTypeAnnotationEntry(t, null, null)).ToList();
-            if (visibleTypeAnnotations.Count > 0)
-            {
-                entry.AddAttribute(ce.CreateRuntimeVisibleTypeAnnotationsAttribute(visibleTypeAnnotations));
-            }
-            if (invisibleTypeAnnotations.Count > 0)
-            {
-                entry.AddAttribute(ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(invisibleTypeAnnotations));
-            }
+            // Type annotations on the component's type
+            AddTypeAnnotations(ce, entry, component.TypeAnnotations.Select(t => M2LTypeAnnotationEntry(t, null, null)));
 
             // Add this component to the Record attribute
             recordAttr.Entries.Add(entry);
@@ -1597,33 +1588,8 @@ public class ClassBuilder
     /// <param name="me">Method editor</param>
     private void InstallMethodTypeAnnotations(MethodModel mm, ClassEditor ce, MethodEditor me)
     {
-        System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeVisibleTypeAnnotations = new();
-        System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeInvisibleTypeAnnotations = new();
-
-        // Separate visible and invisible type annotations; those inside the code go on the Code attribute
-        foreach (var tae in mm.TypeAnnotations.Where(t => t.Target < TypeUseTarget.LocalVariable))
-        {
-            if (tae.Visible)
-            {
-                runtimeVisibleTypeAnnotations.Add(M2LTypeAnnotationEntry(tae, mm, null));
-                continue;
-            }
-            runtimeInvisibleTypeAnnotations.Add(M2LTypeAnnotationEntry(tae, mm, null));
-        }
-
-        // Install visible type annotations if any
-        if (runtimeVisibleTypeAnnotations.Count > 0)
-        {
-            var visibleAttribute = ce.CreateRuntimeVisibleTypeAnnotationsAttribute(runtimeVisibleTypeAnnotations);
-            me.AddAttribute(visibleAttribute);
-        }
-
-        // Install invisible type annotations if any
-        if (runtimeInvisibleTypeAnnotations.Count > 0)
-        {
-            var invisibleAttribute = ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(runtimeInvisibleTypeAnnotations);
-            me.AddAttribute(invisibleAttribute);
-        }
+        // Those inside the code go on the Code attribute, see InstallCodeTypeAnnotations
+        AddTypeAnnotations(ce, me, mm.TypeAnnotations.Where(t => t.Target < TypeUseTarget.LocalVariable).Select(t => M2LTypeAnnotationEntry(t, mm, null)));
     }
 
     /// <summary>
@@ -1634,32 +1600,26 @@ public class ClassBuilder
     /// <param name="fe">Field editor</param>
     private void InstallFieldTypeAnnotations(FieldModel fm, ClassEditor ce, FieldEditor fe)
     {
-        System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeVisibleTypeAnnotations = new();
-        System.Collections.Generic.List<BCETypeAnnotationEntry> runtimeInvisibleTypeAnnotations = new();
+        AddTypeAnnotations(ce, fe, fm.TypeAnnotations.Select(t => M2LTypeAnnotationEntry(t, null, null)));
+    }
 
-        // Separate visible and invisible type annotations
-        foreach (var tae in fm.TypeAnnotations)
+    /// <summary>
+    /// Adds the visible and the invisible type annotations to the holder, each attribute only when
+    /// it has entries.
+    /// </summary>
+    private static void AddTypeAnnotations(ClassEditor ce, AttributeHolder holder, System.Collections.Generic.IEnumerable<BCETypeAnnotationEntry> entries)
+    {
+        var all = entries.ToList();
+        var visible = all.Where(e => e.Visible).ToList();
+        var invisible = all.Where(e => !e.Visible).ToList();
+
+        if (visible.Count > 0)
         {
-            if (tae.Visible)
-            {
-                runtimeVisibleTypeAnnotations.Add(M2LTypeAnnotationEntry(tae, null, null));
-                continue;
-            }
-            runtimeInvisibleTypeAnnotations.Add(M2LTypeAnnotationEntry(tae, null, null));
+            holder.AddAttribute(ce.CreateRuntimeVisibleTypeAnnotationsAttribute(visible));
         }
-
-        // Install visible type annotations if any
-        if (runtimeVisibleTypeAnnotations.Count > 0)
+        if (invisible.Count > 0)
         {
-            var visibleAttribute = ce.CreateRuntimeVisibleTypeAnnotationsAttribute(runtimeVisibleTypeAnnotations);
-            fe.AddAttribute(visibleAttribute);
-        }
-
-        // Install invisible type annotations if any
-        if (runtimeInvisibleTypeAnnotations.Count > 0)
-        {
-            var invisibleAttribute = ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(runtimeInvisibleTypeAnnotations);
-            fe.AddAttribute(invisibleAttribute);
+            holder.AddAttribute(ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(invisible));
         }
     }
 
@@ -1711,8 +1671,7 @@ public class ClassBuilder
     /// </summary>
     private void InstallCodeTypeAnnotations(MethodModel mm, ClassEditor ce, MethodEditor me)
     {
-        var visible = new System.Collections.Generic.List<BCETypeAnnotationEntry>();
-        var invisible = new System.Collections.Generic.List<BCETypeAnnotationEntry>();
+        var entries = new System.Collections.Generic.List<BCETypeAnnotationEntry>();
         Opcode last = me.CodeAttribute.Opcodes.LastOrDefault();
         int codeLength = (last == null) ? 0 : last.PC + last.Size;
 
@@ -1727,17 +1686,10 @@ public class ClassBuilder
                 int end = LabelPC(me, range.EndLabel);
                 entry.LocalVariableTargets.Add(new ushort[] { (ushort)start, (ushort)((end >= 0 ? end : codeLength) - start), (ushort)range.Index });
             }
-            (tae.Visible ? visible : invisible).Add(entry);
+            entries.Add(entry);
         }
 
-        if (visible.Count > 0)
-        {
-            me.CodeAttribute.AddAttribute(ce.CreateRuntimeVisibleTypeAnnotationsAttribute(visible));
-        }
-        if (invisible.Count > 0)
-        {
-            me.CodeAttribute.AddAttribute(ce.CreateRuntimeInvisibleTypeAnnotationsAttribute(invisible));
-        }
+        AddTypeAnnotations(ce, me.CodeAttribute, entries);
     }
 
     private LocalVariableTableEntry

@@ -90,30 +90,25 @@ namespace LookingGlass.Tests
         });
 
         [Theory]
-        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n")]
-        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n")]
-        public void WrittenClassesStillRun(string main, string expected)
+        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n", false)]
+        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n", false)]
+        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n", true)]
+        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n", true)]
+        public void WrittenClassesStillRun(string main, string expected, bool throughModel)
         {
             string dir = TestData.TempDir();
             foreach (string file in Directory.GetFiles(TestData.Path("Attr"), "*.class"))
             {
+                string written = Path.Combine(dir, Path.GetFileName(file));
+                if (throughModel)
+                {
+                    ModelFileIO.Instance.SaveBinary(written, ModelFileIO.Instance.LoadBinary(file));
+                    continue;
+                }
                 ClassEditor editor = new ClassEditor();
                 editor.Input(File.ReadAllBytes(file));
-                using FileStream output = File.Create(Path.Combine(dir, Path.GetFileName(file)));
+                using FileStream output = File.Create(written);
                 editor.Output(output);
-            }
-            Assert.Equal(expected, TestData.Run("java", "-cp", dir, main));
-        }
-
-        [Theory]
-        [InlineData("Annotated", "run 0\nw0w1 [b, z] q3\n")]
-        [InlineData("Outer", "anon 2\nlocal nested\n7.0\nPair[first=k, second=5]\n")]
-        public void ModelWrittenClassesStillRun(string main, string expected)
-        {
-            string dir = TestData.TempDir();
-            foreach (string file in Directory.GetFiles(TestData.Path("Attr"), "*.class"))
-            {
-                ModelFileIO.Instance.SaveBinary(Path.Combine(dir, Path.GetFileName(file)), ModelFileIO.Instance.LoadBinary(file));
             }
             Assert.Equal(expected, TestData.Run("java", "-cp", dir, main));
         }
