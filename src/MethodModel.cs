@@ -1012,6 +1012,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			get; 
 			set;
 		}
+
+		/// <summary>
+		/// Whether the parameters' names and flags are written in a MethodParameters attribute. A
+		/// method read from a class file keeps whether it had one.
+		/// </summary>
+		[XmlAttribute(AttributeName = "parameterMetadata")]
+		public bool ParameterMetadata { get; set; } = true;
 		
 		#endregion
 		

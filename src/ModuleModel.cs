@@ -82,5 +82,13 @@ public class ModuleModel
   /// </summary>
   [XmlAttribute(AttributeName = "mainClass")]
   public string MainClass { get; set; }
+  /// <summary>
+  /// Property Packages
+  /// Gets or sets the packages of the module that its ModulePackages attribute lists. When it is
+  /// null, the exported and opened packages are listed.
+  /// </summary>
+  [XmlArray(ElementName = "Packages")]
+  [XmlArrayItem("package")]
+  public List<string> Packages { get; set; }
   #endregion
 }

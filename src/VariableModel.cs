@@ -37,6 +37,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             return_obj.variableType = this.VariableType;
             return_obj.StartPC = this.StartPC;
             return_obj.LastPC = this.LastPC;
+            return_obj.TableIndex = this.TableIndex;
             return_obj.Id = this.Id;
             return_obj.AutoAssignId = this.AutoAssignId;
             return_obj.isFinal = this.isFinal;
@@ -265,6 +266,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
         [XmlAttribute(AttributeName = "last")]
         public int LastPC { get; set; }
+
+        /// <summary>
+        /// The variable's place in the LocalVariableTable it was read from, or -1 when no table
+        /// named it.
+        /// </summary>
+        [XmlAttribute(AttributeName = "tableIndex")]
+        public int TableIndex { get; set; } = -1;
 
         /// <summary>
         /// LastPC minus StartPC. For example start 4 and last 20 give 16.

@@ -1136,7 +1136,8 @@ public class ClassBuilder
 
     /// <summary>
     /// Installs the ModulePackages attribute on the module-info class.
-    /// Lists all packages in the module (exported + opened).
+    /// Lists all packages in the module (exported + opened), or those a module read from a class
+    /// file listed.
     /// </summary>
     private void InstallModulePackagesAttribute(ClassModel cm, ClassEditor ce)
     {
@@ -1151,6 +1152,16 @@ public class ClassBuilder
         foreach (ModuleOpens op in cm.ModuleInfo.Opens)
         {
             packageNames.Add(op.PackageName.Replace('.', '/'));
+        }
+
+        // A module read from a class file lists the packages it had and those exported or opened
+        // since, or none when it had none.
+        if (cm.ModuleInfo.Packages != null)
+        {
+            var listed = new System.Collections.Generic.HashSet<String>(cm.ModuleInfo.Packages.Select(p => p.Replace('.', '/')));
+            if (listed.Count > 0)
+                listed.UnionWith(packageNames);
+            packageNames = listed;
         }
         
         // Only create if we have packages
@@ -1465,8 +1476,8 @@ public class ClassBuilder
             }
         }
 
-        // Only install MethodParameters attribute if there's metadata to record
-        if (hasMetadataOrFlags && parameters.Count > 0)
+        // Only install MethodParameters attribute if the method keeps one and there's metadata to record
+        if (mm.ParameterMetadata && hasMetadataOrFlags && parameters.Count > 0)
         {
             MethodParametersAttributeInfo methodParams = new MethodParametersAttributeInfo();
 
@@ -1650,9 +1661,17 @@ public class ClassBuilder
             cda.RemoveAttributeByName("LocalVariableTypeTable");
 
             // Install each variable in turn into the method
-            // code attribute.
+            // code attribute. A method read from a class file keeps the order of the table it
+            // had, and 'this' and the parameters that table did not name stay out of it.
 
-            foreach (var vm in mm.Variables)
+            IEnumerable<VariableModel> variables = mm.Variables;
+            if (mm.Variables.Any(v => v.TableIndex >= 0))
+            {
+                variables = mm.Variables.Where(v => v.TableIndex >= 0 || v.VariableType == VariableType.Local)
+                    .OrderBy(v => v.TableIndex < 0 ? int.MaxValue : v.TableIndex);
+            }
+
+            foreach (var vm in variables)
             {
                 entry = VariableModelToTableEntry(vm, me);
                 cda.Locals.Add(entry);

@@ -909,6 +909,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             // we've got to resolve the parameter list in the method model if there's an existing entry
 
+            mm.ParameterMetadata = me.Attributes.Any(i => i is MethodParametersAttributeInfo);
+
             foreach (MethodParametersAttributeInfo mpai in me.Attributes.Where(i => i is MethodParametersAttributeInfo).Cast<MethodParametersAttributeInfo>())
             {
                 List<VariableModel> mod = new List<VariableModel>();
@@ -955,7 +957,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     if ("this".Equals(lve.Name))
                     {
                         if (mm.ThisVariable != null)
+                        {
                             mm.ThisVariable.SignatureString = lve.Signature;
+                            mm.ThisVariable.TableIndex = cai.Locals.IndexOf(lve);
+                        }
                         continue;
                     }
                     VariableModel param = mm.ParameterVariables.FirstOrDefault(v => v.Id == lve.VariableNumber);
@@ -967,6 +972,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     vm.SignatureString = lve.Signature;
                     vm.StartPC = lve.StartPC;
                     vm.LastPC = lve.StartPC + lve.Length;
+                    vm.TableIndex = cai.Locals.IndexOf(lve);
                     mm.AddVariable(vm);
                 }
             }
@@ -1597,6 +1603,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     break;
                 }
             }
+
+            // the packages listed, none when the class lists none
+
+            ModulePackagesAttributeInfo mpai = Editor.Attributes.OfType<ModulePackagesAttributeInfo>().FirstOrDefault();
+            mm.Packages = (mpai == null) ? new List<string>() : mpai.GetPackageIndexTable().Select(i => Editor.GetPackageConstantsValue(i).Replace('/', '.')).ToList();
 
             return mm;
         }

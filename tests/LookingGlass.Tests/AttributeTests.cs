@@ -45,16 +45,17 @@ namespace LookingGlass.Tests
         [InlineData("PermittedSubclasses")]
         [InlineData("Module")]
         [InlineData("LineNumberTable")]
+        [InlineData("LocalVariableTable")]
         [InlineData("LocalVariableTypeTable")]
+        [InlineData("MethodParameters")]
+        [InlineData("ModulePackages", 0)]
         [InlineData("SourceFile")]
         [InlineData("super_class")]
         [InlineData("Signature")]
         [InlineData("BootstrapMethods", 0)]
         [InlineData("Record", 0)]
-        // Written the builder's own way: LocalVariableTable (every variable of the model, 'this' and the
-        // parameters first), MethodParameters (for every method with parameters), regenerated StackMapTables
-        // (full frames; kept frames are the same, see AttributeFrameTests), NestMembers (in InnerClasses order)
-        // and ModulePackages (added).
+        // Written the builder's own way: regenerated StackMapTables (full frames; kept frames are the same, see
+        // AttributeFrameTests) and NestMembers (in InnerClasses order).
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
@@ -62,18 +63,6 @@ namespace LookingGlass.Tests
                 Assert.Equal(Blocks(original, kind, depth), Blocks(written, kind, depth));
             }
         }
-
-        [Fact]
-        public void ModelSaveBinaryKeepsLocalsThatShareASlot()
-        {
-            string output = Path.Combine(TestData.TempDir(), "Frames.class");
-            ModelFileIO.Instance.SaveBinary(output, ModelFileIO.Instance.LoadBinary(TestData.Path("Frames.class")));
-            Assert.Equal(Locals(TestData.Path("Frames.class")), Locals(output));
-        }
-
-        /// <summary>Slot, name and type of each LocalVariableTable entry of a class, sorted.</summary>
-        private static List<string> Locals(string file) =>
-            Regex.Matches(TestData.Run("javap", "-l", "-p", file), @"(?m)^ +\d+ +\d+ +(\d+ +\S+ +\S+)$").Select(m => m.Groups[1].Value).Order().ToList();
 
         /// <summary>javap of each input and of the class SaveBinary writes from its LoadBinary model, made once.</summary>
         private static readonly Lazy<List<(string, string)>> ModelRoundTrips = new Lazy<List<(string, string)>>(() =>
