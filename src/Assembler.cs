@@ -292,6 +292,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 mm.Block[varSpec.FromLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.StartPC);
                 mm.Block[varSpec.ToLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.LastPC);
                 mm.AddVariable(vm);
+                mm.VariableTable = true;
             }
 
             // Runs for both fresh and merged models, after the block is in place, so allocation

@@ -910,6 +910,13 @@ public class ClassModel : Entity
   /// </summary>
   [XmlAttribute(AttributeName = "nestHost")]
   public string NestHost { get; set; }
+  /// <summary>
+  /// Property NestMembers
+  /// The members that the NestMembers attribute of a class read from a class file listed. When it
+  /// is null, the inner classes nested in this class are listed.
+  /// </summary>
+  [XmlArray(ElementName = "NestMembers")]
+  public List<string> NestMembers { get; set; }
   #endregion
   #region MODIFIER_ACCESS_METHODS
   /// <summary>

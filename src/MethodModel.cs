@@ -1019,6 +1019,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
 		/// </summary>
 		[XmlAttribute(AttributeName = "parameterMetadata")]
 		public bool ParameterMetadata { get; set; } = true;
+
+		/// <summary>
+		/// Whether the variables are written in a LocalVariableTable. A method read from a class file
+		/// keeps whether its code had one.
+		/// </summary>
+		[XmlAttribute(AttributeName = "variableTable")]
+		public bool VariableTable { get; set; } = true;
 		
 		#endregion
 		

@@ -567,7 +567,7 @@ public class ClassBuilder
             }
 
             // Assign local variable debugging info
-            if (Debug)
+            if (Debug && mm.VariableTable)
             {
                 InstallLocalVariableDebug(mm, ce, me);
             }
@@ -946,6 +946,15 @@ public class ClassBuilder
         String outerInternal = cm.ClassName.Replace('.', '/');
         var nestedClassNames = new System.Collections.Generic.List<String>();
 
+        // A class read from a class file lists the members it had, then the inner classes added
+        // since, or none when it had none.
+        if (cm.NestMembers != null)
+        {
+            nestedClassNames.AddRange(cm.NestMembers.Select(n => n.Replace('.', '/')));
+            if (nestedClassNames.Count == 0)
+                return;
+        }
+
         // Get nested class names
         foreach (InnerClassModel innerModel in cm.InnerClasses)
         {
@@ -954,7 +963,7 @@ public class ClassBuilder
                 String nested = innerModel.InnerClassInternalName.Replace('.', '/');
 
                 // Only add if actually nested inside this class
-                if (nested.StartsWith(outerInternal + "$"))
+                if (nested.StartsWith(outerInternal + "$") && !nestedClassNames.Contains(nested))
                 {
                     nestedClassNames.Add(nested);
                 }

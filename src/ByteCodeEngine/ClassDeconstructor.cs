@@ -94,6 +94,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 mc.EnclosingClassName = DetermineEnclosingClassName();
                 mc.EnclosingMethod = DetermineEnclosingMethod();
                 mc.NestHost = DetermineNestHost();
+                mc.NestMembers = Editor.Attributes.OfType<NestMembersAttributeInfo>().SelectMany(n => n.GetClassIndexTable()).Select(i => Editor.GetClassConstantsValue(i).Replace('/', '.')).ToList();
 
                 foreach (FieldEditor fieldent in Editor.Fields)
                 {
@@ -952,6 +953,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             if (cai != null)
             {
+                mm.VariableTable = cai.Locals.Count > 0;
                 foreach (LocalVariableTableEntry lve in cai.Locals)
                 {
                     if ("this".Equals(lve.Name))

@@ -49,19 +49,31 @@ namespace LookingGlass.Tests
         [InlineData("LocalVariableTypeTable")]
         [InlineData("MethodParameters")]
         [InlineData("ModulePackages", 0)]
+        [InlineData("NestMembers", 0)]
         [InlineData("SourceFile")]
         [InlineData("super_class")]
         [InlineData("Signature")]
         [InlineData("BootstrapMethods", 0)]
         [InlineData("Record", 0)]
-        // Written the builder's own way: regenerated StackMapTables (full frames; kept frames are the same, see
-        // AttributeFrameTests) and NestMembers (in InnerClasses order).
+        // StackMapTables are regenerated as full frames; kept frames are the same (see AttributeFrameTests).
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)
             {
                 Assert.Equal(Blocks(original, kind, depth), Blocks(written, kind, depth));
             }
+        }
+
+        [Fact]
+        public void ModelSaveBinaryAddsNoLocalVariableTableToCodeWithoutOne()
+        {
+            string dir = TestData.TempDir();
+            string source = Path.Combine(dir, "V.java");
+            File.WriteAllText(source, "public class V { int f(int a) { int b = a + 1; return b; } }\n");
+            TestData.Run("javac", "--release", "17", "-d", dir, source);
+            string written = TestData.Javap(ModelFileIO.Instance.SaveTo(ModelFileIO.Instance.LoadBinary(Path.Combine(dir, "V.class"))));
+            Assert.Contains("LineNumberTable", written);
+            Assert.DoesNotContain("LocalVariableTable", written);
         }
 
         /// <summary>javap of each input and of the class SaveBinary writes from its LoadBinary model, made once.</summary>
