@@ -1026,6 +1026,27 @@ namespace RENSAREN.VALMELOR.LookingGlass
 		/// </summary>
 		[XmlAttribute(AttributeName = "variableTable")]
 		public bool VariableTable { get; set; } = true;
+
+		/// <summary>
+		/// A fingerprint of the method, taken when it was read from a class file with a
+		/// StackMapTable, or null. While the method still matches it, the frames read are written
+		/// even with automatic stack map generation on.
+		/// </summary>
+		[XmlAttribute(AttributeName = "framesRead")]
+		public string FramesRead { get; set; }
+
+		private static XmlSerializer blockSerializer;
+
+		/// <summary>A hash of the class name, the access, the descriptor and the code block as XML.</summary>
+		internal string CodeFingerprint(string className)
+		{
+			blockSerializer ??= new XmlSerializer(typeof(CodeBlock));
+			var text = new System.IO.StringWriter();
+			text.Write(className + " " + Modifiers + " " + Descriptor);
+			using (var writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { CheckCharacters = false }))
+				blockSerializer.Serialize(writer, Block);
+			return Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(text.ToString())));
+		}
 		
 		#endregion
 		

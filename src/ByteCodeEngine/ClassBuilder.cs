@@ -523,6 +523,9 @@ public class ClassBuilder
         // needed.
         if ((block != null) && !me.Native && !me.Abstract)
         {
+            // A method that is as it was read keeps the frames it was read with.
+            bool framesRead = (mm.FramesRead != null) && (mm.FramesRead == mm.CodeFingerprint(cm.ClassName));
+
             // Query the block for its stack size.
             // if we are using automatic stack size we need to
             // clear these fields
@@ -575,7 +578,7 @@ public class ClassBuilder
             InstallCodeTypeAnnotations(mm, ce, me);
 
             // Assign stack map frame information.
-            if (AutomaticStackMapGeneration)
+            if (AutomaticStackMapGeneration && !framesRead)
             {
                 me.AutoAllocationDirective = me.AutoAllocationDirective | AutoAllocationDirective.StackMapFrame;
             }

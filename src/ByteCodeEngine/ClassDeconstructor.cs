@@ -106,6 +106,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 {
                     MethodModel mm = GenerateMethodModel(methodent);
                     mc.AddMethod(mm);
+                    if (methodent.CodeAttribute?.Attributes.OfType<StackMapTableAttributeInfo>().Any() == true)
+                        mm.FramesRead = mm.CodeFingerprint(mc.ClassName);
                 }
 
                 List<RecordComponentModel> recs = DetermineRecordComponents();

@@ -45,6 +45,7 @@ namespace LookingGlass.Tests
         [InlineData("PermittedSubclasses")]
         [InlineData("Module")]
         [InlineData("LineNumberTable")]
+        [InlineData("StackMapTable")]
         [InlineData("LocalVariableTable")]
         [InlineData("LocalVariableTypeTable")]
         [InlineData("MethodParameters")]
@@ -55,7 +56,6 @@ namespace LookingGlass.Tests
         [InlineData("Signature")]
         [InlineData("BootstrapMethods", 0)]
         [InlineData("Record", 0)]
-        // StackMapTables are regenerated as full frames; kept frames are the same (see AttributeFrameTests).
         public void ModelSaveBinaryKeepsAttributes(string kind, int depth = 6)
         {
             foreach ((string original, string written) in ModelRoundTrips.Value)

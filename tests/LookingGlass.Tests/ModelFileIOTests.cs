@@ -33,10 +33,50 @@ namespace LookingGlass.Tests
         {
             ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path("Sample.class"));
             model.AutomaticStackMapGeneration = automaticFrames;
+            ForgetFramesRead(model, automaticFrames);
             string dir = TestData.TempDir();
             ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Sample.class"), model);
 
             Assert.Contains("StackMapTable", TestData.Run("javap", "-v", "-p", Path.Combine(dir, "Sample.class")));
+            Assert.Equal(TestData.Run("java", "-cp", Path.GetDirectoryName(TestData.Path("Sample.class")), "Sample"),
+                         TestData.Run("java", "-cp", dir, "Sample"));
+        }
+
+        [Fact]
+        public void ChangedMethodOfALoadedClassGetsNewFrames()
+        {
+            ClassModel model = ModelFileIO.Instance.LoadBinary(TestData.Path("Sample.class"));
+            MethodModel sum = model.Methods.Single(m => m.Name == "sum");
+            sum.Block = null;
+            sum.VariableTable = false;
+            Assert.False(Assembler.AssembleMethod(@"
+  dconst_0
+  dstore_1
+  iconst_0
+  istore_3
+Loop:
+  iload_3
+  aload_0
+  arraylength
+  if_icmpge Done
+  dload_1
+  aload_0
+  iload_3
+  iaload
+  i2d
+  dadd
+  dstore_1
+  iinc 3 1
+  goto Loop
+Done:
+  dload_1
+  iconst_2
+  i2d
+  ddiv
+  dreturn
+", sum).HasErrors);
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Sample.class"), model);
             Assert.Equal(TestData.Run("java", "-cp", Path.GetDirectoryName(TestData.Path("Sample.class")), "Sample"),
                          TestData.Run("java", "-cp", dir, "Sample"));
         }
@@ -61,10 +101,21 @@ namespace LookingGlass.Tests
             {
                 ClassModel model = ModelFileIO.Instance.LoadBinary(file);
                 model.AutomaticStackMapGeneration = automaticFrames;
+                ForgetFramesRead(model, automaticFrames);
                 ModelFileIO.Instance.SaveBinary(Path.Combine(dir, Path.GetFileName(file)), model);
             }
             Assert.Equal(TestData.Run("java", "-cp", Path.GetDirectoryName(TestData.Path(main + ".class")), main),
                          TestData.Run("java", "-cp", dir, main));
+        }
+
+        /// <summary>With automatic frames, an unchanged method keeps the frames read; forgetting them makes new ones.</summary>
+        private static void ForgetFramesRead(ClassModel model, bool automaticFrames)
+        {
+            if (!automaticFrames) return;
+            foreach (MethodModel method in model.Methods)
+            {
+                method.FramesRead = null;
+            }
         }
 
         public static TheoryData<byte[]> NotClassFiles()
