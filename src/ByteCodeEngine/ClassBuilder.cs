@@ -1817,9 +1817,10 @@ public class ClassBuilder
         FieldConst cv = fm.ConstantValue;
 
         // If the field has an assignment then we can just install
-        // that value into the model.
+        // that value into the model. A constant value is written for
+        // an instance field too, as javac writes one for a final field.
 
-        if (fm.Assigned && fm.Static)
+        if (fm.Assigned && (fm.Static || cv != null))
         {
             // Is the constant value defined for this field. If so we can
             // emit the const value that matches the fields description.

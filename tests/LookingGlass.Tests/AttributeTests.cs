@@ -10,7 +10,7 @@ namespace LookingGlass.Tests
     {
         // Annotations (visible, invisible, parameter, type-use, default), Signature, LocalVariable(Type)Table,
         // LineNumberTable, StackMapTable, BootstrapMethods and invokedynamic (lambdas, string concatenation),
-        // InnerClasses, EnclosingMethod, NestHost/NestMembers, Record, PermittedSubclasses and Module.
+        // InnerClasses, EnclosingMethod, NestHost/NestMembers, Record, PermittedSubclasses, Module and ConstantValue.
         private static readonly string[] Names = {
             "Note.class", "Hidden.class", "Annotated.class", "Outer.class", "Outer$1.class", "Outer$1Local.class", "Outer$Circle.class", "Outer$Nested.class",
             "Outer$Inner.class", "Outer$Pair.class", "Outer$Shape.class", "Outer$Square.class", "mod/module-info.class" };
@@ -37,6 +37,7 @@ namespace LookingGlass.Tests
         [InlineData("RuntimeVisibleTypeAnnotations")]
         [InlineData("RuntimeInvisibleTypeAnnotations")]
         [InlineData("AnnotationDefault")]
+        [InlineData("ConstantValue", 4)]
         [InlineData("Exceptions")]
         [InlineData("Deprecated")]
         [InlineData("InnerClasses")]

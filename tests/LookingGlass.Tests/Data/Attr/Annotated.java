@@ -1,6 +1,6 @@
 import java.util.*;
 
-/** Visible, invisible, parameter and type-use annotations; generics; lambdas; string concatenation; branches. */
+/** Visible, invisible, parameter and type-use annotations; generics; lambdas; string concatenation; branches; an instance constant. */
 @Note(value = "cls", level = 2, tags = {"x"})
 @Hidden(3)
 public class Annotated<T extends Comparable<T>> extends @Note("sup") Object {
@@ -9,6 +9,8 @@ public class Annotated<T extends Comparable<T>> extends @Note("sup") Object {
 
     @Deprecated
     private T best;
+
+    final int width = 3;
 
     @Deprecated
     @Hidden(7)
