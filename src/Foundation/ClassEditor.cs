@@ -567,7 +567,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <summary>
         /// This merges a Code attribute's LocalVariableTable and LocalVariableTypeTable into one
         /// list of local variables, with names, descriptors and signatures filled in. The two raw
-        /// attributes are then removed from the Code attribute.
+        /// attributes are then removed from the Code attribute, but for an empty table.
         /// </summary>
         private void MergeVariableTableData(CodeAttributeInfo cai)
         {
@@ -642,8 +642,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             cai.Locals.Clear();
             cai.Locals.AddRange(newLocalVarList);
             // Eliminate the two attributes now that they've
-            // been merged into the local variable information.
-            if (lvtai != null)
+            // been merged into the local variable information. An
+            // empty table stays, as no locals would write it again.
+            if (lvtai != null && newLocalVarList.Count > 0)
             {
                 cai.RemoveAttribute(lvtai);
             }

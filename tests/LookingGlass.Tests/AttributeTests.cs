@@ -29,6 +29,21 @@ namespace LookingGlass.Tests
             Assert.Equal(Normalised(TestData.Javap(original)), Normalised(TestData.Javap(written.ToArray())));
         }
 
+        [Fact]
+        public void ClassEditorOutputKeepsAnEmptyLocalVariableTable()
+        {
+            // javac -g gives the static initializer of an enum switch's map class an empty table.
+            string dir = TestData.TempDir();
+            string source = Path.Combine(dir, "W.java");
+            File.WriteAllText(source, "class W { int f(java.time.DayOfWeek d) { switch (d) { case MONDAY: return 1; default: return 0; } } }\n");
+            TestData.Run("javac", "-g", "--release", "17", "-d", dir, source);
+            ClassEditor editor = new ClassEditor();
+            editor.Input(File.ReadAllBytes(Path.Combine(dir, "W$1.class")));
+            MemoryStream written = new MemoryStream();
+            editor.Output(written);
+            Assert.Contains("      LocalVariableTable:", TestData.Javap(written.ToArray()));
+        }
+
         [Theory]
         [InlineData("RuntimeVisibleAnnotations")]
         [InlineData("RuntimeInvisibleAnnotations")]
