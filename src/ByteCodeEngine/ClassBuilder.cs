@@ -523,13 +523,13 @@ public class ClassBuilder
         // needed.
         if ((block != null) && !me.Native && !me.Abstract)
         {
-            // A method that is as it was read keeps the frames it was read with.
+            // A method that is as it was read keeps the frames and the stack size it was read with.
             bool framesRead = (mm.FramesRead != null) && (mm.FramesRead == mm.CodeFingerprint(cm.ClassName));
 
             // Query the block for its stack size.
             // if we are using automatic stack size we need to
             // clear these fields
-            if (AutomaticStackSize)
+            if (AutomaticStackSize && !framesRead)
             {
                 me.AutoAllocationDirective = me.AutoAllocationDirective | AutoAllocationDirective.StackSize;
                 me.StackSize = 0;
