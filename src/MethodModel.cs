@@ -1037,14 +1037,24 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
 		private static XmlSerializer blockSerializer;
 
-		/// <summary>A hash of the class name, the access, the descriptor and the code block as XML.</summary>
+		/// <summary>
+		/// A hash of the class name, the access, the descriptor and the code block as XML, or null
+		/// when XML cannot hold the block (a string constant with a lone surrogate).
+		/// </summary>
 		internal string CodeFingerprint(string className)
 		{
 			blockSerializer ??= new XmlSerializer(typeof(CodeBlock));
 			var text = new System.IO.StringWriter();
 			text.Write(className + " " + Modifiers + " " + Descriptor);
-			using (var writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { CheckCharacters = false }))
-				blockSerializer.Serialize(writer, Block);
+			try
+			{
+				using (var writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { CheckCharacters = false }))
+					blockSerializer.Serialize(writer, Block);
+			}
+			catch (InvalidOperationException)
+			{
+				return null;
+			}
 			return Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(text.ToString())));
 		}
 		
