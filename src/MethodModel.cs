@@ -1029,8 +1029,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
 		/// <summary>
 		/// A fingerprint of the method, taken when it was read from a class file with a
-		/// StackMapTable, or null. While the method still matches it, the frames read are written
-		/// even with automatic stack map generation on.
+		/// StackMapTable, or null. While the method still matches it, the frames and the max stack
+		/// read are written even with automatic generation on.
 		/// </summary>
 		[XmlAttribute(AttributeName = "framesRead")]
 		public string FramesRead { get; set; }
