@@ -33,10 +33,7 @@ namespace LookingGlass.Tests
         public void ClassEditorOutputKeepsAnEmptyLocalVariableTable()
         {
             // javac -g gives the static initializer of an enum switch's map class an empty table.
-            string dir = TestData.TempDir();
-            string source = Path.Combine(dir, "W.java");
-            File.WriteAllText(source, "class W { int f(java.time.DayOfWeek d) { switch (d) { case MONDAY: return 1; default: return 0; } } }\n");
-            TestData.Run("javac", "-g", "--release", "17", "-d", dir, source);
+            string dir = TestData.Compile("W", "class W { int f(java.time.DayOfWeek d) { switch (d) { case MONDAY: return 1; default: return 0; } } }\n");
             ClassEditor editor = new ClassEditor();
             editor.Input(File.ReadAllBytes(Path.Combine(dir, "W$1.class")));
             MemoryStream written = new MemoryStream();
@@ -83,10 +80,7 @@ namespace LookingGlass.Tests
         [Fact]
         public void ModelSaveBinaryAddsNoLocalVariableTableToCodeWithoutOne()
         {
-            string dir = TestData.TempDir();
-            string source = Path.Combine(dir, "V.java");
-            File.WriteAllText(source, "public class V { int f(int a) { int b = a + 1; return b; } }\n");
-            TestData.Run("javac", "--release", "17", "-d", dir, source);
+            string dir = TestData.Compile("V", "public class V { int f(int a) { int b = a + 1; return b; } }\n", debug: false);
             string written = TestData.Javap(ModelFileIO.Instance.SaveTo(ModelFileIO.Instance.LoadBinary(Path.Combine(dir, "V.class"))));
             Assert.Contains("LineNumberTable", written);
             Assert.DoesNotContain("LocalVariableTable", written);

@@ -130,14 +130,11 @@ namespace LookingGlass.Tests
         [Fact]
         public void GenericSignaturesSurviveAClassReadAndWrite()
         {
-            string dir = TestData.TempDir();
-            string source = System.IO.Path.Combine(dir, "G.java");
-            File.WriteAllText(source, "import java.util.*;\n"
+            string dir = TestData.Compile("G", "import java.util.*;\n"
                 + "public class G<K extends Comparable<K>> {\n"
                 + "  Map<? super K, List<?>[]> m;\n"
                 + "  public <T extends Exception> String[] f(T t, int[][] a) throws T, java.io.IOException { return null; }\n"
                 + "}\n");
-            TestData.Run("javac", "-g", "--release", "17", "-d", dir, source);
             string classFile = System.IO.Path.Combine(dir, "G.class");
 
             string before = TestData.Run("javap", "-v", "-p", classFile);
@@ -155,15 +152,12 @@ namespace LookingGlass.Tests
         public void InnerClassesOfGenericClassesParseAndSurviveAClassReadAndWrite()
         {
             Assert.Equal("Lp/H<TT;>.Plain;", new FieldSignature("Lp/H<TT;>.Plain;").ToString());
-            string dir = TestData.TempDir();
-            string source = System.IO.Path.Combine(dir, "H.java");
-            File.WriteAllText(source, "public class H<T> {\n"
+            string dir = TestData.Compile("H", "public class H<T> {\n"
                 + "  class Inner<U> {}\n"
                 + "  class Plain {}\n"
                 + "  H<T>.Inner<java.util.List<H<T>.Plain>> x;\n"
                 + "  <U> H<U>.Inner<U> f(H<String>.Plain p) { return null; }\n"
                 + "}\n");
-            TestData.Run("javac", "-g", "--release", "17", "-d", dir, source);
             string classFile = System.IO.Path.Combine(dir, "H.class");
 
             string after = TestData.Javap(ModelFileIO.Instance.SaveTo(ModelFileIO.Instance.LoadBinary(classFile)));

@@ -23,6 +23,16 @@ namespace LookingGlass.Tests
             return dir;
         }
 
+        /// <summary>Compiles one Java source for release 17 (with -g when debug) into a new temporary directory, which it returns.</summary>
+        public static string Compile(string className, string source, bool debug = true)
+        {
+            string dir = TempDir();
+            string file = System.IO.Path.Combine(dir, className + ".java");
+            File.WriteAllText(file, source);
+            Run("javac", debug ? "-g" : "-g:source,lines", "--release", "17", "-d", dir, file);
+            return dir;
+        }
+
         /// <summary>Runs a JDK tool and returns what it printed; fails the test when it does not exit 0.</summary>
         public static string Run(string tool, params string[] args)
         {
