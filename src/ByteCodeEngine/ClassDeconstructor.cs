@@ -956,14 +956,16 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             if (cai != null)
             {
                 mm.VariableTable = cai.Locals.Count > 0;
+                int tableIndex = -1;
                 foreach (LocalVariableTableEntry lve in cai.Locals)
                 {
+                    tableIndex++;
                     if ("this".Equals(lve.Name))
                     {
                         if (mm.ThisVariable != null)
                         {
                             mm.ThisVariable.SignatureString = lve.Signature;
-                            mm.ThisVariable.TableIndex = cai.Locals.IndexOf(lve);
+                            mm.ThisVariable.TableIndex = tableIndex;
                         }
                         continue;
                     }
@@ -976,7 +978,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     vm.SignatureString = lve.Signature;
                     vm.StartPC = lve.StartPC;
                     vm.LastPC = lve.StartPC + lve.Length;
-                    vm.TableIndex = cai.Locals.IndexOf(lve);
+                    vm.TableIndex = tableIndex;
                     mm.AddVariable(vm);
                 }
             }
