@@ -91,9 +91,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 			primitives.Add("int");
 			primitives.Add("long");
 			primitives.Add("short");
-			// The set holds "bool" rather than "boolean", so IsPrimitiveType("boolean") returns
-			// false.
-			primitives.Add("bool");
+			primitives.Add("boolean");
 
 			// setup the array codes
 			arrayTypes[BYTE_TYPE]="byte";

@@ -14,7 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
   public static class InternalFormatSignatureParser
   {
     /// <summary>
-    /// Resets dimension, descriptor and ancestry before parsing, so a reused SignatureType keeps
+    /// Resets dimension, descriptor, ancestry and template types before parsing, so a reused SignatureType keeps
     /// nothing from an earlier definition; a null or empty definition leaves it as an int with no
     /// template types.
     /// </summary>
@@ -29,6 +29,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
       {
         st.TemplateTypes = new List<SignatureType>();
       }
+      st.TemplateTypes.Clear();
       /*
        * Messing with "Wildcards" in the type declaration, in this case
        * it is only the '[', '+', and '-' characters. If encountered, 
@@ -111,9 +112,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // rely on Dimension and Ancestry already being set by the prefix loop.
             st.InternalName = ExtractInternalClassInfo(definition, st);
             tparamdef = ExtractTemplateParameterDefinition(definition);
-            // Clearing first keeps template types from an earlier parse out of the result when
-            // this object is reused.
-            st.TemplateTypes.Clear();
             if (tparamdef != null)
             {
               // Each top-level template argument is parsed recursively into its own SignatureType,

@@ -65,8 +65,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       /// Clears this instance of all stored types.
       /// </summary>
       public void Clear() {
-        // returnType is not reset here, so a cleared signature made active again still has its old
-        // return type.
+        returnType = null;
         typesList.Clear();
         exList.Clear();
         formalList.Clear();

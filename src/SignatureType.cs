@@ -217,7 +217,16 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             sb.Append( "? super " );
           }
           
-          sb.Append( Name );
+          // An inner class of a generic class keeps its outer type's arguments in its name; the
+          // outer type is given in source form too.
+          int outerEnd = InternalName.LastIndexOf( ">." );
+          if( outerEnd >= 0 ) {
+            sb.Append( new SignatureType( "L" + InternalName.Substring( 0, outerEnd + 1 ) + ";" ).SourceView );
+            sb.Append( InternalName.Substring( outerEnd + 1 ) );
+          }
+          else {
+            sb.Append( Name );
+          }
 
           if( TemplateTypes != null && TemplateTypes.Count > 0 ) {
             sb.Append( "<" );

@@ -108,6 +108,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             string reverseType = null;
             bool isConstructor = false;
             List<string> parmNamesList = new List<string>();
+            List<string> throwsList = new List<string>();
 
             for (int n = 0; n < tokens.Count; n++)
             {
@@ -118,9 +119,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 if (curToken.Id == SourceSigToken.TType.CLOSE_ANGLE) { templatedepth--; prevToken = curToken; continue; }
                 if (templatedepth > 0) { prevToken = curToken; continue; }
 
-                // Once "throws" is seen, all remaining tokens are ignored, including the exception
-                // list.
-                if (exceptionState == 0)
+                // Once "throws" is seen, each remaining identifier names one thrown exception.
+                if (exceptionState != 0)
+                {
+                    if (curToken.Id == SourceSigToken.TType.IDENTIFIER) throwsList.Add(curToken.Text);
+                }
+                else
                 {
                     switch (curToken.Id)
                     {
@@ -249,6 +253,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             mm.Constructor = isConstructor;
             mm.Descriptor = GlassUtils.GenMethodDescriptor(parmDescBuilder.ToString(), reverseType);
             mm.Name = id;
+            mm.Throwns = throwsList;
 
             // The descriptor setter named the parameters arg0, arg1...; the parsed names replace them.
             List<VariableModel> parmVars = mm.ParameterVariables;

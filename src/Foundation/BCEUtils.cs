@@ -56,9 +56,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             primitives.Add("int");
             primitives.Add("long");
             primitives.Add("short");
-            // The entry is "bool" rather than "boolean", so IsPrimitiveType("boolean") returns
-            // false.
-            primitives.Add("bool");
+            primitives.Add("boolean");
 
             //The types we allow as array suffixes
             arrayTypes[0x08] = "byte";

@@ -43,6 +43,8 @@ namespace LookingGlass.Tests
         [InlineData("[I", "int[]")]
         [InlineData("Ljava/util/Map<[I+[[J>;", "java.util.Map<int[], ? extends long[][]>")]
         [InlineData("Ljava/util/Map$Entry<TK;TV;>;", "java.util.Map$Entry<K, V>")]
+        [InlineData("Lp/Outer<Ljava/lang/String;>.Inner<Ljava/lang/Integer;>;", "p.Outer<java.lang.String>.Inner<java.lang.Integer>")]
+        [InlineData("Lp/Outer<TK;>.Plain;", "p.Outer<K>.Plain")]
         public void FieldAndVariableSignaturesKeepWildcardsArraysInnerClassesAndTypeVariables(string text, string source)
         {
             FieldSignature fs = new FieldSignature(text);
@@ -85,6 +87,20 @@ namespace LookingGlass.Tests
             ClassSignature cs = new ClassSignature("<T:Ljava/lang/Object;>Ljava/lang/Object;");
             cs.Representation = "Ljava/lang/Number;";
             Assert.Equal("Ljava/lang/Number;", cs.ToString());
+
+            FieldSignature fs = new FieldSignature("Ljava/util/List<TT;>;");
+            fs.Representation = "I";
+            Assert.Equal("int", fs.SourceView);
+            SignatureType st = new SignatureType("Ljava/util/Map<TK;TV;>;");
+            st.Representation = "*";
+            Assert.Equal("?", st.SourceView);
+
+            ms.Clear();
+            ms.Add(SignatureType.INTEGER);
+            Assert.Equal("(I)V", ms.ToString());
+            ms.Representation = "(I)Ljava/lang/String;";
+            ms.SourceViewFormatParse("(long)");
+            Assert.Equal("(J)V", ms.ToString());
         }
 
         [Theory]
@@ -188,6 +204,15 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void MethodSourceViewKeepsItsThrowsList()
+        {
+            MethodModel mm = new MethodModel();
+            mm.SourceView = "public void run(java.lang.String s) throws java.io.IOException, java.lang.InterruptedException";
+            Assert.Equal(new[] { "java.io.IOException", "java.lang.InterruptedException" }, mm.Throwns);
+            Assert.EndsWith("throws java.io.IOException, java.lang.InterruptedException", mm.SourceView);
+        }
+
+        [Fact]
         public void ConstructorSourceViewKeepsItsParameters()
         {
             MethodModel mm = new MethodModel();
@@ -217,6 +242,8 @@ namespace LookingGlass.Tests
             Assert.Equal("java/util/Map", GlassUtils.InternalClassName("java.util.Map"));
             Assert.Equal(GlassUtils.INT_TYPE, GlassUtils.LookupArrayType("int"));
             Assert.Equal("boolean", GlassUtils.FindArrayType(GlassUtils.BOOLEAN_TYPE));
+            Assert.True(GlassUtils.IsPrimitiveType("boolean"));
+            Assert.True(RENSAREN.VALMELOR.LookingGlass.Foundation.BCEUtils.IsPrimitiveType("boolean"));
         }
 
         [Fact]
