@@ -599,21 +599,6 @@ public class ClassModel : Entity
     }
   }
   /// <summary>
-  /// Property MinorVersion
-  /// </summary>
-  [XmlIgnore]
-  public UInt16 MinorVersion
-  {
-    get
-    {
-      return minorVersion;
-    }
-    set
-    {
-      minorVersion = value;
-    }
-  }
-  /// <summary>
   /// Property Emulation
   /// </summary>
   [XmlAttribute(AttributeName = "emulation")]
@@ -630,6 +615,22 @@ public class ClassModel : Entity
       SetEmulation(value);
     }
 
+  }
+  /// <summary>
+  /// Property MinorVersion
+  /// Declared after Emulation, so XML sets it after Emulation has set the minor of its release.
+  /// </summary>
+  [XmlAttribute(AttributeName = "minor")]
+  public UInt16 MinorVersion
+  {
+    get
+    {
+      return minorVersion;
+    }
+    set
+    {
+      minorVersion = value;
+    }
   }
   /// <summary>
   /// Property SuperClass

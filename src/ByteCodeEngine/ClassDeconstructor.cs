@@ -75,6 +75,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 }
 
                 mc.Emulation = Editor.Emulation;
+                mc.MinorVersion = Editor.MinorVersion;
                 mc.Deprecated = Editor.Deprecated;
 
                 // deep copy? - might be same references that were passed in - but that's fine.
@@ -1006,7 +1007,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                 case 5: // signedoffset
                     short soffset = (short)llarg.Value;
-                    int pcoff = (short)pc + soffset;
+                    int pcoff = pc + soffset;
                     string slabel = LABEL_PREFIX + pcoff.ToString();
                     barg.LabelValue = slabel;
                     break;

@@ -108,6 +108,24 @@ Done:
                          TestData.Run("java", "-cp", dir, main));
         }
 
+        // 4200 prints put the loop's branches past byte 32767 (no -g: the writer's goto_w does not move the
+        // LocalVariableTable); minor 65535 marks a preview class (javac --enable-preview).
+        [Theory]
+        [InlineData(4200, 0)]
+        [InlineData(1, 0xFF)]
+        public void JavacClassWrittenAgainRunsAndKeepsItsVersion(int prints, byte minor)
+        {
+            string dir = TestData.Compile("Long", "public class Long { public static void main(String[] a) { " + string.Concat(Enumerable.Repeat("System.out.print(\"0\");", prints))
+                + " for (int i = 0; i < 3; i++) { if (i != 1) System.out.print(i); } } }", debug: false);
+            byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "Long.class"));
+            bytes[4] = bytes[5] = minor;
+            string outDir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(outDir, "Long.class"), ModelFileIO.Instance.LoadFrom(bytes));
+
+            Assert.Equal(bytes[..8], File.ReadAllBytes(Path.Combine(outDir, "Long.class"))[..8]);
+            Assert.Equal(new string('0', prints) + "02", TestData.Run("java", "--enable-preview", "-cp", outDir, "Long"));
+        }
+
         /// <summary>With automatic frames, an unchanged method keeps the frames read; forgetting them makes new ones.</summary>
         private static void ForgetFramesRead(ClassModel model, bool automaticFrames)
         {
