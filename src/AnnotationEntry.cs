@@ -168,10 +168,10 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             value = char.Parse(representation);
                             break;
                         case AnnotationValueTag.DoubleTag:
-                            value = double.Parse(representation);
+                            value = double.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.FloatTag:
-                            value = float.Parse(representation);
+                            value = float.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.IntegerTag:
                             value = int.Parse(representation);
@@ -235,11 +235,11 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             if (value is short) { tag = 'S'; representation = value.ToString(); return; }
 
             if (value is int) { tag = 'I'; representation = value.ToString(); return; }
-            if (value is float) { tag = 'F'; representation = value.ToString(); return; }
+            if (value is float) { tag = 'F'; representation = ((float)value).ToString(System.Globalization.CultureInfo.InvariantCulture); return; }
             // Hex with at least eight digits. This must stay in step with the HexNumber parse in
             // UpdateValue, or the value changes when the view is read back.
             if (value is long) { tag = 'J'; representation = ((long)value).ToString("X8"); return; }
-            if (value is double) { tag = 'D'; representation = value.ToString(); return; }
+            if (value is double) { tag = 'D'; representation = ((double)value).ToString(System.Globalization.CultureInfo.InvariantCulture); return; }
 
             if (value is string) { tag = 's'; representation = value.ToString(); return; }
 

@@ -98,7 +98,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public object Data
         {
             // Decoding depends on StorageType. Long is parsed as hex, matching the X8 format the
-            // setter writes. Int, float and double parse with the current culture.
+            // setter writes. Int parses with the current culture, float and double with the invariant one.
             get
             {
                 object return_obj = null;
@@ -119,10 +119,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         return_obj = this.Representation;
                         break;
                     case FieldConstantStorageType.Float:
-                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Single.Parse(this.Representation, System.Globalization.NumberStyles.Float));
+                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Single.Parse(this.Representation, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     case FieldConstantStorageType.Double:
-                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Double.Parse(this.Representation));
+                        return_obj = Foundation.BCEUtils.JavaNaN(global::System.Double.Parse(this.Representation, System.Globalization.CultureInfo.InvariantCulture));
                         break;
                     default: throw new InvalidOperationException("The type of the constant is not a supported type: " + this.StorageType.ToString() + " : " + this.Representation);
                 }
@@ -208,13 +208,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     // The "R" format writes a string that parses back to the same float or double.
                     this.StorageType = FieldConstantStorageType.Float;
                     float float_char = (float)value;
-                    this.Representation = float_char.ToString("R");
+                    this.Representation = float_char.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value is double)
                 {
                     this.StorageType = FieldConstantStorageType.Double;
                     double double_char = (double)value;
-                    this.Representation = double_char.ToString("R");
+                    this.Representation = double_char.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value.GetType().FullName.Equals("java.lang.Boolean"))
                 {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using RENSAREN.VALMELOR.LookingGlass;
 using Xunit;
 
@@ -41,6 +42,28 @@ namespace LookingGlass.Tests
                 TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, System.IO.Path.GetFileName(name)));
             }
             Assert.Equal("4.5\n3\n-1\n1\n3\n3\nCounter\nHIGH\n9221120237041090560 9221120237041090560\n", TestData.Run("java", "-cp", dir, "XmlSample").Replace("\r", ""));
+        }
+
+        /// <summary>Float and double constants and annotation values saved under de-DE load back under another culture; the minor version (65535, preview) is kept.</summary>
+        [Fact]
+        public void XmlSavedUnderOneCultureLoadsUnderAnotherWithItsVersion()
+        {
+            string dir = TestData.Compile("Cult", "@interface A { float f(); double d(); } @A(f = 1.5f, d = 2.25) public class Cult { static final float F = 1.5f; static final double D = 2.25; }");
+            byte[] bytes = File.ReadAllBytes(System.IO.Path.Combine(dir, "Cult.class"));
+            bytes[4] = bytes[5] = 0xFF;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                ClassModel model = ModelFileIO.Instance.LoadFrom(bytes);
+                ModelFileIO.Instance.SaveXML(System.IO.Path.Combine(dir, "Cult.xml"), model);
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                Assert.Equal(ModelFileIO.Instance.SaveTo(model), ModelFileIO.Instance.SaveTo(ModelFileIO.Instance.LoadXML(System.IO.Path.Combine(dir, "Cult.xml"))));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
