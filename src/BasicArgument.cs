@@ -55,8 +55,7 @@ public class BasicArgument : IEmissionArgument
         if (!Variable) {
             throw new InvalidOperationException("This argument is not a variable type.");
         } else {
-            // Scope is always returned as 0, whatever VariableScope holds.
-            return new VariableModel {Name = VariableNamePart, Id = VariableNumber, Descripter = VariableDescriptor, Signature = VariableSignature, Scope = 0};
+            return new VariableModel {Name = VariableNamePart, Id = VariableNumber, Descripter = VariableDescriptor, Signature = VariableSignature, Scope = VariableScope};
         }
     }
 

@@ -1060,15 +1060,12 @@ public class ClassModel : Entity
     int index = -1;
     if (emuIn != null)
     {
-      // The upper-cased, space-stripped form is used only when the input does not start with "SE";
-      // "se 8" becomes "SE8".
+      // The input is upper-cased and its spaces removed; "se 8" becomes "SE8".
       work = emuIn.ToUpper().Replace(" ", "");
-      // The dot is searched for in the raw input, not in work.
-      index = emuIn.LastIndexOf('.');
-      // Cuts an "SE" name at its last dot, so "SE8.0" looks up "SE8"; "SE" inputs keep their
-      // original case and spaces.
-      if (emuIn.StartsWith("SE") && index > -1)
-        work = emuIn.Substring(0, index);
+      index = work.LastIndexOf('.');
+      // Cuts an "SE" name at its last dot, so "SE8.0" looks up "SE8".
+      if (work.StartsWith("SE") && index > -1)
+        work = work.Substring(0, index);
 
       /* Validate readability. */
       if (emuMajorMap.ContainsKey(work) && emuMinorMap.ContainsKey(work))

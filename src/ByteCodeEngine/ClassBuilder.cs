@@ -1843,7 +1843,7 @@ public class ClassBuilder
 
                 if (fm.Class == Class.ByteType)
                 {
-                    fe = ce.AddField(fm.Modifiers, fm.Name, (byte)assignment);
+                    fe = ce.AddField(fm.Modifiers, fm.Name, assignment is sbyte sb ? (byte)sb : (byte)assignment);
                 }
                 else if (fm.Class == Class.CharacterType)
                 {
@@ -1859,17 +1859,15 @@ public class ClassBuilder
                 }
                 else if (fm.Class == Class.IntegerType)
                 {
-                    fe = ce.AddField(fm.Modifiers, fm.Name, (int)assignment);
+                    fe = ce.AddField(fm.Modifiers, fm.Name, assignment is uint ui ? (int)ui : (int)assignment);
                 }
                 else if (fm.Class == Class.LongType)
                 {
-                    fe = ce.AddField(fm.Modifiers, fm.Name, (long)assignment);
+                    fe = ce.AddField(fm.Modifiers, fm.Name, assignment is ulong ul ? (long)ul : (long)assignment);
                 }
                 else if (fm.Class == Class.ShortType)
                 {
-                    // Short fields are unboxed as ushort, so the assignment has to be stored as a
-                    // boxed ushort.
-                    fe = ce.AddField(fm.Modifiers, fm.Name, (ushort)assignment);
+                    fe = ce.AddField(fm.Modifiers, fm.Name, assignment is short s ? (ushort)s : (ushort)assignment);
                 }
                 else if (fm.Class == Class.BooleanType)
                 {

@@ -122,6 +122,43 @@ namespace LookingGlass.Tests
         }
 
         [Theory]
+        [InlineData((sbyte)7, "byte c", "int 7")]
+        [InlineData((short)7, "short c", "int 7")]
+        [InlineData(7u, "int c", "int 7")]
+        [InlineData(7ul, "long c", "long 7l")]
+        public void FieldConstantOfEachAssignedTypeIsWritten(object value, string field, string constant)
+        {
+            ClassModel cm = new ClassModel { Name = "Consts" };
+            FieldModel f = new FieldModel { Name = "c", Static = true };
+            f.SetAssignment(value);
+            cm.AddField(f);
+
+            string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(cm));
+            Assert.Contains("static " + field + ";", javap);
+            Assert.Contains("ConstantValue: " + constant, javap);
+        }
+
+        [Theory]
+        [InlineData("se17.0")]
+        [InlineData("SE 17.0")]
+        public void EmulationTakesTheFormsClassEditorTakes(string emulation)
+        {
+            Assert.Equal(61, ClassAt(emulation).MajorVersion);
+        }
+
+        [Fact]
+        public void VariableOfAnArgumentIsFoundByNameAndScope()
+        {
+            MethodModel m = new MethodModel { Name = "m", Static = true, Descriptor = "()V" };
+            VariableModel v = new VariableModel { Name = "v", Id = 0, Scope = 1, Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
+            m.AddVariable(v);
+            BasicArgument arg = BasicArgument.ArgumentFrom(v);
+            arg.Variable = true;
+
+            Assert.Same(v, m.GetVariable(arg.GetVariableModel().Key));
+        }
+
+        [Theory]
         [InlineData("instance field")]
         [InlineData("field without class")]
         [InlineData("method without class")]
