@@ -162,7 +162,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             }
                             break;
                         case AnnotationValueTag.ByteTag:
-                            value = sbyte.Parse(representation);
+                            value = sbyte.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.CharTag:
                             value = char.Parse(representation);
@@ -174,7 +174,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             value = float.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.IntegerTag:
-                            value = int.Parse(representation);
+                            value = int.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.LongTag:
                             // The long view is hexadecimal both ways, pairing with the "X8" format
@@ -184,7 +184,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             value = long.Parse(representation, System.Globalization.NumberStyles.HexNumber);
                             break;
                         case AnnotationValueTag.ShortTag:
-                            value = short.Parse(representation);
+                            value = short.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.ClassTag:
                             value = new ClassId(representation);
@@ -225,16 +225,16 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             if (value is byte) { tag = 'B'; representation = value.ToString(); }
             if (value is sbyte) {
                 tag = 'B';
-                representation = value.ToString();
+                representation = ((sbyte)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 return;
             }
             if (value is bool) { tag = 'Z'; representation = value.ToString(); return; }
             if (value is char) { tag = 'C'; representation = value.ToString(); return; }
 
             if (value is ushort) { tag = 'S'; representation = value.ToString(); return; }
-            if (value is short) { tag = 'S'; representation = value.ToString(); return; }
+            if (value is short) { tag = 'S'; representation = ((short)value).ToString(System.Globalization.CultureInfo.InvariantCulture); return; }
 
-            if (value is int) { tag = 'I'; representation = value.ToString(); return; }
+            if (value is int) { tag = 'I'; representation = ((int)value).ToString(System.Globalization.CultureInfo.InvariantCulture); return; }
             if (value is float) { tag = 'F'; representation = ((float)value).ToString(System.Globalization.CultureInfo.InvariantCulture); return; }
             // Hex with at least eight digits. This must stay in step with the HexNumber parse in
             // UpdateValue, or the value changes when the view is read back.

@@ -98,7 +98,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public object Data
         {
             // Decoding depends on StorageType. Long is parsed as hex, matching the X8 format the
-            // setter writes. Int parses with the current culture, float and double with the invariant one.
+            // setter writes. Int, float and double parse with the invariant culture.
             get
             {
                 object return_obj = null;
@@ -110,7 +110,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     // Integer covers byte, sbyte, char, short, ushort, int and bool, so reading
                     // back always gives an int whatever type went in.
                     case FieldConstantStorageType.Integer:
-                        return_obj = global::System.Int32.Parse(this.Representation);
+                        return_obj = global::System.Int32.Parse(this.Representation, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case FieldConstantStorageType.Long:
                         return_obj = global::System.Int64.Parse(this.Representation, System.Globalization.NumberStyles.HexNumber);
@@ -144,7 +144,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 else if (value is sbyte)
                 {
                     this.StorageType = FieldConstantStorageType.Integer;
-                    this.Representation = value.ToString();
+                    this.Representation = ((sbyte)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value is char)
                 {
@@ -155,7 +155,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 else if (value is short)
                 {
                     this.StorageType = FieldConstantStorageType.Integer;
-                    this.Representation = value.ToString();
+                    this.Representation = ((short)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value is ushort)
                 {
@@ -165,7 +165,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 else if (value is int)
                 {
                     this.StorageType = FieldConstantStorageType.Integer;
-                    this.Representation = value.ToString();
+                    this.Representation = ((int)value).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value is uint)
                 {

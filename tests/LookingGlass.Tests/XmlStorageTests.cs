@@ -5,6 +5,7 @@ using Xunit;
 namespace LookingGlass.Tests
 {
     /// <summary>Jobs 3 and 10: models and the instruction frame table kept as XML.</summary>
+    [Collection("Configuration")]
     public class XmlStorageTests
     {
         private static readonly string[] SampleClasses = { "Sample.class", "XmlSample.class", "XmlSample$Counter.class", "XmlSample$Level.class", "XmlSample$Note.class",
@@ -44,17 +45,17 @@ namespace LookingGlass.Tests
             Assert.Equal("4.5\n3\n-1\n1\n3\n3\nCounter\nHIGH\n9221120237041090560 9221120237041090560\n", TestData.Run("java", "-cp", dir, "XmlSample").Replace("\r", ""));
         }
 
-        /// <summary>Float and double constants and annotation values saved under de-DE load back under another culture; the minor version (65535, preview) is kept.</summary>
+        /// <summary>Float, double and negative int constants and annotation values saved under sv-SE (decimal comma, U+2212 minus) load back under another culture; the minor version (65535, preview) is kept.</summary>
         [Fact]
         public void XmlSavedUnderOneCultureLoadsUnderAnotherWithItsVersion()
         {
-            string dir = TestData.Compile("Cult", "@interface A { float f(); double d(); } @A(f = 1.5f, d = 2.25) public class Cult { static final float F = 1.5f; static final double D = 2.25; }");
+            string dir = TestData.Compile("Cult", "@interface A { float f(); double d(); int i(); } @A(f = 1.5f, d = 2.25, i = -3) public class Cult { static final float F = 1.5f; static final double D = 2.25; static final int I = -7; }");
             byte[] bytes = File.ReadAllBytes(System.IO.Path.Combine(dir, "Cult.class"));
             bytes[4] = bytes[5] = 0xFF;
             CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
                 ClassModel model = ModelFileIO.Instance.LoadFrom(bytes);
                 ModelFileIO.Instance.SaveXML(System.IO.Path.Combine(dir, "Cult.xml"), model);
                 CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
