@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RENSAREN.IO.DataBag;
 using System.Xml.Serialization;
 
@@ -29,6 +30,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		
 	    // Pool Entry vector
 	    private List<PoolEntry> constantPoolVector = new List<PoolEntry>();
+
+	    // 1-based pool indices by entry key (see ConstantKey), built from the pool when first needed
+	    private Dictionary<string, int> constantIndices = null;
 	
 	    // Access flags.
         public ModifierConstants Access { get; set; } = ModifierConstants.PUBLIC;
@@ -342,6 +346,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
             // Receive the constant pool.
             constantPool = new PoolEntry[constantPoolCount - 1];
+            constantIndices = null;
             // Pool indices are 1-based and slot 0 is never stored, so the array holds
             // constantPoolCount - 1 entries. For example, a count of 10 gives an array of 9
             // entries, for pool indices 1 to 9.
@@ -1429,8 +1434,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             int index2 = 0;
             byte tag = nextConst.Tag;
             // Compound constants first add the UTF8 or class entries they depend on, store those
-            // indices in the entry, and only then add the entry itself. Deduplication only happens
-            // for UTF8 entries in AddSimpleConstant, so other kinds are appended every time.
+            // indices in the entry, and only then add the entry itself. AddSimpleConstant returns
+            // the index of an equal entry of any kind when the pool has one.
             switch (tag)
             {
                 case 0x07:
@@ -1694,6 +1699,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             constantPool = new PoolEntry[constantPoolVector.Count];
             constantPoolVector.CopyTo(constantPool);
             constantPoolCount = (ushort)(constantPool.Length + 1);
+            constantIndices = null;
         }
 
         /// <summary>
@@ -2143,24 +2149,47 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         }
 
         /// <summary>
+        /// The kind and content of a pool entry: the text of a UTF8 entry, the written bytes of
+        /// any other.
+        /// </summary>
+        private static string ConstantKey(PoolEntry pe)
+        {
+            if (pe is UTF8PoolEntry)
+            {
+                return "\u0001" + ((UTF8PoolEntry)pe).Data;
+            }
+            PrimitiveBag pb = new PrimitiveBag(16);
+            pe.Output(pb);
+            return Convert.ToBase64String(pb.Bytes);
+        }
+
+        /// <summary>
         /// Adds a constant to the pool if it doesn't exist there.
-        /// If it is a utf constant, and that constant does exist
-        /// there has already, then that index is returned instead.
+        /// If an equal constant does exist there already, then
+        /// that index is returned instead.
         /// </summary>
         /// <param name="nextConst"></param>
         /// <returns></returns>
         private int AddSimpleConstant(PoolEntry nextConst)
         {
             int retval = 0;
-            string s = null;
-            if (nextConst is UTF8PoolEntry)
+            string s = ConstantKey(nextConst);
+            if (constantIndices == null)
             {
-                s = ((UTF8PoolEntry)nextConst).Data;
-                retval = IndexOfUtfConstant(s);
-                if (retval != 0)
+                // Built from the end, so the lowest index of equal entries wins.
+                constantIndices = new Dictionary<string, int>();
+                for (int i = constantPool.Length; i > 0; i--)
                 {
-                    return retval;
+                    if (constantPool[i - 1] != null)
+                    {
+                        constantIndices[ConstantKey(constantPool[i - 1])] = i;
+                    }
                 }
+            }
+            // An entry changed in place since it was added (a rename) no longer matches its key.
+            if (constantIndices.TryGetValue(s, out retval) && ConstantKey(constantPool[retval - 1]) == s)
+            {
+                return retval;
             }
 
             // Long and double entries occupy two slots in the pool.
@@ -2181,6 +2210,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 // type.
                 retval--;
             }
+            constantIndices[s] = retval;
 
             return retval;
         }
@@ -2770,8 +2800,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 return;
             }
-            // Unlike the source file setters, this one does not remove an earlier Signature
-            // attribute. Repeated calls therefore add one attribute each.
+            // Any earlier Signature attribute is removed first, so the class keeps only one.
+            RemoveAttributeByName("Signature");
             sai = CreateSignatureAttribute(gsig);
             AddAttribute(sai);
         }
@@ -4065,9 +4095,22 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             string thisClassName = null;
             string superClassName = null;
 
-            // The order matters. Class entries are renamed and committed first, then fields and
-            // methods, and then the NameAndType entries, so their descriptors pick up the new
-            // package names. The cached class names are refreshed last.
+            // The order matters. Signature attributes are renamed first, once each, while their
+            // UTF8 entries still hold the old names. Class entries are renamed and committed next,
+            // then fields and methods with their local variables, and then the NameAndType and
+            // MethodType entries, so their descriptors pick up the new package names. The cached
+            // class names are refreshed last.
+            HashSet<ushort> signatures = new HashSet<ushort>();
+            foreach (AttributeHolder holder in fields.Cast<AttributeHolder>().Concat(methods).Append(this))
+            {
+                foreach (SignatureAttributeInfo sai in (holder.Attributes ?? new AttributeInfo[0]).OfType<SignatureAttributeInfo>())
+                {
+                    if (signatures.Add(sai.ValueIndex))
+                    {
+                        ((UTF8PoolEntry)GetConstant(sai.ValueIndex)).Data = RepackageSignature(GetUtfConstantsValue(sai.ValueIndex), map);
+                    }
+                }
+            }
             for (i = 0; i < constantPool.Length; i++)
             {
                 tmppe = constantPool[i];
@@ -4094,6 +4137,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 MethodEditor method = methods[i];
                 method.Repackage(map);
                 method.Commit(constantPool);
+                foreach (LocalVariableTableEntry lv in method.CodeAttribute?.Locals ?? new List<LocalVariableTableEntry>())
+                {
+                    lv.Descriptor = RepackageSignature(lv.Descriptor, map);
+                    lv.Signature = RepackageSignature(lv.Signature, map);
+                    if (lv.DescriptorIndex != 0) ((UTF8PoolEntry)GetConstant(lv.DescriptorIndex)).Data = lv.Descriptor;
+                    if (lv.SignatureIndex != 0) ((UTF8PoolEntry)GetConstant(lv.SignatureIndex)).Data = lv.Signature;
+                }
             }
             for (i = 0; i < constantPool.Length; i++)
             {
@@ -4115,11 +4165,26 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     }
                     ntpe.Commit(constantPool);
                 }
+                else if (tmppe is MethodTypePoolEntry mtpe)
+                {
+                    mtpe.Descriptor = RepackageSignature(mtpe.Descriptor, map);
+                    ((UTF8PoolEntry)constantPool[mtpe.DescriptorIndex - 1]).Data = mtpe.Descriptor;
+                }
             }
             thisClassName = GetClassConstantsValue(thisClass);
             className = BCEUtils.ExternalClassName(thisClassName);
             superClassName = GetClassConstantsValue(superClass);
             this.superClassName = BCEUtils.ExternalClassName(superClassName);
+        }
+
+        /// <summary>
+        /// Renames the package of every class a descriptor or signature names, such as the
+        /// a/Helper of "Ljava/util/List<La/Helper;>;". A null stays null.
+        /// </summary>
+        private static string RepackageSignature(string sig, Dictionary<string, string> map)
+        {
+            return sig == null ? null : Regex.Replace(sig, "L([^;<>.:]+)/([^;<>.:/]+)(?=[;<.])", m =>
+                map.TryGetValue(m.Groups[1].Value.Replace('/', '.'), out string to) ? "L" + to.Replace('.', '/') + "/" + m.Groups[2].Value : m.Value);
         }
 
         public void GenerateClassGet()
@@ -4750,9 +4815,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             set
             {
                 int i = 0;
-                // The vector is rebuilt from the new array. The count is not updated here, and
-                // AddAttribute and RemoveAttribute recompute it from the array.
+                // The vector and the count are rebuilt from the new array.
                 attributes = value;
+                attributesCount = (ushort)attributes.Length;
                 this.attributesVector = new List<AttributeInfo>();
                 for (i = 0; i < attributes.Length; i++)
                 {

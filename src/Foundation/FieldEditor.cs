@@ -443,9 +443,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
             set
             {
-                // Setting the array rebuilds the list, but attributesCount is not changed. Output
-                // still uses the old count until a later add or remove.
+                // Setting the array rebuilds the list and the count.
                 attributes = value;
+                attributesCount = (ushort)attributes.Length;
                 attributesVector = new List<AttributeInfo>();
                 for(int i = 0;i < attributes.Length;i++)
                 {

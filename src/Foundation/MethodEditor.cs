@@ -12,7 +12,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         private AttributeInfo[] attributes = null;
         private bool resolved = false;
         private String name = null, descriptor = null;
-        private bool hascode = false;
         private List<AttributeInfo> attributesVector = new List<AttributeInfo>();
         /// <summary>
         /// thrownExceptions holds class names and is kept separate from any ExceptionsAttributeInfo
@@ -52,9 +51,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 }
                 else
                 {
-                    // hascode is only ever set to true. Removing the code attribute later does not
-                    // clear it.
-                    hascode = true;
                     for(int i = 0; i < attributesVector.Count; i++)
                     {
                         if(attributesVector[i] is CodeAttributeInfo)
@@ -81,7 +77,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
          */
         public void RemoveAttribute(AttributeInfo rattinfo)
         {
-            // hascode stays true even when the code attribute is removed.
             attributesVector.Remove(rattinfo);
             attributes = new AttributeInfo[attributesVector.Count];
             attributes = attributesVector.ToArray();
@@ -217,7 +212,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 attributes[i] = new GenericAttributeInfo();
                 attributes[i].Input(pb);
-                // Input appends without clearing the list, and hascode is not updated here.
+                // Input appends without clearing the list.
                 attributesVector.Add(attributes[i]);
             }
         }
@@ -794,9 +789,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
             set
             {
-                // The count is not changed when the array is set, so Output keeps writing the old
-                // attributesCount.
                 attributes = value;
+                attributesCount = (ushort)attributes.Length;
                 attributesVector = new List<AttributeInfo>();
                 for(int i = 0; i < attributes.Length; i++)
                 {
@@ -837,7 +831,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             get
             {
-                return hascode;
+                return CodeAttribute != null;
             }
         }
         public CodeAttributeInfo CodeAttribute

@@ -675,7 +675,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             StackMapTableAttributeInfo stackMapTable = null;
 
-            // The attribute is added only when at least one frame exists.
+            // Any earlier table is removed first, and one is added only when at least one frame exists.
+            Parent.RemoveAttributeByName( "StackMapTable" );
             if ( Entries.Count > 0 )
             {
                 stackMapTable = ClassEditor.CreateStackMapTableAttribute( Entries );

@@ -1,3 +1,4 @@
+using RENSAREN.VALMELOR.LookingGlass;
 using RENSAREN.VALMELOR.LookingGlass.Foundation;
 using Xunit;
 
@@ -29,6 +30,49 @@ namespace LookingGlass.Tests
         {
             byte[] original = File.ReadAllBytes(TestData.Path("Sample.class"));
             Assert.Throws<ArgumentException>(() => new ClassEditor().Input(original[..(original.Length / 2)]));
+        }
+
+        [Fact]
+        public void ALargeClassReadAndWrittenSharesItsConstantsAndRuns()
+        {
+            // 20 methods of 500 System.out.print("a"); each: a pool entry per use would pass 65535
+            string body = string.Concat(Enumerable.Repeat(" System.out.print(\"a\");", 500));
+            string source = "public class Big { public static void main(String[] a) { m0(); m19(); }\n"
+                + string.Concat(Enumerable.Range(0, 20).Select(i => "static void m" + i + "() {" + body + " }\n")) + "}";
+            string original = Path.Combine(TestData.Compile("Big", source), "Big.class");
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Big.class"), ModelFileIO.Instance.LoadBinary(original));
+
+            Assert.Equal(new string('a', 1000), TestData.Run("java", "-cp", dir, "Big"));
+        }
+
+        [Fact]
+        public void SignatureSetOnAReadClassReplacesItsSignature()
+        {
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Attr/Annotated.class")));
+            ce.Signature = "<T::Ljava/lang/Comparable<TT;>;>Ljava/lang/Object;";
+            string dir = TestData.TempDir();
+            ce.WriteToDirectory(dir);
+            Assert.StartsWith("run 0", TestData.Run("java", "-cp", dir + Path.PathSeparator + TestData.Path("Attr"), "Annotated"));
+        }
+
+        [Theory]
+        [InlineData("class")]
+        [InlineData("method")]
+        [InlineData("field")]
+        public void AShorterAttributeArrayIsWritten(string holder)
+        {
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
+            AttributeHolder h = holder == "class" ? ce : holder == "method" ? ce.Methods.Single(m => m.Name == "main") : ce.Fields[0];
+            h.Attributes = h.Attributes[1..];
+            Assert.Contains("class Sample", TestData.Javap(ce.Bytes));
+        }
+
+        [Fact]
+        public void MethodsReadWithCodeHaveACodeAttribute()
+        {
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
+            Assert.All(ce.Methods, m => Assert.True(m.HasCodeAttribute));
         }
     }
 }

@@ -96,6 +96,27 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void BuiltClassWrittenTwiceRunsBothTimes()
+        {
+            ClassEditor ce = NewClass("demo.Twice");
+            MethodEditor main = ce.AddMethod("public static", "main", "([Ljava/lang/String;)V");
+            main.AutoAllocationDirective = All;
+            AssemblyTool at = new AssemblyTool(ce, main);
+            // if (args.length == 0) System.out.println("none");
+            at.Aload(0);
+            at.Arraylength();
+            at.Ifne("end");
+            at.Getstatic("java/lang/System", "out", "Ljava/io/PrintStream;");
+            at.Push("none");
+            Println(at, "Ljava/lang/String;");
+            at.PointLabel("end");
+            at.Return();
+
+            Assert.Equal("none\n", WriteAndRun(ce, out _));
+            Assert.Equal("none\n", WriteAndRun(ce, out _));
+        }
+
+        [Fact]
         public void ShowListsConstantsFieldsMethodsAndCode()
         {
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
@@ -134,8 +155,29 @@ namespace LookingGlass.Tests
             Assert.Contains("static renamed.Built self;", javap);
             Assert.Contains("public static renamed.Built make(renamed.Other);", javap);
             Assert.Contains("// class renamed/Other", javap);
-            Assert.Contains("// Field renamed/Built.self:Lrenamed/Built;", javap);
+            Assert.Contains("// Field self:Lrenamed/Built;", javap);
             Assert.DoesNotContain("demo", javap);
+        }
+
+        [Fact]
+        public void RepackageRenamesMethodTypesSignaturesAndLocalVariables()
+        {
+            string dir = TestData.Compile("Main", "package a; import java.util.*; import java.util.function.*;\n"
+                + "public class Main { static List<Helper> all = new ArrayList<>();\n"
+                + "  public static void main(String[] args) { UnaryOperator<Helper> f = Helper::twin; Helper h = f.apply(new Helper()); all.add(h); System.out.print(all.size()); } }\n"
+                + "class Helper { Helper twin() { return new Helper(); } }");
+            string written = TestData.TempDir();
+            foreach (string name in new[] { "Main", "Helper" })
+            {
+                ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "a", name + ".class")));
+                ce.Repackage(new Dictionary<string, string> { { "a", "b" } });
+                ce.WriteToDirectory(written);
+            }
+
+            Assert.Equal("1", TestData.Run("java", "-cp", written, "b.Main"));
+            string javap = TestData.Run("javap", "-v", "-p", Path.Combine(written, "b", "Main.class"));
+            Assert.Contains("Ljava/util/List<Lb/Helper;>;", javap);
+            Assert.DoesNotContain("a/Helper", javap);
         }
 
         [Fact]
