@@ -819,13 +819,27 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 ///
                 if (pc > (1 << 15) - 1)
                 {
+                    Dictionary<int, int> moved = new Dictionary<int, int>();
                     for (i = 0; i < opcodeList.Count; ++i)
                     {
                         oc = opcodeList[i];
+                        moved[oc.PC] = pc1;
                         if (oc.PleaseRefine)
                             oc.BranchWiden();
                         oc.PC = pc1;
                         pc1 += oc.Size;
+                    }
+                    moved.TryAdd(pc, pc1);
+                    // The local variable ranges were set from the pcs before widening; they follow
+                    // their instructions.
+                    foreach (LocalVariableTableEntry lv in attributesVector.OfType<LocalVariableTableAttributeInfo>().SelectMany(a => a.Entries)
+                        .Concat(attributesVector.OfType<LocalVariableTypeTableAttributeInfo>().SelectMany(a => a.Entries)).Distinct().ToList())
+                    {
+                        if (moved.TryGetValue(lv.StartPC, out int start) && moved.TryGetValue(lv.StartPC + lv.Length, out int end))
+                        {
+                            lv.StartPC = (ushort)start;
+                            lv.Length = (ushort)(end - start);
+                        }
                     }
                 }
 

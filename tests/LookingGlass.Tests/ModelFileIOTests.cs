@@ -116,7 +116,7 @@ Done:
         public void JavacClassWrittenAgainRunsAndKeepsItsVersion(int prints, byte minor)
         {
             string dir = TestData.Compile("Long", "public class Long { public static void main(String[] a) { " + string.Concat(Enumerable.Repeat("System.out.print(\"0\");", prints))
-                + " for (int i = 0; i < 3; i++) { if (i != 1) System.out.print(i); } } }", debug: false);
+                + " for (int i = 0; i < 3; i++) { if (i != 1) System.out.print(i); } } }");
             byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "Long.class"));
             bytes[4] = bytes[5] = minor;
             string outDir = TestData.TempDir();
