@@ -196,12 +196,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 MethodModel mm = BuildMethodModel(methodSpec, existing: null, messages);
                 if (mm != null)
                 {
-                    // As ClassDeconstructor does, constructors and the static initializer carry
-                    // the simple class name, which the ClassBuilder reads.
-                    if (mm.Constructor || mm.StaticInitializer)
-                    {
-                        mm.Name = cm.Name;
-                    }
+                    // AddMethod names constructors and the static initializer after the class.
                     cm.AddMethod(mm);
                 }
             }
@@ -226,14 +221,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     if (spec.Name == "<clinit>")
                     {
-                        // Name is not assigned for <clinit> here; BuildClassModel gives it the
+                        // Name is not assigned for <clinit> here; ClassModel.AddMethod gives it the
                         // class name.
                         mm.StaticInitializer = true;
                     }
                     else if (spec.Name == "<init>")
                     {
                         mm.Constructor = true;
-                        // Constructors are identified by the Constructor flag; BuildClassModel
+                        // Constructors are identified by the Constructor flag; ClassModel.AddMethod
                         // gives them the class name.
                         mm.Name = null;
                     }
@@ -279,7 +274,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
             // As ClassDeconstructor does for a class file's variables, a .var names a parameter
             // or adds a local, its labels marked with LABEL_PREFIX and the index of their
-            // instruction, which the ClassBuilder turns into the written range.
+            // instruction, which the ClassBuilder turns into the written range. In a body merged
+            // into an existing method the index is counted past 65535, the largest code length of
+            // a class file, so that it never meets the labels of a method read from one.
+            int offset = (existing != null) ? 65536 : 0;
             foreach (JasminVarSpec varSpec in spec.Vars.Where(v => v.Name != "this"))
             {
                 VariableModel param = mm.ParameterVariables.FirstOrDefault(v => v.Id == varSpec.Slot);
@@ -287,8 +285,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 vm.Name = varSpec.Name;
                 vm.Id = varSpec.Slot;
                 vm.DescriptorString = varSpec.Descriptor;
-                vm.StartPC = mm.Block.IndexOfLabel(varSpec.FromLabel);
-                vm.LastPC = mm.Block.IndexOfLabel(varSpec.ToLabel);
+                vm.StartPC = offset + mm.Block.IndexOfLabel(varSpec.FromLabel);
+                vm.LastPC = offset + mm.Block.IndexOfLabel(varSpec.ToLabel);
                 mm.Block[varSpec.FromLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.StartPC);
                 mm.Block[varSpec.ToLabel]?.AddLabel(ByteCodeEngine.ClassDeconstructor.LABEL_PREFIX + vm.LastPC);
                 mm.AddVariable(vm);
@@ -320,28 +318,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
             // Process instructions; handle pending labels by attaching them to
             // the instruction that follows.
-            string pendingLabel = null;
+            List<string> pendingLabels = new List<string>();
 
             foreach (JasminInstructionLine line in spec.Instructions)
             {
+                // Labels in a row all mark the same instruction.
                 if (line.PendingLabel != null)
                 {
-                    // A second label arriving while one is pending would otherwise overwrite it;
-                    // the earlier label gets its own NOP so it still marks this position.
-                    if (pendingLabel != null)
-                    {
-                        // Two consecutive label lines with no instruction between
-                        // them: create a NOP to hold the earlier one.
-                        OpcodeDetail nopDetail = AssemblerUtil.LookupByText("nop");
-                        if (nopDetail != null)
-                        {
-                            Instruction nop = new Instruction(nopDetail.Value);
-                            nop.AddLabel(pendingLabel);
-                            block.AddInstruction(nop);
-                        }
-                    }
-
-                    pendingLabel = line.PendingLabel;
+                    pendingLabels.Add(line.PendingLabel);
                 }
 
                 // A label-only line carries no opcode; its label stays pending and is attached to
@@ -360,28 +344,17 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     continue;
                 }
 
-                if (pendingLabel != null)
+                foreach (string label in pendingLabels)
                 {
-                    inst.AddLabel(pendingLabel);
-                    pendingLabel = null;
+                    inst.AddLabel(label);
                 }
+                pendingLabels.Clear();
 
                 block.AddInstruction(inst);
             }
 
-            // If there is a trailing label with no following instruction, emit a NOP.
-            if (pendingLabel != null)
-            {
-                OpcodeDetail nopDetail = AssemblerUtil.LookupByText("nop");
-                if (nopDetail != null)
-                {
-                    Instruction nop = new Instruction(nopDetail.Value);
-                    nop.AddLabel(pendingLabel);
-                    block.AddInstruction(nop);
-                }
-            }
-
-            // Every label a branch or a handler names must mark an instruction of this body.
+            // Every label a branch or a handler names must be defined in this body; one after the
+            // last instruction marks none, and a range that ends at it runs to the end of the code.
             HashSet<string> defined = new HashSet<string>(spec.Instructions.Where(l => l.PendingLabel != null).Select(l => l.PendingLabel));
             foreach (JasminInstructionLine line in spec.Instructions)
             {
@@ -689,28 +662,39 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 JasminToken vt = spec.InitialValueToken;
                 try
                 {
+                    object value;
                     if (vt.Kind == JasminTokenKind.StringLiteral)
                     {
-                        fm.SetAssignment((object)vt.Text);
+                        value = vt.Text;
                     }
                     else if (vt.Kind == JasminTokenKind.LongLiteral)
                     {
-                        fm.SetAssignment(ParseLong(vt.Text));
+                        value = ParseLong(vt.Text);
                     }
                     else if (vt.Kind == JasminTokenKind.FloatLiteral)
                     {
-                        fm.SetAssignment(ParseFloat(vt.Text));
+                        value = ParseFloat(vt.Text);
                     }
                     else if (vt.Kind == JasminTokenKind.DoubleLiteral)
                     {
-                        fm.SetAssignment(ParseDouble(vt.Text));
+                        value = ParseDouble(vt.Text);
                     }
                     else
                     {
                         // Every remaining token kind, including a Word, is parsed as an int; a
                         // non-numeric value fails and lands in the warning below.
-                        fm.SetAssignment(ParseInt(vt.Text));
+                        value = ParseInt(vt.Text);
                     }
+
+                    // The value takes the field's declared type and is its constant value, as one
+                    // read from a class file is: a long, float or double keeps its own width, and a
+                    // boolean, byte, char or short is held as an int.
+                    Type type = fm.Descriptor switch
+                    {
+                        "J" => typeof(long), "F" => typeof(float), "D" => typeof(double),
+                        _ => value is string ? typeof(string) : typeof(int)
+                    };
+                    fm.ConstantValue = new FieldConst { Data = Convert.ChangeType(value, type, CultureInfo.InvariantCulture) };
                 }
                 catch (Exception)
                 {

@@ -115,6 +115,12 @@ public class ClassModel : Entity
   /// <param name="method"></param>
   public void AddMethod(MethodModel method)
   {
+    // As ClassDeconstructor does, a constructor or static initializer without a name (as
+    // the Assembler gives it) is named after the class.
+    if ((method.Constructor || method.StaticInitializer) && method.Name == null)
+    {
+      method.Name = Name;
+    }
     // Both checks run before any variable of the method is changed, so a rejected method leaves
     // its "this" descriptor untouched.
     ValidationManager.ValidateMethodCodeRules(this, method);
@@ -812,8 +818,7 @@ public class ClassModel : Entity
       for (index = 0; index < methodsList.Count; index++)
       {
         methodModelAt = methodsList[index];
-        // A method counts only when it is both static and named exactly "<clinit>".
-        if (methodModelAt.Static && methodModelAt.Name.Equals("<clinit>"))
+        if (methodModelAt.StaticInitializer)
         {
           retVal = true;
         }

@@ -490,14 +490,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         delta = 0;
                         break;
 
-                    // Pops one count per dimension and pushes the new array reference. For "[[[I"
-                    // that is -3 + 1 = -2.
+                    // Pops one count for each dimension the instruction gives (its second argument),
+                    // which may be fewer than the array type has, and pushes the new array reference.
                     case OpcodeValues.MULTIANEWARRAY:
-                        if (this.Arguments != null && this.Arguments.Length > 0)
+                        if (this.Arguments != null && this.Arguments.Length > 1)
                         {
-                            BaseDescriptor des = new BaseDescriptor(this.Arguments[0].ClassName);
-                            delta = -1 * des.Dimensions;
-                            delta++; //always increment the stack by one as something should be left on the stack if we had physically execute the opcode
+                            delta = 1 - this.Arguments[1].IntegerValue;
                         }
                         break;
 

@@ -249,6 +249,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 }
             }
 
+            // Plain integer literal (handles optional leading sign and hex 0x prefix), before the
+            // float and double suffixes, so that 0x1F and 0x1D are integers
+            if (IsIntegerString(word))
+            {
+                return new JasminToken(JasminTokenKind.IntegerLiteral, word, line);
+            }
+
             // Float literal: Nf / NF
             if (word.Length > 1 && (word[word.Length - 1] == 'F' || word[word.Length - 1] == 'f'))
             {
@@ -267,12 +274,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     return new JasminToken(JasminTokenKind.DoubleLiteral, word, line);
                 }
-            }
-
-            // Plain integer literal (handles optional leading sign and hex 0x prefix)
-            if (IsIntegerString(word))
-            {
-                return new JasminToken(JasminTokenKind.IntegerLiteral, word, line);
             }
 
             // Unadorned floating-point (no suffix): treat as double

@@ -1321,9 +1321,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 if (ete.Refine)
                 {
                     // An unknown label gives -1, which the cast turns into 65535; entries are
-                    // marked refined either way.
+                    // marked refined either way. An end label that marks no opcode lies past the
+                    // last one, so the range runs to the end of the code.
                     spc = (ushort)FindLabelPc(ete.StartLabel);
-                    epc = (ushort)FindLabelPc(ete.EndLabel);
+                    epc = (ushort)(FindLabeled(ete.EndLabel)?.PC ?? codeArray?.Length ?? -1);
                     hpc = (ushort)FindLabelPc(ete.HandlerLabel);
 
                     ete.StartPc = spc;

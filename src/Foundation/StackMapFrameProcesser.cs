@@ -313,14 +313,24 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 // Determine if this opcode has a StackMapTable entry
                 string opBranchTarget = null;
 
-                // Only the first label that is a branch target names the frame. Other labels on
-                // the same opcode share its position and need no frame of their own.
+                // Only one label that is a branch target names the frame: a handler's label, or
+                // else the first. Other labels on the same opcode share its position and need no
+                // frame of their own.
                 foreach ( string lbl in op.Labels )
                 {
-                    if ( branchTargets.Contains( lbl ) )
+                    if ( branchTargets.Contains( lbl ) && ( opBranchTarget == null || handlerMap.ContainsKey( lbl ) ) )
                     {
                         opBranchTarget = lbl;
-                        break;
+                    }
+                }
+
+                // The states saved at the opcode's other labels are joined into the one that names
+                // the frame.
+                foreach ( string lbl in op.Labels )
+                {
+                    if ( opBranchTarget != null && lbl != opBranchTarget && savedStates.TryGetValue( lbl, out var other ) )
+                    {
+                        CaptureOrMergeState( savedStates, opBranchTarget, other.locals, other.stack, commit );
                     }
                 }
 

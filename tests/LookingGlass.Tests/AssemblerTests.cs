@@ -205,6 +205,135 @@ Finish:
             Assert.Equal(line + 2, message.Line);
         }
 
+        private static string Run(ClassModel model, string className)
+        {
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, className + ".class"), model);
+            return TestData.Run("java", "-cp", dir, className);
+        }
+
+        private static ClassModel Main(string className, string main, string members = "")
+        {
+            AssemblyResult<ClassModel> result = Assembler.AssembleClass(".bytecode 61.0\n.class public " + className + "\n.super java/lang/Object\n" + members
+                + "\n.method public static main([Ljava/lang/String;)V\n" + main + "\n.end method\n");
+            Assert.False(result.HasErrors, string.Join("\n", result.Messages.Select(m => m.Line + ": " + m.Message)));
+            return result.Model;
+        }
+
+        [Fact]
+        public void TwoLabelsInARowMarkOneInstruction()
+        {
+            Assert.Equal("caught\n", Run(Main("Twice", @"  aload_0
+  arraylength
+  ifeq Begin
+  iconst_1
+  istore_1
+  goto Jump
+Jump:
+Begin:
+  aconst_null
+  athrow
+Finish:
+Handler:
+  astore_1
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  ldc ""caught""
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return
+  .catch java/lang/NullPointerException from Begin to Finish using Handler"), "Twice"));
+        }
+
+        [Fact]
+        public void LabelAfterTheLastInstructionEndsTheCode()
+        {
+            ClassModel model = Main("Tail", @"  .var 0 is args [Ljava/lang/String; from Try to End
+Try:
+  aconst_null
+  athrow
+Handler:
+  pop
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  ldc ""caught""
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return
+End:
+  .catch java/lang/NullPointerException from Try to End using Handler");
+
+            Assert.Equal("caught\n", Run(model, "Tail"));
+            string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(model));
+            Assert.Matches(@"0\s+12\s+2\s+Class java/lang/NullPointerException", javap);
+            Assert.Matches(@"0\s+12\s+0\s+args\s", javap);
+        }
+
+        [Theory]
+        [InlineData("Z", "1", "true")]
+        [InlineData("J", "5", "5")]
+        [InlineData("S", "7", "7")]
+        [InlineData("C", "65", "A")]
+        [InlineData("F", "1.5", "1.5")]
+        [InlineData("D", "2", "2.0")]
+        [InlineData("J", "9876543210L", "9876543210")]
+        [InlineData("Ljava/lang/String;", "\"hey\"", "hey")]
+        [InlineData("I", "0x1F", "31")]
+        [InlineData("I", "0", "31", "ldc 0x1F")]
+        public void FieldConstantKeepsItsTypeThroughXml(string type, string value, string printed, string load = null)
+        {
+            ClassModel model = Main("Demo", "  getstatic java/lang/System/out Ljava/io/PrintStream;\n  " + (load ?? "getstatic Demo/V " + type)
+                + "\n  invokevirtual java/io/PrintStream/println(" + (type == "S" ? "I" : type) + ")V\n  return",
+                ".field public static final V " + type + " = " + value);
+            string xml = Path.Combine(TestData.TempDir(), "Demo.xml");
+            ModelFileIO.Instance.SaveXML(xml, model);
+
+            Assert.Equal(printed + "\n", Run(ModelFileIO.Instance.LoadXML(xml), "Demo"));
+        }
+
+        [Fact]
+        public void ConstructorAndStaticInitializerAssembledAloneAreWritten()
+        {
+            ClassModel model = Main("Alone", @"  new Alone
+  invokespecial Alone/<init>()V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  getstatic Alone/s Ljava/lang/String;
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return", ".field static s Ljava/lang/String;");
+            model.AddMethod(Assembler.AssembleMethod(".method public <init>()V\n  aload_0\n  invokespecial java/lang/Object/<init>()V\n  return\n.end method").Model);
+            model.AddMethod(Assembler.AssembleMethod(".method static <clinit>()V\n  ldc \"set\"\n  putstatic Alone/s Ljava/lang/String;\n  return\n.end method").Model);
+
+            Assert.True(model.HasStaticInitializer);
+            Assert.Equal("set\n", Run(model, "Alone"));
+        }
+
+        [Fact]
+        public void MultianewarrayPopsItsDimensionsCount()
+        {
+            ClassModel model = Main("Cube", @"  iconst_2
+  iconst_3
+  multianewarray [[[I 2
+  dup
+  iconst_1
+  aaload
+  arraylength
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  swap
+  invokevirtual java/io/PrintStream/println(I)V
+  pop
+  return");
+            model.AutomaticStackSize = false;
+
+            Assert.Equal("3\n", Run(model, "Cube"));
+        }
+
+        [Fact]
+        public void MergedBodyVarsMarkTheirOwnInstructions()
+        {
+            string dir = TestData.Compile("Merge", "public class Merge { static int f(int x) { return x > 0 ? 1 : 2; } }");
+            ClassModel model = ModelFileIO.Instance.LoadBinary(Path.Combine(dir, "Merge.class"));
+
+            Assembler.AssembleMethod("  iconst_0\n  istore_1\nStart:\n  iload_1\nEnd:\n  ireturn\n  .var 1 is y I from Start to End", model.Methods.Single(m => m.Name == "f"));
+
+            Assert.Matches(@"12\s+1\s+1\s+y\s+I\n", TestData.Javap(ModelFileIO.Instance.SaveTo(model)));
+        }
+
         [Fact]
         public void MethodBodyWithoutEndAfterHeaderIsReported()
         {
