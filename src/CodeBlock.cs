@@ -282,33 +282,29 @@ public class CodeBlock
     }
 
     /// <summary>
-    /// Order matters here: handler targets are marked first, and locals and stack come before the
-    /// stack map analysis.
+    /// Order matters here: locals and stack come before the stack map analysis, which marks the
+    /// handler targets.
     /// </summary>
     internal void AutoAllocate(MethodModel methodModel, List<AssemblyMessage> messages)
     {
-        MarkExceptionHandlerTargets();
         AutoAllocateLocals(methodModel, messages);
         AutoAllocateStack(messages);
         AutoAllocateStackMapTableEntries(methodModel);
     }
 
     /// <summary>
-    /// Clears and then resets ExceptionTarget on every call. An instruction takes only the first
-    /// handler whose HandlerLabel matches.
+    /// Clears and then resets ExceptionTarget on every call. A handler that several catch classes
+    /// share takes no class, so it holds java/lang/Throwable, which each of them is.
     /// </summary>
-    private void MarkExceptionHandlerTargets() {
+    internal void MarkExceptionHandlerTargets() {
       foreach (var instr in GetInstructions()) {
         instr.ExceptionTarget = false;
+        instr.TargetExceptionDescriptor = null;
         if (instr.HasLabels) {
-          foreach(var ehm in ExceptionHandlers) {
-            if (instr.Labels.Any((l) => l.Equals(ehm.HandlerLabel))) {
-              instr.ExceptionTarget = true;
-              if (ehm.ClassName != null) {
-                instr.TargetExceptionDescriptor = new BaseDescriptor(GlassUtils.GenDescriptor(Class.ForName(ehm.ClassName)));
-              }
-              break;
-            }
+          var classes = ExceptionHandlers.Where(ehm => instr.Labels.Contains(ehm.HandlerLabel)).Select(ehm => ehm.ClassName).Distinct().ToList();
+          instr.ExceptionTarget = classes.Count > 0;
+          if (classes.Count == 1 && classes[0] != null) {
+            instr.TargetExceptionDescriptor = new BaseDescriptor(GlassUtils.GenDescriptor(Class.ForName(classes[0])));
           }
         }
       }

@@ -123,16 +123,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
         }
 
-        public static GenericStackEntry StringInstance
-        {
-            get
-            {
-                GenericStackEntry ins = new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;"));
-
-                ins.VerificationTypeModel.Category = VerificationCategory.UninitializedThis;
-
-                return ins;
-            }
-        }
+        public static GenericStackEntry StringInstance { get { return new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;")); } }
     }
 }

@@ -127,8 +127,8 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		/// </summary>
 		public static VerificationCategory DetermineCategory(BaseDescriptor desc) {
 			VerificationCategory cat = VerificationCategory.NA;
-			// Only the descriptor's type code matters; array dimensions are not considered here.
-			char typeCode = desc.TypeCode;
+			// An array of any element type is a reference.
+			char typeCode = desc.Dimensions > 0 ? 'L' : desc.TypeCode;
 			switch(typeCode) {
 				case 'L':
 					cat=VerificationCategory.Object;

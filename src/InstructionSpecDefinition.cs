@@ -313,12 +313,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // Any reference local loads as ObjectInstance. The class of the reference is not kept.
+            // A reference local loads as the type the local holds, so the push depends on the slot.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ALOAD;
             u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
@@ -489,36 +488,32 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // ALOAD_0 to ALOAD_3 match ALOAD and push one ObjectInstance slot.
+            // ALOAD_0 to ALOAD_3 match ALOAD.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ALOAD_0;
             u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ALOAD_1;
             u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ALOAD_2;
             u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ALOAD_3;
             u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
@@ -594,19 +589,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // An element of a reference array is pushed as ObjectInstance. Its component type is
-            // not derived from the array.
+            // An element of a reference array is pushed as the array's component type, so the push
+            // depends on the array on the stack.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.AALOAD;
             u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPop;
-            i.SpecUnits.Add(u);
-            u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPop;
-            i.SpecUnits.Add(u);
-            u = new InstructionFrameSpecUnit();
-            u.DataUnit = GenericStackEntry.ObjectInstance;
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
@@ -713,8 +701,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // The stored local is always typed ObjectInstance. The pops are untyped, so the type
-            // of the popped entry is not carried over.
+            // The stored local takes the type of the popped entry; the ObjectInstance unit only
+            // marks the store as a reference.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ASTORE;
             u = new InstructionFrameSpecUnit();
@@ -2476,29 +2464,20 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // This pops the int length and pushes the new array as ObjectInstance. The element
-            // type given by the operand is not recorded.
+            // This pops the int length and pushes the new array of the element type given by the
+            // operand.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.NEWARRAY;
             u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPop;
-            i.SpecUnits.Add(u);
-            u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
-            u.DataUnit = GenericStackEntry.ObjectInstance;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // This has the same shape as NEWARRAY. The component class index is an operand and is
-            // not kept.
+            // This has the same shape as NEWARRAY, the component class being the operand.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.ANEWARRAY;
             u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPop;
-            i.SpecUnits.Add(u);
-            u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
-            u.DataUnit = GenericStackEntry.ObjectInstance;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
@@ -2521,16 +2500,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 
-            // The pop then push keeps depth unchanged. The checked reference comes back as plain
-            // ObjectInstance, and the target class from the operand is not recorded.
+            // The pop then push keeps depth unchanged. The checked reference comes back as the
+            // target class from the operand.
             i = new InstructionFrameSpec();
             i.OpcodeValue = OpcodeValues.CHECKCAST;
             u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPop;
-            i.SpecUnits.Add(u);
-            u = new InstructionFrameSpecUnit();
-            u.Action = InstructionFrameSpecUnitAction.StackPush;
-            u.DataUnit = GenericStackEntry.ObjectInstance;
+            u.Action = InstructionFrameSpecUnitAction.ArgumentDependent;
             i.SpecUnits.Add(u);
             f[i.OpcodeValue] = i;
 

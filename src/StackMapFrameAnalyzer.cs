@@ -27,8 +27,17 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// <summary>The identified basic blocks within the code of a method. Initialized during the <see cref="ControlFlowAnalysisAndUpdate"/> method.</summary>
         public List<ControlFlowBasicBlock> BasicBlocks { get; set; } = new List<ControlFlowBasicBlock>();
 
-        /// <summary>The stack at the first branch to each label, which is the stack a target after a goto or return starts with.</summary>
+        /// <summary>The stack that the branches to each label agree on, which is the stack a target after a goto or return starts with.</summary>
         private Dictionary<string, HasVerificationType[]> branchStacks = new Dictionary<string, HasVerificationType[]>();
+
+        /// <summary>The locals that the branches and protected instructions reaching each label agree on.</summary>
+        private Dictionary<string, List<HasVerificationType>> branchLocals = new Dictionary<string, List<HasVerificationType>>();
+
+        /// <summary>The handlers whose protected range holds the instruction being pseudo executed.</summary>
+        private HashSet<ExceptionHandlerModel> protectingHandlers = new HashSet<ExceptionHandlerModel>();
+
+        /// <summary>Whether the instruction before the one being pseudo executed goes on to it.</summary>
+        private bool fallsThrough;
 
         /// <summary>Creates a new instance of the <see cref="StackMapFrameAnalyzer"/> class.</summary>
         /// <param name="methodModel">The method model that contains the code that is to be evaluated in order to assume stack map frame data.</param>
@@ -52,6 +61,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Clearing first lets the same analyzer be run again on the same model without earlier
             // labels, blocks or slot usage leaking into this run.
             this.ClearState();
+            this.CodeBlock.MarkExceptionHandlerTargets();
             foreach (Instruction instruction in instructions)
             {
                 this.RecordLastLocalSlotUsage(instruction);
@@ -61,6 +71,20 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Block splitting depends on CalledLabels being complete, so it must follow the first
             // pass and not be merged into it.
             this.RecordBasicBlockInformation();
+            // A backward branch, or a protected instruction whose handler comes before it, reaches
+            // again a slot's last use that it passes, so the slot is kept until that instruction.
+            Dictionary<Instruction, int> position = instructions.Select((instruction, at) => (instruction, at)).ToDictionary(p => p.instruction, p => p.at);
+            int At(string label) => this.CodeBlock[label] is Instruction at && position.TryGetValue(at, out int n) ? n : instructions.Count;
+            var ranges = this.CodeBlock.ExceptionHandlers.Select(h => (start: At(h.StartLabel), end: At(h.EndLabel), handler: At(h.HandlerLabel))).ToList();
+            for (int i = 0; i < instructions.Count; i++)
+            {
+                List<int> targets = (instructions[i].FlowInstruction ? instructions[i].Arguments.Where(a => !string.IsNullOrWhiteSpace(a.LabelValue)).Select(a => At(a.LabelValue)) : new int[0])
+                    .Concat(ranges.Where(r => r.start <= i && i < r.end).Select(r => r.handler)).ToList();
+                foreach (SlotUsageInfo sui in this.LastUsedSlotsByNumber.Values.Where(u => targets.Any(t => t <= position[u.Instruction]) && position[u.Instruction] < i))
+                {
+                    sui.Instruction = instructions[i];
+                }
+            }
             // The by-number map keeps only the final use of each slot; inverting it here gives the
             // per-instruction lookup that DefineChopInstructions needs.
             this.SortSlotUsage();
@@ -80,9 +104,19 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
 
             // The parameters and "this" must be in CurrentVariables before pseudo execution
-            // starts, because frames recorded at the first targets copy the current locals.
-            this.SetupInitialStackMap();
-            this.StepOne();
+            // starts, because frames recorded at the first targets copy the current locals. The
+            // passes repeat until the frames stay the same, so a target before a backward branch
+            // also holds what that branch brings.
+            string framesBefore, framesAfter = null;
+            do
+            {
+                framesBefore = framesAfter;
+                this.CurrentVariables.Clear();
+                this.CurrentStack.Clear();
+                this.SetupInitialStackMap();
+                this.StepOne();
+                framesAfter = string.Join("\n", instructions.Select(i => i.StackFrameModel));
+            } while (framesAfter != framesBefore);
         }
 
         /// <summary>Clears the state of the instruction in order to process for a new set of instructions.</summary>
@@ -93,6 +127,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             this.CurrentStack.Clear();
             this.BasicBlocks.Clear();
             this.branchStacks.Clear();
+            this.branchLocals.Clear();
             this.LastUsedSlotsByNumber.Clear();
             this.LastUsedSlots.Clear();
             this.CurrentBasicBlockId = 0;
@@ -101,6 +136,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// <summary>Performs the first stage of evaluation (a pseudo execution) of the method instructions in order to define stack map frame entries.</summary>
         public void StepOne()
         {
+            this.fallsThrough = true;
+            this.protectingHandlers.Clear();
             foreach (ControlFlowBasicBlock cfb in this.BasicBlocks)
             {
                 foreach (Instruction instruction in cfb)
@@ -400,12 +437,28 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// <param name="instruction">The instruction that is to be pseudo executed.</param>
         public void PseudoExecute(Instruction instruction)
         {
-            // Popped values are appended in pop order, so First holds the value that was on top; a
-            // store uses it as the value written to the local.
+            // Popped values are appended in pop order, so First holds the value that was on top and
+            // Last the deepest; a store uses Last, the value itself beneath the top half of a long
+            // or double.
             LinkedList<HasVerificationType> reverseEntries = new LinkedList<HasVerificationType>();
-            //Handle the exception target
+            bool isTarget = instruction.HasLabels && instruction.Labels.Any(l => this.CalledLabels.Contains(l));
+            if (isTarget)
+            {
+                // A target is reached from the instruction before it, unless that one jumps away,
+                // and from each branch or protected instruction naming it; it holds what they agree
+                // on.
+                foreach (string label in instruction.Labels.Where(this.branchLocals.ContainsKey))
+                {
+                    HasVerificationType[] branchStack = this.fallsThrough ? this.JoinStacks(this.CurrentStack.ToArray(), this.branchStacks[label]) : this.branchStacks[label];
+                    this.CurrentVariables = this.fallsThrough ? this.JoinLocals(this.CurrentVariables, this.branchLocals[label]) : new List<HasVerificationType>(this.branchLocals[label]);
+                    this.CurrentStack = new Stack<HasVerificationType>(Enumerable.Reverse(branchStack));
+                    this.fallsThrough = true;
+                }
+            }
+            //Handle the exception target: its stack holds only the exception
             if (instruction.ExceptionTarget)
             {
+                this.CurrentStack.Clear();
                 if (instruction.TargetExceptionDescriptor != null)
                 {
                     this.CurrentStack.Push(new GenericStackEntry(instruction.TargetExceptionDescriptor));
@@ -421,20 +474,25 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 this.ChopLocalSlot(instruction.ChopLocalHere);
             }
             //Assign current stack state to instruction
-            if (instruction.HasLabels && instruction.Labels.Any(l => this.CalledLabels.Contains(l)))
+            if (isTarget)
             {
-                // A target takes the stack its branch left, not the one that ran past a goto or return.
-                foreach (string label in instruction.Labels)
-                {
-                    if (this.branchStacks.TryGetValue(label, out HasVerificationType[] branchStack))
-                    {
-                        this.CurrentStack = new Stack<HasVerificationType>(Enumerable.Reverse(branchStack));
-                        break;
-                    }
-                }
                 //Assign the frame for this instruction
                 this.AssignStackMapFrameEntry(instruction);
             }
+            // An instruction in a protected range may throw before or after it runs, so its locals
+            // at both points reach the handler.
+            foreach (ExceptionHandlerModel handler in instruction.HasLabels ? this.CodeBlock.ExceptionHandlers : new List<ExceptionHandlerModel>())
+            {
+                if (instruction.Labels.Contains(handler.EndLabel))
+                {
+                    this.protectingHandlers.Remove(handler);
+                }
+                if (instruction.Labels.Contains(handler.StartLabel))
+                {
+                    this.protectingHandlers.Add(handler);
+                }
+            }
+            this.RecordHandlerStates();
             // Units run in spec order; AddLocal reads reverseEntries and therefore relies on the
             // StackPop units that come before it in the same spec.
             foreach(InstructionFrameSpecUnit unit in this.ObtainSpec(instruction).SpecUnits)
@@ -442,58 +500,20 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 InstructionFrameSpecUnitAction action = unit.Action;
                 switch (action)
                 {
-                    // When the slot is not yet among the current variables, the popped entry's
-                    // verification type is bound to the slot and added. When the slot is already
-                    // present, the entry is reset to the method's declared variable for that id.
+                    // The slot takes the type of the stored value, in place of what the slots it
+                    // covers, or a long or double in the slot before, held.
                     case InstructionFrameSpecUnitAction.AddLocal:
                         //Only for STORE summary instructions
-                        
-                        //Case 1: The ID of the local needs to be changed in the verification type (from default to an appropriate slot value).
-                        bool overshaded = true;
                         // When the store has no argument and is not an _n form, the slot is -2,
                         // which matches no variable id.
                         int affectedSlot = this.AffectedSlot(instruction);
-                        
-                        foreach(HasVerificationType instVar in this.CurrentVariables)
+                        if (reverseEntries.Count > 0)
                         {
-                            VariableModel tInstVar = instVar as VariableModel;
-                            if(tInstVar != null)
-                            {
-                                if(affectedSlot == tInstVar.Id)
-                                {
-                                    overshaded = false;
-                                    break;
-                                }
-                            }
-                        }
-                        if (overshaded)
-                        {
-                            HasVerificationType retVal = null;
-                            if (reverseEntries.Count > 0)
-                            {
-                                retVal = reverseEntries.First.Value;
-                                if (retVal is GenericStackEntry)
-                                {
-                                    GenericStackEntry gen_s_entry = (GenericStackEntry)retVal;
-                                    gen_s_entry.VerificationTypeModel.LocalSlotPosition = affectedSlot;
-                                    this.CurrentVariables.Add(gen_s_entry.VerificationTypeModel.VariableModel);
-                                }
-                            }
-                        }
-                        else
-                        {
-                            VariableModel originalVariable = this.OriginalVariableModel(affectedSlot);
-                            if(originalVariable != null)
-                            {
-                                for (int i = 0; i < this.CurrentVariables.Count; i++)
-                                {
-                                    if(((VariableModel)this.CurrentVariables[i]).Id == originalVariable.Id)
-                                    {
-                                        this.CurrentVariables[i] = (HasVerificationType)originalVariable;
-                                        break;
-                                    }
-                                }
-                            }
+                            GenericStackEntry stored = this.EntryFor(reverseEntries.Last.Value, affectedSlot);
+                            this.CurrentVariables.RemoveAll(v => v.VerificationTypeModel.LocalSlotPosition == affectedSlot
+                                || v.VerificationTypeModel.LocalSlotPosition == affectedSlot + 1 && IsWide(stored.VerificationTypeModel)
+                                || v.VerificationTypeModel.LocalSlotPosition == affectedSlot - 1 && IsWide(v.VerificationTypeModel));
+                            this.CurrentVariables.Add(stored);
                         }
                         break;
                     case InstructionFrameSpecUnitAction.StackPush:
@@ -581,16 +601,122 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 }
 
             } //End iteration (unit in spec)
+            this.RecordHandlerStates();
             if (instruction.FlowInstruction)
             {
                 foreach (IEmissionArgument arg in instruction.Arguments)
                 {
-                    if (!string.IsNullOrWhiteSpace(arg.LabelValue) && !this.branchStacks.ContainsKey(arg.LabelValue))
+                    if (!string.IsNullOrWhiteSpace(arg.LabelValue))
                     {
-                        this.branchStacks[arg.LabelValue] = this.CurrentStack.ToArray();
+                        this.RecordBranch(arg.LabelValue, this.CurrentStack.ToArray());
                     }
                 }
             }
+            // Only these leave the next instruction to be reached by branches alone.
+            switch (instruction.OpcodeDetail.Value)
+            {
+                case OpcodeValues.GOTO:
+                case OpcodeValues.GOTO_W:
+                case OpcodeValues.TABLESWITCH:
+                case OpcodeValues.LOOKUPSWITCH:
+                case OpcodeValues.ATHROW:
+                case OpcodeValues.RET:
+                case OpcodeValues.RETURN:
+                case OpcodeValues.IRETURN:
+                case OpcodeValues.LRETURN:
+                case OpcodeValues.FRETURN:
+                case OpcodeValues.DRETURN:
+                case OpcodeValues.ARETURN:
+                    this.fallsThrough = false;
+                    break;
+                default:
+                    this.fallsThrough = true;
+                    break;
+            }
+        }
+
+        /// <summary>Records the current locals as reaching the handler of each range that protects the instruction.</summary>
+        private void RecordHandlerStates()
+        {
+            foreach (ExceptionHandlerModel handler in this.protectingHandlers)
+            {
+                this.RecordBranch(handler.HandlerLabel, new HasVerificationType[0]);
+            }
+        }
+
+        /// <summary>Joins the current locals and the given stack (top first) into what the label is reached with.</summary>
+        private void RecordBranch(string label, HasVerificationType[] stack)
+        {
+            if (this.branchLocals.TryGetValue(label, out List<HasVerificationType> locals))
+            {
+                this.branchLocals[label] = this.JoinLocals(locals, this.CurrentVariables);
+                this.branchStacks[label] = this.JoinStacks(this.branchStacks[label], stack);
+            }
+            else
+            {
+                this.branchLocals[label] = new List<HasVerificationType>(this.CurrentVariables);
+                this.branchStacks[label] = stack;
+            }
+        }
+
+        /// <summary>Keeps the slots both paths hold, each joined; a slot one path lacks, or whose types do not join, is left out.</summary>
+        private List<HasVerificationType> JoinLocals(List<HasVerificationType> a, List<HasVerificationType> b)
+        {
+            return a.Select(x => b.FirstOrDefault(y => y.VerificationTypeModel.LocalSlotPosition == x.VerificationTypeModel.LocalSlotPosition) is HasVerificationType y ? this.Join(x, y) : null)
+                .Where(j => j != null).ToList();
+        }
+
+        /// <summary>Joins two stacks of the same depth entry by entry; entries that do not join become top.</summary>
+        private HasVerificationType[] JoinStacks(HasVerificationType[] a, HasVerificationType[] b)
+        {
+            return a.Zip(b, (x, y) => this.Join(x, y) ?? GenericStackEntry.TopInstance).ToArray();
+        }
+
+        /// <summary>
+        /// Joins two types where paths meet: equal types stay, a null takes the other reference, two
+        /// arrays of references join by element, and two other references join at their common
+        /// superclass from the class's CommonAncestorResolver, else java/lang/Object. Any other
+        /// pair gives null.
+        /// </summary>
+        private HasVerificationType Join(HasVerificationType a, HasVerificationType b)
+        {
+            VerificationTypeModel x = a.VerificationTypeModel, y = b.VerificationTypeModel;
+            bool xReference = x.Category == VerificationCategory.Object, yReference = y.Category == VerificationCategory.Object;
+            if (x.Category == y.Category && (!xReference && x.Category != VerificationCategory.Uninitialized || x.Descriptor.ToString() == y.Descriptor.ToString())) return a;
+            if (x.Category == VerificationCategory.Null && yReference) return b;
+            if (y.Category == VerificationCategory.Null && xReference) return a;
+            if (!xReference || !yReference) return null;
+            string xDesc = x.Descriptor.ToString(), yDesc = y.Descriptor.ToString(), joinedDesc;
+            if (xDesc[0] == '[' && yDesc[0] == '[' && "L[".Contains(xDesc[1]) && "L[".Contains(yDesc[1]))
+            {
+                // Two arrays of references join element by element.
+                joinedDesc = "[" + this.Join(new GenericStackEntry(new BaseDescriptor(xDesc.Substring(1))), new GenericStackEntry(new BaseDescriptor(yDesc.Substring(1)))).VerificationTypeModel.Descriptor;
+            }
+            else
+            {
+                ClassId common = x.Descriptor.Dimensions == 0 && y.Descriptor.Dimensions == 0
+                    ? this.MethodModel.ContainingClassModel?.CommonAncestorResolver?.Invoke(ClassId.FromInternal(GlassUtils.InternalClassName(x.Descriptor.ClassName)), ClassId.FromInternal(GlassUtils.InternalClassName(y.Descriptor.ClassName)))
+                    : null;
+                joinedDesc = "L" + (common?.InternalClassName ?? "java/lang/Object") + ";";
+            }
+            GenericStackEntry joined = new GenericStackEntry(new BaseDescriptor(joinedDesc));
+            joined.VerificationTypeModel.LocalSlotPosition = x.LocalSlotPosition;
+            return joined;
+        }
+
+        private static bool IsWide(VerificationTypeModel model)
+        {
+            return model.Category == VerificationCategory.Long || model.Category == VerificationCategory.Double;
+        }
+
+        /// <summary>A new entry of the same type at the slot, so no other local or stack entry shares it.</summary>
+        private GenericStackEntry EntryFor(HasVerificationType source, int slot)
+        {
+            GenericStackEntry entry = new GenericStackEntry(source.VerificationTypeModel.Descriptor);
+            entry.VerificationTypeModel.Category = source.VerificationTypeModel.Category;
+            entry.VerificationTypeModel.NewTag = source.VerificationTypeModel.NewTag;
+            entry.VerificationTypeModel.LocalSlotPosition = slot;
+            return entry;
         }
 
         /// <summary>Obtains the stack map spec for a particular instruction.</summary>
@@ -630,20 +756,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// </summary>
         private void ChopLocalSlot(int slotId)
         {
-            int i = -1, i2 = 0;
-
-            foreach(VariableModel vm in this.CurrentVariables.Cast<VariableModel>())
-            {
-                if(vm.VariableType == VariableType.Local)
-                {
-                    if(vm.Id == slotId)
-                    {
-                        i = i2;
-                        break;
-                    }
-                }
-                i2++;
-            }
+            int i = this.CurrentVariables.FindIndex(v => v.VerificationTypeModel.SlotType == VariableType.Local && v.VerificationTypeModel.LocalSlotPosition == slotId);
             if(i >= 0)
             {
                 this.CurrentVariables.RemoveAt(i);
@@ -651,8 +764,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
 
         /// <summary>
-        /// The slot comes from the first argument, or -2 when there is none; the _n store forms
-        /// carry the slot in the opcode and override it.
+        /// The slot comes from the first argument, or -2 when there is none; the _n store and
+        /// ALOAD_n forms carry the slot in the opcode and override it.
         /// </summary>
         private int AffectedSlot(Instruction instruction)
         {
@@ -669,6 +782,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 case OpcodeValues.FSTORE_0:
                 case OpcodeValues.DSTORE_0:
                 case OpcodeValues.ASTORE_0:
+                case OpcodeValues.ALOAD_0:
                     slot = 0;
                     break;
                 case OpcodeValues.ISTORE_1:
@@ -676,6 +790,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 case OpcodeValues.FSTORE_1:
                 case OpcodeValues.DSTORE_1:
                 case OpcodeValues.ASTORE_1:
+                case OpcodeValues.ALOAD_1:
                     slot = 1;
                     break;
                 case OpcodeValues.ISTORE_2:
@@ -683,6 +798,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 case OpcodeValues.FSTORE_2:
                 case OpcodeValues.DSTORE_2:
                 case OpcodeValues.ASTORE_2:
+                case OpcodeValues.ALOAD_2:
                     slot = 2;
                     break;
                 case OpcodeValues.ISTORE_3:
@@ -690,6 +806,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 case OpcodeValues.FSTORE_3:
                 case OpcodeValues.DSTORE_3:
                 case OpcodeValues.ASTORE_3:
+                case OpcodeValues.ALOAD_3:
                     slot = 3;
                     break;
             }
@@ -854,14 +971,18 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 //Process: INVOKESPECIAL
                 case OpcodeValues.INVOKESPECIAL:
                     // The spec is built when ObtainSpec is called, before its pops are applied, so
-                    // the entry marked as Object is the current top of the stack before the call's
-                    // effects.
+                    // the receiver lies beneath the argument slots. Its copies on the stack are
+                    // replaced by an Object entry rather than changed, since frames and branch
+                    // states recorded earlier share them.
                     returnValue = this.InvokeProcessing(methodDesc, true);
                     HasVerificationType invokeSpecialPeek = null;
-                    if(this.CurrentStack.Count > 0)
+                    int argumentSlots = methodDesc.GetParameters().Sum(p => p.AllocationCount);
+                    if(this.CurrentStack.Count > argumentSlots)
                     {
-                        invokeSpecialPeek = this.CurrentStack.Peek();
-                        invokeSpecialPeek.VerificationTypeModel.Category = VerificationCategory.Object;
+                        invokeSpecialPeek = this.CurrentStack.ElementAt(argumentSlots);
+                        GenericStackEntry initialized = this.EntryFor(invokeSpecialPeek, -1);
+                        initialized.VerificationTypeModel.Category = VerificationCategory.Object;
+                        this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => ReferenceEquals(e, invokeSpecialPeek) ? initialized : e));
                     }
                     break;
 
@@ -885,6 +1006,52 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     returnValue = this.MultiArrayProcessing(instruction);
                     break;
 
+                //Process: ALOAD, ALOAD_n: the type of the local
+                case OpcodeValues.ALOAD:
+                case OpcodeValues.ALOAD_0:
+                case OpcodeValues.ALOAD_1:
+                case OpcodeValues.ALOAD_2:
+                case OpcodeValues.ALOAD_3:
+                    int loadedSlot = this.AffectedSlot(instruction);
+                    HasVerificationType local = this.CurrentVariables.FirstOrDefault(v => v.VerificationTypeModel.LocalSlotPosition == loadedSlot);
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = local != null ? this.EntryFor(local, -1) : GenericStackEntry.ObjectInstance;
+                    returnValue.SpecUnits.Add(unit);
+                    break;
+
+                //Process: AALOAD: the element type of the array beneath the index
+                case OpcodeValues.AALOAD:
+                    BaseDescriptor arrayDesc = this.CurrentStack.Count > 1 ? this.CurrentStack.ElementAt(1).VerificationTypeModel.Descriptor : null;
+                    for (int i = 0; i < 2; i++)
+                    {
+                        unit = new InstructionFrameSpecUnit();
+                        unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                        returnValue.SpecUnits.Add(unit);
+                    }
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    unit.DataUnit = arrayDesc != null && arrayDesc.Dimensions > 0 ? new GenericStackEntry(new BaseDescriptor(arrayDesc.ToString().Substring(1))) : GenericStackEntry.ObjectInstance;
+                    returnValue.SpecUnits.Add(unit);
+                    break;
+
+                //Process: CHECKCAST, NEWARRAY, ANEWARRAY: the cast class, or the array of the element type
+                case OpcodeValues.CHECKCAST:
+                case OpcodeValues.NEWARRAY:
+                case OpcodeValues.ANEWARRAY:
+                    string className = GlassUtils.InternalClassName(basicArgument.ClassName ?? GlassUtils.FindArrayType((byte)basicArgument.IntegerValue));
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPop;
+                    returnValue.SpecUnits.Add(unit);
+                    unit = new InstructionFrameSpecUnit();
+                    unit.Action = InstructionFrameSpecUnitAction.StackPush;
+                    // An array class is its own descriptor; a primitive element type is decoded.
+                    string classDesc = className.StartsWith("[") ? className : "L" + className + ";";
+                    unit.DataUnit = new GenericStackEntry(new BaseDescriptor(instruction.OpcodeDetail.Value == OpcodeValues.CHECKCAST ? classDesc
+                        : instruction.OpcodeDetail.Value == OpcodeValues.ANEWARRAY ? "[" + classDesc : GlassUtils.GenDescriptor(className + "[]")));
+                    returnValue.SpecUnits.Add(unit);
+                    break;
+
                 //Process: NEW
                 case OpcodeValues.NEW:
                     if(instruction.BasicArguments.Length > 0)
@@ -894,8 +1061,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         unit.Action = InstructionFrameSpecUnitAction.StackPush;
                         GenericStackEntry entry = this.StackEntryFromDescriptor(newDesc);
                         // The new object stays Uninitialized on the stack until an INVOKESPECIAL
-                        // reaches it.
+                        // reaches it; a frame names it by this instruction.
                         entry.VerificationTypeModel.Category = VerificationCategory.Uninitialized;
+                        entry.VerificationTypeModel.NewTag = instruction;
                         unit.DataUnit = entry;
                         returnValue.SpecUnits.Add(unit);
                     }
@@ -1048,43 +1216,41 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
 
         /// <summary>
-        /// Always writes a full frame. Locals follow CurrentVariables order; Stack&lt;T&gt;
-        /// enumerates from the top down, so the first element of Stack is the top of the operand
-        /// stack.
+        /// Always writes a full frame. Locals stand by slot: a slot not set is top, and a long or
+        /// double is one entry for its two slots. Stack&lt;T&gt; enumerates from the top down, so
+        /// the first element of Stack is the top of the operand stack.
         /// </summary>
         private void AssignStackMapFrameEntry(Instruction instruction)
         {
             StackMapFrameModel retVal = null;
             retVal = new StackMapFrameModel();
             retVal.FrameType = FrameTagType.FullFrame;
-            foreach(HasVerificationType variable in this.CurrentVariables)
+            int slot = 0;
+            foreach(VerificationTypeModel variable in this.CurrentVariables.Select(v => v.VerificationTypeModel).OrderBy(v => v.LocalSlotPosition))
             {
-                retVal.Locals.Add(variable.VerificationTypeModel);
+                if (variable.LocalSlotPosition < slot)
+                {
+                    continue;
+                }
+                for (; slot < variable.LocalSlotPosition; slot++)
+                {
+                    retVal.Locals.Add(GenericStackEntry.TopInstance.VerificationTypeModel);
+                }
+                retVal.Locals.Add(variable);
+                slot += IsWide(variable) ? 2 : 1;
             }
-            // A Stack enumerates from the top; a frame lists its stack from the bottom.
+            // A Stack enumerates from the top; a frame lists its stack from the bottom, a long or
+            // double as one entry without the top half above it.
+            bool covered = false;
             foreach(HasVerificationType item in this.CurrentStack.Reverse())
             {
-                retVal.Stack.Add(item.VerificationTypeModel);
+                if (!covered)
+                {
+                    retVal.Stack.Add(item.VerificationTypeModel);
+                }
+                covered = !covered && IsWide(item.VerificationTypeModel);
             }
             instruction.StackFrameModel = retVal;
-        }
-
-        /// <summary>
-        /// Returns the first declared variable with this id, or null when the method declares none
-        /// with it.
-        /// </summary>
-        private VariableModel OriginalVariableModel(int id)
-        {
-            VariableModel retVal = null;
-            foreach(VariableModel item in this.MethodModel.Variables)
-            {
-                if(item.Id == id)
-                {
-                    retVal = item;
-                    break;
-                }
-            }
-            return retVal;
         }
     }
 }

@@ -232,6 +232,77 @@ namespace LookingGlass.Tests
                 b.GetInstructions().Where(i => i.StackFrameModel != null).Select(i => i.Labels[0] + ":" + i.StackFrameModel));
         }
 
+        /// <summary>Gives each method the analyzer's frames in place of any it has, writes the class without automatic frames and runs it.</summary>
+        private static string RunWithAnalyzerFrames(ClassModel cm, bool viaAutoAllocate = false)
+        {
+            foreach (MethodModel m in cm.Methods.Where(m => m.Block != null))
+            {
+                foreach (Instruction i in m.Block.GetInstructions()) i.StackFrameModel = null;
+                if (viaAutoAllocate) m.AutoAllocate();
+                else new StackMapFrameAnalyzer(m).ControlFlowAnalysisAndUpdate();
+            }
+            cm.AutomaticStackMapGeneration = false;
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(System.IO.Path.Combine(dir, cm.Name + ".class"), cm);
+            return TestData.Run("java", "-cp", dir, cm.Name);
+        }
+
+        /// <summary>A String constant, locals stored out of slot order, a join of two classes, and an array kept in a local across a loop.</summary>
+        [Theory]
+        [InlineData("static String m(boolean f) { return f ? \"a\" : \"b\"; }", "m(true) + m(false)", "ab")]
+        [InlineData("static int m(int n) { String s; int k = n * 2; s = \"x\"; for (int i = 0; i < n; i++) k += i; return k + s.length(); }", "m(3)", "10")]
+        [InlineData("static int m(int n) { if (n > 0) { String s = \"p\"; n += s.length(); } else { Integer k = n; n = k - 1; } return n; }", "m(2) + \" \" + m(-3)", "3 -4")]
+        [InlineData("static int m(int[] a) { int[] b = a; int s = 0; for (int i = 0; i < 3; i++) s += i; return s + b.length; }", "m(new int[4])", "7")]
+        public void AnalyzerFramesOfCompiledMethodsPassTheVerifier(string method, string call, string printed)
+        {
+            string dir = TestData.Compile("C", "public class C { " + method + " public static void main(String[] a) { System.out.print(" + call + "); } }");
+            Assert.Equal(printed, RunWithAnalyzerFrames(ModelFileIO.Instance.LoadBinary(System.IO.Path.Combine(dir, "C.class"))));
+        }
+
+        /// <summary>
+        /// static int parse(String s) { try { int n = Integer.parseInt(s); return n * 2; } catch (NumberFormatException e) { return -1; } }
+        /// main: System.out.print(parse("21")); System.out.print(parse("x"));
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnalyzerGivesHandlersTheLocalsOfTheirRange(bool viaAutoAllocate)
+        {
+            ClassModel cm = new ClassModel { Name = "Guard", Emulation = "SE17", Public = true, Super = true };
+            MethodModel parse = new MethodModel { Name = "parse", Static = true, Descriptor = "(Ljava/lang/String;)I" };
+            CodeBlock b = parse.Block = new CodeBlock();
+            b.AddInstruction(Op(OpcodeValues.ALOAD_0, "start"));
+            b.AddInstruction(Invoke(OpcodeValues.INVOKESTATIC, "java/lang/Integer", "parseInt", "(Ljava/lang/String;)I"));
+            b.AddInstruction(Op(OpcodeValues.ISTORE_1));
+            b.AddInstruction(Op(OpcodeValues.ILOAD_1));
+            b.AddInstruction(Op(OpcodeValues.ICONST_2));
+            b.AddInstruction(Op(OpcodeValues.IMUL));
+            b.AddInstruction(Op(OpcodeValues.IRETURN));
+            b.AddInstruction(Op(OpcodeValues.ASTORE_1, "handler"));
+            b.AddInstruction(Op(OpcodeValues.ICONST_M1));
+            b.AddInstruction(Op(OpcodeValues.IRETURN));
+            b.AddExceptionHandler(new ExceptionHandlerModel("start", "handler", "handler", "java/lang/NumberFormatException"));
+            cm.AddMethod(parse);
+
+            MethodModel main = new MethodModel { Name = "main", Public = true, Static = true, Descriptor = "([Ljava/lang/String;)V" };
+            main.Block = new CodeBlock();
+            foreach (string text in new[] { "21", "x" })
+            {
+                Instruction getOut = Op(OpcodeValues.GETSTATIC);
+                getOut.AddFieldSpecArgument("java/lang/System", "out", "Ljava/io/PrintStream;");
+                main.Block.AddInstruction(getOut);
+                Instruction ldc = Op(OpcodeValues.LDC);
+                ldc.AddConstantArgument(text);
+                main.Block.AddInstruction(ldc);
+                main.Block.AddInstruction(Invoke(OpcodeValues.INVOKESTATIC, "Guard", "parse", "(Ljava/lang/String;)I"));
+                main.Block.AddInstruction(Invoke(OpcodeValues.INVOKEVIRTUAL, "java/io/PrintStream", "print", "(I)V"));
+            }
+            main.Block.AddInstruction(Op(OpcodeValues.RETURN));
+            cm.AddMethod(main);
+
+            Assert.Equal("42-1", RunWithAnalyzerFrames(cm, viaAutoAllocate));
+        }
+
         private static ClassModel ClassAt(string emulation)
         {
             ClassModel cm = new ClassModel { Name = "Rules" };
