@@ -123,6 +123,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
         }
 
-        public static GenericStackEntry StringInstance { get { return new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;")); } }
+        public static GenericStackEntry StringInstance
+        {
+            get
+            {
+                GenericStackEntry ins = new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;"));
+
+                return ins;
+            }
+        }
     }
 }
