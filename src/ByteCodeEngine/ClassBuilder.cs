@@ -655,12 +655,13 @@ public class ClassBuilder
         if ((codeAttribute != null) && (mm.Block != null))
         {
             // Frames are collected in the order of the block's Labels. Labels with no instruction
-            // or no frame model are skipped.
+            // or no frame model are skipped, and an instruction with several labels has one frame.
+            HashSet<Instruction> framed = new HashSet<Instruction>();
             foreach (String currentLabel in mm.Block.Labels)
             {
                 currentInstruction = mm.Block[currentLabel];
 
-                if (currentInstruction != null)
+                if (currentInstruction != null && framed.Add(currentInstruction))
                 {
                     currentFrameModel = currentInstruction.StackFrameModel;
 

@@ -1090,7 +1090,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <returns></returns>
         public ConstantAttributeInfo CreateConstantAttribute(ushort value)
         {
-            return CreateConstantAttribute((int)value);
+            // The value is a Java short, so it keeps its sign: 65529 is stored as -7.
+            return CreateConstantAttribute((int)(short)value);
         }
 
         /// <summary>
@@ -1100,7 +1101,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <returns></returns>
         public ConstantAttributeInfo CreateConstantAttribute(byte value)
         {
-            return CreateConstantAttribute((int)value);
+            // The value is a Java byte, so it keeps its sign: 251 is stored as -5.
+            return CreateConstantAttribute((int)(sbyte)value);
         }
 
         /// <summary>

@@ -685,10 +685,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             StackMapTableAttributeInfo stackMapTable = null;
 
-            // Any earlier table is removed first, and one is added only when at least one frame exists.
-            Parent.RemoveAttributeByName( "StackMapTable" );
+            // The attribute is added only when at least one frame exists, in place of any earlier one.
             if ( Entries.Count > 0 )
             {
+                Parent.RemoveAttributeByName( "StackMapTable" );
                 stackMapTable = ClassEditor.CreateStackMapTableAttribute( Entries );
                 Parent.AddAttribute( stackMapTable );
             }

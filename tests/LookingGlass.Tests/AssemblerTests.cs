@@ -220,10 +220,12 @@ Finish:
             return result.Model;
         }
 
-        [Fact]
-        public void TwoLabelsInARowMarkOneInstruction()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TwoLabelsInARowMarkOneInstruction(bool automaticFrames)
         {
-            Assert.Equal("caught\n", Run(Main("Twice", @"  aload_0
+            ClassModel model = Main("Twice", @"  aload_0
   arraylength
   ifeq Begin
   iconst_1
@@ -240,7 +242,10 @@ Handler:
   ldc ""caught""
   invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
   return
-  .catch java/lang/NullPointerException from Begin to Finish using Handler"), "Twice"));
+  .catch java/lang/NullPointerException from Begin to Finish using Handler");
+            model.AutomaticStackMapGeneration = automaticFrames;
+
+            Assert.Equal("caught\n", Run(model, "Twice"));
         }
 
         [Fact]

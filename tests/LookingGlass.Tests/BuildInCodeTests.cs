@@ -122,8 +122,8 @@ namespace LookingGlass.Tests
         }
 
         [Theory]
-        [InlineData((sbyte)7, "byte c", "int 7")]
-        [InlineData((short)7, "short c", "int 7")]
+        [InlineData((sbyte)-5, "byte c", "int -5")]
+        [InlineData((short)-7, "short c", "int -7")]
         [InlineData(7u, "int c", "int 7")]
         [InlineData(7ul, "long c", "long 7l")]
         public void FieldConstantOfEachAssignedTypeIsWritten(object value, string field, string constant)

@@ -113,7 +113,12 @@ namespace LookingGlass.Tests
             at.Return();
 
             Assert.Equal("none\n", WriteAndRun(ce, out _));
-            Assert.Equal("none\n", WriteAndRun(ce, out _));
+            Assert.Equal("none\n", WriteAndRun(ce, out byte[] bytes));
+
+            // read back, its code has no labels to make frames from, so the table read is kept
+            ClassEditor read = new ClassEditor(bytes);
+            foreach (MethodEditor me in read.Methods) me.AutoAllocationDirective = AutoAllocationDirective.StackMapFrame;
+            Assert.Equal("none\n", WriteAndRun(read, out _));
         }
 
         [Fact]
