@@ -354,13 +354,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
 
             // Every label a branch or a handler names must be defined in this body; one after the
-            // last instruction marks none, and a range that ends at it runs to the end of the code.
+            // last instruction marks none, so no branch can go to it, and a range that ends at it
+            // runs to the end of the code.
             HashSet<string> defined = new HashSet<string>(spec.Instructions.Where(l => l.PendingLabel != null).Select(l => l.PendingLabel));
             foreach (JasminInstructionLine line in spec.Instructions)
             {
-                if (line.Opcode != null && s_opcodeBranch.Contains(line.Opcode) && line.Operands.Count >= 1 && !defined.Contains(line.Operands[0].Text))
+                if (line.Opcode != null && s_opcodeBranch.Contains(line.Opcode) && line.Operands.Count >= 1 && block[line.Operands[0].Text] == null)
                 {
-                    EmitError(messages, "Undefined label: '" + line.Operands[0].Text + "'.", line.Line);
+                    EmitError(messages, (defined.Contains(line.Operands[0].Text) ? "No instruction at label: '" : "Undefined label: '") + line.Operands[0].Text + "'.", line.Line);
                 }
             }
 

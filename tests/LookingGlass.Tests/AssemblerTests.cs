@@ -188,6 +188,7 @@ Finish:
         [InlineData(".method public static f()V\n  .frobnicate\n  return\n.end method", 2, AssemblyMessageSeverity.Error, "Unknown directive")]
         [InlineData(".method public static f()V\nL1:\n  goto Nowhere\n  return\n.end method", 3, AssemblyMessageSeverity.Error, "Undefined label: 'Nowhere'")]
         [InlineData(".method public static f()V\nL1:\n  return\n  .catch all from L1 to L2 using L1\n.end method", 4, AssemblyMessageSeverity.Error, "Undefined label: 'L2'")]
+        [InlineData(".method public static f()V\n  goto End\n  return\nEnd:\n.end method", 2, AssemblyMessageSeverity.Error, "No instruction at label: 'End'")]
         [InlineData(".method public static f()V\nL1:\n  return\n  .var 0 is x I from L1 to L2\n.end method", 4, AssemblyMessageSeverity.Error, "Undefined label: 'L2'")]
         [InlineData(".method public static f()V\n  return\n", 1, AssemblyMessageSeverity.Error, "Missing '.end method'")]
         [InlineData(".method public static f()V\n  return\n.method public static g()V\n  return\n.end method", 1, AssemblyMessageSeverity.Error, "Missing '.end method' for method 'f'")]
