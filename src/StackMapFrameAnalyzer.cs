@@ -154,7 +154,16 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 foreach(VariableModel vm in this.MethodModel.Variables)
                 {
-                    if( vm.VariableType == VariableType.Parameter || vm.VariableType == VariableType.This)
+                    if( vm.VariableType == VariableType.This && this.MethodModel.Constructor)
+                    {
+                        // A constructor's 'this' is uninitializedThis until it calls another
+                        // constructor.
+                        GenericStackEntry uninitializedThis = this.EntryFor(vm, vm.Id);
+                        uninitializedThis.VerificationTypeModel.Category = VerificationCategory.UninitializedThis;
+                        uninitializedThis.VerificationTypeModel.SlotType = VariableType.This;
+                        this.CurrentVariables.Add(uninitializedThis);
+                    }
+                    else if( vm.VariableType == VariableType.Parameter || vm.VariableType == VariableType.This)
                     {
                         this.CurrentVariables.Add(vm);
                     }
@@ -983,6 +992,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         GenericStackEntry initialized = this.EntryFor(invokeSpecialPeek, -1);
                         initialized.VerificationTypeModel.Category = VerificationCategory.Object;
                         this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => ReferenceEquals(e, invokeSpecialPeek) ? initialized : e));
+                        // Once a constructor calls another, its 'this' is initialized wherever it is held.
+                        if (invokeSpecialPeek.VerificationTypeModel.Category == VerificationCategory.UninitializedThis)
+                        {
+                            this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => e.VerificationTypeModel.Category == VerificationCategory.UninitializedThis ? initialized : e));
+                            this.CurrentVariables = this.CurrentVariables.Select(v => v.VerificationTypeModel.Category != VerificationCategory.UninitializedThis ? v
+                                : this.EntryFor(initialized, v.VerificationTypeModel.LocalSlotPosition)).ToList();
+                        }
                     }
                     break;
 

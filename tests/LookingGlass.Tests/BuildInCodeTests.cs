@@ -247,12 +247,13 @@ namespace LookingGlass.Tests
             return TestData.Run("java", "-cp", dir, cm.Name);
         }
 
-        /// <summary>A String constant, locals stored out of slot order, a join of two classes, and an array kept in a local across a loop.</summary>
+        /// <summary>A String constant, locals stored out of slot order, a join of two classes, an array kept in a local across a loop, and a branch before a constructor's call to another.</summary>
         [Theory]
         [InlineData("static String m(boolean f) { return f ? \"a\" : \"b\"; }", "m(true) + m(false)", "ab")]
         [InlineData("static int m(int n) { String s; int k = n * 2; s = \"x\"; for (int i = 0; i < n; i++) k += i; return k + s.length(); }", "m(3)", "10")]
         [InlineData("static int m(int n) { if (n > 0) { String s = \"p\"; n += s.length(); } else { Integer k = n; n = k - 1; } return n; }", "m(2) + \" \" + m(-3)", "3 -4")]
         [InlineData("static int m(int[] a) { int[] b = a; int s = 0; for (int i = 0; i < 3; i++) s += i; return s + b.length; }", "m(new int[4])", "7")]
+        [InlineData("C(int n) { this(n > 0 ? \"p\" : \"n\"); } C(String s) { System.out.print(s); }", "new C(1) == null", "pfalse")]
         public void AnalyzerFramesOfCompiledMethodsPassTheVerifier(string method, string call, string printed)
         {
             string dir = TestData.Compile("C", "public class C { " + method + " public static void main(String[] a) { System.out.print(" + call + "); } }");
