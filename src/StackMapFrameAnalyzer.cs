@@ -991,11 +991,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         invokeSpecialPeek = this.CurrentStack.ElementAt(argumentSlots);
                         GenericStackEntry initialized = this.EntryFor(invokeSpecialPeek, -1);
                         initialized.VerificationTypeModel.Category = VerificationCategory.Object;
-                        this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => ReferenceEquals(e, invokeSpecialPeek) ? initialized : e));
                         // Once a constructor calls another, its 'this' is initialized wherever it is held.
-                        if (invokeSpecialPeek.VerificationTypeModel.Category == VerificationCategory.UninitializedThis)
+                        bool initializesThis = invokeSpecialPeek.VerificationTypeModel.Category == VerificationCategory.UninitializedThis;
+                        this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => ReferenceEquals(e, invokeSpecialPeek)
+                            || initializesThis && e.VerificationTypeModel.Category == VerificationCategory.UninitializedThis ? initialized : e));
+                        if (initializesThis)
                         {
-                            this.CurrentStack = new Stack<HasVerificationType>(this.CurrentStack.Reverse().Select(e => e.VerificationTypeModel.Category == VerificationCategory.UninitializedThis ? initialized : e));
                             this.CurrentVariables = this.CurrentVariables.Select(v => v.VerificationTypeModel.Category != VerificationCategory.UninitializedThis ? v
                                 : this.EntryFor(initialized, v.VerificationTypeModel.LocalSlotPosition)).ToList();
                         }
