@@ -1687,7 +1687,10 @@ public class ClassBuilder
             foreach (var vm in variables)
             {
                 entry = VariableModelToTableEntry(vm, me);
-                cda.Locals.Add(entry);
+                if (entry != null)
+                {
+                    cda.Locals.Add(entry);
+                }
             }
 
         }
@@ -1739,13 +1742,24 @@ public class ClassBuilder
 
         // A variable read from a class file starts and ends at instructions labelled with their
         // original pc; its range follows them to where they are written now. An end past the
-        // last instruction has no label, and a length of 0 runs to the end of the code.
+        // last instruction has no label, and a length of 0 runs to the end of the code. When no
+        // instruction has its start, the body was replaced: a parameter spans the new code and a
+        // local of the old body is not written.
         int start = LabelPC(me, ClassDeconstructor.LABEL_PREFIX + vm.StartPC);
         if (start >= 0)
         {
             int end = LabelPC(me, ClassDeconstructor.LABEL_PREFIX + vm.LastPC);
             entry.StartPC = (ushort)start;
             entry.Length = (ushort)(end >= 0 ? end - start : 0);
+        }
+        else if (vm.TableIndex >= 0)
+        {
+            if (vm.VariableType == VariableType.Local)
+            {
+                return null;
+            }
+            entry.StartPC = 0;
+            entry.Length = 0;
         }
 
         // Only install this if it is a generic type

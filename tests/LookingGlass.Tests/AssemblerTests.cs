@@ -341,6 +341,23 @@ End:
         }
 
         [Fact]
+        public void ReplacedBodyOfADebugClassGetsATableThatFitsIt()
+        {
+            string dir = TestData.Compile("Dbg", "public class Dbg { static int f(int a, int b) { int c = a * b; return c + 1; } public static void main(String[] x) { System.out.println(f(3, 4)); } }");
+            ClassModel model = ModelFileIO.Instance.LoadBinary(Path.Combine(dir, "Dbg.class"));
+            MethodModel f = model.Methods.Single(m => m.Name == "f");
+            f.Block = null;
+
+            Assembler.AssembleMethod("L0:\n  iload_0\n  iload_1\n  iadd\n  istore_2\n  iload_2\n  ireturn\nL9:\n  .var 2 is sum I from L0 to L9", f);
+
+            ModelFileIO.Instance.SaveBinary(Path.Combine(dir, "Dbg.class"), model);
+            Assert.Equal("7\n", TestData.Run("java", "-Xverify:all", "-cp", dir, "Dbg"));
+            string table = TestData.Javap(File.ReadAllBytes(Path.Combine(dir, "Dbg.class")));
+            Assert.Matches(@"0\s+6\s+0\s+a\s+I\s+0\s+6\s+1\s+b\s+I\s+0\s+6\s+2\s+sum\s+I\n", table);
+            Assert.DoesNotMatch(@"\sc\s+I\n", table);
+        }
+
+        [Fact]
         public void MethodBodyWithoutEndAfterHeaderIsReported()
         {
             AssemblyResult<MethodModel> result = Assembler.AssembleMethod(".method public static f()V\n  return\n");
