@@ -294,17 +294,22 @@ public class CodeBlock
 
     /// <summary>
     /// Clears and then resets ExceptionTarget on every call. A handler that several catch classes
-    /// share takes no class, so it holds java/lang/Throwable, which each of them is.
+    /// share holds them joined through the resolver; without one, or with a catch-all among them,
+    /// it holds java/lang/Throwable, which each of them is.
     /// </summary>
-    internal void MarkExceptionHandlerTargets() {
+    internal void MarkExceptionHandlerTargets(CommonAncestorResolverDelegate resolver = null) {
       foreach (var instr in GetInstructions()) {
         instr.ExceptionTarget = false;
         instr.TargetExceptionDescriptor = null;
         if (instr.HasLabels) {
           var classes = ExceptionHandlers.Where(ehm => instr.Labels.Contains(ehm.HandlerLabel)).Select(ehm => ehm.ClassName).Distinct().ToList();
           instr.ExceptionTarget = classes.Count > 0;
-          if (classes.Count == 1 && classes[0] != null) {
-            instr.TargetExceptionDescriptor = new BaseDescriptor(GlassUtils.GenDescriptor(Class.ForName(classes[0])));
+          string joined = classes.Contains(null) ? null : classes.FirstOrDefault();
+          foreach (string other in classes.Skip(1)) {
+            joined = (joined == null) ? null : resolver?.Invoke(ClassId.FromInternal(GlassUtils.InternalClassName(joined)), ClassId.FromInternal(GlassUtils.InternalClassName(other)))?.InternalClassName;
+          }
+          if (joined != null) {
+            instr.TargetExceptionDescriptor = new BaseDescriptor(GlassUtils.GenDescriptor(Class.ForName(joined)));
           }
         }
       }

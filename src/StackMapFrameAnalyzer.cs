@@ -61,7 +61,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Clearing first lets the same analyzer be run again on the same model without earlier
             // labels, blocks or slot usage leaking into this run.
             this.ClearState();
-            this.CodeBlock.MarkExceptionHandlerTargets();
+            this.CodeBlock.MarkExceptionHandlerTargets(this.MethodModel.ContainingClassModel?.CommonAncestorResolver);
             foreach (Instruction instruction in instructions)
             {
                 this.RecordLastLocalSlotUsage(instruction);
@@ -861,7 +861,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 case OpcodeValues.LDC_W:
                     unit = new InstructionFrameSpecUnit();
                     unit.Action = InstructionFrameSpecUnitAction.StackPush;
-                    unit.DataUnit = this.StackEntryFromConstant(basicConstant);
+                    unit.DataUnit = (basicArgument != null && basicArgument.Class) ? new GenericStackEntry(new BaseDescriptor("Ljava/lang/Class;")) : this.StackEntryFromConstant(basicConstant);
                     returnValue.SpecUnits.Add(unit);
                     break;
 

@@ -261,6 +261,31 @@ namespace LookingGlass.Tests
         }
 
         /// <summary>
+        /// A class constant pushes java/lang/Class, and a handler that several catch classes share
+        /// holds them joined through the class's resolver, which here knows the exceptions thrown.
+        /// </summary>
+        [Theory]
+        [InlineData("static String m(boolean c) { Class<?> k = c ? String.class : Integer.class; return k.getSimpleName(); }", "m(true) + m(false)", "StringInteger")]
+        [InlineData("static String m(boolean c) { Object k = C.class; if (c) k = \"other\"; return String.valueOf(k); }", "m(true) + m(false)", "otherclass C")]
+        [InlineData("static String m(String s, int d) { try { return \"\" + Integer.parseInt(s) / d; } catch (NumberFormatException | ArithmeticException e) { return describe(e); } } static String describe(RuntimeException e) { return e.getClass().getSimpleName(); }",
+            "m(\"x\", 1) + m(\"4\", 0) + m(\"4\", 2)", "NumberFormatExceptionArithmeticException2")]
+        public void AnalyzerTypesClassConstantsAndSharedHandlers(string method, string call, string printed)
+        {
+            string dir = TestData.Compile("C", "public class C { " + method + " public static void main(String[] a) { System.out.print(" + call + "); } }");
+            ClassModel cm = ModelFileIO.Instance.LoadBinary(System.IO.Path.Combine(dir, "C.class"));
+            var parents = new Dictionary<string, string> { ["java/lang/NumberFormatException"] = "java/lang/IllegalArgumentException", ["java/lang/IllegalArgumentException"] = "java/lang/RuntimeException", ["java/lang/ArithmeticException"] = "java/lang/RuntimeException" };
+            string Up(string name) => parents.TryGetValue(name, out string parent) ? parent : null;
+            cm.CommonAncestorResolver = (l, r) =>
+            {
+                for (string a = l.InternalClassName; a != null; a = Up(a))
+                    for (string b = r.InternalClassName; b != null; b = Up(b))
+                        if (a == b) return ClassId.FromInternal(a);
+                return ClassId.FromInternal("java/lang/Object");
+            };
+            Assert.Equal(printed, RunWithAnalyzerFrames(cm));
+        }
+
+        /// <summary>
         /// static int parse(String s) { try { int n = Integer.parseInt(s); return n * 2; } catch (NumberFormatException e) { return -1; } }
         /// main: System.out.print(parse("21")); System.out.print(parse("x"));
         /// </summary>
