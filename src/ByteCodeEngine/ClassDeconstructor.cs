@@ -423,8 +423,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 if (tagvalue == BCEAnnotationValueTag.ClassTag)
                 {
                     UTF8PoolEntry ipe = pv as UTF8PoolEntry;
+                    // A primitive, void or array value keeps its type in source form, such as int[][].
                     ClassFileBaseDescriptor cfd = new ClassFileBaseDescriptor(ipe.Data);
-                    JVMClassId jid = new JVMClassId(cfd.ClassName);
+                    JVMClassId jid = new JVMClassId((cfd.ClassName ?? BCEUtils.FindType(ipe.Data)) + string.Concat(Enumerable.Repeat("[]", cfd.Dimensions)));
                     av.Value = jid;
                 }
                 else if (tagvalue == BCEAnnotationValueTag.EnumTag)

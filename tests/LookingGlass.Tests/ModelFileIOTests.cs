@@ -126,6 +126,29 @@ Done:
             Assert.Equal(new string('0', prints) + "02", TestData.Run("java", "--enable-preview", "-cp", outDir, "Long"));
         }
 
+        /// <summary>Class values of annotations that are primitives, void and arrays are written as javac wrote them, also after XML.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnnotationClassValuesKeepTheirTypes(bool throughXml)
+        {
+            string dir = TestData.Compile("K", "import java.lang.annotation.*; @Retention(RetentionPolicy.RUNTIME) @interface A { Class<?> value(); }"
+                + " @A(int.class) class P {} @A(void.class) class V {} @A(int[][].class) class I2 {} @A(String[].class) class S1 {}"
+                + " public class K { public static void main(String[] a) { for (Class<?> c : new Class<?>[] { P.class, V.class, I2.class, S1.class }) System.out.print(c.getAnnotation(A.class).value().getSimpleName() + \" \"); } }");
+            foreach (string file in Directory.GetFiles(dir, "*.class"))
+            {
+                ClassModel model = ModelFileIO.Instance.LoadBinary(file);
+                if (throughXml)
+                {
+                    ModelFileIO.Instance.SaveXML(file + ".xml", model);
+                    model = ModelFileIO.Instance.LoadXML(file + ".xml");
+                }
+                ModelFileIO.Instance.SaveBinary(file, model);
+            }
+
+            Assert.Equal("int void int[][] String[] ", TestData.Run("java", "-cp", dir, "K"));
+        }
+
         /// <summary>With automatic frames, an unchanged method keeps the frames read; forgetting them makes new ones.</summary>
         private static void ForgetFramesRead(ClassModel model, bool automaticFrames)
         {
