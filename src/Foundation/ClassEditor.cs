@@ -4097,19 +4097,27 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             string thisClassName = null;
             string superClassName = null;
 
-            // The order matters. Signature attributes are renamed first, once each, while their
-            // UTF8 entries still hold the old names. Class entries are renamed and committed next,
-            // then fields and methods with their local variables, and then the NameAndType and
-            // MethodType entries, so their descriptors pick up the new package names. The cached
-            // class names are refreshed last.
+            // The order matters. Signature attributes and the descriptors named by annotations are
+            // renamed first, once each, while their UTF8 entries still hold the old names. Class
+            // entries are renamed and committed next, then fields and methods with their local
+            // variables, and then the NameAndType and MethodType entries, so their descriptors pick
+            // up the new package names. The cached class names are refreshed last.
             HashSet<ushort> signatures = new HashSet<ushort>();
-            foreach (AttributeHolder holder in fields.Cast<AttributeHolder>().Concat(methods).Append(this))
+            foreach (AttributeHolder holder in fields.Cast<AttributeHolder>().Concat(methods).Append(this).Concat(methods.Select(m => m.CodeAttribute).Where(c => c != null)))
             {
-                foreach (SignatureAttributeInfo sai in (holder.Attributes ?? new AttributeInfo[0]).OfType<SignatureAttributeInfo>())
+                foreach (AttributeInfo ai in holder.Attributes ?? new AttributeInfo[0])
                 {
-                    if (signatures.Add(sai.ValueIndex))
+                    IEnumerable<ushort> names = ai switch
                     {
-                        ((UTF8PoolEntry)GetConstant(sai.ValueIndex)).Data = RepackageSignature(GetUtfConstantsValue(sai.ValueIndex), map);
+                        SignatureAttributeInfo sai => new[] { sai.ValueIndex },
+                        BaseAnnotationsAttributeInfo bai => bai.Entries.SelectMany(e => AnnotationDescriptors(e)),
+                        BaseTypeAnnotationsAttributeInfo btai => btai.Entries.SelectMany(e => AnnotationDescriptors(e)),
+                        AnnotationDefaultAttributeInfo adai => AnnotationDescriptors(adai.DefaultValue),
+                        _ => new ushort[0]
+                    };
+                    foreach (ushort index in names.Where(signatures.Add))
+                    {
+                        ((UTF8PoolEntry)GetConstant(index)).Data = RepackageSignature(GetUtfConstantsValue(index), map);
                     }
                 }
             }
@@ -4177,6 +4185,27 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             className = BCEUtils.ExternalClassName(thisClassName);
             superClassName = GetClassConstantsValue(superClass);
             this.superClassName = BCEUtils.ExternalClassName(superClassName);
+        }
+
+        /// <summary>
+        /// The UTF8 indices of the descriptors an annotation names: its type, and the enum types,
+        /// classes and nested annotations of its values, arrays included.
+        /// </summary>
+        private static IEnumerable<ushort> AnnotationDescriptors(BCEAnnotationEntry entry)
+        {
+            return entry.Pairs.SelectMany(p => AnnotationDescriptors(p.Value)).Prepend(entry.TypeIndex);
+        }
+
+        private static IEnumerable<ushort> AnnotationDescriptors(BCEAnnotationValue value)
+        {
+            return value.TagChar switch
+            {
+                'e' => new[] { value.TypeNameIndex },
+                'c' => new[] { value.ConstValueIndex },
+                '@' => AnnotationDescriptors(value.Annotation),
+                '[' => value.AnnotationValueArray.SelectMany(v => AnnotationDescriptors(v)),
+                _ => new ushort[0]
+            };
         }
 
         /// <summary>

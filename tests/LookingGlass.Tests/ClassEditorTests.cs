@@ -69,6 +69,26 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void RepackageRenamesTheClassesInAnnotations()
+        {
+            string dir = TestData.Compile("App", "package w; import java.lang.annotation.*;\n"
+                + "@Retention(RetentionPolicy.RUNTIME) @interface Mark { Class<?> of() default Util.class; }\n"
+                + "class Util { @Mark static class Box {} }\n"
+                + "@Mark(of = Util.Box.class) public class App { public static void main(String[] a) {\n"
+                + "  System.out.print(App.class.getAnnotation(Mark.class).of().getName() + \" \" + Util.Box.class.getAnnotation(Mark.class).of().getName()); } }");
+            string written = TestData.TempDir();
+            foreach (string name in new[] { "App", "Mark", "Util", "Util$Box" })
+            {
+                ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "w", name + ".class")));
+                ce.Repackage(new Dictionary<string, string> { ["w"] = "v.moved" });
+                ce.WriteToDirectory(written);
+                Assert.DoesNotContain("Lw/", TestData.Javap(ce.Bytes));
+            }
+
+            Assert.Equal("v.moved.Util$Box v.moved.Util", TestData.Run("java", "-Xverify:all", "-cp", written, "v.moved.App"));
+        }
+
+        [Fact]
         public void MethodsReadWithCodeHaveACodeAttribute()
         {
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
