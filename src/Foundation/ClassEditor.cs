@@ -4097,13 +4097,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             string thisClassName = null;
             string superClassName = null;
 
-            // The order matters. Signature attributes and the descriptors named by annotations are
-            // renamed first, once each, while their UTF8 entries still hold the old names. Class
-            // entries are renamed and committed next, then fields and methods with their local
-            // variables, and then the NameAndType and MethodType entries, so their descriptors pick
-            // up the new package names. The cached class names are refreshed last.
+            // The order matters. Signature attributes and the descriptors named by annotations, those
+            // of record components too, are renamed first, once each, while their UTF8 entries still
+            // hold the old names. Class entries are renamed and committed next, then fields and
+            // methods with their local variables, and then the NameAndType and MethodType entries, so
+            // their descriptors pick up the new package names. The cached class names are refreshed
+            // last.
             HashSet<ushort> signatures = new HashSet<ushort>();
-            foreach (AttributeHolder holder in fields.Cast<AttributeHolder>().Concat(methods).Append(this).Concat(methods.Select(m => m.CodeAttribute).Where(c => c != null)))
+            foreach (AttributeHolder holder in fields.Cast<AttributeHolder>().Concat(methods).Append(this).Concat(methods.Select(m => m.CodeAttribute).Where(c => c != null))
+                .Concat((Attributes ?? new AttributeInfo[0]).OfType<RecordAttributeInfo>().SelectMany(r => r.Entries)))
             {
                 foreach (AttributeInfo ai in holder.Attributes ?? new AttributeInfo[0])
                 {

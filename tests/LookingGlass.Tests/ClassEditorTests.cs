@@ -72,12 +72,14 @@ namespace LookingGlass.Tests
         public void RepackageRenamesTheClassesInAnnotations()
         {
             string dir = TestData.Compile("App", "package w; import java.lang.annotation.*;\n"
-                + "@Retention(RetentionPolicy.RUNTIME) @interface Mark { Class<?> of() default Util.class; }\n"
+                + "@Retention(RetentionPolicy.RUNTIME) @Target({ ElementType.TYPE, ElementType.RECORD_COMPONENT }) @interface Mark { Class<?> of() default Util.class; }\n"
                 + "class Util { @Mark static class Box {} }\n"
+                + "record Rec(@Mark(of = Util.Box.class) Util u) {}\n"
                 + "@Mark(of = Util.Box.class) public class App { public static void main(String[] a) {\n"
-                + "  System.out.print(App.class.getAnnotation(Mark.class).of().getName() + \" \" + Util.Box.class.getAnnotation(Mark.class).of().getName()); } }");
+                + "  System.out.print(App.class.getAnnotation(Mark.class).of().getName() + \" \" + Util.Box.class.getAnnotation(Mark.class).of().getName()\n"
+                + "    + \" \" + Rec.class.getRecordComponents()[0].getAnnotation(Mark.class).of().getName()); } }");
             string written = TestData.TempDir();
-            foreach (string name in new[] { "App", "Mark", "Util", "Util$Box" })
+            foreach (string name in new[] { "App", "Mark", "Util", "Util$Box", "Rec" })
             {
                 ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "w", name + ".class")));
                 ce.Repackage(new Dictionary<string, string> { ["w"] = "v.moved" });
@@ -85,7 +87,7 @@ namespace LookingGlass.Tests
                 Assert.DoesNotContain("Lw/", TestData.Javap(ce.Bytes));
             }
 
-            Assert.Equal("v.moved.Util$Box v.moved.Util", TestData.Run("java", "-Xverify:all", "-cp", written, "v.moved.App"));
+            Assert.Equal("v.moved.Util$Box v.moved.Util v.moved.Util$Box", TestData.Run("java", "-Xverify:all", "-cp", written, "v.moved.App"));
         }
 
         [Fact]
