@@ -485,6 +485,11 @@ public class CodeBlock
     private Instruction Get(string label)
     {
         Instruction temp;
+        if (labelMap.Count == 0) {
+            foreach (var one in instructions) {
+                Update(one);
+            }
+        }
         labelMap.TryGetValue(label, out temp);
         return temp;
     }
@@ -499,7 +504,8 @@ public class CodeBlock
         if (temp.Labels != null)
         {
             foreach(var singleLabel in temp.Labels) {
-                one.Labels.Add(singleLabel);
+                if (one.Labels != null)
+                    one.Labels.Add(singleLabel);
                 labelMap[singleLabel] = one;
             }
         }
