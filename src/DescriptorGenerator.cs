@@ -242,6 +242,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
             return "S";
         }
 
+        public static string Generate(short input)
+        {
+            return "S";
+        }
+
         public static string Generate(bool input)
         {
             return "Z";
