@@ -185,7 +185,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     // The cast to long wraps values above long.MaxValue, so ulong.MaxValue is
                     // stored as "FFFFFFFFFFFFFFFF", which reads back as -1.
-                    long long_char = (long)value;
+                    long long_char = unchecked((long)(ulong)value);
                     this.StorageType = FieldConstantStorageType.Long;
                     this.Representation = long_char.ToString("X8");
                 }
