@@ -1145,6 +1145,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 attributes = value;
                 attributesVector = new List<AttributeInfo>();
                 for (i = 0; (i < attributes.Length); i++) attributesVector.Add(attributes[i]);
+                attributesCount = (ushort)attributes.Length;
             }
         }
 

@@ -93,6 +93,12 @@ namespace LookingGlass.Tests
             Assert.Equal("demo.Built", read.ClassName);
             Assert.Equal(new[] { "ANSWER", "NAME" }, read.Fields.Select(f => read.GetUtfConstantsValue(f.NameIndex)));
             Assert.Equal(new[] { "<init>", "main" }, read.Methods.Select(m => m.Name));
+
+            // the code's attributes given anew are written with their own count
+            CodeAttributeInfo code = read.Methods.Single(m => m.Name == "main").CodeAttribute;
+            code.Attributes = code.Attributes.Where(a => a is not LineNumberTableAttributeInfo).ToArray();
+            Assert.Equal("0\n1\n2\ncaught\n", WriteAndRun(read, out bytes));
+            Assert.DoesNotContain("line 20: 20", TestData.Javap(bytes));
         }
 
         [Fact]
