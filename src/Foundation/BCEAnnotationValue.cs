@@ -252,8 +252,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 				{
 					case BCEAnnotationValueTag.ByteTag: this.value = SByte.Parse(this.representation); break;
 					case BCEAnnotationValueTag.CharTag: this.value = Char.Parse(this.representation); break;
-					case BCEAnnotationValueTag.DoubleTag: this.value = Double.Parse(this.representation); break;
-					case BCEAnnotationValueTag.FloatTag: this.value = Single.Parse(this.representation); break;
+					case BCEAnnotationValueTag.DoubleTag: this.value = Double.Parse(this.representation, CultureInfo.InvariantCulture); break;
+					case BCEAnnotationValueTag.FloatTag: this.value = Single.Parse(this.representation, CultureInfo.InvariantCulture); break;
 					case BCEAnnotationValueTag.IntegerTag: this.value = Int32.Parse(this.representation); break;
 					// Longs are read as hex to match the "X8" form written by
 					// UpdateRepresentation. For example, "000000FF" becomes 255.
@@ -311,7 +311,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			if (this.value is Byte)
 			{
 				this.tag = 'B';
-				this.representation = this.value.ToString();
+				this.representation = unchecked((SByte)(Byte)this.value).ToString();
 			}
 
 			if (this.value is SByte)
@@ -338,7 +338,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			if (this.value is UInt16)
 			{
 				this.tag = 'S';
-				this.representation = this.value.ToString();
+				this.representation = unchecked((Int16)(UInt16)this.value).ToString();
 				return;
 			}
 
@@ -359,7 +359,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			if (this.value is Single)
 			{
 				this.tag = 'F';
-				this.representation = this.value.ToString();
+				this.representation = ((Single)this.value).ToString(CultureInfo.InvariantCulture);
 				return;
 			}
 
@@ -375,7 +375,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			if (this.value is Double)
 			{
 				this.tag = 'D';
-				this.representation = this.value.ToString();
+				this.representation = ((Double)this.value).ToString(CultureInfo.InvariantCulture);
 				return;
 			}
 
