@@ -201,8 +201,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					// "0000000A" becomes 10.
 					case ClassFileFieldConstantStorageType.Long: obj = Int64.Parse(this.representation, NumberStyles.HexNumber); break;
 					case ClassFileFieldConstantStorageType.String: obj = this.representation; break;
-					case ClassFileFieldConstantStorageType.Float: obj = BCEUtils.JavaNaN(Single.Parse(this.representation, NumberStyles.Float)); break;
-					case ClassFileFieldConstantStorageType.Double: obj = BCEUtils.JavaNaN(Double.Parse(this.representation)); break;
+					case ClassFileFieldConstantStorageType.Float: obj = BCEUtils.JavaNaN(Single.Parse(this.representation, NumberStyles.Float, CultureInfo.InvariantCulture)); break;
+					case ClassFileFieldConstantStorageType.Double: obj = BCEUtils.JavaNaN(Double.Parse(this.representation, CultureInfo.InvariantCulture)); break;
 					default: throw new InvalidOperationException("The type of the constant is not a supported type: " + storageType.ToString() + " : " + this.representation);
 				}
 
@@ -273,8 +273,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 				else if (value is UInt64)
 				{
 					this.storageType = ClassFileFieldConstantStorageType.Long;
-					// The unboxing cast needs the boxed type to be exactly Int64.
-					this.representation = ((Int64)value).ToString("X8");
+					// The value is unboxed as UInt64 first, then reinterpreted as Int64.
+					this.representation = unchecked((Int64)((UInt64)value)).ToString("X8");
 					return;
 				}
 				else if (value is Boolean)
@@ -297,13 +297,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 					this.storageType = ClassFileFieldConstantStorageType.Float;
 					// "R" keeps the round-trip digits, so parsing the text back gives the same
 					// Single or Double.
-					this.representation = ((Single)value).ToString("R");
+					this.representation = ((Single)value).ToString("R", CultureInfo.InvariantCulture);
 					return;
 				}
 				else if (value is Double)
 				{
 					this.storageType = ClassFileFieldConstantStorageType.Double;
-					this.representation = ((Double)value).ToString("R");
+					this.representation = ((Double)value).ToString("R", CultureInfo.InvariantCulture);
 					return;
 				}
 				else if (value.GetType().FullName.Equals("java.lang.Boolean"))
