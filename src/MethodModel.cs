@@ -148,7 +148,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
 						allthis.Descripter = new BaseDescriptor("Ljava/lang/Object;");
 					}
 					// 'this' always goes to index 0, slot 0. AdjustThisVariable and later
-					// auto-assigned ids rely on that position.
+					// auto-assigned ids rely on that position. Every existing Id moves up one.
+					foreach (var vm in variables)
+					{
+						vm.Id = vm.Id + 1;
+					}
 					variables.Insert(0, allthis);
 					vmap[allthis.Key] = allthis;
 				}
@@ -602,11 +606,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
 		
 		public override int GetHashCode()
 		{
-			// 1. Exploit the code generation property defined by the member
-			// method: ToString.
-			// 2. This method is generally intended to be overriden by any class
-			// that implements the member accesor method: ToString.
-			return ToString().GetHashCode();
+			// Uses the same JVM name and descriptor that Equals compares.
+			return (JVMName ?? string.Empty).GetHashCode() ^ (Descriptor ?? string.Empty).GetHashCode();
 		}
 
 		public override string RenderModifiersString(string sepStr)
@@ -907,6 +908,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					// current variables unchanged.
 					variables.Clear();
 					variables.AddRange(buffer);
+					vmap.Clear();
+					foreach (var variable in variables)
+					{
+						vmap[variable.Key] = variable;
+					}
 				}
 			}
 		}
@@ -1388,6 +1394,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			// present.
 			// 
 			variables.Clear();
+			vmap.Clear();
 			parmNames.Clear();
 
 			// 2. For each parameter in the descriptor to iterate over
@@ -1405,6 +1412,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				parmNames.Add(aux.Name);
 
                 variables.Add(aux);
+                vmap[aux.Key] = aux;
                 // The next Id moves past every slot this parameter allocates.
                 varidupcal += aux.Descripter.AllocationCount;
 
