@@ -80,7 +80,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             THROWS = 26,
             WILDCARD = 27,
             OPEN_ANGLE = 28,
-            CLOSE_ANGLE = 29
+            CLOSE_ANGLE = 29,
+            TRANSIENT = 30
         };
 
         /// <summary>
@@ -97,6 +98,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             for(int x=21;x<reserved.Length;x++) {
                 lookup[reserved[x]] = (TType)(x+2);
             }
+
+            lookup["transient"] = TType.TRANSIENT;
         }
     }
 }

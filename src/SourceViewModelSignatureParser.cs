@@ -42,6 +42,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     case SourceSigToken.TType.STATIC: fm.Static = true; continue;
                     case SourceSigToken.TType.FINAL: fm.Final = true; continue;
                     case SourceSigToken.TType.VOLATILE: fm.Volatile = true; continue;
+                    case SourceSigToken.TType.TRANSIENT: fm.Transient = true; continue;
                     // Each '[' adds one dimension wherever it appears, so "int[] a" and "int a[]"
                     // both give Dimensions 1.
                     case SourceSigToken.TType.OPEN_BRC: dim++; continue;

@@ -196,9 +196,11 @@ namespace LookingGlass.Tests
             Assert.Equal("args", Assert.Single(mm.ParameterVariables).Name);
 
             FieldModel fm = new FieldModel();
-            SourceViewModelSignatureParser.ParseFieldSourceView("private final int[][] grid", fm);
+            SourceViewModelSignatureParser.ParseFieldSourceView("private final transient int[][] grid", fm);
             Assert.True(fm.Private);
             Assert.True(fm.Final);
+            Assert.True(fm.Transient);
+            Assert.False(fm.Volatile);
             Assert.Equal("grid", fm.Name);
             Assert.Equal("[[I", fm.Descriptor);
         }
