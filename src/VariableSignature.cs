@@ -42,7 +42,9 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       /// </summary>
       public void Clear() {
         active = false;
-        accessType.Clear();
+        if( accessType != null ) {
+          accessType.Clear();
+        }
       }
       /// <summary>
       /// Returns the internal format representation of this variable signature.
