@@ -617,7 +617,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     if (!string.IsNullOrWhiteSpace(arg.LabelValue))
                     {
-                        this.RecordBranch(arg.LabelValue, this.CurrentStack.ToArray());
+                        // A subroutine starts with the jsr's return address pushed; the instruction after the
+                        // jsr, where ret comes back to, does not see it.
+                        bool jsr = instruction.OpcodeDetail.Value == OpcodeValues.JSR || instruction.OpcodeDetail.Value == OpcodeValues.JSR_W;
+                        this.RecordBranch(arg.LabelValue, (jsr ? this.CurrentStack.Prepend(GenericStackEntry.ObjectInstance) : this.CurrentStack).ToArray());
                     }
                 }
             }
