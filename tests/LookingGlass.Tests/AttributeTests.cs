@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LookingGlass.Tests
 {
-    /// <summary>Job 12: class-file attributes survive a read and write, in the class-file layer and in the model.</summary>
+    /// <summary>Class-file attributes survive a read and write, in the class-file layer and in the model.</summary>
     public class AttributeTests
     {
         // Annotations (visible, invisible, parameter, type-use, default), Signature, LocalVariable(Type)Table,

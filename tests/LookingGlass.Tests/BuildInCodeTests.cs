@@ -3,7 +3,7 @@ using Xunit;
 
 namespace LookingGlass.Tests
 {
-    /// <summary>Jobs 6 and 7: a class built in code, its validation rules, and the model's stack map frames.</summary>
+    /// <summary>A class built in code, its validation rules, and the model's stack map frames.</summary>
     [Collection("Configuration")]
     public class BuildInCodeTests
     {

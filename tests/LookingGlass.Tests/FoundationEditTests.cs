@@ -3,7 +3,7 @@ using Xunit;
 
 namespace LookingGlass.Tests
 {
-    /// <summary>Job 11: classes built and changed with ClassEditor and the Foundation AssemblyTool.</summary>
+    /// <summary>Classes built and changed with ClassEditor and the Foundation AssemblyTool.</summary>
     public class FoundationEditTests
     {
         private const AutoAllocationDirective All =

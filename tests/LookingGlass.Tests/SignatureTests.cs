@@ -3,10 +3,10 @@ using Xunit;
 
 namespace LookingGlass.Tests
 {
-    /// <summary>Jobs 8 and 9: signatures parsed and printed, source-view declarations, descriptors and names.</summary>
+    /// <summary>Signatures parsed and printed, source-view declarations, descriptors and names.</summary>
     public class SignatureTests
     {
-        // ---- job 8: signatures as javac writes them ----
+        // ---- signatures as javac writes them ----
 
         [Fact]
         public void JavacSignaturesParseIntoTheirPartsAndPrintBack()
@@ -182,7 +182,7 @@ namespace LookingGlass.Tests
             Assert.Contains("// <U:Ljava/lang/Object;>(LH<Ljava/lang/String;>.Plain;)LH<TU;>.Inner<TU;>;", after);
         }
 
-        // ---- job 8: source-view declarations into models ----
+        // ---- source-view declarations into models ----
 
         [Fact]
         public void SourceViewDeclarationsParseIntoMethodAndFieldModels()
@@ -233,7 +233,7 @@ namespace LookingGlass.Tests
             Assert.Throws<ArgumentException>(() => SourceViewModelSignatureParser.ParseFieldSourceView(text, new FieldModel()));
         }
 
-        // ---- job 9: descriptors and names ----
+        // ---- descriptors and names ----
 
         [Fact]
         public void DescriptorsAndNamesConvert()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LookingGlass.Tests
 {
-    /// <summary>Jobs 3 and 10: models and the instruction frame table kept as XML.</summary>
+    /// <summary>Models and the instruction frame table kept as XML.</summary>
     [Collection("Configuration")]
     public class XmlStorageTests
     {
