@@ -73,9 +73,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             if (val == true)
             {
-                this.Data = (int)1;
+                this.Data = 1;
             }
-            else { this.Data = (int)0; }
+            else { this.Data = 0; }
         }
 
         public FieldConst(float val)
@@ -172,22 +172,22 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     // A uint widens to long and is written as at least 8 hex digits. For example
                     // 4294967295 becomes "FFFFFFFF".
                     this.StorageType = FieldConstantStorageType.Long;
-                    long long_char = (long)(uint)value;
-                    this.Representation = long_char.ToString("X8");
+                    long longValue = (long)(uint)value;
+                    this.Representation = longValue.ToString("X8");
                 }
                 else if (value is long)
                 {
-                    long long_char = (long)value;
+                    long longValue = (long)value;
                     this.StorageType = FieldConstantStorageType.Long;
-                    this.Representation = long_char.ToString("X8");
+                    this.Representation = longValue.ToString("X8");
                 }
                 else if (value is ulong)
                 {
                     // The cast to long wraps values above long.MaxValue, so ulong.MaxValue is
                     // stored as "FFFFFFFFFFFFFFFF", which reads back as -1.
-                    long long_char = unchecked((long)(ulong)value);
+                    long longValue = unchecked((long)(ulong)value);
                     this.StorageType = FieldConstantStorageType.Long;
-                    this.Representation = long_char.ToString("X8");
+                    this.Representation = longValue.ToString("X8");
                 }
                 else if (value is bool)
                 {
@@ -207,14 +207,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 {
                     // The "R" format writes a string that parses back to the same float or double.
                     this.StorageType = FieldConstantStorageType.Float;
-                    float float_char = (float)value;
-                    this.Representation = float_char.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+                    float floatValue = (float)value;
+                    this.Representation = floatValue.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value is double)
                 {
                     this.StorageType = FieldConstantStorageType.Double;
-                    double double_char = (double)value;
-                    this.Representation = double_char.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+                    double doubleValue = (double)value;
+                    this.Representation = doubleValue.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (value.GetType().FullName.Equals("java.lang.Boolean"))
                 {

@@ -89,12 +89,12 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 		/// </summary>
 		/// <param name="representation">the canonical form produces from <c>ToString()</c></param>
 		public void Parse(string representation){
-			string[] ticlers = representation.Split(':');
+			string[] parts = representation.Split(':');
 			// Text that does not split into exactly two parts leaves the existing values
 			// unchanged.
-			if(ticlers.Length==2) {
-				ClassId =  new ClassId(ticlers[0]);
-				this.Name  = ticlers[1];
+			if(parts.Length==2) {
+				ClassId =  new ClassId(parts[0]);
+				this.Name  = parts[1];
 			}
 		}
 	}

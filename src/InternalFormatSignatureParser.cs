@@ -154,7 +154,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
       int i = 0;
       int depth = 0;
       char cc = '\0';
-      bool ftpfnd = false;
+      bool inFormalParameters = false;
       bool heritage = false;
       StringBuilder sb = new StringBuilder();
       string formalparm = null;
@@ -169,18 +169,18 @@ namespace RENSAREN.VALMELOR.LookingGlass
           // the whole string is heritage.
           if (cc == '<')
           {
-            ftpfnd = true;
+            inFormalParameters = true;
             depth++;
             continue;
           }
           else
           {
             heritage = true;
-            ftpfnd = false;
+            inFormalParameters = false;
           }
         }// end if first                             
         // format type parameter
-        if (ftpfnd)
+        if (inFormalParameters)
         {
           if (cc == '<')
           {
@@ -199,7 +199,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
               formalparm = sb.ToString();
               heritage = true;
-              ftpfnd = false;
+              inFormalParameters = false;
               sb.Length = 0;
               continue;
             }
@@ -500,7 +500,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
     {
       int i = 0;
       char cc = '\0';
-      int tpddef = 0;
+      int depth = 0;
       bool cancut = true;
       StringBuilder sb = new StringBuilder();
       List<string> typelist = new List<string>();
@@ -511,11 +511,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
         cc = tparamdef[i];
         if (cc == '<')
         {
-          tpddef++;
+          depth++;
         }
         // cancut is set after the '<' count rises but before the '>' count falls, so a ';' inside
         // brackets never splits and the closing '>' still counts as inside.
-        if (tpddef > 0)
+        if (depth > 0)
         {
           cancut = false;
         }
@@ -525,7 +525,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
         if (cc == '>')
         {
-          tpddef--;
+          depth--;
         }
 
         // An array of a primitive type, such as "[I", ends at its type code, with no ';'.
@@ -550,8 +550,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
     /// <returns>The point of joint preservation for the segmentation of the 
     /// internal format string representation signature.</returns>
     static int JointPoint( string definition ){
-      int semicoloncounter         = 0;
-      int templateOpenTagCounter    = 0;
+      int firstSemicolon         = 0;
+      int firstTemplateOpen    = 0;
       int retVal                     = 0;
 
       if( string.IsNullOrWhiteSpace( definition ) ){
@@ -566,14 +566,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
           return -1;
         }
       }
-      semicoloncounter        = definition.IndexOf(';');//find first instance of ';'
-      templateOpenTagCounter  = definition.IndexOf('<');//find first instance of '<'
+      firstSemicolon        = definition.IndexOf(';');//find first instance of ';'
+      firstTemplateOpen  = definition.IndexOf('<');//find first instance of '<'
       retVal                  = definition.Length - 1;// default to last index
 
       //MARK: if we have a template opening, the joint is before the '<' whose '>' ends the type, or
       // before the last ';' when none does; an inner class of a generic class, such as
       // "LOuter<TT;>.Inner<TU;>;", so keeps "Outer<TT;>.Inner" as its name.
-      if( templateOpenTagCounter != -1 )
+      if( firstTemplateOpen != -1 )
       {
         retVal = definition.LastIndexOf(';') - 1;
         for( int k = retVal, depth = 0; k >= 0 && definition[retVal] == '>'; k-- )
@@ -582,9 +582,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
           if( definition[k] == '<' && --depth == 0 ) { retVal = k - 1; break; }
         }
       }
-      else if( semicoloncounter != -1 )
+      else if( firstSemicolon != -1 )
       {
-        retVal = semicoloncounter - 1;
+        retVal = firstSemicolon - 1;
       }
 
       return retVal;
@@ -611,7 +611,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
       }
 
       retS = definition.Substring( begin, end );
-      return retS.ToString();
+      return retS;
     }
     /// <summary>
     /// Returns the text between the outer '&lt;' and '&gt;' of a definition ending in "&gt;;", or

@@ -105,8 +105,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             bool parmsState = false;
             SourceSigToken prevToken = null;
             StringBuilder parmDescBuilder = new StringBuilder();
-            StringBuilder reverseTypeBuilder = new StringBuilder();
-            string reverseType = null;
+            StringBuilder returnTypeBuilder = new StringBuilder();
+            string returnType = null;
             bool isConstructor = false;
             List<string> parmNamesList = new List<string>();
             List<string> throwsList = new List<string>();
@@ -155,7 +155,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                             {
                                 // No explicit return type: this is a constructor
                                 isConstructor = true;
-                                reverseType = "void";
+                                returnType = "void";
                                 id = type;
                                 // The parameter list counts its own type and name pairs from 1.
                                 qualifiers = 0;
@@ -186,21 +186,21 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
                                 // The first type plus its dimensions before the method name
                                 // becomes the return type, e.g. "int[] get(" gives "int[]".
-                                if (reverseType == null)
+                                if (returnType == null)
                                 {
                                     dimTemp = dim;
                                     dim = 0;
-                                    reverseTypeBuilder.Append(type);
+                                    returnTypeBuilder.Append(type);
 
                                     for (int x = 0; x < dimTemp; x++)
                                     {
-                                        reverseTypeBuilder.Append("[]");
+                                        returnTypeBuilder.Append("[]");
                                     }
 
                                     // Resetting qualifiers here lets the parameter list count its
                                     // own type and name pairs from 1 again.
                                     qualifiers = 0;
-                                    reverseType = reverseTypeBuilder.ToString();
+                                    returnType = returnTypeBuilder.ToString();
                                 }
                             }
 
@@ -252,7 +252,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             }
 
             mm.Constructor = isConstructor;
-            mm.Descriptor = GlassUtils.GenMethodDescriptor(parmDescBuilder.ToString(), reverseType);
+            mm.Descriptor = GlassUtils.GenMethodDescriptor(parmDescBuilder.ToString(), returnType);
             mm.Name = id;
             mm.Throwns = throwsList;
 
@@ -284,7 +284,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             foreach (char c in text)
             {
                 // We allow the binary name of the field type to be specified as a qualifier
-                // This is less than the fully specified canonical name (Metadata.getCanonicalName)
+                // This is less than the fully specified canonical name (Class.getCanonicalName)
                 if (char.IsLetterOrDigit(c) || (c == '.') || (c == '_'))
                 {
                     ids.Append(c);
