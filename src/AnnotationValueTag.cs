@@ -6,7 +6,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
     /// </summary>
     public enum AnnotationValueTag : int
     {
-        AnnotationTag = (int)'@',
+        AnnotationTag = '@',
         ArrayTag = '[',
         ByteTag = 'B',
         CharTag = 'C',

@@ -145,8 +145,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // the spec itself defaults it to java/lang/Object.
             if (!string.IsNullOrEmpty(spec.SuperName))
             {
-                string super = SlashToDot(spec.SuperName);
-                cm.SuperClassName = super;
+                cm.SuperClassName = SlashToDot(spec.SuperName);
             }
 
             if (spec.Source != null)
@@ -558,8 +557,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 if (line.Operands.Count >= 1)
                 {
                     byte atype = GlassUtils.LookupArrayType(line.Operands[0].Text);
-                    // A zero from LookupArrayType is taken to mean an unrecognised type name.
-                    if (atype == 0)
+                    if (atype == GlassUtils.BAD_TYPE)
                     {
                         EmitError(messages, "Unknown primitive array type: '" + line.Operands[0].Text + "'.", line.Line);
                     }

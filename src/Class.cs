@@ -69,8 +69,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// </summary>
         public override string ToString()
         {
-            string pre = rootType;
-            return "class " + pre;
+            return "class " + rootType;
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public virtual bool Final
         {
             get { return RuntimeModifier.IsFinal(modifiers); }
-            set { this.SetModifier(value, 16); }
+            set { this.SetModifier(value, RuntimeModifier.FINAL); }
         }
 
         [XmlAttribute(AttributeName = "private")]
@@ -125,11 +125,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Setting it false clears only the private bit.
             set
             {
-                this.SetModifier(value, 2);
+                this.SetModifier(value, RuntimeModifier.PRIVATE);
                 if (value == true)
                 {
-                    this.SetModifier(false, 1);
-                    this.SetModifier(false, 4);
+                    this.SetModifier(false, RuntimeModifier.PUBLIC);
+                    this.SetModifier(false, RuntimeModifier.PROTECTED);
                 }
             }
         }
@@ -141,11 +141,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Setting protected clears public and private, keeping access bits mutually exclusive.
             set
             {
-                this.SetModifier(value, 4);
+                this.SetModifier(value, RuntimeModifier.PROTECTED);
                 if (value == true)
                 {
-                    this.SetModifier(false, 1);
-                    this.SetModifier(false, 2);
+                    this.SetModifier(false, RuntimeModifier.PUBLIC);
+                    this.SetModifier(false, RuntimeModifier.PRIVATE);
                 }
             }
         }
@@ -157,11 +157,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
             // Setting public clears protected and private, keeping access bits mutually exclusive.
             set
             {
-                this.SetModifier(value, 1);
+                this.SetModifier(value, RuntimeModifier.PUBLIC);
                 if (value == true)
                 {
-                    this.SetModifier(false, 4);
-                    this.SetModifier(false, 2);
+                    this.SetModifier(false, RuntimeModifier.PROTECTED);
+                    this.SetModifier(false, RuntimeModifier.PRIVATE);
                 }
             }
         }
@@ -170,14 +170,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public virtual bool Static
         {
             get { return RuntimeModifier.IsStatic(modifiers); }
-            set { this.SetModifier(value, 8); }
+            set { this.SetModifier(value, RuntimeModifier.STATIC); }
         }
 
         [XmlAttribute(AttributeName = "synthetic")]
         public bool Synthetic
         {
             get { return RuntimeModifier.IsSynthetic(modifiers); }
-            set { this.SetModifier(value, 4096); }
+            set { this.SetModifier(value, RuntimeModifier.SYNTHETIC); }
         }
 
 

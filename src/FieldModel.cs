@@ -213,8 +213,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public override string ToString()
         {
             StringBuilder return_obj = new StringBuilder();
-            String source_view = this.SourceView;
-            return_obj.Append(source_view);
+            return_obj.Append(this.SourceView);
             if (Assigned == true)
             {
                 return_obj.Append(" = ");
@@ -309,16 +308,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public bool Volatile
         {
             get { return RuntimeModifier.IsVolatile(this.modifiers); }
-            // Volatile is bit 64.
-            set { this.SetModifier(value, 64); }
+            set { this.SetModifier(value, RuntimeModifier.VOLATILE); }
         }
 
         [XmlAttribute(AttributeName = "transient")]
         public bool Transient
         {
             get { return RuntimeModifier.IsTransient(this.modifiers); }
-            // Transient is bit 128.
-            set { this.SetModifier(value, 128); }
+            set { this.SetModifier(value, RuntimeModifier.TRANSIENT); }
         }
 
         [XmlAttribute(AttributeName = "enum")]

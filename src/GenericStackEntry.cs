@@ -127,9 +127,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             get
             {
-                GenericStackEntry ins = new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;"));
-
-                return ins;
+                return new GenericStackEntry(new BaseDescriptor("Ljava/lang/String;"));
             }
         }
     }

@@ -345,7 +345,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
           if( isconst ) return;
 
           // Zero is rejected because a signature type must have a real type code.
-          if( value == 0 ) {
+          if( value == DescriptorCode.NONE ) {
             throw new GlassException( "DescriptorCode.NONE is not a valid value for a signature type.");
           }
           typeCode = (char)value;
