@@ -11,7 +11,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         /// Marker returned by OpcodeMap.StackSizeDelta when the opcode has no fixed stack change
         /// and the delta has to be worked out below.
         /// </summary>
-        private const int VariableStackSize = -100000;
+        private const int VariableStackSize = OpcodeMap.VariableStackSize;
         private System.Guid id;
 
         private IEmissionArgument[] arguments = new IEmissionArgument[] { };
@@ -49,13 +49,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
             int len = this.arguments.Length + 1;
 
             int arrlen = this.arguments.Length;
-            int slot = arrlen;
             IEmissionArgument[] newArgs = new IEmissionArgument[len];
             if (arrlen > 0)
             {
                 System.Array.Copy(this.arguments, 0, newArgs, 0, arrlen);
             }
-            newArgs[slot] = argument;
+            newArgs[arrlen] = argument;
             this.arguments = newArgs;
         }
 
@@ -180,17 +179,17 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             BasicArgument classArg = new BasicArgument();
             BasicArgument numberArg = new BasicArgument();
-            int coundOpenBracket = 0;
+            int openBracketCount = 0;
             for (int ii = 0; ii < arrayDef.Length; ii++)
             {
                 if (arrayDef[ii] == '[')
                 {
-                    coundOpenBracket++;
+                    openBracketCount++;
                 }
             }
 
             classArg.ClassName = arrayDef;
-            numberArg.IntegerValue = coundOpenBracket;
+            numberArg.IntegerValue = openBracketCount;
             this.AddArgument(classArg);
             this.AddArgument(numberArg);
         }
@@ -532,20 +531,20 @@ namespace RENSAREN.VALMELOR.LookingGlass
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             int ii = 0;
 
-            // Despite its name, this flag is set after the first label, so a space goes before
-            // every label except the first. Output looks like "L1: L2:opcode arg...".
-            bool first = false;
+            // A space goes before every label except the first. Output looks like
+            // "L1: L2:opcode arg...".
+            bool afterFirst = false;
             if (this.Labels != null && this.Labels.Count > 0)
             {
                 foreach (string target in this.Labels)
                 {
-                    if (first)
+                    if (afterFirst)
                     {
                         sb.Append(" ");
                     }
                     sb.Append(target);
                     sb.Append(":");
-                    first = true;
+                    afterFirst = true;
                 }
             }
 

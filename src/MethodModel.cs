@@ -136,16 +136,16 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			{
 				if (HasThis() == false)
 				{
-					var allthis = new VariableModel();
+					var thisVariable = new VariableModel();
 
-					allthis.VariableType = VariableType.This;
+					thisVariable.VariableType = VariableType.This;
 					if (ContainingClassModel != null)
 					{
-						allthis.Descripter = new BaseDescriptor(string.Format("L{0};", GlassUtils.InternalClassName(ContainingClassModel.ClassName)));
+						thisVariable.Descripter = new BaseDescriptor(string.Format("L{0};", GlassUtils.InternalClassName(ContainingClassModel.ClassName)));
 					}
 					else
 					{
-						allthis.Descripter = new BaseDescriptor("Ljava/lang/Object;");
+						thisVariable.Descripter = new BaseDescriptor("Ljava/lang/Object;");
 					}
 					// 'this' always goes to index 0, slot 0. AdjustThisVariable and later
 					// auto-assigned ids rely on that position. Every existing Id moves up one.
@@ -153,8 +153,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					{
 						vm.Id = vm.Id + 1;
 					}
-					variables.Insert(0, allthis);
-					vmap[allthis.Key] = allthis;
+					variables.Insert(0, thisVariable);
+					vmap[thisVariable.Key] = thisVariable;
 				}
 			}
 
@@ -184,8 +184,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					var cvm = variables[variables.Count - 1];
 					// The next free slot follows the last variable's slots. If the last variable
 					// has Id 3 and allocates 2 slots, the new variable gets Id 5.
-					var delim = cvm.Id + cvm.Descripter.AllocationCount;
-					variable.Id = delim;
+					variable.Id = cvm.Id + cvm.Descripter.AllocationCount;
 				}
 				else
 				{
@@ -216,7 +215,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				// one in this case, we are done.
 				// 
 				int x = 0;
-				var uzataddv = true;
+				var append = true;
 
 				// A parameter or 'this' holds its slot alone, so the first match is the only one.
 				// Replacing in place keeps the variable's position, and so its order among the
@@ -225,12 +224,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				{
 					if (variables[x].Id == variable.Id)
 					{
-						var toremk = variables[x].Key;
+						var oldKey = variables[x].Key;
 
-						vmap.Remove(toremk);
+						vmap.Remove(oldKey);
 						variables[x] = variable;
 						vmap[variable.Key] = variable;
-						uzataddv = false;
+						append = false;
 						break;
 					}
 				}
@@ -241,7 +240,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				// as though it was added by nature of just having a double
 				// wired auto assign to it.
 				// 
-				if (uzataddv == true)
+				if (append == true)
 				{
 					// No variable holds this Id, so it is appended at the end. This can leave the
 					// list out of Id order.
@@ -294,9 +293,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				// removed.
 				if (variables[i].Id == variable.Id)
 				{
-					var toremk = variables[i].Key;
+					var oldKey = variables[i].Key;
 
-					vmap.Remove(toremk);
+					vmap.Remove(oldKey);
 					x = i;
 					break;
 				}
@@ -761,12 +760,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				var stc = base.Static;
+				var wasStatic = base.Static;
 
 				base.Static = value;
 				// 'this' is added or removed only on a real change, so setting the same value
 				// twice does not shift the Ids twice.
-				if (stc != value)
+				if (wasStatic != value)
 				{
 					AdjustThisVariable(value);
 				}
@@ -896,8 +895,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			}
 			set
 			{
-				var buffer = value;
-
 				if (value != null)
 				{
 					if (variables == null)
@@ -907,7 +904,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					// The list is replaced only for non-null input. A null array leaves the
 					// current variables unchanged.
 					variables.Clear();
-					variables.AddRange(buffer);
+					variables.AddRange(value);
 					vmap.Clear();
 					foreach (var variable in variables)
 					{
@@ -1388,7 +1385,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			// Variables getter adds it for non-static methods.
 			var descparms = mdesc.GetParameters();
 			VariableModel aux = null;
-			int varidupcal = 0;
+			int nextId = 0;
 
 			// 1. Clear all local arrays and maps regardless of parameters
 			// present.
@@ -1405,16 +1402,16 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				aux = new VariableModel();
 				aux.VariableType = VariableType.Parameter;
 				aux.Descripter = new BaseDescriptor(methodArg.ToString());
-				aux.Id = varidupcal;
+				aux.Id = nextId;
 				// Names follow the slot, not the position. For the descriptor "(JI)V", if the long
 				// allocates 2 slots, the parameters are arg0 at Id 0 and arg2 at Id 2.
-				aux.Name = "arg" + varidupcal;
+				aux.Name = "arg" + nextId;
 				parmNames.Add(aux.Name);
 
                 variables.Add(aux);
                 vmap[aux.Key] = aux;
                 // The next Id moves past every slot this parameter allocates.
-                varidupcal += aux.Descripter.AllocationCount;
+                nextId += aux.Descripter.AllocationCount;
 
             }
 		}
@@ -1450,10 +1447,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					variables.RemoveAt(0);
 					foreach (VariableModel vm in variables)
 					{
-                        var ui = vm.Id;
-
-                        ui--;
-						vm.Id = ui;
+						vm.Id--;
 					}
 				}
 			}
@@ -1465,10 +1459,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					// variable.
 					foreach (VariableModel vm in variables)
 					{
-                        var ui = vm.Id;
-
-                        ui++;
-						vm.Id = ui;
+						vm.Id++;
 					}
 					var vmthis = new VariableModel();
 					vmthis.VariableType = VariableType.This;

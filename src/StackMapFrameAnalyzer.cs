@@ -188,7 +188,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             int instCount = instructions.Count;
 
             bool anchorOnFlag = false;
-            bool truthModifier = false;
+            bool previousWasFlow = false;
             int currentAssignedBlock = 0;
 
             ControlFlowBasicBlock controlFlowBlock = null;
@@ -210,13 +210,13 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 // Only labels that some branch or exception entry references count; an
                 // unreferenced label does not split a block.
                 anchorOnFlag = instructionCurrent.HasLabels && instructionCurrent.Labels.Any(l => this.CalledLabels.Contains(l));
-                if(truthModifier || anchorOnFlag)
+                if(previousWasFlow || anchorOnFlag)
                 {
                     if (anchorOnFlag)
                     {
                         this.CurrentBasicBlockId++;
                     }
-                    if(truthModifier && !anchorOnFlag)
+                    if(previousWasFlow && !anchorOnFlag)
                     {
                         this.CurrentBasicBlockId++;
                     }
@@ -225,7 +225,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 instructionCurrent.BasicBlockId = this.CurrentBasicBlockId;
                 // The flag is carried to the next iteration so that the instruction following a
                 // branch begins a new block.
-                truthModifier = isFlowInstruction;
+                previousWasFlow = isFlowInstruction;
 
                 // A change of id closes the block being filled; its label is resolved from the
                 // referenced labels before it is stored.
@@ -540,10 +540,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         }
                         break;
                     case InstructionFrameSpecUnitAction.Swap:
-                        HasVerificationType bLock = this.CurrentStack.Pop();
-                        HasVerificationType aLock = this.CurrentStack.Pop();
-                        this.CurrentStack.Push(aLock);
-                        this.CurrentStack.Push(bLock);
+                        HasVerificationType swapFirst = this.CurrentStack.Pop();
+                        HasVerificationType swapSecond = this.CurrentStack.Pop();
+                        this.CurrentStack.Push(swapSecond);
+                        this.CurrentStack.Push(swapFirst);
                         break;
                     case InstructionFrameSpecUnitAction.Dup:
                         HasVerificationType dupValue = this.CurrentStack.Peek();

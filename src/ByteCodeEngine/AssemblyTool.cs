@@ -19,7 +19,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         // The bootstrap table entries already added to each class, by their method and arguments.
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ClassEditor, Dictionary<String, ushort>> bootstrapEntries = new();
 
-        private ushort lineNumber = 65535;
+        private ushort lineNumber = Opcode.NOLINE;
 
         /// <summary>
         /// The type codes 4 to 11 match the atype operand values that newarray uses. Arraystore and
@@ -483,10 +483,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         public Opcode Return()
         {
             Opcode op = null;
-            ClassFileReturnsDescriptor cm = me.MethodDescriptor.GetReturns();
+            ClassFileReturnsDescriptor returns = me.MethodDescriptor.GetReturns();
 
             // Arrays
-            if (cm.Dimensions > 0)
+            if (returns.Dimensions > 0)
             {
                 op = new Areturn();
             }
@@ -494,7 +494,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             {
                 // A type code not listed here leaves op null, and that null is still passed on to
                 // AddOpcode.
-                switch (cm.TypeCode)
+                switch (returns.TypeCode)
                 {
                     case 'L':
                         /// Returning a ref
@@ -1755,7 +1755,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
         {
             // Major version 51 is the first class file format that has invokedynamic. Earlier
             // emulation levels throw here, before any pool entry is created.
-            if (ce.MajorVersion < (byte)51)
+            if (ce.MajorVersion < 51)
             {
                 throw new PlatformNotSupportedException("The invokedynamic opcode is only supported on Java JVM 1.7 and above. You have defined a class file format emulation level of: " + ce.Emulation);
             }
@@ -2266,7 +2266,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             fielddef.Name = fieldName;
             fielddef.Type = descriptor;
 
-            ushort intTheReturn = (ushort)ce.AddConstant(fielddef);
+            ushort index = (ushort)ce.AddConstant(fielddef);
 
             if (className.Equals(ce.ClassName))
             {
@@ -2275,7 +2275,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 fielddef.ClassIndex = ce.ThisClassIndex;
             }
 
-            return intTheReturn;
+            return index;
         }
 
         private ushort AddClass(String className)
@@ -2297,14 +2297,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 labels.Clear();
             }
             // The line number set by PointLineNumber is copied onto this opcode only. The reset
-            // below puts back 65535, so every later opcode keeps 65535 until PointLineNumber is
+            // below puts back NOLINE, so every later opcode keeps NOLINE until PointLineNumber is
             // called again.
             if (lineNumber >= (ushort)0)
             {
                 current.LineNumber = lineNumber;
             }
-            // 65535 is the value the field starts with and the value used for "no line pointed".
-            lineNumber = 65535;
+            lineNumber = Opcode.NOLINE;
         }
 
     }

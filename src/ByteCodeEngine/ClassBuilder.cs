@@ -164,12 +164,10 @@ public class ClassBuilder
 
             // When the model has no resolver, the editor keeps whatever resolver it has by
             // default.
-            var curModel = cm;
-            
             // The model's resolver works on ClassId values, while the editor works on internal
             // name strings. The adapter converts both arguments, and a null result passes through
             // as null, not as a name.
-            CommonAncestorResolverDelegate modelResolver = curModel.CommonAncestorResolver;
+            CommonAncestorResolverDelegate modelResolver = cm.CommonAncestorResolver;
 
             if (modelResolver != null) { 
                 ce.CommonAncestorResolver = (leftName, rightName) =>
@@ -2718,18 +2716,18 @@ public class ClassBuilder
                 // Find the index of the exception type in the method's throws list by type name
                 if (mm != null && mentry.TargetReferenceHint != null)
                 {
-                    var throwsCount = 0;
+                    var throwsIndex = 0;
                     var found = false;
                     for (int i = 0; i < mm.Throwns.Count; i++)
                     {
                         if (mm.Throwns[i] == mentry.TargetReferenceHint)
                         {
-                            throwsCount = i;
+                            throwsIndex = i;
                             found = true;
                             break;
                         }
                     }
-                    result.ThrowsTypeIndex = found ? (byte)throwsCount : (byte)0;
+                    result.ThrowsTypeIndex = found ? (byte)throwsIndex : (byte)0;
                 }
                 break;
         }

@@ -56,7 +56,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             {
                 ClassModel mc = new ClassModel();
 
-                bool oldgenerate = Editor.GenerateOpcodesOnInput;
                 Editor.GenerateOpcodesOnInput = true;
 
                 mc.ClassName = Editor.ClassName;
@@ -514,18 +513,18 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                     if ((cai.ExceptionTable != null) && (cai.ExceptionTable.Count > 0))
                     {
-                        foreach (ExceptionTableEntry posente in cai.ExceptionTable)
+                        foreach (ExceptionTableEntry exceptionEntry in cai.ExceptionTable)
                         {
                             ExceptionHandlerModel hm = new ExceptionHandlerModel();
-                            string starthandler = LABEL_PREFIX + posente.StartPc.ToString();
-                            string endhandler = LABEL_PREFIX + posente.EndPc.ToString();
-                            string entrylabel = LABEL_PREFIX + posente.HandlerPc.ToString();
-                            string exceptiontype = posente.CatchTypeClass;
+                            string startLabel = LABEL_PREFIX + exceptionEntry.StartPc.ToString();
+                            string endLabel = LABEL_PREFIX + exceptionEntry.EndPc.ToString();
+                            string handlerLabel = LABEL_PREFIX + exceptionEntry.HandlerPc.ToString();
+                            string exceptiontype = exceptionEntry.CatchTypeClass;
 
                             // ensure that the labels we'll be creating are flagged to be emitted
-                            usedLabels.Add(starthandler);
-                            usedLabels.Add(endhandler);
-                            usedLabels.Add(entrylabel);
+                            usedLabels.Add(startLabel);
+                            usedLabels.Add(endLabel);
+                            usedLabels.Add(handlerLabel);
 
                             if (exceptiontype != null)
                             {
@@ -536,9 +535,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                             }
 
                             hm.ClassName = exceptiontype;
-                            hm.StartLabel = starthandler;
-                            hm.EndLabel = endhandler;
-                            hm.HandlerLabel = entrylabel;
+                            hm.StartLabel = startLabel;
+                            hm.EndLabel = endLabel;
+                            hm.HandlerLabel = handlerLabel;
 
                             bc.AddExceptionHandler(hm);
                         }
@@ -550,7 +549,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                         {
                             if (att is StackMapTableAttributeInfo)
                             {
-                                int mllc = 0;
+                                int varNameCounter = 0;
                                 int storedpc = -1;
                                 StackMapTableAttributeInfo smt = att as StackMapTableAttributeInfo;
 
@@ -625,8 +624,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         // just grab a new local name
 
                                         VariableModel smvs = new VariableModel();
-                                        smvs.Name = "var" + mllc.ToString();
-                                        mllc++;
+                                        smvs.Name = "var" + varNameCounter.ToString();
+                                        varNameCounter++;
                                         smvs.VariableType = VariableType.Local;
                                         smvs.DescriptorString = restyped;
 
@@ -698,8 +697,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                                         }
 
                                         VariableModel smvs = new VariableModel();
-                                        smvs.Name = "var" + mllc.ToString();
-                                        mllc++;
+                                        smvs.Name = "var" + varNameCounter.ToString();
+                                        varNameCounter++;
                                         smvs.VariableType = VariableType.Local;
                                         smvs.DescriptorString = restyped;
 
@@ -732,7 +731,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                     {
                         Instruction insl = new Instruction((OpcodeValues)o.OpcodeValue);
 
-                        if (o.LineNumber != 0xffff)
+                        if (o.LineNumber != Opcode.NOLINE)
                         {
                             insl.Line = o.LineNumber;
                         }
@@ -887,15 +886,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             foreach (AnnotationDefaultAttributeInfo dai in me.Attributes.Where(i => i is AnnotationDefaultAttributeInfo).Cast<AnnotationDefaultAttributeInfo>())
             {
-                BCEAnnotationValue bbb = dai.DefaultValue;
-                ResolveAnnotationValue(bbb);
-                mm.AnnotationDefault = L2MAnnotationValue(bbb);
+                BCEAnnotationValue defaultValue = dai.DefaultValue;
+                ResolveAnnotationValue(defaultValue);
+                mm.AnnotationDefault = L2MAnnotationValue(defaultValue);
                 break;
             }
 
             // get the real annotation location params set in the model
 
-            List<BCEAnnotationEntry> listyparams = GenerateAnnotations(me, true);
+            List<BCEAnnotationEntry> paramAnnotations = GenerateAnnotations(me, true);
             List<VariableModel> parameters = mm.ParameterVariables;
             int max2 = parameters.Count;
 
@@ -903,7 +902,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             {
                 // scan each item in the annotation list to see if there's a match in the function for param index
 
-                foreach (BCEAnnotationEntry ae in listyparams)
+                foreach (BCEAnnotationEntry ae in paramAnnotations)
                 {
                     if (ae.Position == index)
                     {
@@ -918,31 +917,31 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
             foreach (MethodParametersAttributeInfo mpai in me.Attributes.Where(i => i is MethodParametersAttributeInfo).Cast<MethodParametersAttributeInfo>())
             {
-                List<VariableModel> mod = new List<VariableModel>();
+                List<VariableModel> parameterVariables = new List<VariableModel>();
 
                 foreach (VariableModel vm in mm.Variables)
                 {
                     if (vm.VariableType == VariableType.Parameter)
                     {
-                        mod.Add(vm);
+                        parameterVariables.Add(vm);
                     }
                 }
 
-                int max = System.Math.Min(mpai.Parameters.Count, mod.Count);
+                int max = System.Math.Min(mpai.Parameters.Count, parameterVariables.Count);
 
                 for (int index = 0; index < max; index++)
                 {
                     ParameterEntry pe = mpai.Parameters[index];
-                    VariableModel vm = mod[index].Duplicate();
+                    VariableModel vm = parameterVariables[index].Duplicate();
 
                     if (pe.NameIndex != 0)
                     {
                         vm.Name = Editor.GetUtfConstantsValue(pe.NameIndex);
                     }
 
-                    vm.Final = ((pe.AccessFlags & 0x0010) != 0);
-                    vm.Synthetic = ((pe.AccessFlags & 0x1000) != 0);
-                    vm.Mandated = ((pe.AccessFlags & 0x8000) != 0);
+                    vm.Final = ((pe.AccessFlags & RuntimeModifier.FINAL) != 0);
+                    vm.Synthetic = ((pe.AccessFlags & RuntimeModifier.SYNTHETIC) != 0);
+                    vm.Mandated = ((pe.AccessFlags & RuntimeModifier.MANDATED) != 0);
 
                     mm.AddVariable(vm);
                 }
@@ -1554,9 +1553,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 xme.PackageName = (Editor.GetPackageConstantsValue(mze.ExportsIndex)).Replace('/', '.');
                 xme.Flags = mze.ExportsFlags;
 
-                foreach (var mtmoi in mze.ExportsToIndexes)
+                foreach (var toIndex in mze.ExportsToIndexes)
                 {
-                    xme.ExportsTo.Add(Editor.GetModuleConstantsValue(mtmoi));
+                    xme.ExportsTo.Add(Editor.GetModuleConstantsValue(toIndex));
                 }
 
                 mm.Exports.Add(xme);
@@ -1571,9 +1570,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
                 xmo.PackageName = (Editor.GetPackageConstantsValue(moe.OpensIndex)).Replace('/', '.');
                 xmo.Flags = moe.OpensFlags;
 
-                foreach (var mtmoi in moe.OpensToIndexes)
+                foreach (var toIndex in moe.OpensToIndexes)
                 {
-                    xmo.OpensTo.Add(Editor.GetModuleConstantsValue(mtmoi));
+                    xmo.OpensTo.Add(Editor.GetModuleConstantsValue(toIndex));
                 }
 
                 mm.Opens.Add(xmo);
