@@ -130,7 +130,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public FieldReferencePoolEntry() : base()
         {
-            Tag = 9;
+            Tag = CONSTANT_Fieldref;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -211,7 +211,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public InterfaceMethodReferencePoolEntry() : base()
         {
-            Tag = 11;
+            Tag = CONSTANT_InterfaceMethodref;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -257,11 +257,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
     public class ModulePoolEntry : PoolEntry
     {
-        ushort nameIndex; //ucstring
+        ushort nameIndex; //constant_utf8
         string moduleName;
         public ModulePoolEntry() : base()
         {
-            Tag = 19;
+            Tag = CONSTANT_Module;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -309,11 +309,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
     public class PackagePoolEntry : PoolEntry
     {
-        ushort nameIndex;//ucstring
+        ushort nameIndex;//constant_utf8
         string packageName;
         public PackagePoolEntry() : base()
         {
-            Tag = 20;
+            Tag = CONSTANT_Package;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -372,7 +372,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         NameAndTypePoolEntry nameAndType;
 
         public DynamicPoolEntry() : base() {
-            Tag = 17;
+            Tag = CONSTANT_Dynamic;
         }
 
         public override void Output(PrimitiveBag pb)

@@ -14,7 +14,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         
         public UTF8PoolEntry() : base()
         {
-            Tag = 1;
+            Tag = CONSTANT_Utf8;
         }
 
         public override void Output( PrimitiveBag pb)
@@ -51,7 +51,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public StringPoolEntry() : base()
         {
-            Tag = 8;
+            Tag = CONSTANT_String;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -99,7 +99,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public NameAndTypePoolEntry() : base()
         {
-            Tag = 12;
+            Tag = CONSTANT_NameAndType;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -166,7 +166,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public MethodReferencePoolEntry():base()
         {
-            Tag = 10;
+            Tag = CONSTANT_Methodref;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -233,7 +233,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public ClassPoolEntry() : base()
         {
-            Tag = 7;           
+            Tag = CONSTANT_Class;
         }
 
         public ushort GetNameIndex() {
@@ -299,18 +299,18 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 string val = "";
                 StringBuilder cn = new(ClassName);
-                int rrr = ArrayDimensions;
+                int prefixLength = ArrayDimensions;
                 
                 var lastPeriod = cn.ToString().LastIndexOf('.');
                 if (lastPeriod == -1)
                     return val;
-                if (rrr > 0)
+                if (prefixLength > 0)
                 {
                     // The extra one also skips the type letter that follows the '[' marks.
-                    rrr++; //to remove the dot character.
+                    prefixLength++; //to remove the dot character.
                 }
                 cn.Length = lastPeriod;                
-                val = cn.ToString().Substring(rrr);
+                val = cn.ToString().Substring(prefixLength);
                 return val;
             }
             set
@@ -394,7 +394,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public MethodTypePoolEntry() : base()
         {
-            Tag = 16;
+            Tag = CONSTANT_MethodType;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -435,7 +435,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         NameAndTypePoolEntry nameAndType;
 
         public InvokeDynamicPoolEntry() : base() {
-            Tag = 18;
+            Tag = CONSTANT_InvokeDynamic;
         }
 
         public override void Output(PrimitiveBag pb)
@@ -481,7 +481,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         public MethodHandlePoolEntry() : base()
         {
-            Tag = 15;
+            Tag = CONSTANT_MethodHandle;
         }
 
         public override void Output(PrimitiveBag pb)

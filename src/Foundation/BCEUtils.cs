@@ -59,23 +59,23 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             primitives.Add("boolean");
 
             //The types we allow as array suffixes
-            arrayTypes[0x08] = "byte";
-            arrayTypes[0x05] = "char";
-            arrayTypes[0x07] = "double";
-            arrayTypes[0x06] = "float";
-            arrayTypes[0x0a] = "int";
-            arrayTypes[0x0b] = "long";
-            arrayTypes[0x09] = "short";
-            arrayTypes[0x04] = "boolean";
+            arrayTypes[BYTE_TYPE] = "byte";
+            arrayTypes[CHAR_TYPE] = "char";
+            arrayTypes[DOUBLE_TYPE] = "double";
+            arrayTypes[FLOAT_TYPE] = "float";
+            arrayTypes[INT_TYPE] = "int";
+            arrayTypes[LONG_TYPE] = "long";
+            arrayTypes[SHORT_TYPE] = "short";
+            arrayTypes[BOOLEAN_TYPE] = "boolean";
 
-            inverseArrayTypes["boolean"] = 0x04;
-            inverseArrayTypes["char"] = 0x05;
-            inverseArrayTypes["float"] = 0x06;
-            inverseArrayTypes["double"] = 0x07;
-            inverseArrayTypes["byte"] = 0x08;
-            inverseArrayTypes["short"] = 0x09;
-            inverseArrayTypes["int"] = 0x0a;
-            inverseArrayTypes["long"] = 0x0b;
+            inverseArrayTypes["boolean"] = BOOLEAN_TYPE;
+            inverseArrayTypes["char"] = CHAR_TYPE;
+            inverseArrayTypes["float"] = FLOAT_TYPE;
+            inverseArrayTypes["double"] = DOUBLE_TYPE;
+            inverseArrayTypes["byte"] = BYTE_TYPE;
+            inverseArrayTypes["short"] = SHORT_TYPE;
+            inverseArrayTypes["int"] = INT_TYPE;
+            inverseArrayTypes["long"] = LONG_TYPE;
             #endregion
         }
 
@@ -129,19 +129,19 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         public static String InternalClassName(String external)
         {
             // converts java class name to invariant jvm class name
-            StringBuilder jexternal = new StringBuilder(external);
+            StringBuilder jinternal = new StringBuilder(external);
 
             int chi = 0;
 
-            for (chi = 0; chi < jexternal.Length; chi++)
+            for (chi = 0; chi < jinternal.Length; chi++)
             {
-                if (jexternal[chi] == '.')
+                if (jinternal[chi] == '.')
                 {
-                    jexternal[chi] = '/';
+                    jinternal[chi] = '/';
                 }
             }
 
-            return jexternal.ToString();
+            return jinternal.ToString();
         }
 
         /// <summary>
@@ -152,8 +152,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             int start = fullyQualifiedName.LastIndexOf(".");
 
 
-            string back = fullyQualifiedName.Substring(start + 1);
-            return back;
+            return fullyQualifiedName.Substring(start + 1);
         }
 
         public static Boolean IsPrimitiveType(String typeName)
@@ -268,19 +267,19 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// </summary>
         public static String GenDescriptor(String type, int dim)
         {
-            String théString = null;
+            String descriptor = null;
             String sub = BCEUtils.GetInternalClassName(type);
 
             if (type != null)
             {
-                théString = DescriptorUtilities.Decode(sub, dim);
+                descriptor = DescriptorUtilities.Decode(sub, dim);
             }
             else
             {
                 throw new ArgumentException("Null type passed into GenDescriptor.");
             }
 
-            return théString;
+            return descriptor;
         }
 
         public static String FindArrayType(byte arrayCode)

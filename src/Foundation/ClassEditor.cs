@@ -739,22 +739,21 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             ClassPoolEntry cpe =
                 new ClassPoolEntry();
             string cName = TranslateAlias(inClassName);
-            ushort iUS = 0;
-            ushort[] unaryUSPool = null;
+            ushort interfaceIndex = 0;
+            ushort[] newInterfaces = null;
 
             // First add the class name that will be emulated. This
             // is done through the intermediate ClassPoolEntry construct.
-            // The unary array is then copied into the interfaces array.
-            // The unary array is discarded.
-            unaryUSPool = new ushort[interfacesCount + 1];
+            // The new array then takes the place of the interfaces array.
+            newInterfaces = new ushort[interfacesCount + 1];
             if (interfacesCount > 0)
             {
-                Array.Copy(interfaces, 0, unaryUSPool, 0, interfacesCount);
+                Array.Copy(interfaces, 0, newInterfaces, 0, interfacesCount);
             }
             cpe.ClassName = cName;
-            iUS = (ushort)AddConstant(cpe);
-            unaryUSPool[interfacesCount] = iUS;
-            interfaces = unaryUSPool;
+            interfaceIndex = (ushort)AddConstant(cpe);
+            newInterfaces[interfacesCount] = interfaceIndex;
+            interfaces = newInterfaces;
             interfacesCount = (ushort)interfaces.Length;
         }
 
@@ -1440,7 +1439,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // the index of an equal entry of any kind when the pool has one.
             switch (tag)
             {
-                case 0x07:
+                case PoolEntry.CONSTANT_Class:
                     UTF8PoolEntry auxupe = new UTF8PoolEntry();
 	                ClassPoolEntry cpe = (ClassPoolEntry)nextConst;
 	                auxupe.Data = cpe.InternalClassName;
@@ -1448,7 +1447,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                cpe.NameIndex = (ushort)index1;
 	                retval = AddSimpleConstant(cpe);
 	                break;
-                case 0x10:
+                case PoolEntry.CONSTANT_MethodType:
                     UTF8PoolEntry typeupe = new UTF8PoolEntry();
 	                MethodTypePoolEntry typeMethod = (MethodTypePoolEntry)nextConst;
 	                typeupe.Data = typeMethod.Descriptor;
@@ -1456,7 +1455,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                typeMethod.DescriptorIndex = (ushort)index1;
 	                retval = AddSimpleConstant(typeMethod);
 	                break;
-                case 0x09:
+                case PoolEntry.CONSTANT_Fieldref:
                     FieldReferencePoolEntry frpe =
 	                    (FieldReferencePoolEntry)nextConst;
 	
@@ -1496,7 +1495,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                frpe.NameAndTypeIndex = (ushort)index2;
 	                retval = AddSimpleConstant(frpe);
 	                break;
-                case 0x0A:
+                case PoolEntry.CONSTANT_Methodref:
                     MethodReferencePoolEntry mrpe =
 	                    (MethodReferencePoolEntry)nextConst;
 	
@@ -1531,7 +1530,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                mrpe.NameAndTypeIndex = (ushort)index2;
 	                retval = AddSimpleConstant(mrpe);
 	                break;
-                case 0x0B:
+                case PoolEntry.CONSTANT_InterfaceMethodref:
                     InterfaceMethodReferencePoolEntry impe =
 	                    (InterfaceMethodReferencePoolEntry)nextConst;
 	
@@ -1566,7 +1565,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                impe.NameAndTypeIndex = (ushort)index2;
 	                retval = AddSimpleConstant(impe);
 	                break;
-                case 0x08:
+                case PoolEntry.CONSTANT_String:
                     UTF8PoolEntry upe = new UTF8PoolEntry();
 	                StringPoolEntry spe = (StringPoolEntry)nextConst;
 	                upe.Data = spe.Value;
@@ -1574,52 +1573,52 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                spe.Index = (ushort)index1;
 	                retval = AddSimpleConstant(spe);
 	                break;
-                case 0x03:
+                case PoolEntry.CONSTANT_Integer:
                     // Numeric constants have no dependencies and are added as they are. Long and
                     // double take two slots inside AddSimpleConstant.
                     IntegerPoolEntry ipe = (IntegerPoolEntry)nextConst;
 	                retval = AddSimpleConstant(ipe);
 	                break;
-                case 0x04:
+                case PoolEntry.CONSTANT_Float:
                     FloatPoolEntry fpe = (FloatPoolEntry)nextConst;
 	                retval = AddSimpleConstant(fpe);
 	                break;
-                case 0x05:
+                case PoolEntry.CONSTANT_Long:
                     LongPoolEntry lpe = (LongPoolEntry)nextConst;
 	                retval = AddSimpleConstant(lpe);
 	                break;
-                case 0x06:
+                case PoolEntry.CONSTANT_Double:
                     DoublePoolEntry dpe = (DoublePoolEntry)nextConst;
 	                retval = AddSimpleConstant(dpe);
 	                break;
-                case 0x01:
+                case PoolEntry.CONSTANT_Utf8:
                     retval = AddSimpleConstant(nextConst);
 	                break;
-                case 0x0C:
-                    NameAndTypePoolEntry nameAndTypePPoolEntry = 
+                case PoolEntry.CONSTANT_NameAndType:
+                    NameAndTypePoolEntry nameAndTypeEntry = 
 	                    (NameAndTypePoolEntry)nextConst;
 	                UTF8PoolEntry nantUPE = new UTF8PoolEntry();
-	                nantUPE.Data = nameAndTypePPoolEntry.Name;
+	                nantUPE.Data = nameAndTypeEntry.Name;
 	                UTF8PoolEntry nantUPE2 = new UTF8PoolEntry();
-	                nantUPE2.Data = nameAndTypePPoolEntry.Type;
+	                nantUPE2.Data = nameAndTypeEntry.Type;
 	                index1 = AddSimpleConstant(nantUPE);
 	                index2 = AddSimpleConstant(nantUPE2);
-	                nameAndTypePPoolEntry.NameIndex = (ushort)index1;
-	                nameAndTypePPoolEntry.DescriptorIndex = (ushort)index2;
-	                retval = AddSimpleConstant(nameAndTypePPoolEntry);
+	                nameAndTypeEntry.NameIndex = (ushort)index1;
+	                nameAndTypeEntry.DescriptorIndex = (ushort)index2;
+	                retval = AddSimpleConstant(nameAndTypeEntry);
 	                break;
-                case 0x12:
+                case PoolEntry.CONSTANT_InvokeDynamic:
                     // Invoke-dynamic, method handle and dynamic entries are added as they are.
                     // Their internal indices must already be set by the caller.
-                    InvokeDynamicPoolEntry iDynNant = 
+                    InvokeDynamicPoolEntry invokeDynamicEntry = 
 	                    (InvokeDynamicPoolEntry)nextConst;
-	                retval = AddSimpleConstant(iDynNant);
+	                retval = AddSimpleConstant(invokeDynamicEntry);
 	                break;
-                case 0x0F:
+                case PoolEntry.CONSTANT_MethodHandle:
                     MethodHandlePoolEntry mhpe = (MethodHandlePoolEntry)nextConst;
 	                retval = AddSimpleConstant(mhpe);
 	                break;
-                case 0x13:
+                case PoolEntry.CONSTANT_Module:
                     UTF8PoolEntry modUpe = new UTF8PoolEntry();
 	                ModulePoolEntry mpe = (ModulePoolEntry)nextConst;
 	                modUpe.Data = mpe.ModuleName;
@@ -1627,7 +1626,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                mpe.NameIndex = (ushort)index1;
 	                retval = AddSimpleConstant(mpe);
 	                break;
-                case 0x14:
+                case PoolEntry.CONSTANT_Package:
                     UTF8PoolEntry packUpe = new UTF8PoolEntry();
 	                PackagePoolEntry ppe = (PackagePoolEntry)nextConst;
 	                packUpe.Data = ppe.PackageName;
@@ -1635,7 +1634,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	                ppe.NameIndex = (ushort)index1;
 	                retval = AddSimpleConstant(ppe);
 	                break;
-                case 0x11:
+                case PoolEntry.CONSTANT_Dynamic:
                     DynamicPoolEntry constDyn = (DynamicPoolEntry)nextConst;
 	                retval = AddSimpleConstant(constDyn);
 	                break;
@@ -1909,50 +1908,50 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // a BCEClass for its Java type.
             switch (pe.Tag)
             {
-                case 0x07:
+                case PoolEntry.CONSTANT_Class:
                     retvalobj = BCEClass.ForName(
                         ((ClassPoolEntry)pe).ClassName);
                     // A class constant is returned as the BCEClass it names. The type it is paired
                     // with is java.lang.Class.
                     bceClass = BCEClass.ForName("java.lang.Class");
                     break;
-                case 0x08:
+                case PoolEntry.CONSTANT_String:
                     retvalobj = ((StringPoolEntry)pe).Value;
                     bceClass = BCEClass.ForName("java.lang.String");
                     break;
-                case 0x03:
+                case PoolEntry.CONSTANT_Integer:
                     retvalobj = ((IntegerPoolEntry)pe).Value;
                     bceClass = BCEClass.ForName("int");
                     break;
-                case 0x04:
+                case PoolEntry.CONSTANT_Float:
                     retvalobj = ((FloatPoolEntry)pe).Value;
                     bceClass = BCEClass.ForName("float");
                     break;
-                case 0x05:
+                case PoolEntry.CONSTANT_Long:
                     retvalobj = ((LongPoolEntry)pe).Value;
                     bceClass = BCEClass.ForName("long");
                     break;
-                case 0x06:
+                case PoolEntry.CONSTANT_Double:
                     retvalobj = ((DoublePoolEntry)pe).Value;
                     bceClass = BCEClass.ForName("double");
                     break;
-                case 0x01:
+                case PoolEntry.CONSTANT_Utf8:
                     retvalobj = ((UTF8PoolEntry)pe).Data;
                     bceClass = BCEClass.ForName("java.lang.String");
                     break;
-                case 0x13:
-                case 0x14:
+                case PoolEntry.CONSTANT_Module:
+                case PoolEntry.CONSTANT_Package:
                     throw new ArgumentException("This method cannot return module/package pool entries as constant values.");
-                case 0x11:
+                case PoolEntry.CONSTANT_Dynamic:
                     throw new ArgumentException("This method cannot return dynamic constants; bootstrap evaluation is a JVM runtime operation.");
 
-                case 0x0B:
-                case 0x0C:
-                case 0x0A:
-                case 0x0F:
-                case 0x10:
-                case 0x12:
-                case 0x09:
+                case PoolEntry.CONSTANT_InterfaceMethodref:
+                case PoolEntry.CONSTANT_NameAndType:
+                case PoolEntry.CONSTANT_Methodref:
+                case PoolEntry.CONSTANT_MethodHandle:
+                case PoolEntry.CONSTANT_MethodType:
+                case PoolEntry.CONSTANT_InvokeDynamic:
+                case PoolEntry.CONSTANT_Fieldref:
                     throw new ArgumentException(
                         "This method can not return complicated" +
                         " constants like field references.");
@@ -2062,8 +2061,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <param name="str"></param>
         public void Show()
         {
-            TextWriter tw = Console.Out;
-            Show(tw);
+            Show(Console.Out);
         }
 
         /// <summary>
@@ -2140,10 +2138,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <returns></returns>
         private bool IsDoubleLengthConstant(byte tag)
         {
-            // Tags 5 and 6 are the long and double constants. Each of these takes two constant
-            // pool slots, so every loop over the pool has to step past the second slot.
+            // The long and double constants each take two constant pool slots, so every loop over
+            // the pool has to step past the second slot.
             bool retval = false;
-            if (tag == 6 || tag == 5)
+            if (tag == PoolEntry.CONSTANT_Double || tag == PoolEntry.CONSTANT_Long)
             {
                 retval = true;
             }
@@ -2333,9 +2331,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     throwIndices = 
                         ((ExceptionsAttributeInfo)
                             tmpAttributeInfo).GetThrownExceptionIndexTable();
-                    foreach (ushort bcse in throwIndices)
+                    foreach (ushort exceptionIndex in throwIndices)
                     {
-                        index = bcse;
+                        index = exceptionIndex;
                         this.referencedPoolIndicesMap[index] = 
                             tmpAttributeInfo;
                     }
@@ -2427,93 +2425,93 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             byte tag = pb.Get();
             switch (tag)
             {
-                case 0x07:
+                case PoolEntry.CONSTANT_Class:
                     ClassPoolEntry cpe = new ClassPoolEntry();
                     cpe.Input(pb);
                     retval = cpe;
                     break;
-                case 0x09:
+                case PoolEntry.CONSTANT_Fieldref:
                     FieldReferencePoolEntry frpe = 
                         new FieldReferencePoolEntry();
                     frpe.Input(pb);
                     retval = frpe;
                     break;
-                case 0x0A: 
+                case PoolEntry.CONSTANT_Methodref: 
                     MethodReferencePoolEntry mrpe = 
                         new MethodReferencePoolEntry();
                     mrpe.Input(pb);
                     retval = mrpe;
                     break;
-                case 0x0B: 
+                case PoolEntry.CONSTANT_InterfaceMethodref: 
                     InterfaceMethodReferencePoolEntry impe = 
                         new InterfaceMethodReferencePoolEntry();
                     impe.Input(pb);
                     retval = impe;
                     break;
-                case 0x08:
+                case PoolEntry.CONSTANT_String:
                     StringPoolEntry spe = new StringPoolEntry();
                     spe.Input(pb);
                     retval = spe;
                     break;
-                case 0x03: 
+                case PoolEntry.CONSTANT_Integer: 
                     IntegerPoolEntry ipe = new IntegerPoolEntry();
                     ipe.Input(pb);
                     retval = ipe;
                     break;
-                case 0x04: 
+                case PoolEntry.CONSTANT_Float: 
                     FloatPoolEntry fpe = new FloatPoolEntry();
                     fpe.Input(pb);
                     retval = fpe;
                     break;
-                case 0x05: 
+                case PoolEntry.CONSTANT_Long: 
                     LongPoolEntry lpe = new LongPoolEntry();
                     lpe.Input(pb);
                     retval = lpe;
                     break;
-                case 0x06: 
+                case PoolEntry.CONSTANT_Double: 
                     DoublePoolEntry dpe = new DoublePoolEntry();
                     dpe.Input(pb);
                     retval = dpe;
                     break;
-                case 0x0C: 
+                case PoolEntry.CONSTANT_NameAndType: 
                     NameAndTypePoolEntry ntpe = new NameAndTypePoolEntry();
                     ntpe.Input(pb);
                     retval = ntpe;
                     break;
-                case 0x01:
+                case PoolEntry.CONSTANT_Utf8:
                     UTF8PoolEntry upe = new UTF8PoolEntry();
                     upe.Input(pb);
                     retval = upe;
                     break;
-                case 0x0F:
+                case PoolEntry.CONSTANT_MethodHandle:
                     // The three following constants are object types
                     // that are new to the Java7 release.
                     MethodHandlePoolEntry mhpe = new MethodHandlePoolEntry();
                     mhpe.Input(pb);
                     retval = mhpe;
                     break;
-                case 0x10:
+                case PoolEntry.CONSTANT_MethodType:
                     MethodTypePoolEntry mtpe = new MethodTypePoolEntry();
                     mtpe.Input(pb);
                     retval = mtpe;
                     break;
-                case 0x12:
+                case PoolEntry.CONSTANT_InvokeDynamic:
                     InvokeDynamicPoolEntry idpe = new InvokeDynamicPoolEntry();
                     idpe.Input(pb);
                     retval = idpe;
                     break;
-                case 0x13:
+                case PoolEntry.CONSTANT_Module:
                     // Java9 or so adds the module and package information
                     ModulePoolEntry mpe = new ModulePoolEntry();
                     mpe.Input(pb);
                     retval = mpe;
                     break;
-                case 0x14:
+                case PoolEntry.CONSTANT_Package:
                     PackagePoolEntry ppe = new PackagePoolEntry();
                     ppe.Input(pb);
                     retval = ppe;
                     break;
-                case 0x11:
+                case PoolEntry.CONSTANT_Dynamic:
                     // Java11 or so adds the new Dynamic constant support
                     DynamicPoolEntry dne = new DynamicPoolEntry();
                     dne.Input(pb);
@@ -3092,14 +3090,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             // Array suffixes are split off before the alias lookup and added back after it. For
             // example, "Foo []" looks up "Foo" and returns alias + "[]".
-            int lparen = tag.IndexOf('[');
+            int bracketIndex = tag.IndexOf('[');
             string tpart = tag;
             string apart = "";
             string retval = tag;
-            if (lparen != -1)
+            if (bracketIndex != -1)
             {
-                tpart = tag.Substring(0, lparen).Trim();
-                apart = tag.Substring(lparen);
+                tpart = tag.Substring(0, bracketIndex).Trim();
+                apart = tag.Substring(bracketIndex);
                 retval = BaseTranslateAlias(tpart) + apart;
             }
             else
@@ -3431,7 +3429,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3453,7 +3451,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3473,7 +3471,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3493,7 +3491,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3513,7 +3511,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3533,7 +3531,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3553,7 +3551,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3573,7 +3571,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3593,7 +3591,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3613,7 +3611,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3633,7 +3631,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3653,7 +3651,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3673,7 +3671,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3693,7 +3691,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3713,7 +3711,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3733,7 +3731,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3753,7 +3751,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
@@ -3773,7 +3771,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         /// <summary>
         /// Adds a field that is a string constant to the class. This field
-        /// is initialized by the Sclinit class method.
+        /// is initialized by the static initializer (&lt;clinit&gt;).
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>

@@ -15,7 +15,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 	/// VALMELOR.CLSBaseEntity serialization, but can be serialized/deserialized on its own.
 	/// 
 	/// The mapping scheme for how the constant values is mapped back to the constant values
-	/// in the CRC file is detailed in the Constant Pool specification. Primarily, the char and short
+	/// in the class file is detailed in the Constant Pool specification. Primarily, the char and short
 	/// values must be mapped to int data constant values and anything that is a boolean must store
 	/// either 1 or 0 as the value of the constant (representation).
 	/// </remarks>

@@ -132,8 +132,7 @@ public class Frame
     {
         // AllocationCount is the number of stack slots the descriptor occupies, so a wide value
         // pops more than one entry.
-        int pops = bdesc.AllocationCount;
-        Pop(pops);
+        Pop(bdesc.AllocationCount);
     }
 
 
@@ -219,8 +218,7 @@ public class Frame
     /// </summary>
     public AbstractType GetInitializedType(StackMapFrameProcesser processor, AbstractType uninitializedType)
     {
-        AbstractType at = uninitializedType;
-        return at;
+        return uninitializedType;
     }
 
 
@@ -231,8 +229,7 @@ public class Frame
     public bool Merge(StackMapFrameProcesser processor, AbstractType sourceType, 
             List<AbstractType> destinationTypes, int destinationIndex)
     {
-        bool flagReevaluation = false;
-        return flagReevaluation;
+        return false;
     }
 
 
@@ -583,69 +580,69 @@ public struct AbstractType
         switch (pe.Tag)
         {
             //Classes
-            case 7: 
+            case PoolEntry.CONSTANT_Class: 
                 ret = AbstractType.Define(((ClassPoolEntry)pe).InternalClassName);
                 break;
 
             //Static Field Reference
-            case 9:
+            case PoolEntry.CONSTANT_Fieldref:
                 ret = AbstractType.Define(new ClassFileBaseDescriptor(((FieldReferencePoolEntry)pe).Type));
                 break;
 
             //Static Method Reference
-            case 10: 
+            case PoolEntry.CONSTANT_Methodref: 
                 // Method references give the method's return type, which is the value that a call
                 // leaves on the stack.
                 ret = AbstractType.Define(new ClassFileMethodDescriptor(((MethodReferencePoolEntry)pe).Type));
                 break;
             
             //Interface Method Reference
-            case 11: 
+            case PoolEntry.CONSTANT_InterfaceMethodref: 
                 ret = AbstractType.Define(new ClassFileMethodDescriptor(
                         ((InterfaceMethodReferencePoolEntry)pe).Type));
                 break;
 
             //Invoke Dynamic Method Reference
-            case 18:
+            case PoolEntry.CONSTANT_InvokeDynamic:
                 ret = AbstractType.Define(new ClassFileMethodDescriptor(
                         ((InvokeDynamicPoolEntry)pe).NameAndType.Type));
                 break;
 
-            case 17:
+            case PoolEntry.CONSTANT_Dynamic:
                 ret = AbstractType.Define(new ClassFileBaseDescriptor(
                         ((DynamicPoolEntry)pe).NameAndType.Type));
                 break;
 
             //Constants
-            case 8: 
+            case PoolEntry.CONSTANT_String: 
                 // A string constant loads as an object reference to java/lang/String.
                 ret = AbstractType.Define("java/lang/String"); 
                 break;
-            case 3: 
+            case PoolEntry.CONSTANT_Integer: 
                 ret = AbstractType.Integer; 
                 break;
-            case 4: 
+            case PoolEntry.CONSTANT_Float: 
                 ret = AbstractType.Float;
                 break;
-            case 5: 
+            case PoolEntry.CONSTANT_Long: 
                 ret = AbstractType.Long;
                 break;
-            case 6: 
+            case PoolEntry.CONSTANT_Double: 
                 ret = AbstractType.Double;
                 break;
 
             //MethodHandle 
-            case 15: 
+            case PoolEntry.CONSTANT_MethodHandle: 
                 ret = AbstractType.Define("java/lang/invoke/MethodHandle");
                 break;
             
             //MethodType
-            case 16: 
+            case PoolEntry.CONSTANT_MethodType: 
                 ret = AbstractType.Define("java/lang/invoke/MethodType");
                 break;
 
             // Tags 1 and 2 and any unknown tag leave NA, so the check below rejects them.
-            case 1:
+            case PoolEntry.CONSTANT_Utf8:
             case 2:
             default:
                 break;
@@ -670,12 +667,11 @@ public struct AbstractType
     /// <param name="className">The internal name of the class.</param>
     public static AbstractType Define(string className)
     {
-        AbstractType at = AbstractType.Define(new ClassFileBaseDescriptor() {
+        return AbstractType.Define(new ClassFileBaseDescriptor() {
             TypeCode = 'L',
             Dimensions = 0,
             ClassName = className
         });
-        return at;
     }
 
 

@@ -77,7 +77,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     op = unsigned(x.Get());
 
                     //is this a wide instruction?
-                    if (op == 0xC4)
+                    if (op == (int)OpcodeByteValue.WIDE)
                     {
                         wideFlag = true;
                         continue;
@@ -106,8 +106,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     // check further down turns that into an empty array.
                     argTypeMap.TryGetValue((OpcodeByteValue)(byte)op, out argtypes);
 
-                    //an instruction flagged with 170 contains switch argument data
-                    if (op == 170)
+                    //a tableswitch contains switch argument data
+                    if (op == (int)OpcodeByteValue.TABLESWITCH)
                     {
                         //the next three bytes are alignment bytes. Omit them
                         while (cursor % 4 != 0)
@@ -136,19 +136,19 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                         index = (int)tableEntries;
                         argtypes = new int[index + 3];
-                        // 6 means a 4-byte relative jump and 4 means a plain 4-byte int.
-                        argtypes[0] = 6;  //default jump destination
-                        argtypes[1] = 4;  //low value
-                        argtypes[2] = 4;  //high value
+                        // A WIDE_LABEL is a 4-byte relative jump and an INTEGER a plain 4-byte int.
+                        argtypes[0] = WIDE_LABEL;  //default jump destination
+                        argtypes[1] = INTEGER;  //low value
+                        argtypes[2] = INTEGER;  //high value
                         for (argi = 0; argi < index; argi++)
                         {
                             //jump offsets
-                            argtypes[argi + 3] = 6;
+                            argtypes[argi + 3] = WIDE_LABEL;
                         }
                     }
 
                     //Special instruction that contains a lookup table. Argument types are variable.
-                    if (op == 171)
+                    if (op == (int)OpcodeByteValue.LOOKUPSWITCH)
                     {
                         //the next three bytes are alignment bytes. Omit them
                         while (cursor % 4 != 0)
@@ -173,14 +173,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                         //an array that can fit any combination of value types, though a well-formed instruction will alternate
                         //equality-offset pairs
                         argtypes = new int[(lookupNumPairs*2)+2];
-                        argtypes[0] = 6;
-                        argtypes[1] = 4;
+                        argtypes[0] = WIDE_LABEL;
+                        argtypes[1] = INTEGER;
 
                         for(argi=2;argi<argtypes.Length-1;argi+=2)
                         {
                             //creates a lookup table in the form of integer-jump-offset-pair-lists
-                            argtypes[argi] = 14;
-                            argtypes[argi + 1] = 6;
+                            argtypes[argi] = KEY;
+                            argtypes[argi + 1] = WIDE_LABEL;
                         }
                     }
 
@@ -194,9 +194,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     {
                         switch (argtypes[argi])
                         {
-                            // Types 1 and 2 are local indexes, read as one byte or, after a wide
+                            // VARIABLE and BYTE operands are read as one byte or, after a wide
                             // prefix, as two.
-                            case 1:
+                            case VARIABLE:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
 
@@ -216,7 +216,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.IntegerFlag = true;
                                 opx.AddArg(argx);
                                 break;
-                            case 2:
+                            case BYTE:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
 
@@ -236,7 +236,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.IntegerFlag = true;
                                 opx.AddArg(argx);
                                 break;
-                            case 3:
+                            case SHORT:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -245,7 +245,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.IntegerFlag = true;
                                 opx.AddArg(argx);
                                 break;
-                            case 4:
+                            case INTEGER:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 intArg = x.GetInt();
@@ -254,7 +254,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.IntegerFlag = true;
                                 opx.AddArg(argx);
                                 break;
-                            case 5:
+                            case LABEL:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -273,7 +273,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                                 opx.AddArg(argx);
                                 break;
-                            case 6:
+                            case WIDE_LABEL:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 intArg = x.GetInt();
@@ -288,7 +288,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                                 opx.AddArg(argx);
                                 break;
-                            case 7:
+                            case METHOD_SPEC:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -297,7 +297,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.View = DetermineMethodSpec(ushortArg, ce);
                                 opx.AddArg(argx);
                                 break;
-                            case 8:
+                            case INTERFACE_METHOD_SPEC:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -311,7 +311,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                                 opx.AddArg(argx);
                                 break;
-                            case 15:
+                            case INVOKE_DYNAMIC_SPEC:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -324,7 +324,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                                 cursor += 2;
                                 break;
-                            case 9:
+                            case FIELD_SPEC:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -336,7 +336,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 //this stop signifies that no more read attempts can be made
                                 stepFlag = false;
                                 break;
-                            case 10:
+                            case CLASS:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -349,7 +349,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.View = BCEUtils.ExternalClassName(argExtra);
                                 opx.AddArg(argx);
                                 break;
-                            case 11:
+                            case SMALL_CLASS:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 byteArg = x.Get();
@@ -360,7 +360,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.View = argExtra;
                                 opx.AddArg(argx);
                                 break;
-                            case 12:
+                            case CONSTANT:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 byteArg = x.Get();
@@ -401,7 +401,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.View = typeAndValue.ToString();
                                 opx.AddArg(argx);
                                 break;
-                            case 13:
+                            case WIDE_CONSTANT:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
                                 ushortArg = x.GetUnsignedShort();
@@ -440,7 +440,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.View = typeAndValue.ToString();
                                 opx.AddArg(argx);
                                 break;
-                            case 14:
+                            case KEY:
                                 argx = new Argument();
                                 argx.Type = argtypes[argi];
 
@@ -554,7 +554,6 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             PoolEntry jpe = null;
             string className = null, name = null, qualifiedClassName = null;
             string typeSpec = null;
-            string mspec = null;
 
             jpe = ce.GetConstant(index);
 
@@ -597,9 +596,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             ClassFileMethodDescriptor md2 = new ClassFileMethodDescriptor(md);
             String retType = BCEUtils.FindFieldCodeView(md2.GetReturns().ToString());
 
-            mspec = qualifiedClassName + "." + name + typeSpec + ":" + retType;
-
-            return mspec;
+            return qualifiedClassName + "." + name + typeSpec + ":" + retType;
         }
 
         private static string DetermineFieldSpec(ushort inputIndex, ClassEditor ce)

@@ -646,7 +646,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 }
 
                 // Stop at any opcode other than NOP
-                if ((byte)candidateOp.OpcodeValue != 0)
+                if (candidateOp.OpcodeValue != OpcodeByteValue.NOP)
                 {
                     return false;
                 }
@@ -2272,14 +2272,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
             switch ( typeCode )
             {
-                case 4: elemDesc = "Z"; break;  // boolean
-                case 5: elemDesc = "C"; break;  // char
-                case 6: elemDesc = "F"; break;  // float
-                case 7: elemDesc = "D"; break;  // double
-                case 8: elemDesc = "B"; break;  // byte
-                case 9: elemDesc = "S"; break;  // short
-                case 10: elemDesc = "I"; break;  // int
-                case 11: elemDesc = "J"; break;  // long
+                case BCEUtils.BOOLEAN_TYPE: elemDesc = "Z"; break;
+                case BCEUtils.CHAR_TYPE: elemDesc = "C"; break;
+                case BCEUtils.FLOAT_TYPE: elemDesc = "F"; break;
+                case BCEUtils.DOUBLE_TYPE: elemDesc = "D"; break;
+                case BCEUtils.BYTE_TYPE: elemDesc = "B"; break;
+                case BCEUtils.SHORT_TYPE: elemDesc = "S"; break;
+                case BCEUtils.INT_TYPE: elemDesc = "I"; break;
+                case BCEUtils.LONG_TYPE: elemDesc = "J"; break;
                 default: elemDesc = "I"; break;  // fallback
             }
 
