@@ -63,7 +63,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
         internal static void OutputAnnotationValue(PrimitiveBag pb, BCEAnnotationValue av)
         {
-            ((ByteBag)pb).Put((byte)av.TagChar);
+            pb.Put((byte)av.TagChar);
             switch (av.TagChar)
             {
                 // Primitive and string constants all carry one constant pool index, so they share
@@ -122,8 +122,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             byte tag = 0;
 
-            // A PrimitiveBag is a ByteBag, so the cast reads the single tag byte.
-            tag = ((ByteBag)pb).Get();
+            tag = pb.Get();
             av.TagChar = (char)tag;
 
             switch (av.TagChar)

@@ -21,7 +21,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		private Generic.Dictionary<string,byte> nlookup = new Generic.Dictionary<string,byte>();
 		private ClassEditor ce = null;
 		private MethodEditor me = null;
-		private ushort lineNumber = 65535;
+		private ushort lineNumber = Opcode.NOLINE;
 		private string label = null;
 		private Opcode lastAdded = null;
 		/// <summary>
@@ -320,7 +320,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 }
 				else
 				{
-					ndxi = ce.CreateConstantAttribute((System.Int32) value).ValueIndex;
+					ndxi = ce.CreateConstantAttribute(value).ValueIndex;
 					// ldc has only a one-byte index, so pool indexes above 255 need the two-byte
 					// ldc_w.
 					if (ndxi <= Byte.MaxValue)
@@ -388,7 +388,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			}
 			if (op == null)
 			{
-				ndxi = ce.CreateConstantAttribute((System.Int64) value).ValueIndex;
+				ndxi = ce.CreateConstantAttribute(value).ValueIndex;
 				op = new Ldc2_w();
 				op.AddFieldIndex(ndxi);
             }
@@ -1866,7 +1866,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
 			object data = null;
 			Opcode op = null;
-			byte ckcd = 0;
+			byte typeCode = 0;
 			
 			if (nlookup.ContainsKey(type))
 	        {
@@ -1879,9 +1879,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
 			else
 			{
-				ckcd = (byte) data;
+				typeCode = (byte) data;
 				
-				switch (ckcd)
+				switch (typeCode)
 				{
 					// boolean and byte arrays share bastore.
 					case BOOLEAN_TYPE:  op = new Bastore();  break;
@@ -1914,7 +1914,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
 			object data = null;
 			Opcode op = null;
-			byte ckcd = 0;
+			byte typeCode = 0;
 			
 			if (nlookup.ContainsKey(type))
 	        {
@@ -1927,9 +1927,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
 			else
 			{
-				ckcd = (byte) data;
+				typeCode = (byte) data;
 				
-				switch (ckcd)
+				switch (typeCode)
 				{
 					// boolean and byte arrays share baload.
 					case BOOLEAN_TYPE:  op = new Baload();  break;
@@ -1961,7 +1961,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
 			Opcode op = new Newarray();
 			
-			op.AddArg((byte) type);
+			op.AddArg(type);
 			me.AddOpcode(op);
 			Decorate(op);
             return op;
@@ -1973,7 +1973,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
             object data = null;
 			Opcode op = null;
-			byte ckcd = 0;
+			byte typeCode = 0;
 			
 			if (nlookup.ContainsKey(type))
 	        {
@@ -1986,8 +1986,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
 			else
 			{
-				ckcd = (byte) data;
-				op = this.Newarray(ckcd);
+				typeCode = (byte) data;
+				op = this.Newarray(typeCode);
             }
             return op;
 		}
@@ -2354,9 +2354,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			// The pending label and line number are reset after every emitted opcode, so a label
 			// pointed once never carries over to a second instruction.
 			label = null;
-			// 65535 is the same value the field starts with, so after each opcode the line-number
+			// NOLINE is the same value the field starts with, so after each opcode the line-number
 			// state is back to its initial value.
-			lineNumber = 65535;
+			lineNumber = Opcode.NOLINE;
 		}
 	}
 }

@@ -209,7 +209,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             pb.Put(gai.Data);
             pb.Flip();
             Name = "ConstantValue";
-            NameIndex = (ushort)gai.NameIndex;
+            NameIndex = gai.NameIndex;
             valueIndex = pb.GetUnsignedShort();
         }
 
@@ -365,7 +365,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             pb.Put(gai.Data);
             pb.Flip();
             Name = "SourceFile";
-            NameIndex = (ushort)gai.NameIndex;
+            NameIndex = gai.NameIndex;
 
             try
             {
@@ -511,7 +511,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
             subPb.Flip();
 
-            base.Output(pb); length = (int)subPb.Length;
+            base.Output(pb); length = subPb.Length;
             // attribute_length covers only the body in the sub-bag, not the name index or this
             // length field.
             pb.PutInt(length);
@@ -987,7 +987,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             for (i = (j - 1); i >= 0; --i)
             {
                 op = opcodeList[i];
-                if (op.MacroType != 0)
+                if (op.MacroType != Opcode.NON_MACRO)
                 {
                     switch (swapper)
                     {
@@ -1007,7 +1007,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             for (i = backTwo + 1; i < backOne; ++i)
             {
                 op = opcodeList[i];
-                if (op.MacroType == 0)
+                if (op.MacroType == Opcode.NON_MACRO)
                 {
                     chosen.Add(op);
                 }
@@ -1015,7 +1015,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             for (i = backFour + 1; i < backThree; ++i)
             {
                 op = opcodeList[i];
-                if (op.MacroType == 0)
+                if (op.MacroType == Opcode.NON_MACRO)
                 {
                     chosen.Add(op);
                 }
@@ -1175,15 +1175,15 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             int i = 0;
             int n = Opcodes.Count;
             int max = 0;
-            int delt = 0;
+            int depth = 0;
 
             // Adds up stack deltas in list order and keeps the highest running total; branches are
             // not followed, e.g. deltas +1, +1, -2, +1 give max 2.
             for (i = 0; i < n; ++i)
             {
                 Opcode c = Opcodes[i];
-                delt += c.GetStackDelta(me);
-                if (delt > max) max = delt;
+                depth += c.GetStackDelta(me);
+                if (depth > max) max = depth;
             }
             MaxStack = (ushort)max;
         }

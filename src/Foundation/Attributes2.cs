@@ -118,7 +118,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 target.Output(pbi);
             }
 
-            pb.PutInt((int)pbi.Length);
+            pb.PutInt(pbi.Length);
             pb.Put(pbi.Bytes);
         }
 
@@ -227,7 +227,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             }
 
             base.Output(pb);
-            pb.PutInt((int)pbi.Length);
+            pb.PutInt(pbi.Length);
             pb.Put(pbi.Bytes);
         }
 

@@ -39,7 +39,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <param name="pb"></param>
 		public void OutputTargetInfo(PrimitiveBag pb)
 		{
-			((ByteBag)pb).Put(TargetType);
+			pb.Put(TargetType);
 
 			// Only these target types write extra target info here. The empty targets (field,
 			// return, receiver) go straight from the type byte to the type path.
@@ -47,7 +47,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 			{
 				case 0x00:
 				case 0x01:
-					((ByteBag)pb).Put(TypeParameterIndex);
+					pb.Put(TypeParameterIndex);
 					break;
 
                 case 0x10:
@@ -58,12 +58,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
 				case 0x11:
 				case 0x12:
-					((ByteBag)pb).Put(TypeParameterIndex);
-					((ByteBag)pb).Put(BoundIndex);
+					pb.Put(TypeParameterIndex);
+					pb.Put(BoundIndex);
 					break;
 
 				case 0x16:
-					((ByteBag)pb).Put(FormalParameterIndex);
+					pb.Put(FormalParameterIndex);
 					break;
 
 				case 0x17:
@@ -95,11 +95,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 				case 0x4A:
 				case 0x4B:
 					pb.PutUnsignedShort(Offset);
-					((ByteBag)pb).Put(TypeArgumentIndex);
+					pb.Put(TypeArgumentIndex);
 					break;
 			}
 
-			((ByteBag)pb).Put((byte)typePath.Count);
+			pb.Put((byte)typePath.Count);
 
 			foreach (BCETypePathStep bcetp in typePath)
 				bcetp.Output(pb);
@@ -115,13 +115,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
 			// The read order must match OutputTargetInfo exactly: type byte, target info, then
 			// path count and steps.
-			TargetType = ((ByteBag)pb).Get();
+			TargetType = pb.Get();
 
 			switch (TargetType)
 			{
 				case 0x00:
 				case 0x01:
-					TypeParameterIndex = ((ByteBag)pb).Get();
+					TypeParameterIndex = pb.Get();
 					break;
 
 				case 0x10:
@@ -130,12 +130,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
 				case 0x11:
 				case 0x12:
-					TypeParameterIndex = ((ByteBag)pb).Get();
-					BoundIndex = ((ByteBag)pb).Get();
+					TypeParameterIndex = pb.Get();
+					BoundIndex = pb.Get();
 					break;
 
 				case 0x16:
-					FormalParameterIndex = ((ByteBag)pb).Get();
+					FormalParameterIndex = pb.Get();
 					break;
 
 				case 0x17:
@@ -165,11 +165,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 				case 0x4A:
 				case 0x4B:
 					Offset = pb.GetUnsignedShort();
-					TypeArgumentIndex = ((ByteBag)pb).Get();
+					TypeArgumentIndex = pb.Get();
 					break;
 			}
 
-			typepathcount = ((ByteBag)pb).Get();
+			typepathcount = pb.Get();
 			// The list is cleared first, so reading into a reused instance replaces the old path
 			// instead of appending to it.
 			typePath.Clear();

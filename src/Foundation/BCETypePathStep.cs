@@ -15,8 +15,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		/// <param name="pb"></param>
 		public void Output(PrimitiveBag pb)
 		{
-			((ByteBag)pb).Put(Kind);
-			((ByteBag)pb).Put(ArgumentIndex);
+			pb.Put(Kind);
+			pb.Put(ArgumentIndex);
 		}
 
 		/// <summary>
@@ -27,8 +27,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 		{
 			// Kind comes first, then the argument index, one byte each, the same order Output
 			// writes them.
-			Kind = ((ByteBag)pb).Get();
-			ArgumentIndex = ((ByteBag)pb).Get();
+			Kind = pb.Get();
+			ArgumentIndex = pb.Get();
 		}
 
 		public byte Kind { get; set; } = 0;

@@ -118,7 +118,6 @@ public class ClassFileBaseDescriptor
          string temp = ClassName;
          StringBuilder builder = new StringBuilder(temp);
          int dot_pos = temp.LastIndexOf(".");
-         int dims = this.Dimensions ;
          if(dot_pos == -1)
          {
             return;
@@ -176,11 +175,11 @@ public class ClassFileBaseDescriptor
    /// 
    public void Repackage(Dictionary<string, string> map)
    {
-      string field = this.PackageName;
+      string packageName = this.PackageName;
 
       //see if we have this package in our map
       string rep;
-      if (map.TryGetValue(field, out rep))
+      if (map.TryGetValue(packageName, out rep))
       {
          //we are going to repackage this so
          this.PackageName=rep;

@@ -77,7 +77,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             UTF8PoolEntry entry = null;
             Opcode lastOpcode = null;
             ushort codeLength = 0;
-            int temp = 0;
+            int lastIndex = 0;
 
             // A name is mandatory, so a zero index with no Name throws; descriptor and signature
             // are optional and are just skipped when empty.
@@ -115,10 +115,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             {
                 // The below determines the overall method code body
                 // size by querying its opcodes.
-                temp = cai.Opcodes.Count - 1;
-                if (temp >= 0)
+                lastIndex = cai.Opcodes.Count - 1;
+                if (lastIndex >= 0)
                 {
-                    lastOpcode = cai.Opcodes[temp];
+                    lastOpcode = cai.Opcodes[lastIndex];
                     // The code length is the last opcode's PC plus its size; for example, a last
                     // opcode at PC 40 with size 3 gives 43, and a StartPC of 10 then gives a
                     // length of 33.

@@ -880,14 +880,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             get
             {
-                bool flag = false;
                 // Only the last character of the descriptor is checked. For example, "(I)V" gives
                 // true and "(I)J" gives false. This throws when descriptor is null.
                 if(descriptor.EndsWith("V"))
                 {
                     return true;
                 }
-                return flag;
+                return false;
             }
         }
         internal void Resolve(PoolEntry[] pool)

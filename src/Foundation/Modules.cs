@@ -151,11 +151,11 @@ public class ModuleAttributeInfo : AttributeInfo
         // Counts are cast to ushort, so a list longer than 65535 entries wraps and the written
         // count no longer matches the entries that follow.
         tb.PutUnsignedShort((ushort)Requires.Count);
-        foreach (var me in Requires)
+        foreach (var mr in Requires)
         {
-            tb.PutUnsignedShort(me.RequiresIndex);
-            tb.PutUnsignedShort(me.RequiresFlags);
-            tb.PutUnsignedShort(me.RequiresVersionIndex);
+            tb.PutUnsignedShort(mr.RequiresIndex);
+            tb.PutUnsignedShort(mr.RequiresFlags);
+            tb.PutUnsignedShort(mr.RequiresVersionIndex);
         }
 
         tb.PutUnsignedShort((ushort)Exports.Count);
@@ -194,7 +194,7 @@ public class ModuleAttributeInfo : AttributeInfo
         // The attribute length must precede the payload, so the body is built in a scratch bag
         // first; its byte count is only known after every table is written.
         base.Output(pb);
-        pb.PutInt((int)tb.Length);
+        pb.PutInt(tb.Length);
         pb.Put(tb.Bytes);
     }
 }

@@ -19,7 +19,7 @@ public class Opcode
    /// GetStackSizeDelta returns this marker when the stack effect depends on the operands, and
    /// GetStackDelta then works it out from the opcode and constant pool.
    /// </summary>
-   private const int VARIABLE_SIZE_DELTA = -100000;
+   private const int VARIABLE_SIZE_DELTA = OpcodeByteValueHelper.VariableStackSize;
    private int size = 1;
    private int macroType = 0;
    private OpcodeByteValue opcodeValue;
@@ -129,14 +129,14 @@ public class Opcode
       }
       if(this.Wide)
       {
-         ((ByteBag) pb).Put((byte) 196);
+         pb.Put((byte) OpcodeByteValue.WIDE);
       }
-      ((ByteBag) pb).Put((byte) this.opcodeValue);
+      pb.Put((byte) this.opcodeValue);
       if(this.Padding)
       {
          for(arg_index = 0; arg_index < this.pad; arg_index++)
          {
-            ((ByteBag) pb).Put((byte) 0);
+            pb.Put((byte) 0);
          }
       }
       WriteArgs(pb, ce);
@@ -207,34 +207,34 @@ public class Opcode
    {
       get
       {
-         int bool_result = 0;
+         int slot = 0;
          Argument arg = GetFirstArg();
          string str = null;
          if (arg != null)
          {
-            bool_result = arg.Value;
+            slot = arg.Value;
          }
          else
          {
             str = OpcodeString;
             if (str.EndsWith("_0"))
             {
-               bool_result = 0;
+               slot = 0;
             }
             else if (str.EndsWith("_1"))
             {
-               bool_result = 1;
+               slot = 1;
             }
             else if(str.EndsWith("_2"))
             {
-               bool_result = 2;
+               slot = 2;
             }
             else if(str.EndsWith("_3"))
             {
-               bool_result = 3;
+               slot = 3;
             }
          }
-         return bool_result;
+         return slot;
       }
    }
    /// <summary>
@@ -335,8 +335,7 @@ public class Opcode
       Argument field_arg = null;
       if(size == VARIABLE_SIZE_DELTA)
       {
-         OpcodeByteValue code_value = this.OpcodeValue;
-         switch(code_value)
+         switch(this.OpcodeValue)
          {
             case OpcodeByteValue.LDC_W : returned_size = 1; break;
             case OpcodeByteValue.LDC2_W : returned_size = 2; break;
@@ -469,9 +468,9 @@ public class Opcode
       }
       //we need to account for special circumstances
       //starting with the exceptions table
-      foreach(ExceptionTableEntry constant in ca.ExceptionTable)
+      foreach(ExceptionTableEntry entry in ca.ExceptionTable)
       {
-         if (constant.HandlerLabel != null && HasLabel(constant.HandlerLabel))
+         if (entry.HandlerLabel != null && HasLabel(entry.HandlerLabel))
          {
             returned_size++;
             break;
@@ -677,7 +676,7 @@ public class Opcode
          }
          if(width == 1)
          {
-            ((ByteBag) pb).Put((byte) val);
+            pb.Put((byte) val);
          }
       }
    }

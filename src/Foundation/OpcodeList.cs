@@ -695,8 +695,7 @@ using System.Xml.Serialization;
 		/// Uses rootType only, so an int[][] prints as "class int", not as its descriptor.
 		/// </summary>
 		public override string ToString() {
-			string classname = this.rootType;
-			return "class " + classname;
+			return "class " + this.rootType;
 		}
 
 		/// <summary>
@@ -780,21 +779,21 @@ using System.Xml.Serialization;
 				// plus one. "[[I": pos 1, dimensions 2, value[2] is 'I', root type "int".
 				int pos = value.LastIndexOf("[");
 				char testChar = '\0';
-				string testiType = null;
+				string primitiveName = null;
 				string clippedName = null;
 
 				this.dimensions = pos + 1;
 				if(dimensions > 0) {
 					testChar = value[this.dimensions];
 					if(reverseArrayTypes.ContainsKey(testChar.ToString())) {
-						testiType = reverseArrayTypes[testChar.ToString()];
+						primitiveName = reverseArrayTypes[testChar.ToString()];
 					}
 					else {
-						testiType = null;
+						primitiveName = null;
 					}
 
-					if(testiType != null) {
-						this.rootType = testiType;
+					if(primitiveName != null) {
+						this.rootType = primitiveName;
 						return;
 					}
 

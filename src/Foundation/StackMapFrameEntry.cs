@@ -66,7 +66,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case FrameTagType.SameLocalsOneStackItemExtended:
                     {
                         sb.Append("Stack=");
-                        sb.Append(DetailVarificationTypes(Stack));
+                        sb.Append(DetailVerificationTypes(Stack));
                         sb.Append(":");
                         sb.Append("OffsetDelta=");
                         sb.Append(OffsetDelta.ToString());
@@ -84,7 +84,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case FrameTagType.Append:
                     {
                         sb.Append("Locals=");
-                        sb.Append(DetailVarificationTypes(Locals));
+                        sb.Append(DetailVerificationTypes(Locals));
                         sb.Append(":");
                         sb.Append("OffsetDelta=");
                         sb.Append(OffsetDelta.ToString());
@@ -93,10 +93,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case FrameTagType.FullFrame:
                     {
                         sb.Append("Locals=");
-                        sb.Append(DetailVarificationTypes(Locals));
+                        sb.Append(DetailVerificationTypes(Locals));
                         sb.Append(":");
                         sb.Append("Stack=");
-                        sb.Append(DetailVarificationTypes(Stack));
+                        sb.Append(DetailVerificationTypes(Stack));
                         sb.Append(":");
                         sb.Append("OffsetDelta=");
                         sb.Append(OffsetDelta.ToString());
@@ -119,7 +119,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             int num_entries = 0;
             VerificationType vt;
 
-            this.Tag = ((ByteBag)pb).Get();
+            this.Tag = pb.Get();
             switch (this.TagFrameType)
             {
                 case FrameTagType.Same:
@@ -208,15 +208,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             // The kind comes from the current Tag, so set TagFrameType (or Tag) before Output; the
             // exact tag is then rebuilt from OffsetDelta, Count or list sizes.
-            var tag_type = this.TagFrameType;
-            switch (tag_type)
+            switch (this.TagFrameType)
             {
                 case FrameTagType.Same:
                     {
                         // The delta must be 0 to 63 here; a larger delta produces a tag of another
                         // kind or wraps, which corrupts the frame.
                         this.Tag = (byte)OffsetDelta;
-                        ((ByteBag)pb).Put(this.Tag);
+                        pb.Put(this.Tag);
                         break;
                     }
                 case FrameTagType.SameLocalsOneStackItem:
@@ -224,7 +223,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                         // The delta must be 0 to 63; 64 or more pushes the tag into another kind
                         // or the reserved range.
                         this.Tag = (byte)(64 + OffsetDelta);
-                        ((ByteBag)pb).Put(this.Tag);
+                        pb.Put(this.Tag);
 
                         // The tag byte is already written when this throws, so the bag is left
                         // holding a partial frame.
@@ -237,8 +236,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     }
                 case FrameTagType.SameLocalsOneStackItemExtended:
                     {
-                        this.Tag = (byte)247;
-                        ((ByteBag)pb).Put(this.Tag);
+                        this.Tag = 247;
+                        pb.Put(this.Tag);
 
                         if (this.stack.Count != 1)
                         {
@@ -269,14 +268,14 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                         // A Count of 1 to 3 maps to tags 250 to 248, the reverse of the read
                         // formula.
                         this.Tag = (byte)(251 - Count);
-                        ((ByteBag)pb).Put(Tag);
+                        pb.Put(Tag);
                         pb.PutUnsignedShort(OffsetDelta);
                         break;
                     }
                 case FrameTagType.SameFrameExtended:
                     {
                         this.Tag = 251;
-                        ((ByteBag)pb).Put(this.Tag);
+                        pb.Put(this.Tag);
                         pb.PutUnsignedShort(this.OffsetDelta);
                         break;
                     }
@@ -295,7 +294,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
 
                         // One to three locals give tags 252 to 254.
                         this.Tag = (byte)(251 + this.locals.Count);
-                        ((ByteBag)pb).Put(this.Tag);
+                        pb.Put(this.Tag);
                         pb.PutUnsignedShort(this.OffsetDelta);
 
                         foreach (var local in this.locals)
@@ -307,7 +306,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 case FrameTagType.FullFrame:
                     {
                         this.Tag = 255;
-                        ((ByteBag)pb).Put(this.Tag);
+                        pb.Put(this.Tag);
 
                         pb.PutUnsignedShort(this.OffsetDelta);
 
@@ -477,7 +476,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         #region Local Methods
         // For visual readability purposes, allow the varification types to be shown
         // as non-resolvable and resolvable.
-        private string DetailVarificationTypes(List<VerificationType> vtlist)
+        private string DetailVerificationTypes(List<VerificationType> vtlist)
         {
             var sb = new StringBuilder();
 

@@ -35,8 +35,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             // tag byte alone.
             var vt = default(VerificationType);
 
-            // Every PrimitiveBag is a ByteBag; the cast reads the one-byte tag.
-            vt.Category = (ByteCodeVerificationCategory)((ByteBag)pb).Get();
+            vt.Category = (ByteCodeVerificationCategory)pb.Get();
             switch (vt.Category)
             {
                 case ByteCodeVerificationCategory.Object:
@@ -63,7 +62,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// <param name="vt">The verification type to write.</param>
         public static void Output(PrimitiveBag pb, VerificationType vt)
         {
-            ((ByteBag)pb).Put((byte)vt.Category);
+            pb.Put((byte)vt.Category);
             // Mirrors Input exactly, so a round trip keeps the byte layout; ClassName and Resolved
             // are never written.
             switch (vt.Category)
