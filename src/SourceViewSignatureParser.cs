@@ -73,10 +73,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 // If the brackets never balance, no template part is taken and the whole text, '<'
                 // included, becomes the name.
-                int gtPos2 = FindMatchingClose(text, ltPos);
-                if (gtPos2 > ltPos)
+                int gtPos = FindMatchingClose(text, ltPos);
+                if (gtPos > ltPos)
                 {
-                    templateArgs = text.Substring(ltPos + 1, gtPos2 - ltPos - 1);
+                    templateArgs = text.Substring(ltPos + 1, gtPos - ltPos - 1);
                     text = text.Substring(0, ltPos).Trim();
                 }
             }
