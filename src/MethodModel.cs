@@ -151,7 +151,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					// auto-assigned ids rely on that position. Every existing Id moves up one.
 					foreach (var vm in variables)
 					{
-						vm.Id = vm.Id + 1;
+						vm.Id++;
 					}
 					variables.Insert(0, thisVariable);
 					vmap[thisVariable.Key] = thisVariable;
