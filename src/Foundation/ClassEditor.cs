@@ -531,7 +531,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 {
                     foreach (StackMapFrameEntry smfe in smtai.Entries)
                     {
-                        if (smfe.Locals.Count > 0)
+                        if (smfe.Locals.Count > 0 || smfe.Stack.Count > 0)
                         {
                             // Iterate through all of the local variable type entries
                             // checking for ObjectType entries for the class name
@@ -1786,18 +1786,16 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         public void SetClassConstantsValue(int index, string newName)
         {
             PoolEntry pe = null;
-            UTF8PoolEntry upeNameEntry = null;
-            ushort nameConstIndex = 0;
+            UTF8PoolEntry upeNameEntry = new UTF8PoolEntry();
 
             pe = GetConstant(index);
 
             if (pe is ClassPoolEntry)
             {
-                nameConstIndex = ((ClassPoolEntry)pe).NameIndex;
-                upeNameEntry = (UTF8PoolEntry)GetConstant(nameConstIndex);
-                // The UTF8 entry is changed in place. UTF8 entries are deduplicated, so every
-                // other constant that shares this string sees the new text as well.
+                // The class entry gets a UTF8 entry of its own, since the old one may be shared
+                // with other constants, such as a string literal of the same text.
                 upeNameEntry.Data = BCEUtils.InternalClassName(newName);
+                ((ClassPoolEntry)pe).NameIndex = (ushort)AddConstant(upeNameEntry);
             }
             else
             {
@@ -2997,11 +2995,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     avalue.ConstValueIndex = cai.ValueIndex;
                     break;
                 case BCEAnnotationValueTag.ShortTag:
-                    if (!(value is short))
+                    if (!(value is short) && !(value is ushort))
                     {
                         throw new InvalidOperationException("Expected value type of ushort not found for annotation value.");
                     }
-                    cai = CreateConstantAttribute((int)(short)value);
+                    cai = value is ushort ? CreateConstantAttribute((ushort)value) : CreateConstantAttribute((int)(short)value);
                     avalue.ConstValueIndex = cai.ValueIndex;
                     break;
                 case BCEAnnotationValueTag.FloatTag:
@@ -4342,7 +4340,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 string cn = TranslateAlias(value);
                 // On the first assignment the class constant is created and its index becomes
                 // thisClass, and a SourceFile attribute is added from the simple name and
-                // sourceExt. Later assignments rewrite the existing UTF8 name in place.
+                // sourceExt. Later assignments point the class constant at a UTF8 name of its own.
                 if (className != null)
                 {
                     SetClassConstantsValue(thisClass, cn);
@@ -4377,7 +4375,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 ClassPoolEntry cpe = new ClassPoolEntry();
                 string cn = TranslateAlias(value);
                 // Works like ClassName: the first call adds the class constant, and later calls
-                // rewrite its name in place.
+                // point it at a UTF8 name of its own.
                 if (superClassName != null)
                 {
                     SetClassConstantsValue(superClass, cn);

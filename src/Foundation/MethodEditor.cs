@@ -555,15 +555,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             return flag;
         }
         /**
-         * Overriden GetHashCode method, returns the base object hash code.
+         * Overriden GetHashCode method, hashes the values Equals compares.
          *
          * @return int The hash code of this object.
          */ 
         public override int GetHashCode()
         {
-            // The hash is based on identity, so two methods that are Equals can still hash
-            // differently. Hash-based collections can treat them as different.
-            return base.GetHashCode();
+            return Name.GetHashCode() + Descriptor.GetHashCode() + Modifiers;
         }
 
         public bool Public

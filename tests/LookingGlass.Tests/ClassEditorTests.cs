@@ -96,5 +96,48 @@ namespace LookingGlass.Tests
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
             Assert.All(ce.Methods, m => Assert.True(m.HasCodeAttribute));
         }
+
+        [Fact]
+        public void RenamingTheClassAndSuperLeavesTheirStringLiterals()
+        {
+            string dir = TestData.Compile("Hello", "class Base {} class Other {}\n"
+                + "public class Hello extends Base { public static void main(String[] a) { System.out.print(\"Hello\"); System.out.print(\"Base\"); } }");
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "Hello.class")));
+            ce.ClassName = "Renamed";
+            ce.SuperClassName = "Other";
+            ce.WriteToDirectory(dir);
+            Assert.Equal("HelloBase", TestData.Run("java", "-cp", dir, "Renamed"));
+        }
+
+        [Fact]
+        public void EqualMethodsReadTwiceHashAlike()
+        {
+            byte[] bytes = File.ReadAllBytes(TestData.Path("Sample.class"));
+            HashSet<MethodEditor> methods = new HashSet<MethodEditor>(new ClassEditor(bytes).Methods);
+            Assert.All(new ClassEditor(bytes).Methods, m => Assert.True(methods.Contains(m)));
+        }
+
+        [Fact]
+        public void AShortAnnotationValueGivenAsUshortKeepsItsSign()
+        {
+            string dir = TestData.Compile("Tagged", "import java.lang.annotation.*;\n"
+                + "@Retention(RetentionPolicy.RUNTIME) @interface Num { short n(); }\n"
+                + "public class Tagged { public static void main(String[] a) { System.out.print(Tagged.class.getAnnotation(Num.class).n()); } }");
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "Tagged.class")));
+            BCEAnnotationEntry num = new BCEAnnotationEntry { TypeDescriptor = "LNum;" };
+            num.Pairs.Add(new BCEAnnotationEntryElementValuePair("n", (ushort)40000));
+            ce.AddAttribute(ce.CreateRuntimeVisibleAnnotationsAttribute(new List<BCEAnnotationEntry> { num }));
+            ce.WriteToDirectory(dir);
+            Assert.Equal("-25536", TestData.Run("java", "-cp", dir, "Tagged"));
+        }
+
+        [Fact]
+        public void StackEntriesOfFramesWithoutLocalsAreNamed()
+        {
+            string dir = TestData.Compile("Divide", "public class Divide { static int f(int x) { try { return 10 / x; } catch (ArithmeticException e) { return -1; } } }");
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "Divide.class")));
+            StackMapTableAttributeInfo table = ce.Methods.Single(m => m.Name == "f").CodeAttribute.Attributes.OfType<StackMapTableAttributeInfo>().Single();
+            Assert.Equal("java/lang/ArithmeticException", table.Entries.Single(e => e.Stack.Count == 1).Stack[0].ClassName);
+        }
     }
 }
