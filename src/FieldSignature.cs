@@ -30,6 +30,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       /// Resets the expanded type to a type variable named T
       /// </summary>
       public void Clear() {
+        expandedType.Clear();
         expandedType.DescriptorCode = DescriptorCode.TYPEVAR;
         expandedType.Name = "T";
       }

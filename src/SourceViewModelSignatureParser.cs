@@ -256,7 +256,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
             mm.Name = id;
             mm.Throwns = throwsList;
 
-            // The descriptor setter named the parameters arg0, arg1...; the parsed names replace them.
+            // The descriptor setter named the parameters arg0, arg1...; the parsed names replace them,
+            // and setting the variables again keys the method's name lookup by the new names.
             List<VariableModel> parmVars = mm.ParameterVariables;
             mm.parmNames.Clear();
             for (int p = 0; p < parmNamesList.Count; p++)
@@ -264,10 +265,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 mm.parmNames.Add(parmNamesList[p]);
                 parmVars[p].Name = parmNamesList[p];
             }
+            mm.Variables = mm.Variables;
         }
 
         /// <summary>
-        /// Splits into runs of letters, digits, '.' and '_' plus single-character punctuation
+        /// Splits into runs of letters, digits, '.', '_' and '$' plus single-character punctuation
         /// tokens; whitespace only separates and is dropped.
         /// </summary>
         static List<SourceSigToken> Tokenize(string text)
@@ -285,7 +287,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 // We allow the binary name of the field type to be specified as a qualifier
                 // This is less than the fully specified canonical name (Class.getCanonicalName)
-                if (char.IsLetterOrDigit(c) || (c == '.') || (c == '_'))
+                if (char.IsLetterOrDigit(c) || (c == '.') || (c == '_') || (c == '$'))
                 {
                     ids.Append(c);
 

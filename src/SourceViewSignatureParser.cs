@@ -74,6 +74,19 @@ namespace RENSAREN.VALMELOR.LookingGlass
                 // If the brackets never balance, no template part is taken and the whole text, '<'
                 // included, becomes the name.
                 int gtPos = FindMatchingClose(text, ltPos);
+                // An inner class of a generic class, "Outer<K>.Inner<V>", keeps the outer type with
+                // its arguments, in internal form, in its internal name, as javac writes it.
+                if (gtPos > ltPos && text.Substring(gtPos + 1).StartsWith("."))
+                {
+                    SignatureType outerType = new SignatureType();
+                    SignatureType innerType = new SignatureType();
+                    ParseSignatureType(text.Substring(0, gtPos + 1), outerType);
+                    ParseSignatureType(text.Substring(gtPos + 2), innerType);
+                    st.DescriptorCode = DescriptorCode.OBJECT;
+                    st.InternalName = outerType.ToString().TrimEnd(';').Substring(1) + "." + innerType.InternalName;
+                    st.TemplateTypes = innerType.TemplateTypes;
+                    return;
+                }
                 if (gtPos > ltPos)
                 {
                     templateArgs = text.Substring(ltPos + 1, gtPos - ltPos - 1);

@@ -282,6 +282,11 @@ public class DescriptorUtilities
         return "S";
     }
 
+    public static String Generate(short input)
+    {
+        return "S";
+    }
+
     public static String Generate(Boolean input)
     {
         return "Z";

@@ -103,10 +103,21 @@ namespace LookingGlass.Tests
             Assert.Equal("(J)V", ms.ToString());
         }
 
+        [Fact]
+        public void FieldSignatureTurnedOffAndOnIsTheTypeVariableT()
+        {
+            FieldSignature fs = new FieldSignature("[Ljava/util/List<TT;>;");
+            fs.Active = false;
+            fs.Active = true;
+            Assert.Equal("TT;", fs.ToString());
+        }
+
         [Theory]
         [InlineData("java.util.List<? extends java.lang.Number>", "Ljava/util/List<+Ljava/lang/Number;>;")]
         [InlineData("java.util.Map<?, ? super K>[]", "[Ljava/util/Map<*-TK;>;")]
         [InlineData("int[][]", "[[I")]
+        [InlineData("Gen<K, V, E>.Inner<java.lang.String>", "LGen<TK;TV;TE;>.Inner<Ljava/lang/String;>;")]
+        [InlineData("java.util.LinkedList<E>.ListItr", "Ljava/util/LinkedList<TE;>.ListItr;")]
         public void SourceViewParserReadsTheSourceFormIntoTheSameParts(string source, string text)
         {
             FieldSignature fs = new FieldSignature();
@@ -226,6 +237,27 @@ namespace LookingGlass.Tests
         }
 
         [Theory]
+        [InlineData("private java.util.Map$Entry<java.lang.String, java.lang.Integer> entry", "entry", "Ljava/util/Map$Entry;",
+                    "public java.util.Map$Entry<K, V> next(java.util.Map$Entry<K, V> entry, int count)", "next", "(Ljava/util/Map$Entry;I)Ljava/util/Map$Entry;")]
+        [InlineData("private long a", "a", "J", "public long add(long a, int b)", "add", "(JI)J")]
+        public void SourceViewsKeepBinaryNamesAndTheMethodFindsItsParametersByName(string fieldSource, string fieldName, string fieldDescriptor,
+                                                                                    string methodSource, string methodName, string methodDescriptor)
+        {
+            FieldModel fm = new FieldModel();
+            fm.SourceView = fieldSource;
+            Assert.Equal(fieldName, fm.Name);
+            Assert.Equal(fieldDescriptor, fm.Descriptor);
+
+            MethodModel mm = new MethodModel();
+            mm.SourceView = methodSource;
+            Assert.Equal(methodName, mm.Name);
+            Assert.Equal(methodDescriptor, mm.Descriptor);
+            // The field is named as the method's first parameter.
+            Assert.Same(mm.ParameterVariables[0], mm.GetVariable(fieldName));
+            Assert.Same(mm.ParameterVariables[1], mm.GetVariable(mm.ParameterVariables[1].Name));
+        }
+
+        [Theory]
         [InlineData("private int")]
         [InlineData("")]
         public void FieldSourceViewWithoutTypeOrNameIsRefused(string text)
@@ -246,6 +278,12 @@ namespace LookingGlass.Tests
             Assert.Equal("boolean", GlassUtils.FindArrayType(GlassUtils.BOOLEAN_TYPE));
             Assert.True(GlassUtils.IsPrimitiveType("boolean"));
             Assert.True(RENSAREN.VALMELOR.LookingGlass.Foundation.BCEUtils.IsPrimitiveType("boolean"));
+        }
+
+        [Fact]
+        public void FoundationDescriptorOfAShortIsS()
+        {
+            Assert.Equal("S", RENSAREN.VALMELOR.LookingGlass.Foundation.DescriptorUtilities.Generate((short)7));
         }
 
         [Fact]
