@@ -242,8 +242,8 @@ public class ClassModel : Entity
     cmRetVal.Synthetic = true;
     /* Create the reference to the inner class. */
     innerClassModel = new InnerClassModel();
-    innerClassModel.InnerClassInternalName = anonymousInnerClassInternalName;
-    innerClassModel.OuterClassInternalName = this.Name;
+    innerClassModel.InnerClassInternalName = cmRetVal.ClassName.Replace('.', '/');
+    innerClassModel.OuterClassInternalName = null;
     innerClassModel.InnerClassName = null;
     innerClassModel.Anonymous = true;
     // cmRetVal is newly built, so this copies its default modifiers; changing the child's
@@ -298,8 +298,8 @@ public class ClassModel : Entity
     cmRetVal.Synthetic = false;
     /* Create the reference to the inner class. */
     innerClassModel = new InnerClassModel();
-    innerClassModel.InnerClassInternalName = innerClassInternalName;
-    innerClassModel.OuterClassInternalName = this.Name;
+    innerClassModel.InnerClassInternalName = cmRetVal.ClassName.Replace('.', '/');
+    innerClassModel.OuterClassInternalName = ClassName.Replace('.', '/');
     innerClassModel.InnerClassName = innerClassName;
     innerClassModel.Anonymous = false;
     innerClassModel.Modifiers = cmRetVal.Modifiers;

@@ -29,8 +29,7 @@ public class CodeBlock
     private List<Instruction> instructions = new List<Instruction>();
     private List<ExceptionHandlerModel> handlers = new List<ExceptionHandlerModel>();
     /// <summary>
-    /// Each label maps to the instruction it marks. Remove and Clear do not update this map, so
-    /// stale entries can remain.
+    /// Each label maps to the instruction it marks.
     /// </summary>
     private Dictionary<string, Instruction> labelMap = new Dictionary<string, Instruction>();
     private StackMapFrameAnalyzer stackMapFrameUtility;
@@ -166,12 +165,13 @@ public class CodeBlock
     }
 
     /// <summary>
-    /// The removed instruction's labels remain in labelMap.
+    /// Empties labelMap, which the next label lookup rebuilds from the instructions left.
     /// </summary>
     public Instruction Remove(int index)
     {
         Instruction temp = instructions[index];
         instructions.RemoveAt(index);
+        labelMap.Clear();
         return temp;
     }
 
@@ -188,6 +188,7 @@ public class CodeBlock
     public void Clear()
     {
         instructions.Clear();
+        labelMap.Clear();
     }
 
     public bool Contains(Instruction one)

@@ -70,7 +70,7 @@ public class CodeTemplate
                 realArgs[i] = new BasicArgument();
                 realArgs[i].FieldDescriptorPart = fm.Descriptor;
                 realArgs[i].FieldNamePart = fm.Name;
-                realArgs[i].ClassName = ci.FullClassName;
+                realArgs[i].ClassName = ci.InternalClassName;
                 if (fm.Static)
                     argumentTypes.Add(TemplateArgumentTypes.Static);
                 else
@@ -87,7 +87,7 @@ public class CodeTemplate
                 realArgs[i] = new BasicArgument();
                 realArgs[i].MethodNamePart = mm.Name;
                 ((BasicArgument)realArgs[i]).SetMethodDescriptor(mm.Descriptor);
-                realArgs[i].ClassName = ci.FullClassName;
+                realArgs[i].ClassName = ci.InternalClassName;
                 if (mm.Static)
                     argumentTypes.Add(TemplateArgumentTypes.ClassMethod);
                 else
@@ -97,7 +97,7 @@ public class CodeTemplate
             {
                 ClassId ci = args[i] as ClassId;
                 realArgs[i] = new BasicArgument();
-                realArgs[i].ClassName = ci.FullClassName;
+                realArgs[i].ClassName = ci.InternalClassName;
                 argumentTypes.Add(TemplateArgumentTypes.Class);
             } else {
                 realArgs[i] = new BasicArgument();

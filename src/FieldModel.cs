@@ -84,6 +84,14 @@ namespace RENSAREN.VALMELOR.LookingGlass
             {
                 this.SetAssignment(assignment, global::RENSAREN.VALMELOR.LookingGlass.Class.DoubleType);
             }
+            else if (assignment is char)
+            {
+                this.SetAssignment(assignment, global::RENSAREN.VALMELOR.LookingGlass.Class.CharacterType);
+            }
+            else if (assignment is bool)
+            {
+                this.SetAssignment(assignment, global::RENSAREN.VALMELOR.LookingGlass.Class.BooleanType);
+            }
             else if (assignment is System.String)
             {
                 this.SetAssignment(assignment, Class.ForName("java.lang.String"));
@@ -95,6 +103,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
         }
 
         public void SetAssignment(byte assignment)
+        {
+            this.SetAssignment(assignment, Class.ByteType);
+        }
+
+        public void SetAssignment(sbyte assignment)
         {
             this.SetAssignment(assignment, Class.ByteType);
         }
@@ -119,12 +132,27 @@ namespace RENSAREN.VALMELOR.LookingGlass
             this.SetAssignment(assignment, Class.IntegerType);
         }
 
+        public void SetAssignment(uint assignment)
+        {
+            this.SetAssignment(assignment, Class.IntegerType);
+        }
+
         public void SetAssignment(long assignment)
         {
             this.SetAssignment(assignment, Class.LongType);
         }
 
+        public void SetAssignment(ulong assignment)
+        {
+            this.SetAssignment(assignment, Class.LongType);
+        }
+
         public void SetAssignment(short assignment)
+        {
+            this.SetAssignment(assignment, Class.ShortType);
+        }
+
+        public void SetAssignment(ushort assignment)
         {
             this.SetAssignment(assignment, Class.ShortType);
         }
@@ -147,7 +175,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public string Descriptor
         {
             get { return descriptor; }
-            set { descriptor = value; }
+            set { descriptor = value; type = null; }
         }
 
         [XmlIgnore]
@@ -272,8 +300,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
         [XmlIgnore]
         public Class Class
         {
-            // Resolves the type from the descriptor on first read and caches it. After that a
-            // direct descriptor change is not reflected here.
+            // Resolves the type from the descriptor on first read and caches it until the
+            // descriptor changes.
             get
             {
                 Class return_obj = type;

@@ -107,7 +107,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public void AddConstantArgument(ClassId cid)
         {
             BasicArgument newArg = new BasicArgument();
-            newArg.ClassName = cid.FullClassName;
+            newArg.ClassName = cid.InternalClassName;
 
             this.AddArgument(newArg);
         }
@@ -151,6 +151,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 
             newArg.VariableDescriptor = variable.Descripter;
             newArg.VariableSignature = variable.Signature;
+            newArg.VariableScope = variable.Scope;
 
             this.AddArgument(newArg);
 

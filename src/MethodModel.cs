@@ -279,13 +279,6 @@ namespace RENSAREN.VALMELOR.LookingGlass
 				throw new InvalidOperationException("The variable name 'this' is reserved by this variable management for the method.");
 			}
 
-			// Only variables with auto-assigned ids can be removed. Explicit ids are tied to fixed
-			// slots.
-			if (variable.AutoAssignId == false)
-			{
-				throw new InvalidOperationException("The variable name '" + variable.Name + "' could not be removed because the Id has already been assigned.");
-			}
-
 			// Find the variable to remove and remove it from the variables.
 			for (int	i = 0; i < variables.Count; i++)
 			{
@@ -689,7 +682,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
 		}
 
 		/// <summary>
-		/// This compares name, descriptor, static and constructor only. Constructors compare as
+		/// This compares name, descriptor and constructor only. Constructors compare as
 		/// "&lt;init&gt;" whatever their Name holds, and a null name is treated as empty.
 		/// </summary>
 		public bool FunctionalDupSignatureEquals(MethodModel other)
@@ -727,12 +720,12 @@ namespace RENSAREN.VALMELOR.LookingGlass
 					oName = "<init>";
 				}
 
-				// 3. Check out if both named and described, and both static and constructor
-				// are equivalent on both objects.  (Does not consider exceptions, 
+				// 3. Check out if the name, descriptor and constructor flag
+				// are equivalent on both objects.  (Does not consider static, exceptions, 
 				// hash codes, modifiers, comments).
 				// 
 				if (tName.Equals(oName) && Descriptor.Equals(other.Descriptor) &&
-					Static == other.Static && Constructor == other.Constructor)
+					Constructor == other.Constructor)
 				{
 					result = true;
 				}

@@ -121,21 +121,79 @@ namespace LookingGlass.Tests
             Assert.Contains(back.Methods[2].Block.GetInstructions(), i => i.OpcodeDetail.Value == OpcodeValues.IF_ICMPLT);
         }
 
+        /// <summary>Each value assigned boxed, and through the typed SetAssignment the compiler picks for its type.</summary>
         [Theory]
         [InlineData((sbyte)-5, "byte c", "int -5")]
         [InlineData((short)-7, "short c", "int -7")]
+        [InlineData((ushort)7, "short c", "int 7")]
         [InlineData(7u, "int c", "int 7")]
         [InlineData(7ul, "long c", "long 7l")]
+        [InlineData('x', "char c", "int 120")]
+        [InlineData(true, "boolean c", "int 1")]
         public void FieldConstantOfEachAssignedTypeIsWritten(object value, string field, string constant)
         {
-            ClassModel cm = new ClassModel { Name = "Consts" };
-            FieldModel f = new FieldModel { Name = "c", Static = true };
-            f.SetAssignment(value);
-            cm.AddField(f);
+            foreach (Action<FieldModel> assign in new Action<FieldModel>[] { fm => fm.SetAssignment(value), fm => fm.SetAssignment((dynamic)value) })
+            {
+                ClassModel cm = new ClassModel { Name = "Consts" };
+                FieldModel f = new FieldModel { Name = "c", Static = true };
+                assign(f);
+                cm.AddField(f);
 
-            string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(cm));
-            Assert.Contains("static " + field + ";", javap);
-            Assert.Contains("ConstantValue: " + constant, javap);
+                string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(cm));
+                Assert.Contains("static " + field + ";", javap);
+                Assert.Contains("ConstantValue: " + constant, javap);
+            }
+        }
+
+        [Fact]
+        public void ChangedFieldDescriptorIsWritten()
+        {
+            ClassModel cm = new ClassModel { Name = "Desc" };
+            FieldModel g = new FieldModel { Name = "g", Static = true };
+            cm.AddField(g);
+            ModelFileIO.Instance.SaveTo(cm);
+
+            g.Descriptor = "Ljava/lang/String;";
+            Assert.Contains("static java.lang.String g;", TestData.Javap(ModelFileIO.Instance.SaveTo(cm)));
+        }
+
+        /// <summary>Outer and its two children in package a.b; a class loaded after them lists Outer's declared classes.</summary>
+        [Fact]
+        public void InnerClassEntriesNameClassesWithTheirPackage()
+        {
+            ClassModel outer = new ClassModel { Name = "Outer", Package = "a.b" };
+            ClassModel[] models = { outer, outer.BuildAndReferenceChildNamedInnerClassModel("Inner"), outer.BuildAndReferenceChildAnonymousClassModel() };
+            string dir = TestData.TempDir();
+            Directory.CreateDirectory(System.IO.Path.Combine(dir, "a", "b"));
+            foreach (ClassModel cm in models)
+            {
+                cm.Emulation = "SE17";
+                ModelFileIO.Instance.SaveBinary(System.IO.Path.Combine(dir, cm.ClassFilename), cm);
+            }
+
+            string javap = TestData.Run("javap", "-v", "-p", System.IO.Path.Combine(dir, outer.ClassFilename));
+            Assert.Contains("class a/b/Outer$Inner of class a/b/Outer", javap);
+            Assert.Contains("class a/b/Outer$1", javap);
+            string check = TestData.Compile("Check", "public class Check { public static void main(String[] a) throws Exception { for (Class<?> c : Class.forName(\"a.b.Outer\").getDeclaredClasses()) System.out.print(c.getName()); } }");
+            Assert.Equal("a.b.Outer$Inner", TestData.Run("java", "-cp", check + System.IO.Path.PathSeparator + dir, "Check"));
+        }
+
+        [Fact]
+        public void ClassConstantOfANestedClassIsLoaded()
+        {
+            ClassModel cm = new ClassModel { Name = "Nested", Emulation = "SE17", Public = true, Super = true };
+            Instruction getOut = Op(OpcodeValues.GETSTATIC);
+            getOut.AddFieldSpecArgument("java/lang/System", "out", "Ljava/io/PrintStream;");
+            Instruction ldc = Op(OpcodeValues.LDC_W);
+            ldc.AddConstantArgument(ClassId.FromInternal("java/util/Map$Entry"));
+            MethodModel main = Method("main", getOut, ldc, Invoke(OpcodeValues.INVOKEVIRTUAL, "java/io/PrintStream", "print", "(Ljava/lang/Object;)V"), Op(OpcodeValues.RETURN));
+            main.Descriptor = "([Ljava/lang/String;)V";
+            main.Public = true;
+            cm.AddMethod(main);
+
+            string dir = TestData.TempDir();
+            ModelFileIO.Instance.SaveBinary(System.IO.Path.Combine(dir, "Nested.class"), cm);
+            Assert.Equal("interface java.util.Map$Entry", TestData.Run("java", "-cp", dir, "Nested"));
         }
 
         [Theory]
@@ -156,6 +214,56 @@ namespace LookingGlass.Tests
             arg.Variable = true;
 
             Assert.Same(v, m.GetVariable(arg.GetVariableModel().Key));
+        }
+
+        [Fact]
+        public void VariableOfAnInstructionIsFoundByNameAndScope()
+        {
+            MethodModel m = new MethodModel { Name = "m", Static = true, Descriptor = "()V" };
+            VariableModel v = new VariableModel { Name = "v", Id = 0, Scope = 1, Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
+            m.AddVariable(v);
+            Instruction load = new Instruction(OpcodeValues.ILOAD);
+            load.AddVariable(v);
+
+            Assert.Same(v, m.GetVariable(load.BasicArguments[0].GetVariableModel().Key));
+        }
+
+        [Fact]
+        public void RemovedVariableLeavesTheMethodAndItsTable()
+        {
+            ClassModel cm = new ClassModel { Name = "Vars", Emulation = "SE17" };
+            MethodModel m = new MethodModel { Name = "m", Descriptor = "(JI)V" };
+            VariableModel x = new VariableModel { Name = "x", Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
+            VariableModel y = new VariableModel { Name = "y", Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
+            m.AddVariable(x);
+            m.AddVariable(y);
+            m.Block = new CodeBlock();
+            m.Block.AddInstruction(Op(OpcodeValues.RETURN));
+            cm.AddMethod(m);
+
+            m.RemoveVariable(y);
+            Assert.Null(m.GetVariable("y"));
+            Assert.Same(x, m.GetVariable("x"));
+            string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(cm));
+            Assert.Matches(@"\s+x\s+I\n", javap);
+            Assert.DoesNotMatch(@"\s+y\s+I\n", javap);
+        }
+
+        [Fact]
+        public void RemovedAndClearedLabelsNoLongerResolve()
+        {
+            CodeBlock b = new CodeBlock();
+            b.AddInstruction(Op(OpcodeValues.NOP, "L1"));
+            b.AddInstruction(Op(OpcodeValues.NOP, "c"));
+            b.Remove(1);
+            Assert.Null(b["c"]);
+
+            b.Clear();
+            Instruction later = Op(OpcodeValues.RETURN);
+            b.AddInstruction(later);
+            later.AddLabel("L2");
+            Assert.Equal(0, b.IndexOfLabel("L2"));
+            Assert.Null(b["L1"]);
         }
 
         [Theory]
@@ -358,6 +466,12 @@ namespace LookingGlass.Tests
                     cm = ClassAt("SE17");
                     cm.AddMethod(Method("run", Op(OpcodeValues.RETURN)));
                     return (() => cm.AddMethod(Method("run", Op(OpcodeValues.NOP), Op(OpcodeValues.RETURN))), typeof(DuplicateMethodSignatureException));
+                case "instance method like a static one":
+                    cm = ClassAt("SE17");
+                    cm.AddMethod(Method("run", Op(OpcodeValues.RETURN)));
+                    MethodModel instance = Method("run", Op(OpcodeValues.RETURN));
+                    instance.Static = false;
+                    return (() => cm.AddMethod(instance), typeof(DuplicateMethodSignatureException));
                 case "jsr at 51":
                 case "jsr at 50":
                     cm = ClassAt(rule.EndsWith("51") ? "SE7" : "SE6");
@@ -380,6 +494,7 @@ namespace LookingGlass.Tests
         [Theory]
         [InlineData("duplicate field")]
         [InlineData("duplicate method")]
+        [InlineData("instance method like a static one")]
         [InlineData("jsr at 51")]
         [InlineData("ret at 51")]
         [InlineData("strict at 61")]
