@@ -242,7 +242,7 @@ public class ClassModel : Entity
     cmRetVal.Synthetic = true;
     /* Create the reference to the inner class. */
     innerClassModel = new InnerClassModel();
-    innerClassModel.InnerClassInternalName = cmRetVal.ClassName.Replace('.', '/');
+    innerClassModel.InnerClassInternalName = GlassUtils.InternalClassName(cmRetVal.ClassName);
     innerClassModel.OuterClassInternalName = null;
     innerClassModel.InnerClassName = null;
     innerClassModel.Anonymous = true;
@@ -298,8 +298,8 @@ public class ClassModel : Entity
     cmRetVal.Synthetic = false;
     /* Create the reference to the inner class. */
     innerClassModel = new InnerClassModel();
-    innerClassModel.InnerClassInternalName = cmRetVal.ClassName.Replace('.', '/');
-    innerClassModel.OuterClassInternalName = ClassName.Replace('.', '/');
+    innerClassModel.InnerClassInternalName = GlassUtils.InternalClassName(cmRetVal.ClassName);
+    innerClassModel.OuterClassInternalName = GlassUtils.InternalClassName(ClassName);
     innerClassModel.InnerClassName = innerClassName;
     innerClassModel.Anonymous = false;
     innerClassModel.Modifiers = cmRetVal.Modifiers;
