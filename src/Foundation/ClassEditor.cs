@@ -2311,6 +2311,21 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                         index = ((DynamicPoolEntry)constantPool[i]).NameAndTypeIndex;
                         this.referencedPoolIndicesMap[index] = tmpPoolEntry;
                     }
+                    if (tmpPoolEntry is InvokeDynamicPoolEntry)
+                    {
+                        index = ((InvokeDynamicPoolEntry)constantPool[i]).NameAndTypeIndex;
+                        this.referencedPoolIndicesMap[index] = tmpPoolEntry;
+                    }
+                    if (tmpPoolEntry is MethodHandlePoolEntry)
+                    {
+                        index = ((MethodHandlePoolEntry)constantPool[i]).ReferenceIndex;
+                        this.referencedPoolIndicesMap[index] = tmpPoolEntry;
+                    }
+                    if (tmpPoolEntry is MethodTypePoolEntry)
+                    {
+                        index = ((MethodTypePoolEntry)constantPool[i]).DescriptorIndex;
+                        this.referencedPoolIndicesMap[index] = tmpPoolEntry;
+                    }
                 }
             }
 
@@ -2388,6 +2403,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             bool isModule = false;
             bool isPackage = false;
             bool isDynamic = false;
+            bool isInvokeDynamic = false;
+            bool isMethodHandle = false;
+            bool isMethodType = false;
             isClass = entry is ClassPoolEntry;
             isField = entry is FieldReferencePoolEntry;
             isIMeth = entry is InterfaceMethodReferencePoolEntry;
@@ -2397,6 +2415,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             isModule = entry is ModulePoolEntry;
             isPackage = entry is PackagePoolEntry;
             isDynamic = entry is DynamicPoolEntry;
+            isInvokeDynamic = entry is InvokeDynamicPoolEntry;
+            isMethodHandle = entry is MethodHandlePoolEntry;
+            isMethodType = entry is MethodTypePoolEntry;
 
             retval = isClass || 
                 isField || 
@@ -2406,7 +2427,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 isString ||
                 isModule ||
                 isPackage ||
-                isDynamic;
+                isDynamic ||
+                isInvokeDynamic ||
+                isMethodHandle ||
+                isMethodType;
             
             return retval;
         }

@@ -91,6 +91,16 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void RemoveConstantKeepsTheEntriesALambdaUses()
+        {
+            string dir = TestData.Compile("Lam", "public class Lam { public static void main(String[] a) { Runnable r = () -> {}; r.run(); } }");
+            ClassEditor ce = new ClassEditor(File.ReadAllBytes(Path.Combine(dir, "Lam.class")));
+            PoolEntry[] pool = Enumerable.Range(1, ce.ConstantsCount).Select(ce.GetConstant).ToArray();
+            Assert.False(ce.RemoveConstant(pool.OfType<InvokeDynamicPoolEntry>().Single().NameAndTypeIndex));
+            Assert.False(ce.RemoveConstant(pool.OfType<MethodHandlePoolEntry>().First().ReferenceIndex));
+        }
+
+        [Fact]
         public void MethodsReadWithCodeHaveACodeAttribute()
         {
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
