@@ -23,7 +23,6 @@ public class Opcode
    private int size = 1;
    private int macroType = 0;
    private OpcodeByteValue opcodeValue;
-   private byte[] code = new byte[1];
    private bool wide;
    private bool padding = false;
    private int pad;
@@ -142,14 +141,13 @@ public class Opcode
       WriteArgs(pb, ce);
    }
    /// <summary>
-   /// Output writes into the local bag and the bytes are not copied out; the returned array is
-   /// this.code.
+   /// The bytes Output writes for this opcode.
    /// </summary>
    public byte[] ToByteArray(ClassEditor ce)
    {
       PrimitiveBag pb = new PrimitiveBag(32768);
       Output(pb, ce);
-      return this.code;
+      return pb.Bytes;
    }
    public bool PleaseRefine
    {

@@ -391,6 +391,15 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void ToByteArrayGivesTheInstructionsBytes()
+        {
+            ClassEditor ce = NewClass("demo.Bytes");
+            AssemblyTool at = new AssemblyTool(ce, ce.AddMethod("static", "m", "()V"));
+            Assert.Equal(new byte[] { 21, 5 }, at.Iload(5).ToByteArray(ce));
+            Assert.Equal(new byte[] { 196, 132, 1, 44, 255, 254 }, at.Iinc(300, -2).ToByteArray(ce));
+        }
+
+        [Fact]
         public void ClassConstantsBeforeVersion49GoThroughTheClassGetHelper()
         {
             ClassEditor ce = new ClassEditor("demo.Old");
