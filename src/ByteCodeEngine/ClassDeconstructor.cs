@@ -742,7 +742,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                         insl.AddLabel(LABEL_PREFIX + o.PC.ToString());
 
-                        foreach (Argument a in o.Arguments)
+                        // the count and zero bytes kept after an invokeinterface or invokedynamic index are no arguments of the model
+                        foreach (Argument a in o.Arguments.Where(operand => operand.Type != ArgumentTypes.UNKNOWN))
                         {
                             IEmissionArgument arg = GenerateArgument(a, o.PC);
 

@@ -1359,9 +1359,10 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     StackMapFrameEntry? smfe = null;
                     int prev = -1, off = 0;
 
-                    foreach (StackMapFrameEntry entry in stackMapTable.Entries)
+                    foreach (StackMapFrameEntry entry in stackMapTable.Entries.Where(e => e.Label != null))
                     {
-                        // Frames are keyed by label; a repeated label keeps the last frame.
+                        // Frames are keyed by label; a repeated label keeps the last frame. Frames
+                        // read from the class file have no label and keep the offsets they were read with.
                         labeledLookup[entry.Label] = entry;
                     }
 

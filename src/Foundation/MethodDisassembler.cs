@@ -304,12 +304,12 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 argx.Value = ushortArg;
                                 argx.Width = 2;
                                 argx.View = DetermineMethodSpec(ushortArg, ce);
-
-                                //some extra space needs to be burned for this; there is a 0 that cannot be used
-                                x.GetUnsignedShort();
-                                cursor += 2;
-
                                 opx.AddArg(argx);
+
+                                // the count and the zero byte that follow are kept, so the opcode writes them again
+                                opx.AddArg(x.Get());
+                                opx.AddArg(x.Get());
+                                cursor += 2;
                                 break;
                             case INVOKE_DYNAMIC_SPEC:
                                 argx = new Argument();
@@ -317,11 +317,11 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                                 ushortArg = x.GetUnsignedShort();
                                 argx.Value = ushortArg;
                                 argx.Width = 2;
-                                // The trailing two bytes are consumed and added to cursor
-                                // separately, as in case 8.
-                                x.GetUnsignedShort();
                                 opx.AddArg(argx);
 
+                                // The two zero bytes that follow are kept and added to cursor
+                                // separately, as in case 8.
+                                opx.AddArg(x.GetUnsignedShort());
                                 cursor += 2;
                                 break;
                             case FIELD_SPEC:

@@ -101,6 +101,18 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void AClassReadWithItsOpcodesIsWrittenBackAndRuns()
+        {
+            string dir = TestData.Compile("Gen", "public class Gen { public static void main(String[] a) { java.util.function.IntUnaryOperator f = x -> x * 3;\n"
+                + "  int s = 0; for (int i = 0; i < 3; i++) s += f.applyAsInt(i); System.out.print(s); } }");
+            ClassEditor ce = new ClassEditor { GenerateOpcodesOnInput = true };
+            ce.Input(File.ReadAllBytes(Path.Combine(dir, "Gen.class")));
+            string written = TestData.TempDir();
+            ce.WriteToDirectory(written);
+            Assert.Equal("9", TestData.Run("java", "-Xverify:all", "-cp", written, "Gen"));
+        }
+
+        [Fact]
         public void MethodsReadWithCodeHaveACodeAttribute()
         {
             ClassEditor ce = new ClassEditor(File.ReadAllBytes(TestData.Path("Sample.class")));
