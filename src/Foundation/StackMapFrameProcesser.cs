@@ -2253,6 +2253,13 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                 locals.Add( AbstractType.Top );
             }
 
+            // A value stored over the second slot of a Long or Double leaves only its first slot,
+            // which turns Top; the Top filler set below for a Long or Double is no such store.
+            if ( slot > 0 && at.Category != ByteCodeVerificationCategory.Top && ( locals[ slot - 1 ].Category == ByteCodeVerificationCategory.Long || locals[ slot - 1 ].Category == ByteCodeVerificationCategory.Double ) )
+            {
+                locals[ slot - 1 ] = AbstractType.Top;
+            }
+
             locals[ slot ] = at;
 
             // A Long or Double also takes the next slot, which then holds the Top filler.

@@ -400,6 +400,34 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void AnIntStoredOverALongsSecondSlotLeavesTopInNewFrames()
+        {
+            ClassEditor ce = NewClass("demo.Reuse");
+            MethodEditor main = ce.AddMethod("public static", "main", "([Ljava/lang/String;)V");
+            main.AutoAllocationDirective = All;
+            AssemblyTool at = new AssemblyTool(ce, main);
+            // long a = 5; int c = 3 in a's second slot; long b = 7; while (c > 0) c--; System.out.println(b);
+            at.Push(5L);
+            at.Lstore(1);
+            at.Push(3);
+            at.Istore(2);
+            at.Push(7L);
+            at.Lstore(3);
+            at.PointLabel("loop");
+            at.Iload(2);
+            at.Ifle("end");
+            at.Iinc(2, -1);
+            at.Goto("loop");
+            at.PointLabel("end");
+            at.Getstatic("java/lang/System", "out", "Ljava/io/PrintStream;");
+            at.Lload(3);
+            Println(at, "J");
+            at.Return();
+
+            Assert.Equal("7\n", WriteAndRun(ce, out _));
+        }
+
+        [Fact]
         public void ClassConstantsBeforeVersion49GoThroughTheClassGetHelper()
         {
             ClassEditor ce = new ClassEditor("demo.Old");
