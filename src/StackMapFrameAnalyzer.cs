@@ -542,8 +542,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     case InstructionFrameSpecUnitAction.Swap:
                         HasVerificationType swapFirst = this.CurrentStack.Pop();
                         HasVerificationType swapSecond = this.CurrentStack.Pop();
-                        this.CurrentStack.Push(swapSecond);
                         this.CurrentStack.Push(swapFirst);
+                        this.CurrentStack.Push(swapSecond);
                         break;
                     case InstructionFrameSpecUnitAction.Dup:
                         HasVerificationType dupValue = this.CurrentStack.Peek();

@@ -330,6 +330,32 @@ End:
         }
 
         [Fact]
+        public void SwapExchangesTheEntriesInTheFrames()
+        {
+            ClassModel model = Main("Swap", "  iconst_0\n  invokestatic Swap/t7(I)V\n  iconst_1\n  invokestatic Swap/t7(I)V\n  return", @".method static t7(I)V
+  ldc ""a""
+  iload_0
+  swap
+  iload_0
+  ifeq L1
+  invokestatic Swap/p(ILjava/lang/String;)V
+  return
+L1:
+  invokestatic Swap/p(ILjava/lang/String;)V
+  return
+.end method
+.method static p(ILjava/lang/String;)V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  aload_1
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return
+.end method");
+            model.AutomaticStackMapGeneration = false;
+
+            Assert.Equal("a\na\n", Run(model, "Swap"));
+        }
+
+        [Fact]
         public void MergedBodyVarsMarkTheirOwnInstructions()
         {
             string dir = TestData.Compile("Merge", "public class Merge { static int f(int x) { return x > 0 ? 1 : 2; } }");
