@@ -278,9 +278,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         public static string ToCode(this OpcodeByteValue ocval)
         {
             // The mnemonic is the enum member name lowered, for example ILOAD_0 becomes "iload_0".
-            // This uses the current culture for lowering, so the result depends on the culture the
-            // process runs under.
-            return ocval.ToString().ToLower();
+            return ocval.ToString().ToLowerInvariant();
         }
 
         /// <summary>
@@ -372,9 +370,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
             OpcodeByteValue r = OpcodeByteValue.NOP;
             // The name is lowered to match the keys built by ToCode; lowering happens twice, once
             // for the test and once for the read.
-            if (opcodeName != null && stringToOCBV.ContainsKey(opcodeName.ToLower()))
+            if (opcodeName != null && stringToOCBV.ContainsKey(opcodeName.ToLowerInvariant()))
             {
-                r = stringToOCBV[opcodeName.ToLower()];
+                r = stringToOCBV[opcodeName.ToLowerInvariant()];
             }
             
             return r;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using RENSAREN.VALMELOR.LookingGlass.Foundation;
 using Xunit;
 
@@ -217,6 +218,21 @@ namespace LookingGlass.Tests
             Assert.True(target.PC < back.PC);
             Assert.Equal("iload 5", target.ToString().Substring(target.ToString().IndexOf("iload")));
             Assert.Contains("ldc2_w 0.5", sum.ToString());
+        }
+
+        [Fact]
+        public void OpcodeNamesDoNotFollowTheCurrentCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+                Assert.Contains("iload 5", Disassemble(File.ReadAllBytes(TestData.Path("Sample.class")), "sum").ToString());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
