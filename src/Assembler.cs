@@ -620,8 +620,8 @@ namespace RENSAREN.VALMELOR.LookingGlass
                         if (wide)
                         {
                             // Under ldc2_w a plain integer such as 5 is widened to long 5 so the
-                            // constant is a long.
-                            inst.AddConstantArgument((long)ParseInt(tok.Text));
+                            // constant is a long; one too big for an int is read as a long.
+                            inst.AddConstantArgument(TryParseInt(tok.Text, out int intValue) ? intValue : ParseLong(tok.Text));
                         }
                         else
                         {
@@ -680,9 +680,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     }
                     else
                     {
-                        // Every remaining token kind, including a Word, is parsed as an int; a
-                        // non-numeric value fails and lands in the warning below.
-                        value = ParseInt(vt.Text);
+                        // Every remaining token kind, including a Word, is parsed as an int, or as
+                        // a long when too big for an int; a non-numeric value fails and lands in
+                        // the warning below.
+                        value = TryParseInt(vt.Text, out int intValue) ? intValue : ParseLong(vt.Text);
                     }
 
                     // The value takes the field's declared type and is its constant value, as one

@@ -294,6 +294,21 @@ End:
         }
 
         [Fact]
+        public void IntegerLiteralTooBigForAnIntIsALongWhereALongIsMeant()
+        {
+            ClassModel model = Main("Big", @"  getstatic java/lang/System/out Ljava/io/PrintStream;
+  ldc2_w 5000000000
+  invokevirtual java/io/PrintStream/println(J)V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  getstatic Big/F J
+  invokevirtual java/io/PrintStream/println(J)V
+  return", ".field public static final F J = 5000000000");
+
+            Assert.Equal("5000000000\n5000000000\n", Run(model, "Big"));
+            Assert.Contains("ConstantValue: long 5000000000l", TestData.Javap(ModelFileIO.Instance.SaveTo(model)));
+        }
+
+        [Fact]
         public void ConstructorAndStaticInitializerAssembledAloneAreWritten()
         {
             ClassModel model = Main("Alone", @"  new Alone
