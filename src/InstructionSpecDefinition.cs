@@ -2998,11 +2998,10 @@ namespace RENSAREN.VALMELOR.LookingGlass
         public static InstructionFrameSpecLookup LoadInstructionSpecs(string filepath)
         {
             InstructionFrameSpecLookup result = null;
-            // This FileStream constructor opens with read and write access and lets others only
-            // read. The file must therefore be writable as well as readable, and not held open for
-            // writing elsewhere. Otherwise it throws, as it does with FileNotFoundException when
-            // the file is absent.
-            using (Stream fs = new FileStream(filepath, FileMode.Open))
+            // This FileStream constructor opens with read access and lets others only read. The
+            // file must therefore be readable, and not held open for writing elsewhere. Otherwise
+            // it throws, as it does with FileNotFoundException when the file is absent.
+            using (Stream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
             {
                 // `as` gives null instead of throwing when the deserialized object is not an
                 // InstructionFrameSpecLookup. Deserialize itself can also return null for a nil
