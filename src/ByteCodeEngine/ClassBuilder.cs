@@ -20,6 +20,9 @@ public class ClassBuilder
 
     private bool verifyClassExists = true;
 
+    // The last opcode each instruction was written as; a frame finds an unlabelled new here.
+    private Dictionary<Instruction, Opcode> emittedOpcodes = new Dictionary<Instruction, Opcode>();
+
     //
     // Constructor
     //
@@ -565,6 +568,7 @@ public class ClassBuilder
                 // used the assembly tool to allocate the required
                 // byte code instructions into the method body.
                 EmitInstruction(tool, instr);
+                emittedOpcodes[instr] = tool.LastAdded;
             }
 
             // Assign local variable debugging info
@@ -746,7 +750,7 @@ public class ClassBuilder
         else if (vtm.Category == VerificationCategory.Uninitialized && vtm.NewTag != null)
         {
             // The offset is where the new instruction that made the object is written now.
-            t.Offset = (ushort)codeAttribute.Opcodes.First(o => o.Labels.Intersect(vtm.NewTag.Labels).Any()).PC;
+            t.Offset = (ushort)(codeAttribute.Opcodes.FirstOrDefault(o => o.Labels.Intersect(vtm.NewTag.Labels).Any()) ?? emittedOpcodes[vtm.NewTag]).PC;
         }
         return t;
     }

@@ -371,6 +371,30 @@ L1:
         }
 
         [Fact]
+        public void FrameNamesAnUnlabelledNew()
+        {
+            ClassModel model = Main("Fresh", "  iconst_1\n  invokestatic Fresh/say(I)V\n  iconst_0\n  invokestatic Fresh/say(I)V\n  return", @".method static say(I)V
+  getstatic java/lang/System/out Ljava/io/PrintStream;
+  new java/lang/StringBuilder
+  dup
+  iload_0
+  ifeq A
+  ldc ""yes""
+  goto B
+A:
+  ldc ""no""
+B:
+  invokespecial java/lang/StringBuilder/<init>(Ljava/lang/String;)V
+  invokevirtual java/lang/StringBuilder/toString()Ljava/lang/String;
+  invokevirtual java/io/PrintStream/println(Ljava/lang/String;)V
+  return
+.end method");
+            model.AutomaticStackMapGeneration = false;
+
+            Assert.Equal("yes\nno\n", Run(model, "Fresh"));
+        }
+
+        [Fact]
         public void MergedBodyVarsMarkTheirOwnInstructions()
         {
             string dir = TestData.Compile("Merge", "public class Merge { static int f(int x) { return x > 0 ? 1 : 2; } }");
