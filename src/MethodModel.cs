@@ -1024,6 +1024,15 @@ namespace RENSAREN.VALMELOR.LookingGlass
 		public bool VariableTable { get; set; } = true;
 
 		/// <summary>
+		/// The number of leading parameters the parameter annotations leave out of their count
+		/// and positions. A method read from a class file keeps the number its parameter
+		/// annotations left out: javac leaves out an inner class's outer instance and an enum's
+		/// name and ordinal.
+		/// </summary>
+		[XmlAttribute(AttributeName = "implicitLeadingParameters")]
+		public int ImplicitLeadingParameters { get; set; }
+
+		/// <summary>
 		/// A fingerprint of the method, taken when it was read from a class file with a
 		/// StackMapTable, or null. While the method still matches it, the frames and the max stack
 		/// read are written even with automatic generation on.

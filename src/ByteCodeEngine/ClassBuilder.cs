@@ -1413,7 +1413,8 @@ public class ClassBuilder
         System.Collections.Generic.List<BCEAnnotationEntry> runtimeVisibleParamAnnotations = new();
         System.Collections.Generic.List<BCEAnnotationEntry> runtimeInvisibleParamAnnotations = new();
 
-        int paramCount = 0;
+        // The implicit leading parameters come before position 0 and out of the count.
+        int paramCount = -mm.ImplicitLeadingParameters;
 
         // Collect parameter annotations from variable models
         foreach (var variable in mm.Variables)

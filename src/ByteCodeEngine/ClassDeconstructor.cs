@@ -898,6 +898,9 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
             List<BCEAnnotationEntry> paramAnnotations = GenerateAnnotations(me, true);
             List<VariableModel> parameters = mm.ParameterVariables;
             int max2 = parameters.Count;
+            // An annotation's position counts from the first parameter the attribute's count covers.
+            mm.ImplicitLeadingParameters = me.Attributes.OfType<BaseAnnotationsAttributeInfo>()
+                .Where(i => i is RuntimeVisibleParameterAnnotationsAttributeInfo || i is RuntimeInvisibleParameterAnnotationsAttributeInfo).Select(i => max2 - i.ParamCount).FirstOrDefault();
 
             for (int index = 0; index < max2; index++)
             {
@@ -905,7 +908,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.ByteCodeEngine
 
                 foreach (BCEAnnotationEntry ae in paramAnnotations)
                 {
-                    if (ae.Position == index)
+                    if (ae.Position + mm.ImplicitLeadingParameters == index)
                     {
                         parameters[index].AddAnnotation(L2MAnnotationEntry(ae));
                     }

@@ -149,6 +149,38 @@ Done:
             Assert.Equal("int void int[][] String[] ", TestData.Run("java", "-cp", dir, "K"));
         }
 
+        /// <summary>javac leaves an inner class's outer instance and an enum's name and ordinal out of the parameter annotations.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ParameterAnnotationsKeepTheirParameters(bool throughXml)
+        {
+            string dir = TestData.Compile("Outer", "import java.lang.annotation.*; import java.util.Arrays;"
+                + " @Retention(RetentionPolicy.RUNTIME) @interface P { String value(); } @Retention(RetentionPolicy.RUNTIME) @interface A { int n(); }"
+                + " enum Col { RED(1); Col(@A(n = 9) int v) {} }"
+                + " public class Outer { class Inner { Inner(@P(\"a\") int z, @P(\"b\") long y) {} } public static void main(String[] x) {"
+                + " System.out.print(Arrays.deepToString(Inner.class.getDeclaredConstructors()[0].getParameterAnnotations())"
+                + " + Arrays.deepToString(Col.class.getDeclaredConstructors()[0].getParameterAnnotations())); } }");
+            string[] annotated = { Path.Combine(dir, "Outer$Inner.class"), Path.Combine(dir, "Col.class") };
+            string javac = TestData.Run("javap", annotated.Prepend("-v").ToArray());
+            foreach (string file in Directory.GetFiles(dir, "*.class"))
+            {
+                ClassModel model = ModelFileIO.Instance.LoadBinary(file);
+                if (throughXml)
+                {
+                    ModelFileIO.Instance.SaveXML(file + ".xml", model);
+                    model = ModelFileIO.Instance.LoadXML(file + ".xml");
+                }
+                ModelFileIO.Instance.SaveBinary(file, model);
+            }
+
+            Assert.Equal("[[], [@P(\"a\")], [@P(\"b\")]][[], [], [@A(n=9)]]", TestData.Run("java", "-cp", dir, "Outer"));
+            Assert.Equal(Parameters(javac), Parameters(TestData.Run("javap", annotated.Prepend("-v").ToArray())));
+        }
+
+        /// <summary>The parameter lines of javap's parameter annotations.</summary>
+        private static string[] Parameters(string javap) => javap.Split('\n').Where(l => l.Trim().StartsWith("parameter ")).ToArray();
+
         /// <summary>With automatic frames, an unchanged method keeps the frames read; forgetting them makes new ones.</summary>
         private static void ForgetFramesRead(ClassModel model, bool automaticFrames)
         {
