@@ -397,7 +397,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             // Lower-cased once so the family sets and the switch-like comparisons below all match
             // regardless of source case.
-            string opcodeLower = line.Opcode.ToLower();
+            string opcodeLower = line.Opcode.ToLowerInvariant();
 
             if (s_opcodeUnsupported.Contains(opcodeLower))
             {
