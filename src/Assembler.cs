@@ -713,7 +713,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             foreach (string flag in flags)
             {
-                switch (flag.ToLower())
+                switch (flag.ToLowerInvariant())
                 {
                     case "public":     cm.Public = true;     break;
                     case "final":      cm.Final = true;      break;
@@ -733,7 +733,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             foreach (string flag in flags)
             {
-                switch (flag.ToLower())
+                switch (flag.ToLowerInvariant())
                 {
                     case "public":       mm.Public = true;       break;
                     case "private":      mm.Private = true;      break;
@@ -757,7 +757,7 @@ namespace RENSAREN.VALMELOR.LookingGlass
         {
             foreach (string flag in flags)
             {
-                switch (flag.ToLower())
+                switch (flag.ToLowerInvariant())
                 {
                     case "public":    fm.Public = true;    break;
                     case "private":   fm.Private = true;   break;

@@ -165,13 +165,16 @@ public class CodeBlock
     }
 
     /// <summary>
-    /// Empties labelMap, which the next label lookup rebuilds from the instructions left.
+    /// Rebuilds labelMap from the instructions left, so the removed instruction's labels no longer resolve.
     /// </summary>
     public Instruction Remove(int index)
     {
         Instruction temp = instructions[index];
         instructions.RemoveAt(index);
         labelMap.Clear();
+        foreach (var one in instructions) {
+            Update(one);
+        }
         return temp;
     }
 

@@ -39,7 +39,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                 if (first.Kind != JasminTokenKind.Directive)
                     continue;
 
-                string dir = first.Text.ToLower();
+                string dir = first.Text.ToLowerInvariant();
                 switch (dir) {
                     case ".source":
                         if (line.Count >= 2)
@@ -165,7 +165,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             // The header is only consumed when it is exactly a .method directive; any other first
             // line is left for the body loop.
             if (li < lines.Count && lines[li].Count > 0 && lines[li][0].Kind == JasminTokenKind.Directive
-                && lines[li][0].Text.ToLower() == ".method") {
+                && lines[li][0].Text.ToLowerInvariant() == ".method") {
                 List<JasminToken> mline = lines[li];
                 method.Line = mline[0].Line;
                 int idx = 1;
@@ -242,7 +242,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                 JasminToken first = line[0];
 
                 if (first.Kind == JasminTokenKind.Directive) {
-                    string dir = first.Text.ToLower();
+                    string dir = first.Text.ToLowerInvariant();
                     // Any .end directive stops the body, whatever word follows it.
                     if (dir == ".end")
                         return true;   // end of method
@@ -256,7 +256,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                         // A .limit line needs directive, key and value; shorter lines or a
                         // non-integer value are ignored without a message.
                         if (line.Count >= 3) {
-                            string key = line[1].Text.ToLower();
+                            string key = line[1].Text.ToLowerInvariant();
                             if (int.TryParse(line[2].Text, out int val)) {
                                 // Keys other than stack and locals are skipped.
                                 if (key == "stack")
@@ -343,7 +343,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
             // Consume leading flags (words that are not a name or descriptor)
             // Strategy: consume known flag keywords then treat the first non-flag word as the name.
             while (idx < line.Count - 1) {
-                string t = line[idx].Text.ToLower();
+                string t = line[idx].Text.ToLowerInvariant();
                 // Flag matching is case-insensitive but the original text is kept.
                 if (t == "public" || t == "private" || t == "protected" || t == "static" ||
                     t == "final" || t == "volatile" || t == "transient") {

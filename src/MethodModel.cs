@@ -282,9 +282,9 @@ namespace RENSAREN.VALMELOR.LookingGlass
 			// Find the variable to remove and remove it from the variables.
 			for (int	i = 0; i < variables.Count; i++)
 			{
-				// The match is by Id only, not by name. Whatever variable holds that Id is the one
-				// removed.
-				if (variables[i].Id == variable.Id)
+				// The match is by Id and by name and scope, since locals of disjoint ranges may
+				// share an Id.
+				if (variables[i].Id == variable.Id && variables[i].Key.Equals(variable.Key))
 				{
 					var oldKey = variables[i].Key;
 

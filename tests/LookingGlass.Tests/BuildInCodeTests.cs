@@ -237,16 +237,20 @@ namespace LookingGlass.Tests
             VariableModel y = new VariableModel { Name = "y", Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
             m.AddVariable(x);
             m.AddVariable(y);
+            // z shares y's slot, as a local of a disjoint range may
+            VariableModel z = new VariableModel { Name = "z", Id = y.Id, Descripter = new BaseDescriptor("I"), VariableType = VariableType.Local };
+            m.AddVariable(z);
             m.Block = new CodeBlock();
             m.Block.AddInstruction(Op(OpcodeValues.RETURN));
             cm.AddMethod(m);
 
-            m.RemoveVariable(y);
-            Assert.Null(m.GetVariable("y"));
+            m.RemoveVariable(z);
+            Assert.Null(m.GetVariable("z"));
             Assert.Same(x, m.GetVariable("x"));
+            Assert.Same(y, m.GetVariable("y"));
             string javap = TestData.Javap(ModelFileIO.Instance.SaveTo(cm));
-            Assert.Matches(@"\s+x\s+I\n", javap);
-            Assert.DoesNotMatch(@"\s+y\s+I\n", javap);
+            Assert.Matches(@"\s+y\s+I\n", javap);
+            Assert.DoesNotMatch(@"\s+z\s+I\n", javap);
         }
 
         [Fact]
@@ -256,6 +260,7 @@ namespace LookingGlass.Tests
             b.AddInstruction(Op(OpcodeValues.NOP, "L1"));
             b.AddInstruction(Op(OpcodeValues.NOP, "c"));
             b.Remove(1);
+            Assert.Equal(new[] { "L1" }, b.Labels);
             Assert.Null(b["c"]);
 
             b.Clear();

@@ -221,13 +221,15 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
-        public void OpcodeNamesDoNotFollowTheCurrentCulture()
+        public void OpcodesAndDirectivesDoNotFollowTheCurrentCulture()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
                 CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
                 Assert.Contains("iload 5", Disassemble(File.ReadAllBytes(TestData.Path("Sample.class")), "sum").ToString());
+                Assert.Empty(RENSAREN.VALMELOR.LookingGlass.Assembler.AssembleClass(".class public Up\n.super java/lang/Object\n"
+                    + ".METHOD PUBLIC STATIC f()I\n.LIMIT STACK 1\nICONST_1\nIRETURN\n.end method").Messages);
             }
             finally
             {

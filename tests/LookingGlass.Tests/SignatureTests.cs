@@ -118,6 +118,7 @@ namespace LookingGlass.Tests
         [InlineData("int[][]", "[[I")]
         [InlineData("Gen<K, V, E>.Inner<java.lang.String>", "LGen<TK;TV;TE;>.Inner<Ljava/lang/String;>;")]
         [InlineData("java.util.LinkedList<E>.ListItr", "Ljava/util/LinkedList<TE;>.ListItr;")]
+        [InlineData("G<java.lang.String>.Inner.Deep", "LG<Ljava/lang/String;>.Inner.Deep;")]
         public void SourceViewParserReadsTheSourceFormIntoTheSameParts(string source, string text)
         {
             FieldSignature fs = new FieldSignature();
