@@ -95,6 +95,8 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                         Console.WriteLine("Invalid opcode found: " + op);
                     }
 
+                    // A switch's operands start on a 4-byte boundary, so it is written with its padding.
+                    opx.Padding = op == (int)OpcodeByteValue.TABLESWITCH || op == (int)OpcodeByteValue.LOOKUPSWITCH;
                     //set the addressed value of the instruction
                     opx.PC = cursor;
                     opx.Addressed = false;

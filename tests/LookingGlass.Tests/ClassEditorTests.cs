@@ -104,12 +104,12 @@ namespace LookingGlass.Tests
         public void AClassReadWithItsOpcodesIsWrittenBackAndRuns()
         {
             string dir = TestData.Compile("Gen", "public class Gen { public static void main(String[] a) { java.util.function.IntUnaryOperator f = x -> x * 3;\n"
-                + "  int s = 0; for (int i = 0; i < 3; i++) s += f.applyAsInt(i); System.out.print(s); } }");
+                + "  int s = 0; for (int i = 0; i < 3; i++) s += f.applyAsInt(i); switch (s) { case 8: s = 1; break; case 9: s = 2; break; case 10: s = 3; } System.out.print(s); } }");
             ClassEditor ce = new ClassEditor { GenerateOpcodesOnInput = true };
             ce.Input(File.ReadAllBytes(Path.Combine(dir, "Gen.class")));
             string written = TestData.TempDir();
             ce.WriteToDirectory(written);
-            Assert.Equal("9", TestData.Run("java", "-Xverify:all", "-cp", written, "Gen"));
+            Assert.Equal("2", TestData.Run("java", "-Xverify:all", "-cp", written, "Gen"));
         }
 
         [Fact]
