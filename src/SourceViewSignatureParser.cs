@@ -84,7 +84,11 @@ namespace RENSAREN.VALMELOR.LookingGlass
                     ParseSignatureType(text.Substring(gtPos + 2), innerType);
                     // The names after the outer type are simple names, joined by '.' up to their own arguments.
                     string innerName = innerType.InternalName;
-                    int innerArgsPos = innerName.IndexOf('<') < 0 ? innerName.Length : innerName.IndexOf('<');
+                    int innerArgsPos = innerName.IndexOf('<');
+                    if (innerArgsPos < 0)
+                    {
+                        innerArgsPos = innerName.Length;
+                    }
                     st.DescriptorCode = DescriptorCode.OBJECT;
                     st.InternalName = outerType.ToString().TrimEnd(';').Substring(1) + "." + innerName.Substring(0, innerArgsPos).Replace('/', '.') + innerName.Substring(innerArgsPos);
                     st.TemplateTypes = innerType.TemplateTypes;
