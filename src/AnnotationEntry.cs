@@ -162,7 +162,8 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             }
                             break;
                         case AnnotationValueTag.ByteTag:
-                            value = sbyte.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
+                            // A view above sbyte's range was written from an unsigned byte.
+                            value = sbyte.TryParse(representation, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out sbyte signedByte) ? signedByte : byte.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.CharTag:
                             value = char.Parse(representation);
@@ -184,7 +185,8 @@ namespace RENSAREN.VALMELOR.LookingGlass {
                             value = long.Parse(representation, System.Globalization.NumberStyles.HexNumber);
                             break;
                         case AnnotationValueTag.ShortTag:
-                            value = short.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
+                            // A view above short's range was written from an unsigned short.
+                            value = short.TryParse(representation, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out short signedShort) ? signedShort : ushort.Parse(representation, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case AnnotationValueTag.ClassTag:
                             value = new ClassId(representation);

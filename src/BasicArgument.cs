@@ -26,13 +26,14 @@ public class BasicArgument : IEmissionArgument
         this.MethodHandleKind = MethodHandleKind.REF_invokeStatic;
     }
     /// <summary>
-    /// Copies the model's Id into the shared value as the slot number. Variable is not set here.
+    /// Copies the model's Id into the shared value as the slot number and marks the argument a variable.
     /// </summary>
     public static BasicArgument ArgumentFrom(VariableModel vm)
     {
         BasicArgument instance = new BasicArgument();
         instance.VariableNamePart = vm.Name;
         instance.VariableNumber = vm.Id;
+        instance.Variable = true;
         instance.VariableDescriptor = vm.Descripter;
         instance.VariableSignature = vm.Signature;
         instance.VariableScope = vm.Scope;

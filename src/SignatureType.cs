@@ -47,6 +47,7 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       // When used as constants, the functionality of the properties should be disabled...
       private bool              isconst;
       private int               dimension;
+      private AncestryModifier  ancestry;
       /// <summary>
       /// internalName starts in step with name and is only changed together with it through the
       /// Name and InternalName setters.
@@ -112,13 +113,13 @@ namespace RENSAREN.VALMELOR.LookingGlass {
 
       /// <summary>
       /// Returns a shared constant for primitives and plain java.lang.Object instead of the new
-      /// instance, so callers must not expect to change the result. An array keeps its own
-      /// instance, since the constants have no dimension.
+      /// instance, so callers must not expect to change the result. An array, a wildcard and a
+      /// type with arguments keep their own instance, since the constants have none of these.
       /// </summary>
       public static SignatureType ParseExternal( string definition ) {
         SignatureType rtType = new SignatureType();
         rtType.InternalFormatParse( definition );
-        if( rtType.Dimension > 0 ) {
+        if( rtType.Dimension > 0 || rtType.Ancestry != AncestryModifier.None || rtType.TemplateTypes.Count > 0 ) {
           return rtType;
         }
         switch( rtType.DescriptorCode ) {
@@ -287,8 +288,14 @@ namespace RENSAREN.VALMELOR.LookingGlass {
       /// The type ancestry tag.
       /// </value>
       public AncestryModifier Ancestry {
-        get;
-        set;
+        get {
+          return ancestry;
+        }
+        set {
+          if( isconst ) return;
+
+          ancestry = value;
+        }
       }
       /// <summary>
       /// Gets or sets the signature type list, ie template parameters

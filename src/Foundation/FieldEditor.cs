@@ -18,7 +18,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         /// </summary>
         private ushort nameIndex = 0, descriptorIndex = 0;
         private ushort attributesCount = 0;
-        private AttributeInfo[] attributes = null;
+        private AttributeInfo[] attributes = new AttributeInfo[0];
         private bool resolved = false;
         private String name = null,descriptor = null;
         private object custom = null;
@@ -70,8 +70,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         {
             AttributeInfo fai = null;
             // The loop does not stop at the first hit, so when names repeat the last matching
-            // attribute wins. It throws if attributes is still null, which is the case before any
-            // Input, AddAttribute or Attributes set.
+            // attribute wins.
             foreach(AttributeInfo att in attributes)
             {
                 // Attributes whose Name has not been resolved are skipped rather than compared.

@@ -107,7 +107,11 @@ public class Frame
     /// </summary>
     public void Push(ClassFileMethodDescriptor mdesc)
     {
-        Push(mdesc.GetReturns());
+        // A void method pushes nothing.
+        if (mdesc.GetReturns().TypeCode != 'V')
+        {
+            Push(mdesc.GetReturns());
+        }
     }
 
 
@@ -169,8 +173,6 @@ public class Frame
 
         for (int i = 0; i < localsCount; i++)
         {
-            // Starts from a default type; this value is what gets merged for a slot that this
-            // frame did assign.
             AbstractType at = new();
 
             if (i < OutputLocals.Count)
@@ -180,6 +182,11 @@ public class Frame
                 if (!OutputLocals[i].Assigned)
                 {
                     at = InputLocals[i];
+                }
+                else
+                {
+                    // A slot that this frame did assign merges its output type.
+                    at = OutputLocals[i];
                 }
             }
             else
@@ -205,6 +212,14 @@ public class Frame
             // An exception handler always begins with exactly the caught exception on the stack,
             // so that type is merged into slot 0 of the destination input stack.
             flagReevaluation |= Merge(processor, AbstractType.Define(catchType), destination.InputStack, 0);
+        }
+        else
+        {
+            // A normal edge hands the output stack on to the destination's input stack.
+            for (int i = 0; i < OutputStack.Count; i++)
+            {
+                flagReevaluation |= Merge(processor, OutputStack[i], destination.InputStack, i);
+            }
         }
 
         return flagReevaluation;
@@ -537,8 +552,8 @@ public struct AbstractType
                     ret.Resolved = true;
                     break;
 
-                // A void return leaves the default value, so pushing a void method's return type
-                // adds an entry with the default category.
+                // A void return leaves the default value; Push of a method descriptor pushes
+                // nothing for it.
                 case 'V':
                     break;
 
@@ -716,9 +731,9 @@ public struct AbstractType
         {
             int ret = 0;
 
-            // Only a resolved array type with a name is parsed; any other value reports 0
-            // dimensions, so an unresolved array made by Define counts as 0 here.
-            if (this.Resolved && this.ArrayKind && this.ClassName != null)
+            // Only an array type with a name is parsed; any other value reports 0 dimensions.
+            // Define gives an array its whole descriptor as name, resolved or not.
+            if (this.ArrayKind && this.ClassName != null)
             {
                 // Each read builds a new descriptor from the name, so frequent use in Equals has a
                 // parsing cost.

@@ -90,9 +90,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
                     }
                     catch (Exception)
                     {
-                        // Execution carries on after this, with opx still holding the previous
-                        // opcode or null.
-                        Console.WriteLine("Invalid opcode found: " + op);
+                        throw new ArgumentException("Invalid opcode found: " + op + " at position: " + cursor);
                     }
 
                     // A switch's operands start on a 4-byte boundary, so it is written with its padding.

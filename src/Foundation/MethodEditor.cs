@@ -9,7 +9,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
     {
         private ushort nameIndex = 0, descriptorIndex = 0;
         private ushort attributesCount = 0;
-        private AttributeInfo[] attributes = null;
+        private AttributeInfo[] attributes = new AttributeInfo[0];
         private bool resolved = false;
         private String name = null, descriptor = null;
         private List<AttributeInfo> attributesVector = new List<AttributeInfo>();
@@ -91,8 +91,7 @@ namespace RENSAREN.VALMELOR.LookingGlass.Foundation
         public AttributeInfo FindAttribute(String name)
         {
             AttributeInfo ai = null;
-            // When names repeat, the last match is kept. This throws if attributes has not been
-            // set yet.
+            // When names repeat, the last match is kept.
             foreach(AttributeInfo att in attributes)
             {
                 if(att.Name != null)

@@ -288,6 +288,14 @@ namespace LookingGlass.Tests
             Assert.Throws<InvalidOperationException>(addData);
         }
 
+        [Fact]
+        public void ATemplatesVariableArgumentGivesItsVariableBack()
+        {
+            PrintlnCodeTemplate println = new PrintlnCodeTemplate();
+            println.AddData(new VariableModel { Name = "s", Id = 2, Descripter = new BaseDescriptor("Ljava/lang/String;"), VariableType = VariableType.Local });
+            Assert.Equal(2, println.Instructions.Single(i => i.OpcodeName == "aload").BasicArguments[0].GetVariableModel().Id);
+        }
+
         /// <summary>
         /// int m(int n) { int sum = 0; for (int i = 0; i &lt; n; i++) { System.out.println((i &amp; 1) == 0 ? sum + 2 : sum); sum += i; } return sum; }
         /// </summary>

@@ -245,6 +245,32 @@ namespace LookingGlass.Tests
             Assert.Throws<ArgumentException>(() => new ClassEditor().Input(bytes));
         }
 
+        [Fact]
+        public void UnknownOpcodeGivesArgumentException()
+        {
+            string dir = TestData.Compile("Zero", "public class Zero { static int f() { return 0; } }");
+            byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "Zero.class"));
+            int code = bytes.AsSpan().IndexOf(new byte[] { 0, 0, 0, 2, (byte)OpcodeByteValue.ICONST_0, (byte)OpcodeByteValue.IRETURN });
+            bytes[code + 5] = 203; // f's ireturn becomes 203, which is no opcode
+            Assert.Throws<ArgumentException>(() => { ClassEditor ce = new ClassEditor(bytes); MethodDisassembler.Disassemble(ce.Methods.Single(m => m.Name == "f"), ce); });
+        }
+
+        [Fact]
+        public void NewEditorsFindNoAttributes()
+        {
+            Assert.Null(new MethodEditor().FindAttribute("Code"));
+            Assert.Null(new FieldEditor().FindAttribute("ConstantValue"));
+        }
+
+        [Fact]
+        public void FramesPushNothingForVoidCallsAndCountArrayDimensions()
+        {
+            Frame frame = new Frame();
+            frame.Push(new ClassFileMethodDescriptor("()V"));
+            Assert.Empty(frame.OutputStack);
+            Assert.Equal(2, AbstractType.Define(new ClassFileBaseDescriptor("[[I")).Dimensions);
+        }
+
         [Theory]
         [InlineData("I", "-1", false, "iconst_m1", "-1")]
         [InlineData("I", "-100", false, "bipush -100", "-100")]

@@ -45,6 +45,7 @@ namespace LookingGlass.Tests
         [InlineData("Ljava/util/Map$Entry<TK;TV;>;", "java.util.Map$Entry<K, V>")]
         [InlineData("Lp/Outer<Ljava/lang/String;>.Inner<Ljava/lang/Integer;>;", "p.Outer<java.lang.String>.Inner<java.lang.Integer>")]
         [InlineData("Lp/Outer<TK;>.Plain;", "p.Outer<K>.Plain")]
+        [InlineData("+Ljava/lang/Object;", "? extends java.lang.Object")]
         public void FieldAndVariableSignaturesKeepWildcardsArraysInnerClassesAndTypeVariables(string text, string source)
         {
             FieldSignature fs = new FieldSignature(text);
@@ -101,6 +102,13 @@ namespace LookingGlass.Tests
             ms.Representation = "(I)Ljava/lang/String;";
             ms.SourceViewFormatParse("(long)");
             Assert.Equal("(J)V", ms.ToString());
+        }
+
+        [Fact]
+        public void TheSharedObjectTypeKeepsNoWildcard()
+        {
+            SignatureType.ParseExternal("Ljava/lang/Object;").Ancestry = SignatureType.AncestryModifier.Extends;
+            Assert.Equal("(Ljava/lang/Object;)V", new MethodSignature("(Ljava/lang/Object;)V").ToString());
         }
 
         [Fact]

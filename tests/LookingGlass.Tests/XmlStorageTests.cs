@@ -68,6 +68,18 @@ namespace LookingGlass.Tests
         }
 
         [Fact]
+        public void UnsignedAnnotationValuesLoadBackFromXml()
+        {
+            string dir = TestData.Compile("Wide", "@interface W { byte b(); short s(); } @W(b = 1, s = 2) public class Wide { }");
+            ClassModel model = ModelFileIO.Instance.LoadBinary(System.IO.Path.Combine(dir, "Wide.class"));
+            model.Annotations.Single().Pairs[0].Value.Value = (byte)200;
+            model.Annotations.Single().Pairs[1].Value.Value = (ushort)40000;
+            List<AnnotationEntryElementValuePair> pairs = ThroughXml(model, dir).Annotations.Single().Pairs;
+            Assert.Equal((byte)200, pairs[0].Value.Value);
+            Assert.Equal((ushort)40000, pairs[1].Value.Value);
+        }
+
+        [Fact]
         public void GroupLoadsBackWithTheSameModelsAndMembers()
         {
             string xml = System.IO.Path.Combine(TestData.TempDir(), "group.xml");
