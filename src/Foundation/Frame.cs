@@ -173,7 +173,7 @@ public class Frame
 
         for (int i = 0; i < localsCount; i++)
         {
-            AbstractType at = new();
+            AbstractType at;
 
             if (i < OutputLocals.Count)
             {
